@@ -1,0 +1,315 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
+using PELTELOR.ElreVia.CanEdsFile;
+using PELTELOR.ElreVia.Controls;
+
+
+namespace PELTELOR.ElreVia.Ethercat
+{
+	public partial class EthercatDeviceDescriptionConverter: IDeviceDescriptionConverter
+	{
+
+		#region IDeviceDescriptionConverter
+		public int DeviceDescriptionCount
+		{
+			get { return _devdescbuilders.Count; }
+		}
+		
+		public string GetDeviceDescription(int nIndex, Stream stream)
+		{
+			// Only ETCDevice and ETCModule entries write anything to the stream. The return value
+			// is always the empty string.
+			if ((nIndex<0)||(nIndex>=_devdescbuilders.Count))
+				throw new System.ArgumentOutOfRangeException("nIndex",nIndex,"Index out of range");
+			if (_devdescbuilders[nIndex] is ETCDevice)
+				CreateSlaveDevice(stream, (ETCDevice)_devdescbuilders[nIndex]);
+			if (_devdescbuilders[nIndex] is ETCModule)
+				CreateModuleDevice(stream, (ETCModule)_devdescbuilders[nIndex]);
+			return "";
+		}
+
+
+		private IBuilderStringRef CreateNameType(IBuilder3 builder, string stIdentifier, EtherCATModuleClass.NameType[] names)
+		{
+			return CreateNameType(builder, stIdentifier, string.Empty, names);
+		}
+		private IBuilderStringRef CreateNameType(IBuilder3 builder, string stIdentifier, string stPrefix, EtherCATModuleClass.NameType[] names)
+		{
+			IBuilderStringRef strDE = null;
+			IBuilderStringRef strE = null;
+			if (names != null)
+			{
+				foreach(EtherCATModuleClass.NameType n in names)
+				{
+					// LCID 1033 is English (United States) and 1031 is German (Germany). Names in
+					// other locales are ignored.
+					if (n.LcId == "1033")
+						strE = builder.AddStringRef(ETCConstants.LANG_E, stIdentifier, stPrefix +  n.Value);
+					if (n.LcId == "1031")
+						strDE = builder.AddStringRef(ETCConstants.LANG_DE, stIdentifier, stPrefix +  n.Value);
+				}
+			}
+			// German is preferred and English is the fallback. The result is null when neither
+			// locale is present, and callers must handle that, as CreateInOutputs does.
+			if (strDE == null)
+				strDE = strE;
+			return strDE;
+		}
+		
+		public void CreateModuleDevice(Stream stream, ETCModule module)
+		{
+			IBuilder3 builder = CreateBuilder();
+			// Strings, types and files all go into the local namespaces, so every identifier added
+			// below is resolved there.
+			builder.SetStringsNamespace(PREFIX_LOCAL);
+			builder.SetTypesNamespace(PREFIX_LOCAL_TYPES);
+			builder.SetFilesNamespace(PREFIX_LOCAL);
+			
+			IBuilderDeviceIdentification devidref = builder.CreateDeviceIdentification(ETCConstants.MODULE_TYPE, module.GetDeviceIdString(),"0");
+
+			IBuilderStringRef devicename = CreateNameType(builder, "devicename", module.Module.Name);
+			IBuilderStringRef instancename = builder.AddStringRef(ETCConstants.LANG_E, "instancename", module.Module.Type.Value);
+			string stDescrText = "Ethercat Module imported from Slave XML: ";
+			stDescrText += Path.GetFileName(module.sFileName);
+			stDescrText += " Device: ";
+			IBuilderStringRef typedevicedescription = CreateNameType(builder, "typedevicedescription", stDescrText,  module.Module.Name);
+			
+			// The vendor must have at least one name entry, since only the first one is used.
+			string vendornameId = module.Vendor.Name[0].Value.Replace(" ", "");		//build a valid (iec) identifier
+			// Spaces are removed first, then every other non-alphanumeric character becomes 'a',
+			// so "A-B GmbH" turns into "AaBGmbH".
+			vendornameId = System.Text.RegularExpressions.Regex.Replace(vendornameId, @"[^a-zA-Z0-9]", "a");
+			IBuilderStringRef vendorname = builder.AddStringRef(ETCConstants.LANG_E, vendornameId, module.Vendor.Name[0].Value);
+			
+			IBuilderDeviceInfo info = builder.CreateDeviceInfo(
+				devicename,
+				typedevicedescription,
+				vendorname,
+				"",
+				null,
+				null,instancename);
+						
+			IBuilderDevice2 dev = builder.CreateDevice2(module.bHide, devidref, info);
+			IBuilderSlotAdapter moduleadapter = dev.CreateSlotAdapter(1, false);
+			IBuilderConnector2 connector = null;
+									
+			string moduleid = INTERFACE_ETHC;
+			
+			int nVnr = 0;
+			XMLFileHelper.GetHexValue(module.Vendor.Id, out nVnr);
+			
+			// The vendor id is written in hex without padding. A vendor id of 42 gives
+			// "_2A_Module_" followed by the module class.
+			moduleid += "_" + nVnr.ToString("X") + "_Module_" + module.Module.Type.ModuleClass;
+		
+			connector = (IBuilderConnector2)((IBuilderAddConnector)dev).AddConnector(ETCConstants.MODULE_TYPE, moduleid, moduleadapter);
+			
+			// The module plugs in as a child through a single connector with id 1, matching the
+			// slot adapter created above.
+			connector.SetConnectorRole(ConnectorRole.Child);
+            connector.SetExplicit(false);
+            connector.SetHostPath(-1);
+			connector.SetConnectorId(1);
+					
+			IBuilderStringRef connecttorifname = builder.AddStringRef(ETCConstants.LANG_E, "EtherCATModule", "Module");
+			connector.SetInterfaceName(connecttorifname);
+			
+			IBuilderStringRef parsectionGenId = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETERSECTION_GENERAL, ETCConstants.ETC_PARAMETERSECTION_GENERAL);
+			IBuilderParameterSection generalsec = connector.AddParameterSection(parsectionGenId);
+			
+			IBuilderStringRef parNameId = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETER_MODULEIDENT, ETCConstants.ETC_NAME_MODULEIDENT);
+			IBuilderValueType valTypeU = builder.CreateValueType(PREFIX_STD_DWORD);
+            // The module ident is converted to its IEC form before it is stored as the DWORD
+            // default.
+            valTypeU.SetDefaultValue(Convert.ToString(ConvertToIEC(module.Module.Type.ModuleIdent)));
+			IBuilderParameter param = generalsec.AddParameter((int)ETCConstants.ETC_MODULE_MODULEIDENT, PREFIX_STD_DWORD, parNameId, valTypeU);
+			param.SetAttributeOfflineAccess(AccessRight.ReadWrite);
+			param.SetAttributeDownload(true);
+			
+			parNameId = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETER_MODULECLASS, ETCConstants.ETC_NAME_MODULECLASS);
+			valTypeU = builder.CreateValueType(PREFIX_STD_STRING);
+            // Single quotes make the default value an IEC string literal.
+            valTypeU.SetDefaultValue("'" + module.Module.Type.ModuleClass + "'");
+			param = generalsec.AddParameter((int)ETCConstants.ETC_MODULE_MODULECLASS, PREFIX_STD_STRING, parNameId, valTypeU);
+			param.SetAttributeOfflineAccess(AccessRight.ReadWrite);
+			param.SetAttributeDownload(false);
+
+			// The PDO group parameter is emitted only when the source file specifies one.
+			if (module.Module.Type.ModulePdoGroupSpecified)
+			{
+                parNameId = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETER_MODULEPDOGROUP, ETCConstants.ETC_NAME_MODULEPDOGROUP);
+                valTypeU = builder.CreateValueType(PREFIX_STD_DINT);
+                valTypeU.SetDefaultValue(Convert.ToString(module.Module.Type.ModulePdoGroup));
+                param = generalsec.AddParameter((int)ETCConstants.ETC_MODULE_MODULEPDOGROUP, PREFIX_STD_DINT, parNameId, valTypeU);
+                param.SetAttributeOfflineAccess(AccessRight.ReadWrite);
+                param.SetAttributeDownload(true);
+            }
+		
+			// The PDO structure types have to exist in the builder before the Rx and Tx sections
+			// are filled.
+			CreatePdoStructs(builder);
+
+			int paramid,psid;
+			IBuilderStringRef psName;
+			paramid  = (int)ETCConstants.ETC_RXPDO_ENTRIES;
+			psid = (int)ETCConstants.ETC_RXPDO_INFOENTRIES; 
+			psName = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETERSECTION_RX, ETCConstants.ETC_PARAMETERSECTION_RX);
+			IBuilderParameterSection rxsec = connector.AddParameterSection(psName);
+			
+			IBuilderStringRef norxId = builder.AddStringRef(ETCConstants.LANG_E, "Parameter_NumberOfRx", "Number of RxPDOs of the Slave");
+			valTypeU = builder.CreateValueType(PREFIX_STD_DWORD);
+			// A module without RxPdo entries still gets the section, with a count of 0.
+			if (module.Module.RxPdo!=null)
+				valTypeU.SetDefaultValue(module.Module.RxPdo.Length.ToString());
+			else
+				valTypeU.SetDefaultValue("0");
+			param = rxsec.AddParameter((int)ETCConstants.ETC_NORXPDO, PREFIX_STD_DWORD, norxId, valTypeU);
+			param.SetAttributeDownload(true);
+			param.SetAttributeFunctional(false);
+			param.AddCustomType("");
+			param.SetDescription(norxId);
+						
+            if ((module.Module.RxPdo!=null) )
+			{
+				FillPdoStructs(builder, connector, rxsec, module.Module.RxPdo, paramid, psid);
+			}		
+	
+			// The Tx section reuses paramid and psid with the Tx base ids, so they must be
+			// reassigned before FillPdoStructs runs again.
+			paramid  = (int)ETCConstants.ETC_TXPDO_ENTRIES;
+			psid = (int)ETCConstants.ETC_TXPDO_INFOENTRIES; 
+			psName = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETERSECTION_TX, ETCConstants.ETC_PARAMETERSECTION_TX);
+			IBuilderParameterSection txsec = connector.AddParameterSection(psName);
+			
+			IBuilderStringRef notxId = builder.AddStringRef(ETCConstants.LANG_E, "Parameter_NumberOfTx", "Number of TxPDOs of the Slave");
+			valTypeU = builder.CreateValueType(PREFIX_STD_DWORD);
+			// A module without TxPdo entries still gets the section, with a count of 0.
+			if (module.Module.TxPdo!=null)
+				valTypeU.SetDefaultValue(module.Module.TxPdo.Length.ToString());
+			else
+				valTypeU.SetDefaultValue("0");
+			param = txsec.AddParameter((int)ETCConstants.ETC_NOTXPDO, PREFIX_STD_DWORD, notxId, valTypeU);
+			param.SetAttributeDownload(true);
+			param.SetAttributeFunctional(false);
+			param.AddCustomType("");
+			param.SetDescription(notxId);
+						
+
+			if ((module.Module.TxPdo!=null) )
+			{
+				FillPdoStructs(builder, connector,txsec, module.Module.TxPdo, paramid, psid);
+			}
+
+			string xmlFileName = Path.GetFileName(module.sFileName);
+			xmlFileName = Path.GetFileName(module.sFileName);
+			// The source XML is referenced by file name only, without its directory.
+			IBuilderFileRef xmlfileref = builder.AddFileRef(null,"local", "XMLFile", xmlFileName);
+			info.AddFileRef(ETCConstants.FILEKEY_COMMON_XML , xmlfileref);
+			
+            // The editor list can only be set on connectors that implement IBuilderConnector4.
+            // Other connectors get none.
+            if (connector is IBuilderConnector4)
+            {
+                (connector as IBuilderConnector4).AddShowEditor("DeviceInformation");
+                (connector as IBuilderConnector4).AddShowEditor("IoMappingEditor");
+            }
+
+			// All sections, parameters and file references must be added before this call writes
+			// the description to the stream.
+			builder.BuildDeviceDescription(stream);
+		}
+
+		private void CreateInOutputs(IBuilder3 builder, IBuilderConnector2 connector, uint uiStartAddress, ChannelType channeltype, EtherCATModuleClass.PdoType[] pdos, ref int iId)
+		{
+			IBuilderValueType valtype;
+			IBuilderParameter param;
+			int nPdo = 0;
+			foreach( EtherCATModuleClass.PdoType pdo in pdos)
+			{
+				nPdo++;
+				int nPdoEntr = 0;
+				foreach( EtherCATModuleClass.PdoTypeEntry pdoentr in pdo.Entry)
+				{
+					nPdoEntr++;
+					string strType = pdoentr.DataType!=null?pdoentr.DataType.Value:null;
+					// An unnamed entry gets an identifier from the PDO and entry positions, both
+					// counted from 1. For example, the second entry of the first PDO becomes
+					// "pdoEntry12".
+					string strIdent = (pdoentr.Name!=null && pdoentr.Name.Length>0)?pdoentr.Name[0].Value:"pdoEntry" + nPdo.ToString() + nPdoEntr.ToString();
+
+					strIdent = BuildIecIdentifier(strIdent);	//omit invalid characters
+
+					int nNrElem = 1, i;
+					AccessRight accessrights = AccessRight.ReadWrite;
+					if (strType!=null)
+					{
+						// A typed BIT entry is split into one channel per bit. Every other type
+						// stays a single channel.
+						if (strType == "BIT")
+							nNrElem = pdoentr.BitLen;
+					}
+					else 
+					{
+						// Untyped entries get no access rights at all, while typed entries stay
+						// ReadWrite.
+						accessrights = AccessRight.None;
+						nNrElem = pdoentr.BitLen;
+						// An entry without a data type is mapped by bit length. 8, 16 and 32 bits
+						// each become one USINT, INT or DWORD channel. Any other length becomes
+						// that many BIT channels, so 12 bits gives 12 BIT parameters.
+						switch (nNrElem)
+						{
+							case 8:
+								strType = "USINT";
+								nNrElem = nNrElem/8;
+								break;
+							case 16:
+								strType = "INT";
+								nNrElem = nNrElem/16;
+								break;
+							case 32:
+								strType = "DWORD";
+								nNrElem = nNrElem/32;
+								break;
+							default:
+								strType = "BIT";
+								break;
+
+						}
+					}
+					for (i = 0; i < nNrElem; i++)
+					{
+						IBuilderStringRef connectorname = CreateNameType(builder, strIdent, pdoentr.Name);
+						if (connectorname == null)
+							connectorname  = builder.AddStringRef(ETCConstants.LANG_E, strIdent, "---");
+                        string typename;
+						valtype = EthercatDeviceDescriptionConverter.InOutType.CreateInOutType(strType, builder, out typename);
+						valtype.SetDefaultValue("0");
+                        // The parameter id is the start address plus the running counter plus one,
+                        // so with a start of 1000 and iId 0 the first channel gets 1001. iId is
+                        // passed by ref so numbering continues across calls and ids stay distinct.
+                        param = ((IBuilderAddParameter)connector).AddParameter((int)uiStartAddress + iId + 1, typename, connectorname, valtype);
+						param.SetAttributeOfflineAccess(accessrights);
+						param.SetAttributeOnlineAccess(accessrights);
+						param.SetAttributeDownload(true);						
+						param.SetAttributeChannel(channeltype);
+						param.SetDescription(connectorname);
+						iId++;
+					}
+				}
+			}
+		}
+		#endregion
+
+
+
+	}
+	
+}
