@@ -11,7 +11,7 @@ using _3S.CoDeSys.Controls;
 using _3S.CoDeSys.Controls.MessageBoxes;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.SystemInstances;
+using static _3S.CoDeSys.Core.SystemInstances;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.PInvoke;
 using _3S.CoDeSys.Utilities;

@@ -35,12 +35,12 @@ namespace DRAVEVIO.ValneTix
             _thread.IsBackground = true;
             _thread.ApartmentState = ApartmentState.STA;
             _thread.Start();
+            // Waits until the form's window exists, so that status updates and Close reach it.
+            while (_form == null || !_form.IsHandleCreated) Thread.Sleep(10);
         }
 
         public static void Close()
         {
-            // _form is set on the splash thread, so Close or SetStatusInfo called right after Show
-            // can find it still null and do nothing.
             if (_form == null || _thread == null) return;
 
             try

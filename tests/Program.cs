@@ -1,0 +1,84 @@
+// Helpers for the tests: start the program as a user does, and find, click and close its windows
+// on the X display (xdotool for finding and clicking; WM_DELETE_WINDOW as a window manager sends it).
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	public static class Program
+	{
+		public static string Dir => AppDomain.CurrentDomain.BaseDirectory;
+		public static string Exe => Path.Combine(Dir, "DRAVEVIO.ValneTix.exe");
+		public const string PROFILE = "DRAVEVIO";
+
+		public static Process Start(string stArgs, bool bRedirectError = false)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Exe + "\" " + stArgs) { UseShellExecute = false, WorkingDirectory = Dir, RedirectStandardError = bRedirectError };
+			return Process.Start(psi);
+		}
+
+		/// <summary>Brings the plug-in cache up to date, so that the next start needs no activation.</summary>
+		public static void RefreshCache()
+		{
+			Process p = Start("--profile=" + PROFILE);
+			long w = WaitWindow("^" + PROFILE + "$", 60);
+			Close(w);
+			if (!p.WaitForExit(30000)) p.Kill();
+		}
+
+		public static string Run(string stFile, string stArgs)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo(stFile, stArgs) { UseShellExecute = false, RedirectStandardOutput = true };
+			using (Process p = Process.Start(psi))
+			{
+				string stOut = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return stOut.Trim();
+			}
+		}
+
+		/// <summary>The first window whose name matches, or 0 once the seconds have passed.</summary>
+		public static long WaitWindow(string stNamePattern, int nSeconds)
+		{
+			DateTime end = DateTime.Now.AddSeconds(nSeconds);
+			do
+			{
+				string stOut = Run("xdotool", "search --name \"" + stNamePattern + "\"");
+				if (stOut.Length > 0) return long.Parse(stOut.Split('\n')[0]);
+				Thread.Sleep(200);
+			} while (DateTime.Now < end);
+			return 0;
+		}
+
+		public static void Click(long window, int x, int y)
+		{
+			Run("xdotool", string.Format("mousemove --window {0} {1} {2} click 1", window, x, y));
+		}
+
+		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string stDisplay);
+		[DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string stName, bool bOnlyIfExists);
+		[DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr display, IntPtr window, bool bPropagate, IntPtr mask, long[] ev);
+		[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+
+		/// <summary>Asks the window to close, as the close button of a window manager does.</summary>
+		public static void Close(long window)
+		{
+			IntPtr display = XOpenDisplay(null);
+			long[] ev = new long[24];
+			ev[0] = 33; // ClientMessage
+			ev[3] = (long)display;
+			ev[4] = window;
+			ev[5] = (long)XInternAtom(display, "WM_PROTOCOLS", false);
+			ev[6] = 32;
+			ev[7] = (long)XInternAtom(display, "WM_DELETE_WINDOW", false);
+			XSendEvent(display, (IntPtr)window, false, IntPtr.Zero, ev);
+			XCloseDisplay(display);
+		}
+	}
+}
