@@ -8,33 +8,28 @@ namespace GarteDor
     /// <summary>
     /// Parameters passed to the gateway dialog
     /// </summary>
-    [StructLayout(LayoutKind.Explicit)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct GHDialogParameters
     {
         /// <summary>
         /// Incoming gateway parameters
         /// </summary>
-        [FieldOffset(0)]
         public GHGatewayParameters gpIn;
         /// <summary>
         /// Outgoing gateway parameters
         /// </summary>
-        [FieldOffset(16)]
         public GHGatewayParameters gpOut;
         /// <summary>
         /// User data handle
         /// </summary>
-        [FieldOffset(32)]
         public IntPtr hdtUser;
         /// <summary>
         /// Current data handle
         /// </summary>
-        [FieldOffset(36)]
         public IntPtr hddCurrent;
         /// <summary>
         /// Pointer to the caption string
         /// </summary>
-        [FieldOffset(40)]
         public IntPtr pszCaption;
     }
 
