@@ -127,6 +127,11 @@ namespace DRAVEVIO.LegacyPLCNode
     public class PDOEntry
     {
         /// <summary>
+        /// the generic cob-id of a pdo is the host parameter following the pdo's own parameter
+        /// </summary>
+        public const int OFFSET_PDOINDEX = 1;
+
+        /// <summary>
         /// normal pdo communication structure 
         /// </summary>
         public PDOData pdodata;

@@ -101,9 +101,7 @@ namespace DRAVEVIO.LegacyPLCNode
 
         public bool IsPointer
         {
-            // This compares the whole flags value, so a parameter with IsPointer combined with any
-            // other flag is not treated as a pointer.
-            get { return (_flags == Flags.IsPointer); }
+            get { return ((_flags & Flags.IsPointer) == Flags.IsPointer); }
         }
 
         /// <summary>

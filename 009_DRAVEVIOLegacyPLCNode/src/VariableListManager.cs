@@ -77,7 +77,7 @@ namespace DRAVEVIO.LegacyPLCNode
 
             try
             {
-                XMLTypesWrapperClass typeXMLWrapper = new XMLTypesWrapperClass(stTempFile, @"C:\TmpDut.xml");
+                XMLTypesWrapperClass typeXMLWrapper = new XMLTypesWrapperClass(stTempFile, Path.Combine(Path.GetTempPath(), "TmpDut.xml"));
                 typeXMLWrapper.XmlCompleted += new XmlCompletedEventHandler(OnTypeXMLCompleted);
                 typeXMLWrapper.WriteComponents(stTempFile, mappedParameter);
             }
