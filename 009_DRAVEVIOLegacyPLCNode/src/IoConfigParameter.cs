@@ -1,5 +1,5 @@
 using System;
-using CoDeSysV23Communication;
+using _3S.CoDeSys.CoDeSysV23Communication;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.DeviceEditor;
 using _3S.CoDeSys.LegacyHelper;

@@ -8,7 +8,7 @@ using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.Objects;
-using _3S.CoDeSys.Core.SystemInstances;
+using static _3S.CoDeSys.Core.SystemInstances;
 
 namespace DRAVEVIO.LegacyPLCNode
 {

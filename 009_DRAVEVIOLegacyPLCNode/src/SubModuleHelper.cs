@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.Core.SystemInstances;
+using static _3S.CoDeSys.Core.SystemInstances;
 using _3S.CoDeSys.Core;
 
 namespace DRAVEVIO.LegacyPLCNode
