@@ -101,10 +101,11 @@ namespace DRAVEVIO.LegacyPLCNode
 			byte[] arrNumberOfVirtualSubModule =  BitConverter.GetBytes(this.NumberOfVirtualSubModule);
 			System.Array.Reverse(arrNumberOfVirtualSubModule);
 			arrBytes.AddRange(arrNumberOfVirtualSubModule);
-			// VirtualSubmodule
-			foreach(VirtualSubmodule module in this.VirtualSubmodules)
+			// VirtualSubmodule (none read from the custom item: none written)
+			foreach(VirtualSubmodule module in this.VirtualSubmodules ?? new VirtualSubmodule[0])
 			{
-				arrBytes.AddRange(module.GetMembersByteWise());
+				if (module != null)
+					arrBytes.AddRange(module.GetMembersByteWise());
 			}
 			// The ArrayList holds boxed bytes, and CopyTo unboxes them into a typed byte array for
 			// the caller.
