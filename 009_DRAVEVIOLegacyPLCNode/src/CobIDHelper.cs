@@ -4,8 +4,6 @@ using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.DeviceObject;
-using DRAVEVIO.Common;
-using CanEds;
 
 namespace DRAVEVIO.LegacyPLCNode
 {
