@@ -5,7 +5,7 @@ using System.Resources;
 using System.Reflection;
 using System.IO;
 
-namespace PELTELOR.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	/// <summary>
     /// XML-&Auml;hnliche Deklaration in .NET: http://msdn.microsoft.com/en-us/library/ms229029.aspx#Anchor_12
@@ -477,7 +477,7 @@ namespace PELTELOR.CoDeSys.Ethercat
             // basic functions
             public static string GetString(string id)
             {
-                return PELTELOR.CoDeSys.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), id);
+                return _3S.CoDeSys.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), id);
             }
         }
 

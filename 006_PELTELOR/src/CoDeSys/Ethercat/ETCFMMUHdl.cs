@@ -1,11 +1,11 @@
 using System;
-using PELTELOR.CoDeSys.DeviceObject;
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 using System.Windows.Forms;
 using System.Diagnostics;
 
-namespace PELTELOR.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     /// <summary>
     /// Static helpers that keep memory-mapping channel entries as host parameters: a count
@@ -238,11 +238,11 @@ namespace PELTELOR.CoDeSys.Ethercat
         private System.Windows.Forms.Label label5;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.Label label7;
-        private PELTELOR.CoDeSys.Ethercat.Controls.NumericalHexControl _tbGlobStartAddr;
+        private PELTELOR.ElreVia.Ethercat.Controls.NumericalHexControl _tbGlobStartAddr;
         private System.Windows.Forms.NumericUpDown _tbLength;
         private System.Windows.Forms.NumericUpDown _tbStartBit;
         private System.Windows.Forms.NumericUpDown _tbEndBit;
-        private PELTELOR.CoDeSys.Ethercat.Controls.NumericalHexControl _tbPhysStartAddr;
+        private PELTELOR.ElreVia.Ethercat.Controls.NumericalHexControl _tbPhysStartAddr;
         private System.Windows.Forms.NumericUpDown _tbLogStartBit;
         private System.Windows.Forms.Button button2;
         private System.Windows.Forms.Button button1;
@@ -345,11 +345,11 @@ namespace PELTELOR.CoDeSys.Ethercat
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormFMMU));
-            this._tbGlobStartAddr = new PELTELOR.CoDeSys.Ethercat.Controls.NumericalHexControl();
+            this._tbGlobStartAddr = new PELTELOR.ElreVia.Ethercat.Controls.NumericalHexControl();
             this._tbLength = new System.Windows.Forms.NumericUpDown();
             this._tbStartBit = new System.Windows.Forms.NumericUpDown();
             this._tbEndBit = new System.Windows.Forms.NumericUpDown();
-            this._tbPhysStartAddr = new PELTELOR.CoDeSys.Ethercat.Controls.NumericalHexControl();
+            this._tbPhysStartAddr = new PELTELOR.ElreVia.Ethercat.Controls.NumericalHexControl();
             this.label1 = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();

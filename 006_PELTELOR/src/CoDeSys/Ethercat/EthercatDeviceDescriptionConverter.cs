@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using PELTELOR.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceObject;
 using System.Xml.XPath;
 using System.Security.Cryptography;
-namespace PELTELOR.CoDeSys.Ethercat {
-  using PELTELOR.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
-  using PELTELOR.CoDeSys.Core.Objects;
-  using PELTELOR.CoDeSys.Core.Components;
+namespace PELTELOR.ElreVia.Ethercat {
+  using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
+  using _3S.CoDeSys.Core.Objects;
+  using _3S.CoDeSys.Core.Components;
   using IO;
   using System.Drawing;
   using System.Windows.Forms;

@@ -3,13 +3,13 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.LanguageModel;
-using PELTELOR.CoDeSys.DeviceEditor;
-using PELTELOR.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.DeviceObject;
 
 
-namespace PELTELOR.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	public class EthercatFmmuSyncEditorPage : System.Windows.Forms.UserControl, IEditorPage, IEditorPageAppearance
 	{
@@ -367,7 +367,7 @@ namespace PELTELOR.CoDeSys.Ethercat
 			}
 		}
 
-		private void _ehParameterChanged(object sender, PELTELOR.CoDeSys.DeviceObject.ParameterChangedEventArgs e)
+		private void _ehParameterChanged(object sender, _3S.CoDeSys.DeviceObject.ParameterChangedEventArgs e)
 		{
             // This only marks the page stale. The lists are rebuilt on the next visibility change,
             // not immediately.

@@ -5,14 +5,14 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.CoDeSys.Controls.Controls;
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 
-using IPTransferSyntax = PELTELOR.CoDeSys.Core.LanguageModel.IToken;
-using BaseScanner = PELTELOR.CoDeSys.Core.LanguageModel.IScanner;
+using IPTransferSyntax = _3S.CoDeSys.Core.LanguageModel.IToken;
+using BaseScanner = _3S.CoDeSys.Core.LanguageModel.IScanner;
 
-namespace PELTELOR.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     public class EthercatIDNSelect : Form
     {

@@ -1,9 +1,9 @@
 using System;
-using PELTELOR.CoDeSys.DeviceObject;
-using PELTELOR.CoDeSys.Core.LanguageModel;
-using PELTELOR.CoDeSys.Core;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core;
 
-namespace PELTELOR.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     /// <summary>
     /// Reads the sync manager count and each channel's settings from the connector's host parameter

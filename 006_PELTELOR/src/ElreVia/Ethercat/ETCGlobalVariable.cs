@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Objects;
 using System.Collections;
 using System.IO;
 using System.Xml;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.LibManObject;
-using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.TaskConfig;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Messages;
+using _3S.CoDeSys.LibManObject;
+using _3S.CoDeSys.ApplicationObject;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.TaskConfig;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

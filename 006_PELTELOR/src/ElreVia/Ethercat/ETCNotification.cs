@@ -1,17 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Ethercat.ModularDevice;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Messages;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Messages;
 using PELTELOR.ElreVia.Ethercat.Dialogs;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Compiler;
-using PELTELOR.ElreVia.LanguageModelInterface;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Compiler;
+using _3S.CoDeSys.LanguageModelInterface;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

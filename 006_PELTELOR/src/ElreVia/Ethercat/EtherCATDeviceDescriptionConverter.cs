@@ -1,16 +1,16 @@
 using System;
 using System.IO;
 using System.ComponentModel.Design;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Documents;
-using PELTELOR.ElreVia.ApplicationObject;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Documents;
+using _3S.CoDeSys.ApplicationObject;
 using System.Xml;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Ethercat.EtherCATInfoClass;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.DeviceObject.Models;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.DeviceObject.Models;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
 
 namespace PELTELOR.ElreVia.Ethercat

@@ -7,10 +7,10 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Diagnostics;
 
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
 using PELTELOR.ElreVia.Ethercat.EtherCATConfigClass;
 
 namespace PELTELOR.ElreVia.Ethercat

@@ -2,10 +2,10 @@ using System;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -26,7 +26,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToInt32(IConverterFromIEC conv, string stValue, out Int32 iValue)
 		{
-			PELTELOR.ElreVia.Core.LanguageModel.TypeClass nTypeClass;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
 			object o;
 			try
 			{
@@ -55,7 +55,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToUInt32(IConverterFromIEC conv, string stValue, out UInt32 uiValue)
 		{
-			PELTELOR.ElreVia.Core.LanguageModel.TypeClass nTypeClass;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
 			object o;
 			try
 			{
@@ -81,7 +81,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToInt16(IConverterFromIEC conv, string stValue, out Int16 iValue)
 		{
-			PELTELOR.ElreVia.Core.LanguageModel.TypeClass nTypeClass;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
 			object o;
 			try
 			{
@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToUInt16(IConverterFromIEC conv, string stValue, out UInt16 uiValue)
 		{
-			PELTELOR.ElreVia.Core.LanguageModel.TypeClass nTypeClass;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
 			object o;
 			try
 			{
@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToByte(IConverterFromIEC conv, string stValue, out Byte byValue)
 		{
-			PELTELOR.ElreVia.Core.LanguageModel.TypeClass nTypeClass;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
 			object o;
 			try
 			{
@@ -158,7 +158,7 @@ namespace PELTELOR.ElreVia.Ethercat
         /// <returns>true if conversion worked, false otherwise</returns>
         public static bool ConvertToDouble(IConverterFromIEC conv, string stValue, out Double dValue)
         {
-            PELTELOR.ElreVia.Core.LanguageModel.TypeClass nTypeClass;
+            _3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
             object o;
             try
             {

@@ -5,13 +5,13 @@ using System.Windows.Forms;
 using System.IO;
 using System.Text;
 
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceEditor;
 using PELTELOR.ElreVia.Ethercat;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Online;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Online;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -282,7 +282,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 					cnw = writer.AddComplexTag(129);
 
-					dnw = cnw.AddDataTag(1, PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
+					dnw = cnw.AddDataTag(1, _3S.CoDeSys.Core.Online.ContentAlignment.Align40);
 					dnw.Write((uint)etcservice.ModuleInstance);
 
 					dnw.Write((ushort)etcservice.SlaveAddress);
@@ -292,7 +292,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 					if(etcservice.WriterCallback!= null)
 					{
-						dnw = cnw.AddDataTag(3, PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
+						dnw = cnw.AddDataTag(3, _3S.CoDeSys.Core.Online.ContentAlignment.Align40);
 						etcservice.WriterCallback(dnw, etcservice);
 						dnw.AlignWithFillByte(0);
 					}
@@ -435,7 +435,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		private uint CalcInstance(IDeviceObject host, IDeviceObject masterDevice) 
 		{
 			Hashtable htInstanceCounter = new Hashtable();
-			CalcInstance(host as IIoProvider, (masterDevice as PELTELOR.ElreVia.Core.Objects.IObject).MetaObject.ObjectGuid, htInstanceCounter);
+			CalcInstance(host as IIoProvider, (masterDevice as _3S.CoDeSys.Core.Objects.IObject).MetaObject.ObjectGuid, htInstanceCounter);
 			
 			uint uiInstance = 0;
 			object objInstance = htInstanceCounter[(masterDevice as IIoProvider).TypeId];
@@ -511,7 +511,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     // address is used when present.
                     if (ac)
                     {
-						PELTELOR.ElreVia.Core.Objects.IMetaObject mydevice = ((PELTELOR.ElreVia.Core.Objects.IObject)ConnectorEditorFrame.GetAssociatedDeviceObject(false)).MetaObject;
+						_3S.CoDeSys.Core.Objects.IMetaObject mydevice = ((_3S.CoDeSys.Core.Objects.IObject)ConnectorEditorFrame.GetAssociatedDeviceObject(false)).MetaObject;
 						if (mydevice != null)
 						{
                             etcservice.SlaveAddress = (ushort)(ETCHelper.CalculateAutoAddress(mydevice.ObjectGuid, mydevice.ProjectHandle) + 1001);
@@ -715,7 +715,7 @@ namespace PELTELOR.ElreVia.Ethercat
 					break;
 			}
 		
-			EtherCATMessage msg = new EtherCATMessage(strH, PELTELOR.ElreVia.Core.Messages.Severity.Error);
+			EtherCATMessage msg = new EtherCATMessage(strH, _3S.CoDeSys.Core.Messages.Severity.Error);
 			SystemInstances.MessageStorage.AddMessage(EtherCATMessageCategory.Instance, msg);	
 		}
 		
@@ -921,9 +921,9 @@ namespace PELTELOR.ElreVia.Ethercat
 		private void _btReadEeprom_Click(object sender, System.EventArgs e)
 		{
 			IDeviceObject ioMyDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
-			if(((PELTELOR.ElreVia.Core.Objects.IObject)ioMyDevice).MetaObject != null)
+			if(((_3S.CoDeSys.Core.Objects.IObject)ioMyDevice).MetaObject != null)
 				if(saveFileDialog1.FileName == String.Empty)
-					saveFileDialog1.FileName = ((PELTELOR.ElreVia.Core.Objects.IObject)ioMyDevice).MetaObject.Name;
+					saveFileDialog1.FileName = ((_3S.CoDeSys.Core.Objects.IObject)ioMyDevice).MetaObject.Name;
 
 			// to upload an eeprom file
 			saveFileDialog1.Filter = Strings.EtherCATTerminalConfiguration_Filter;
@@ -966,7 +966,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 			IDeviceObject ioMyDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
 			if (ioMyDevice != null)
-				stFBName = ((PELTELOR.ElreVia.Core.Objects.IObject)ioMyDevice).MetaObject.Name + ".";
+				stFBName = ((_3S.CoDeSys.Core.Objects.IObject)ioMyDevice).MetaObject.Name + ".";
 
 			if (stFBName != string.Empty)
 			{

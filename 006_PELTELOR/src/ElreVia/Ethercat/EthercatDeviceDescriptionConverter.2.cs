@@ -2,13 +2,13 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
-using PELTELOR.ElreVia.CanEdsFile;
-using PELTELOR.ElreVia.Controls;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Utilities;
+using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
+using _3S.CoDeSys.CanEdsFile;
+using _3S.CoDeSys.Controls;
 
 
 namespace PELTELOR.ElreVia.Ethercat

@@ -3,13 +3,13 @@ using System.Collections;
 using System.Text;
 using System.Xml.Serialization;
 
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Application;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Controls;
+using _3S.CoDeSys.Core.Project;
+using _3S.CoDeSys.Controls;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

@@ -2,8 +2,8 @@ namespace PELTELOR.ElreVia.Ethercat
 {
 	using System;
 
-	using PELTELOR.ElreVia.DeviceObject;
-	using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
+	using _3S.CoDeSys.DeviceObject;
+	using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
 	
 	  public partial class EthercatDeviceDescriptionConverter : IDeviceDescriptionConverter
     {

@@ -1,8 +1,8 @@
 namespace PELTELOR.ElreVia.Ethercat
 {
-	using PELTELOR.ElreVia.DeviceObject;
-	using PELTELOR.ElreVia.Core;
-	using PELTELOR.ElreVia.Core.Components;
+	using _3S.CoDeSys.DeviceObject;
+	using _3S.CoDeSys.Core;
+	using _3S.CoDeSys.Core.Components;
 	using System.Resources;
 
 	/// <summary>

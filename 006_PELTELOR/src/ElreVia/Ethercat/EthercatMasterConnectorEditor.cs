@@ -1,20 +1,20 @@
 using System;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core.Encoding;
-using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.Standard;
-using PELTELOR.ElreVia.Core.Variables;
-using PELTELOR.ElreVia.Core.Globalization;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Dialogs;
-using PELTELOR.ElreVia.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.Core.Encoding;
+using _3S.CoDeSys.Core.Commands;
+using _3S.CoDeSys.Core.Projects;
+using _3S.CoDeSys.Core.Standard;
+using _3S.CoDeSys.Core.Variables;
+using _3S.CoDeSys.Core.Globalization;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Online;
+using _3S.CoDeSys.Core.Messages;
+using _3S.CoDeSys.Core.Dialogs;
+using _3S.CoDeSys.Core;
 
-using PELTELOR.ElreVia.DeviceEditorEthercat;
+using _3S.CoDeSys.DeviceEditorEthercat;
 using PELTELOR.ElreVia.Ethercat.ModularDevice;
 
 

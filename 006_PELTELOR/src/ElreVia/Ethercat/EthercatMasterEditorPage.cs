@@ -2,20 +2,20 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Reporting;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Online;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Reporting;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Online;
 
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.Core;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
     public class EthercatMasterEditorPage : UserControl, IEditorPage, IEditorPageAppearance
     {
-        private PELTELOR.ElreVia.DeviceEditor.IConnectorEditorFrame _ParentFrame;
+        private _3S.CoDeSys.DeviceEditor.IConnectorEditorFrame _ParentFrame;
 
         private System.Windows.Forms.TextBox _DeviceDest;
         private System.Windows.Forms.TextBox _DeviceSource;
@@ -686,7 +686,7 @@ namespace PELTELOR.ElreVia.Ethercat
         }
 
 
-        public PELTELOR.ElreVia.DeviceEditor.IConnectorEditorFrame ConnectorEditorFrame
+        public _3S.CoDeSys.DeviceEditor.IConnectorEditorFrame ConnectorEditorFrame
         {
             get
             {
@@ -734,7 +734,7 @@ namespace PELTELOR.ElreVia.Ethercat
             _numVars = _varname.Length;
             _ovr = new IOnlineVarRef[_numVars];
 
-            PELTELOR.ElreVia.DeviceObject.IDeviceObject iDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
+            _3S.CoDeSys.DeviceObject.IDeviceObject iDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
 
             if (iDevice != null)
             {
@@ -1217,7 +1217,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 {
                     _bAddressChange = false;
                     // Die Adressen wurden geändert => Slaveadressen auch ändern.
-                    PELTELOR.ElreVia.DeviceObject.IDeviceObject deviceObject = this.ConnectorEditorFrame.GetAssociatedDeviceObject(false);
+                    _3S.CoDeSys.DeviceObject.IDeviceObject deviceObject = this.ConnectorEditorFrame.GetAssociatedDeviceObject(false);
                     ETCHelper.CalcManualConfig(deviceObject.MetaObject, true);
                 }
             }
@@ -1564,7 +1564,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, guidSlave);
                 if (mo != null)
                 {
-                    PELTELOR.ElreVia.DeviceObject.IDeviceObject slaveObject = (PELTELOR.ElreVia.DeviceObject.IDeviceObject)mo.Object;
+                    _3S.CoDeSys.DeviceObject.IDeviceObject slaveObject = (_3S.CoDeSys.DeviceObject.IDeviceObject)mo.Object;
                     UpdateSlaveData(slaveObject.Connectors[0], (int)this.numericUpDown1.Value);
                     SystemInstances.ObjectMgr.SetObject(mo, true);
                 }
@@ -1574,7 +1574,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 IMetaObject mo = editor.GetObjectToModify();
                 if (mo != null)
                 {
-                    PELTELOR.ElreVia.DeviceObject.IDeviceObject slaveObject = (PELTELOR.ElreVia.DeviceObject.IDeviceObject)mo.Object;
+                    _3S.CoDeSys.DeviceObject.IDeviceObject slaveObject = (_3S.CoDeSys.DeviceObject.IDeviceObject)mo.Object;
                     UpdateSlaveData(slaveObject.Connectors[0], (int)numericUpDown1.Value);
                     editor.Save(true);
                 }

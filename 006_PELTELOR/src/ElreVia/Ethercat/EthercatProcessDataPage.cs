@@ -5,11 +5,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-using PELTELOR.ElreVia;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -738,8 +738,8 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                         }
                         else
                         {
-                            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, PELTELOR.ElreVia.Core.LanguageModel.DisplayMode.LegacySyntax);
-                            sText = conv.GetInteger(pdo.uiIndex, PELTELOR.ElreVia.Core.LanguageModel.TypeClass.Int);
+                            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, _3S.CoDeSys.Core.LanguageModel.DisplayMode.LegacySyntax);
+                            sText = conv.GetInteger(pdo.uiIndex, _3S.CoDeSys.Core.LanguageModel.TypeClass.Int);
                         }
                         _clbPDO.Items.Add(sText);
                         // The disabled marks belong to positions, not items. Every rebuilt
@@ -803,8 +803,8 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                     {
                         if (!_iOutputSync.Contains(pdo.iSm) && !_iInputSync.Contains(pdo.iSm))
                         {
-                            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, PELTELOR.ElreVia.Core.LanguageModel.DisplayMode.LegacySyntax);
-                            String sText = conv.GetInteger(pdo.uiIndex, PELTELOR.ElreVia.Core.LanguageModel.TypeClass.Int);
+                            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, _3S.CoDeSys.Core.LanguageModel.DisplayMode.LegacySyntax);
+                            String sText = conv.GetInteger(pdo.uiIndex, _3S.CoDeSys.Core.LanguageModel.TypeClass.Int);
                             UInt32 uiExcluded;
                             Boolean haveExclude = PDODisableState(pdo, out uiExcluded);
                             // The text is replaced by remove and insert at the same position, so
@@ -812,7 +812,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                             _clbPDO.Items.RemoveAt(index);
                             if (haveExclude)
                             {
-                                String sExclude = conv.GetInteger(uiExcluded, PELTELOR.ElreVia.Core.LanguageModel.TypeClass.Int);
+                                String sExclude = conv.GetInteger(uiExcluded, _3S.CoDeSys.Core.LanguageModel.TypeClass.Int);
                                 _clbPDO.Items.Insert(index, sText + " (excluded by " + sExclude + ")");
                             }
                             else
@@ -944,7 +944,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
             iBitOffset = (UInt32)(PDOSize(index) % 8);
             sBuffer = iByteOffset.ToString() + "." + iBitOffset.ToString();
 
-            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, PELTELOR.ElreVia.Core.LanguageModel.DisplayMode.LegacySyntax);
+            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, _3S.CoDeSys.Core.LanguageModel.DisplayMode.LegacySyntax);
             String sIndex;
             if (_bIsSercos)
             {
@@ -954,7 +954,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
             }
             else
             {
-                sIndex = conv.GetInteger(pdo.uiIndex, PELTELOR.ElreVia.Core.LanguageModel.TypeClass.Int);
+                sIndex = conv.GetInteger(pdo.uiIndex, _3S.CoDeSys.Core.LanguageModel.TypeClass.Int);
             }
             String sFlags = "";
             if (pdo.bFixed)
@@ -1141,7 +1141,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
             // _iSelectedPDO is a row in the sorted list. The hidden column gives the PDO's
             // position.
             int.TryParse(_lvPDOList.Items[_iSelectedPDO].SubItems[5].Text, out index);
-            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, PELTELOR.ElreVia.Core.LanguageModel.DisplayMode.LegacySyntax);
+            IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, _3S.CoDeSys.Core.LanguageModel.DisplayMode.LegacySyntax);
             PDOITEM pdo = (PDOITEM)_PDOItems[index];
             String sText;
             if (_bIsSercos)
@@ -1152,7 +1152,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
             }
             else
             {
-                sText = conv.GetInteger(pdo.uiIndex, PELTELOR.ElreVia.Core.LanguageModel.TypeClass.Int);
+                sText = conv.GetInteger(pdo.uiIndex, _3S.CoDeSys.Core.LanguageModel.TypeClass.Int);
                 label3.Text = "PDO Content (" + sText + "):";
             }
             UInt32 dwLength = 0;
@@ -1170,7 +1170,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                     uiIndex = entry.uiIndex;
 
                     // Index
-                    sText = conv.GetInteger(uiIndex, PELTELOR.ElreVia.Core.LanguageModel.TypeClass.Int);
+                    sText = conv.GetInteger(uiIndex, _3S.CoDeSys.Core.LanguageModel.TypeClass.Int);
                     // An entry with index 0 is shown as a gap ("---"). Its name and data type are
                     // overwritten on the entry itself, not only in the view.
                     if (uiIndex == 0)

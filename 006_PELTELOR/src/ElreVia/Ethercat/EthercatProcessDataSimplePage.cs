@@ -1,13 +1,13 @@
 using System;
-using PELTELOR.ElreVia.DeviceEditor;
+using _3S.CoDeSys.DeviceEditor;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.DeviceObject;
 using System.Collections;
-using PELTELOR.ElreVia.Utilities;
+using _3S.CoDeSys.Utilities;
 using System.Drawing;
 using System.ComponentModel;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Ethercat

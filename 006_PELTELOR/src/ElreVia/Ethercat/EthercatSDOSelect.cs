@@ -3,18 +3,18 @@ using CANdb;
 using CANdbPlugIn;
 using EdsFile;
 using EDS;
-using PELTELOR.ElreVia;
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObjectAccess;
-using PELTELOR.ElreVia.LanguageModelAccess;
-using PELTELOR.ElreVia.DeviceObject.Parameters;
+using _3S.CoDeSys;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceObjectAccess;
+using _3S.CoDeSys.LanguageModelAccess;
+using _3S.CoDeSys.DeviceObject.Parameters;
 using System.Windows.Forms;
 using System.Collections;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Controls;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Controls;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

@@ -5,12 +5,12 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Online;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -771,7 +771,7 @@ namespace PELTELOR.ElreVia.Ethercat
             }
         }
 
-        private void OnOvrChanged(PELTELOR.ElreVia.Core.Online.IOnlineVarRef varRef)
+        private void OnOvrChanged(_3S.CoDeSys.Core.Online.IOnlineVarRef varRef)
         {
 			for ( int i = 1; i < _numVars; ++i) 
 			{

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.UtilityHelper;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.UtilityHelper;
+using _3S.CoDeSys.Core.LanguageModel;
 using System.Collections;
-using PELTELOR.ElreVia.EtherCAT;
-using PELTELOR.ElreVia.EtherCATModularDevice;
+using _3S.CoDeSys.EtherCAT;
+using _3S.CoDeSys.EtherCATModularDevice;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

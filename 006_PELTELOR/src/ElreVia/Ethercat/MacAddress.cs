@@ -1,5 +1,5 @@
 using System;
-using PELTELOR.ElreVia.Core.Commands;
+using _3S.CoDeSys.Core.Commands;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

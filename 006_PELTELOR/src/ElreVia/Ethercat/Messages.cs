@@ -1,7 +1,7 @@
 using System;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Messages;
+using _3S.CoDeSys.DeviceObject;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

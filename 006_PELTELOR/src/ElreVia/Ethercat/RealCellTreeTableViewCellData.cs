@@ -1,9 +1,9 @@
 using System;
 
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.LanguageModelUtil;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.LanguageModelUtil;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

@@ -1,6 +1,6 @@
 using System;
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.DeviceObject;
 using System.Windows.Forms;
 
 

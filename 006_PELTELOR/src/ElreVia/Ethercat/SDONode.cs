@@ -1,9 +1,9 @@
 using System;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.LanguageModelUtil;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.LanguageModelUtil;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.Ethercat
     /// Represents a node which contains an SDOITEM to be shown in the 'Parameter Object Configuration' 
     /// of a remote device. Remote Device editor allows to add nodes of this kind in SDO and SERCOS subtable. 
     /// </summary>
-    internal class SDONode : PELTELOR.ElreVia.Controls.Controls.ITreeTableNode
+    internal class SDONode : _3S.CoDeSys.Controls.Controls.ITreeTableNode
     {
         private const int COLUMN_LINE = 0;                                          // column indices in model
         private const int COLUMN_INDEX = 1;

@@ -4,11 +4,11 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Utilities;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Utilities;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// </summary>
 		private RemoteDeviceSDOConfigModel _model;
 
-		private PELTELOR.ElreVia.DeviceObject.IDeviceObject _readdevice;
+		private _3S.CoDeSys.DeviceObject.IDeviceObject _readdevice;
 		/// <summary>
 		/// Needed in Save 
 		/// </summary>
@@ -70,7 +70,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <summary>
 		/// Get or set the parent frame of the editor. Never set by the editor!
 		/// </summary>
-		public PELTELOR.ElreVia.DeviceEditor.IConnectorEditorFrame ConnectorEditorFrame
+		public _3S.CoDeSys.DeviceEditor.IConnectorEditorFrame ConnectorEditorFrame
 		{
 			get
 			{
@@ -81,12 +81,12 @@ namespace PELTELOR.ElreVia.Ethercat
 				if (value == null && _ParentFrame != null)
 				{
 					// Unregister to changed events before connection to frame is reseted.
-					_ParentFrame.ParameterChanged -= new PELTELOR.ElreVia.DeviceObject.ParameterChangedEventHandler(_ehParameterChanged);
+					_ParentFrame.ParameterChanged -= new _3S.CoDeSys.DeviceObject.ParameterChangedEventHandler(_ehParameterChanged);
 					return;
 				}
 				_ParentFrame = value;
 					// Register to changed events when connection to frame is initialized.
-				_ParentFrame.ParameterChanged += new PELTELOR.ElreVia.DeviceObject.ParameterChangedEventHandler(_ehParameterChanged);
+				_ParentFrame.ParameterChanged += new _3S.CoDeSys.DeviceObject.ParameterChangedEventHandler(_ehParameterChanged);
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(EtherCATSDOPage));
-			this._parametersTree = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
+			this._parametersTree = new _3S.CoDeSys.Controls.Controls.TreeTableView();
 			this._btMoveUp = new System.Windows.Forms.Button();
 			this._btMoveDown = new System.Windows.Forms.Button();
 			this._btNew = new System.Windows.Forms.Button();
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			this._parametersTree.DoubleClick += new System.EventHandler(this._parametersTree_DoubleClick);
 			this._parametersTree.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this._parametersTree_KeyPress);
 			this._parametersTree.KeyUp += new System.Windows.Forms.KeyEventHandler(this._parametersTree_KeyUp);
-			this._parametersTree.AfterEditAccepted += new PELTELOR.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._parametersTree_AfterEditAccepted);
+			this._parametersTree.AfterEditAccepted += new _3S.CoDeSys.Controls.Controls.TreeTableViewEditEventHandler(this._parametersTree_AfterEditAccepted);
 			// 
 			// _btMoveUp
 			// 
@@ -231,7 +231,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <summary>
 		/// called when the SDO object list changed and the page have to be reloaded
 		/// </summary>
-		private void _ehParameterChanged(object sender, PELTELOR.ElreVia.DeviceObject.ParameterChangedEventArgs e)
+		private void _ehParameterChanged(object sender, _3S.CoDeSys.DeviceObject.ParameterChangedEventArgs e)
 		{
 			_bReload = true;
 		}
@@ -1075,8 +1075,8 @@ namespace PELTELOR.ElreVia.Ethercat
 		{
 			get { return s_checkBox; }
 		}
-		static Image s_checkedImage = ResourceHelper.LoadBitmap(typeof(TreeTableView), "PELTELOR.ElreVia.Controls.Controls.Checked.bmp", Point.Empty);
-		static Image s_uncheckedImage = ResourceHelper.LoadBitmap(typeof(TreeTableView), "PELTELOR.ElreVia.Controls.Controls.Unchecked.bmp", Point.Empty);
+		static Image s_checkedImage = ResourceHelper.LoadBitmap(typeof(TreeTableView), "_3S.CoDeSys.Controls.Controls.Checked.bmp", Point.Empty);
+		static Image s_uncheckedImage = ResourceHelper.LoadBitmap(typeof(TreeTableView), "_3S.CoDeSys.Controls.Controls.Unchecked.bmp", Point.Empty);
 		static ITreeTableViewRenderer s_checkBox = new MyCheckBoxTreeTableViewRenderer();
 	}
 	#endregion

@@ -1,5 +1,5 @@
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.Commands;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core.Commands;
 
 
 namespace PELTELOR.ElreVia.Ethercat

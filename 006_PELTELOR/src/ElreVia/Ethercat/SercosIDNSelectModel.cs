@@ -3,12 +3,12 @@ using System.Windows.Forms;
 using System.Collections;
 
 // TreeTableView
-using PELTELOR.ElreVia.Controls.Controls;
+using _3S.CoDeSys.Controls.Controls;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
 	/// <summary> 
-	/// Implementation class derived from PELTELOR.ElreVia.Controls.TreeTableView.ITreeTableModel for managing control data. 
+	/// Implementation class derived from _3S.CoDeSys.Controls.TreeTableView.ITreeTableModel for managing control data. 
 	/// </summary>
 	internal class SercosIDNSelectModel : AbstractTreeTableModel
 	{
@@ -93,7 +93,7 @@ namespace PELTELOR.ElreVia.Ethercat
 	}
 
 	/// <summary> 
-	/// Implementation class derived from PELTELOR.ElreVia.Controls.TreeTableView.TreeTableNode for managing node data. 
+	/// Implementation class derived from _3S.CoDeSys.Controls.TreeTableView.TreeTableNode for managing node data. 
 	/// In addition to the tree item, I also use an object list. 
 	/// </summary>
 	internal class IDNSelectNode : ITreeTableNode

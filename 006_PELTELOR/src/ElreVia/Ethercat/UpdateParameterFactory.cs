@@ -1,8 +1,8 @@
 using System;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

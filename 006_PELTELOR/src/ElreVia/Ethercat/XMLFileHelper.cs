@@ -2,11 +2,11 @@ using System;
 using System.Collections;
 using System.Xml;
 using System.Xml.Serialization;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.DeviceObject;
 using PELTELOR.ElreVia.Ethercat.EtherCATInfoClass;
-using PELTELOR.ElreVia.EdsFiles;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.EdsFiles;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 using System.IO;
 using System.Collections.Generic;
 using System.Globalization;
@@ -116,7 +116,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			// searched later on with real values from XML
 			if (uiProductcode == 0 && uiRevision == 0)
 			{
-				foreach (PELTELOR.ElreVia.DeviceObject.IConnector c in _device.Connectors)
+				foreach (_3S.CoDeSys.DeviceObject.IConnector c in _device.Connectors)
 					if (c.ModuleType == ETCConstants.SLAVE_TYPE)
 					{
 						int iTmpValue;
@@ -1536,7 +1536,7 @@ namespace PELTELOR.ElreVia.Ethercat
 							{
 								item.sValue = ext.Value.Replace("[", string.Empty).Replace("]", string.Empty);
 							}
-							if (ext != null && ext is PELTELOR.ElreVia.DeviceObject.IDataElement2 && (ext as PELTELOR.ElreVia.DeviceObject.IDataElement2).HasBaseType)
+							if (ext != null && ext is _3S.CoDeSys.DeviceObject.IDataElement2 && (ext as _3S.CoDeSys.DeviceObject.IDataElement2).HasBaseType)
 							{
 								item.sDataType = ext.BaseType;
 							}

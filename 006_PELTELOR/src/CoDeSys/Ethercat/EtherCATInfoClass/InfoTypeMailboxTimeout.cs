@@ -1,4 +1,4 @@
-namespace PELTELOR.CoDeSys.Ethercat.EtherCATInfoClass {
+namespace PELTELOR.ElreVia.Ethercat.EtherCATInfoClass {
     using System.Xml.Serialization;
 
     /// <remarks/>

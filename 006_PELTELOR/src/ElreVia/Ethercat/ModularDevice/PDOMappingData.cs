@@ -1,22 +1,22 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.EthercatModularDevice;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.LibManObject;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.EthercatModularDevice;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.TaskConfig;
+using _3S.CoDeSys.Utilities;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.LibManObject;
 
-namespace PELTELOR.ElreVia.Ethercat.ModularDevice
+namespace PELTELOR.ElreVia.Ethercat
 {
     /// <summary>
     /// class to realize mapping between the pdoctrl and the config
     /// </summary>
-    class PDOMappingData
+    public partial class LoadSavePDOData
     {
         /// <summary>
         /// Save the mapping into the config
@@ -294,9 +294,9 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
                 foreach (Guid guid in device.MetaObject.SubObjectGuids)
                 {
                     IMetaObject metaObj = SystemInstances.ObjectMgr.GetObjectToRead(device.MetaObject.ProjectHandle, guid);
-                    if (metaObj != null && typeof(PELTELOR.ElreVia.DeviceObject.IDeviceObject).IsAssignableFrom(metaObj.Object.GetType()))
+                    if (metaObj != null && typeof(_3S.CoDeSys.DeviceObject.IDeviceObject).IsAssignableFrom(metaObj.Object.GetType()))
                     {
-                        PELTELOR.ElreVia.DeviceObject.IDeviceObject iddev = (PELTELOR.ElreVia.DeviceObject.IDeviceObject)metaObj.Object;
+                        _3S.CoDeSys.DeviceObject.IDeviceObject iddev = (_3S.CoDeSys.DeviceObject.IDeviceObject)metaObj.Object;
                         // The device type is compared against a fixed identification number; true
                         // is returned if any direct sub-object has that type.
                         if (iddev.DeviceIdentification.Type == 2051)
@@ -379,59 +379,6 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
                     break;
             }
             return sDataType;
-        }
-
-        /// <summary>
-        /// Save the sync manger channel for the pdo into the config by parsing the index value which is from the mapping algorithm
-        /// </summary>
-        /// <param name="item">PDOITEM:direction of PDOs</param>
-        /// <param name="con">IConnector</param>
-        public void SaveSMToConfig(PDOITEM item, IConnector con)
-        {
-            if (con != null)
-            {
-                if (item.Type == PDOTYPE.RX)
-                {
-                    // TX entries use the RX increment as well, so both lists are spaced the same
-                    // way by iConfigIndex.
-                    if (con.HostParameterSet.Contains(ETCConstants.ETC_RXPDO_ENTRIES + item.iConfigIndex * ETCConstants.ETX_RXPDO_INCREMENT))
-                    {
-                        IParameter p = con.HostParameterSet.GetParameter(ETCConstants.ETC_RXPDO_ENTRIES + item.iConfigIndex * ETCConstants.ETX_RXPDO_INCREMENT);
-                        p.SubElements[ETCConstants.ETC_PARAMETER_PDO_SM].Value = item.iSm.ToString();
-                    }
-                }
-                if (item.Type == PDOTYPE.TX)
-                {
-                    if (con.HostParameterSet.Contains(ETCConstants.ETC_TXPDO_ENTRIES + item.iConfigIndex * ETCConstants.ETX_RXPDO_INCREMENT))
-                    {
-                        IParameter p = con.HostParameterSet.GetParameter(ETCConstants.ETC_TXPDO_ENTRIES + item.iConfigIndex * ETCConstants.ETX_RXPDO_INCREMENT);
-                        p.SubElements[ETCConstants.ETC_PARAMETER_PDO_SM].Value = item.iSm.ToString();
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Calculate the PDO size
-        /// </summary>
-        /// <param name="PDOItems">ArrayList: all PDOs</param>
-        /// <param name="iIndex">int: index of the PDO</param>
-        /// <returns>Calculated size</returns>
-        private uint PDOSize(ArrayList PDOItems, int iIndex)
-        {
-            uint dwRet = 0;
-            PDOITEM pi = (PDOITEM)PDOItems[iIndex];
-            // Only the first iPdoEntryCount entries are summed, and only up to the length of the
-            // Entry list, so a count that is too large cannot index past the list.
-            for (int i = 0; i < pi.iPdoEntryCount; i++)
-            {
-                if (i < pi.Entry.Count)
-                {
-                    PDOITEMENTRY pe = (PDOITEMENTRY)pi.Entry[i];
-                    dwRet += pe.uiSize;
-                }
-            }
-            return dwRet;
         }
     }
 }

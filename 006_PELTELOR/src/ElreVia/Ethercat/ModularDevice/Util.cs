@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.EthercatModularDevice;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.EthercatModularDevice;
 using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 		/// get slave device by project handle and guid
 		/// </summary>
 		public static IDeviceObject GetDevice(int projectHandle, Guid guid) {
-			IMetaObjectStub stub = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(projectHandle, guid);
+			IMetaObjectStub stub = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(projectHandle, guid);
 			// GetMetaObjectStub is assumed to return a stub. Only device objects that also pass
 			// the slave type property check are returned.
 			if (typeof(IDeviceObject).IsAssignableFrom(stub.ObjectType)) {
@@ -48,7 +48,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 		/// </summary>
 		public static IDeviceObject GetDevice(IMetaObjectStub mos) {
 			if (typeof(IDeviceObject).IsAssignableFrom(mos.ObjectType)) {
-				IMetaObject metaObject = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid);
+				IMetaObject metaObject = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid);
 				// Checks the runtime type of the loaded object, not just the type recorded on the
 				// stub.
 				if (metaObject != null && typeof(IDeviceObject).IsAssignableFrom(metaObject.Object.GetType()))
@@ -163,7 +163,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 
                     // The result is null when the created component does not implement the factory
                     // interface.
-                    return PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(factoryGuid) as IModularDeviceProfileFactory;
+                    return _3S.CoDeSys.Core.Components.ComponentManager.Singleton.CreateInstance(factoryGuid) as IModularDeviceProfileFactory;
 
                 }
 
@@ -176,28 +176,28 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
         /// add event handler
         /// </summary>
         private void InitEvents() {
-            IObjectManager5 objManager = (IObjectManager5)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IObjectManager).FullName);
+            IObjectManager5 objManager = (IObjectManager5)_3S.CoDeSys.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IObjectManager).FullName);
             objManager.ObjectAdded += new ObjectEventHandler(OnObjectAdded);
             objManager.ObjectRemoving2 += new ObjectRemovingEventHandler(OnObjectRemoving2);
             objManager.ObjectModified += new ObjectModifiedEventHandler(OnObjectModified);
 
-            PELTELOR.ElreVia.Core.SystemInstances.LanguageModelMgr.BeforeCompile += new PELTELOR.ElreVia.Core.LanguageModel.CompileEventHandler(OnBeforeCompile);
+            _3S.CoDeSys.Core.SystemInstances.LanguageModelMgr.BeforeCompile += new _3S.CoDeSys.Core.LanguageModel.CompileEventHandler(OnBeforeCompile);
 
 
-            PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.AfterPrimaryProjectSwitched += new PELTELOR.ElreVia.Core.PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
+            _3S.CoDeSys.Core.SystemInstances.Engine.Projects.AfterPrimaryProjectSwitched += new _3S.CoDeSys.Core.PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
 
-            objManager.ProjectSaving += new PELTELOR.ElreVia.Core.Objects.ProjectSavingEventHandler(OnProjectSaving);
+            objManager.ProjectSaving += new _3S.CoDeSys.Core.Objects.ProjectSavingEventHandler(OnProjectSaving);
             
             deviceManager.DevicePlugged += new DeviceEventHandler(OnDevicePlugged);
             deviceManager.DevicePlugging += new DeviceCancelEventHandler(OnDevicePlugging);
 
         }
 
-        private void OnProjectSaving(object sender, PELTELOR.ElreVia.Core.Objects.ProjectSavingEventArgs e) {
+        private void OnProjectSaving(object sender, _3S.CoDeSys.Core.Objects.ProjectSavingEventArgs e) {
             RebuildProfiles();
         }
 
-        private void OnBeforeCompile(object sender, PELTELOR.ElreVia.Core.LanguageModel.CompileEventArgs e) {
+        private void OnBeforeCompile(object sender, _3S.CoDeSys.Core.LanguageModel.CompileEventArgs e) {
             RebuildProfiles();
         }
 
@@ -273,9 +273,9 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 
             // Resolves the object in the primary project only, whatever project handle the event
             // carried.
-            int projectHandle = PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
+            int projectHandle = _3S.CoDeSys.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
 
-            IMetaObjectStub metaObjectStub = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(projectHandle, guid);
+            IMetaObjectStub metaObjectStub = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(projectHandle, guid);
             Guid parentGuid = metaObjectStub.ParentObjectGuid;
             
             //lookin for project
@@ -284,7 +284,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
                 if (parentGuid == mdpGuid)
                     return true;
 
-                metaObjectStub = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(projectHandle, parentGuid);
+                metaObjectStub = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(projectHandle, parentGuid);
                 parentGuid = metaObjectStub.ParentObjectGuid;
 
             }
@@ -328,7 +328,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 
                 // Handlers are moved from the old project's undo manager to the new one, so undo
                 // and redo in the new project still flush the pending queues.
-                undoManager = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetUndoManager(newProject.Handle) as IUndoManager2;
+                undoManager = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetUndoManager(newProject.Handle) as IUndoManager2;
 
                 undoManager.AfterEndCompoundAction += new EventHandler(OnAfterEndCompoundAction);
                 undoManager.ActionUndone += new UndoEventHandler(OnActionUndone);
@@ -466,7 +466,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
         internal bool UpdateObject(Guid mdpGuid) {
 
             try {
-                int projectHandle = PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
+                int projectHandle = _3S.CoDeSys.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
 
                 IDeviceManagerInfo mdpInfo = deviceManager.CreateInfo(projectHandle, mdpGuid);
 
@@ -493,7 +493,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 
             IMetaObject metaObject=null;
             try {
-                metaObject = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, objectGuid);
+                metaObject = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, objectGuid);
                 // SetObject runs only on a copy that was actually checked out for modification,
                 // and it runs even if the update throws.
                 if (metaObject != null && metaObject.IsToModify) {
@@ -503,7 +503,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
                 }
             } finally {
                 if (metaObject != null && metaObject.IsToModify)
-                    PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.SetObject(metaObject, true, editor);
+                    _3S.CoDeSys.Core.SystemInstances.ObjectMgr.SetObject(metaObject, true, editor);
             }
         }
 
@@ -560,7 +560,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
             
             ArrayList newPdoList = new ArrayList();
             // pd is never read.
-            PDOMappingData pd = new PDOMappingData();
+            LoadSavePDOData pd = new LoadSavePDOData();
 
             //generate new config
             foreach (PDOITEM pdo in newPdos) {

@@ -2,14 +2,14 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections.Generic;
-using _3S.CoDeSys.Ethercat.EtherCATModuleClass;
+using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.LanguageModel;
 using System.Text;
 using System.Collections;
 
-namespace _3S.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	public partial class EthercatDeviceDescriptionConverter : IDeviceDescriptionConverter
 	{

@@ -3,13 +3,13 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.Controls;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	/// <summary>
 	/// Dialog für die Liste der verfügbaren SDO-Objekte
@@ -70,7 +70,7 @@ namespace _3S.ElreVia.Ethercat
 		{
 			this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(EthercatSDOSelect));
-			this._parametersTree = new _3S.ElreVia.Controls.Controls.TreeTableView();
+			this._parametersTree = new _3S.CoDeSys.Controls.Controls.TreeTableView();
             this._btOK = new System.Windows.Forms.Button();
             this._btCancel = new System.Windows.Forms.Button();
 			this._lblIndex = new System.Windows.Forms.Label();

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     /// <summary>
     /// One service-data object entry in a startup list, addressed by index and subindex, with its

@@ -6,7 +6,7 @@ using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;
 
-namespace _3S.CoDeSys.Ethercat.EtherCATConfigClass
+namespace PELTELOR.ElreVia.Ethercat.EtherCATConfigClass
 {
 	[GeneratedCode("xsd", "2.0.50727.42")]
 	[Serializable()]
