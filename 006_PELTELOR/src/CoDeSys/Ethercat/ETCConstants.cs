@@ -23,6 +23,9 @@ namespace PELTELOR.ElreVia.Ethercat
         public static readonly int MODULE_TYPE = 0x0044;
 		#endregion
 
+		// CoE object of the PDO assignment of sync manager 0; sync manager n uses this + n
+		public static readonly int ETC_SM0_PDO_ASSIGN = 0x1C10;
+
 		#region language
 		public static readonly string LANG_DE = "de-de";
 		public static readonly string LANG_E = "en-en";

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Ethercat.ModularDevice;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Messages;
-using PELTELOR.ElreVia.Ethercat.Dialogs;
+using PELTELOR.ElreVia.Ethercat;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Compiler;
 using _3S.CoDeSys.LanguageModelInterface;

@@ -308,6 +308,29 @@ namespace PELTELOR.ElreVia.Ethercat
         #endregion Methods for device addresses
 
         /// <summary>
+        /// Finds the master connector above a slave: walks up the parents of the slave until a
+        /// master device is found and returns its master connector, or null.
+        /// </summary>
+        internal static IConnector GetConnectorMaster(Guid guidSlave, Int32 nProjectHandle)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guidSlave);
+            while (mo != null && mo.ParentObjectGuid != Guid.Empty)
+            {
+                mo = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, mo.ParentObjectGuid);
+                IDeviceObject device = mo == null ? null : mo.Object as IDeviceObject;
+                if (device != null && device.DeviceIdentification.Type == ETCConstants.MASTER_TYPE)
+                {
+                    foreach (IConnector con in device.Connectors)
+                        if (con.ModuleType == ETCConstants.MASTER_TYPE)
+                            return con;
+                    return null;
+                }
+            }
+            return null;
+        }
+
+
+        /// <summary>
 		/// This method searches for the device properties in a device description and checks, if
 		/// the correct information for the ethercat device is present.
 		/// </summary>

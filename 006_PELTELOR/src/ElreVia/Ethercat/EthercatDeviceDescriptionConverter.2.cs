@@ -63,6 +63,113 @@ namespace PELTELOR.ElreVia.Ethercat
 			return strDE;
 		}
 		
+		/// <summary>
+		/// Writes the device description of one slave read from an EtherCAT XML file: identity,
+		/// child connector to the master, the identity parameters and the Rx and Tx PDO sections,
+		/// built the same way as for a module.
+		/// </summary>
+		public void CreateSlaveDevice(Stream stream, ETCDevice device)
+		{
+			IBuilder3 builder = CreateBuilder();
+			builder.SetStringsNamespace(PREFIX_LOCAL);
+			builder.SetTypesNamespace(PREFIX_LOCAL_TYPES);
+			builder.SetFilesNamespace(PREFIX_LOCAL);
+
+			// GetDeviceVersionString needs at least 4 characters.
+			string stVersion = device.sProductRevisionNo.Length >= 4 ? device.GetDeviceVersionString() : device.sProductRevisionNo;
+			IBuilderDeviceIdentification devidref = builder.CreateDeviceIdentification(ETCConstants.SLAVE_TYPE, device.GetDeviceIdString(), stVersion);
+
+			IBuilderStringRef devicename = builder.AddStringRef(ETCConstants.LANG_E, "devicename", device.sName);
+			IBuilderStringRef instancename = builder.AddStringRef(ETCConstants.LANG_E, "instancename", device.sInstanceName);
+			IBuilderStringRef typedevicedescription = builder.AddStringRef(ETCConstants.LANG_E, "typedevicedescription",
+				"Ethercat Slave imported from XML: " + Path.GetFileName(device.sFileName) + " Device: " + device.sName);
+			string vendornameId = System.Text.RegularExpressions.Regex.Replace(device.sVendorName.Replace(" ", ""), @"[^a-zA-Z0-9]", "a");
+			IBuilderStringRef vendorname = builder.AddStringRef(ETCConstants.LANG_E, vendornameId, device.sVendorName);
+			IBuilderDeviceInfo info = builder.CreateDeviceInfo(devicename, typedevicedescription, vendorname, "", null, null, instancename);
+
+			IBuilderDevice2 dev = builder.CreateDevice2(device.bHide, devidref, info);
+			IBuilderSlotAdapter slaveadapter = dev.CreateSlotAdapter(1, false);
+			IBuilderConnector2 connector = (IBuilderConnector2)((IBuilderAddConnector)dev).AddConnector(ETCConstants.SLAVE_TYPE, INTERFACE_COMMON_ETHC, slaveadapter);
+			connector.SetConnectorRole(ConnectorRole.Child);
+			connector.SetExplicit(false);
+			connector.SetHostPath(-1);
+			connector.SetConnectorId(1);
+			connector.SetInterfaceName(builder.AddStringRef(ETCConstants.LANG_E, "EtherCATSlave", "Slave"));
+
+			IBuilderStringRef parsectionGenId = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETERSECTION_GENERAL, ETCConstants.ETC_PARAMETERSECTION_GENERAL);
+			IBuilderParameterSection generalsec = connector.AddParameterSection(parsectionGenId);
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_VENDORIDSLAVE, "VendorId", "16#" + device.sID);
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PRODUCTCODESLAVE, "ProductCode", ConvertToIEC(device.sProductCode));
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_REVNUMBEROFSLAVE, "RevisionNumber", ConvertToIEC(device.sProductRevisionNo));
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_SERIALOFSLAVE, "SerialNumber", ConvertToIEC(device.sSerialNo));
+
+			CreatePdoStructs(builder);
+			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
+			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_TX, (int)ETCConstants.ETC_NOTXPDO, "Parameter_NumberOfTx", device.txpdo, (int)ETCConstants.ETC_TXPDO_ENTRIES, (int)ETCConstants.ETC_TXPDO_INFOENTRIES);
+
+			IBuilderFileRef xmlfileref = builder.AddFileRef(null, "local", "XMLFile", Path.GetFileName(device.sFileName));
+			info.AddFileRef(ETCConstants.FILEKEY_COMMON_XML, xmlfileref);
+			builder.BuildDeviceDescription(stream);
+		}
+
+		private void AddSlaveParameter(IBuilder3 builder, IBuilderParameterSection section, uint uiId, string stName, string stDefault)
+		{
+			IBuilderValueType valType = builder.CreateValueType(PREFIX_STD_DWORD);
+			valType.SetDefaultValue(string.IsNullOrEmpty(stDefault) ? "0" : stDefault);
+			IBuilderParameter param = section.AddParameter((int)uiId, PREFIX_STD_DWORD, builder.AddStringRef(ETCConstants.LANG_E, stName, stName), valType);
+			param.SetAttributeOfflineAccess(AccessRight.Read);
+			param.SetAttributeDownload(false);
+		}
+
+		/// <summary>
+		/// Adds the count parameter and, through FillPdoStructs, the PDOs of one direction; the
+		/// PDOs read from the slave XML are passed on in the module's PDO form.
+		/// </summary>
+		private void AddSlavePdoSection(IBuilder3 builder, IBuilderConnector2 connector, string stSection, int iCountId, string stCountName,
+			System.Collections.ArrayList pdos, int iPdoIds, int iInfoPdoIds)
+		{
+			IBuilderParameterSection section = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, stSection, stSection));
+			IBuilderStringRef countId = builder.AddStringRef(ETCConstants.LANG_E, stCountName, stCountName);
+			IBuilderValueType valType = builder.CreateValueType(PREFIX_STD_DWORD);
+			valType.SetDefaultValue(pdos.Count.ToString());
+			IBuilderParameter param = section.AddParameter(iCountId, PREFIX_STD_DWORD, countId, valType);
+			param.SetAttributeDownload(true);
+			param.SetAttributeFunctional(false);
+			param.AddCustomType("");
+			param.SetDescription(countId);
+
+			EtherCATModuleClass.PdoType[] pdoTypes = new EtherCATModuleClass.PdoType[pdos.Count];
+			for (int i = 0; i < pdos.Count; i++)
+			{
+				RXTXPDO pdo = (RXTXPDO)pdos[i];
+				EtherCATModuleClass.PdoType p = new EtherCATModuleClass.PdoType();
+				p.Index = new EtherCATModuleClass.PdoTypeIndex() { Value = "#x" + pdo.uiIndex.ToString("X4") };
+				p.Name = new EtherCATModuleClass.NameType[] { new EtherCATModuleClass.NameType() { LcId = "1033", Value = pdo.sName } };
+				p.Exclude = pdo.Exclude;
+				p.Fixed = pdo.bFixed; p.FixedSpecified = true;
+				p.Mandatory = pdo.bMandatory; p.MandatorySpecified = true;
+				p.Virtual = pdo.bVirtual; p.VirtualSpecified = true;
+				p.Sm = pdo.iSm; p.SmSpecified = pdo.iSm >= 0;
+				p.Su = pdo.iSu; p.SuSpecified = true;
+				if (pdo.Entry != null)
+				{
+					p.Entry = new EtherCATModuleClass.PdoTypeEntry[pdo.Entry.Length];
+					for (int j = 0; j < pdo.Entry.Length; j++)
+					{
+						XMLPDOENTRY e = pdo.Entry[j];
+						int iBitLen;
+						int.TryParse(e.sSize, out iBitLen);
+						p.Entry[j] = new EtherCATModuleClass.PdoTypeEntry() {
+							Index = new EtherCATModuleClass.PdoTypeEntryIndex() { Value = e.sIndex }, SubIndex = e.sSubIndex, BitLen = iBitLen,
+							Name = new EtherCATModuleClass.NameType[] { new EtherCATModuleClass.NameType() { LcId = "1033", Value = e.sName } },
+							DataType = new EtherCATModuleClass.PdoTypeEntryDataType() { Value = e.sDataType }, Comment = e.sComment };
+					}
+				}
+				pdoTypes[i] = p;
+			}
+			FillPdoStructs(builder, connector, section, pdoTypes, iPdoIds, iInfoPdoIds);
+		}
+
 		public void CreateModuleDevice(Stream stream, ETCModule module)
 		{
 			IBuilder3 builder = CreateBuilder();

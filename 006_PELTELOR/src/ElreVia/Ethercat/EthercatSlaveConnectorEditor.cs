@@ -326,5 +326,14 @@ namespace PELTELOR.ElreVia.Ethercat
             IDeviceObject deviceObject = this.ConnectorEditorFrame.GetAssociatedDeviceObject(true);
             ModularDeviceManager.Instance.PerformPendingUpdate(deviceObject);
         }
+
+        /// <summary>
+        /// The master connector above this slave, or null when the editor has no host yet.
+        /// </summary>
+        internal IConnector GetConnectorMaster()
+        {
+            IMetaObject host = GetHost();
+            return host == null ? null : ETCHelper.GetConnectorMaster(host.ObjectGuid, host.ProjectHandle);
+        }
     }
 }

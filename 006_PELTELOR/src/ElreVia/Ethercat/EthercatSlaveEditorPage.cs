@@ -2234,12 +2234,12 @@ namespace PELTELOR.ElreVia.Ethercat
                         UInt32 dwValue = 0;
                         UInt16 wValue = 0;
                         string valStr;
-                        valStr = ((IDataElement)paramSub).SubElements[(Int32)ETCConstants.CAN_PARAMETER_SDO_INDEX].Value;
+                        valStr = ((IDataElement)paramSub).SubElements[ETCConstants.CAN_PARAMETER_SDO_INDEX].Value;
                         if (valStr != null && valStr != "")
                         {
                             ConvertHelper.ConvertToUInt32(con1, valStr, out dwValue);
                         }
-                        valStr = ((IDataElement)paramSub).SubElements[(Int32)ETCConstants.CAN_PARAMETER_SDO_SUBINDEX].Value;
+                        valStr = ((IDataElement)paramSub).SubElements[ETCConstants.CAN_PARAMETER_SDO_SUBINDEX].Value;
                         if (valStr != null && valStr != "")
                         {
                             ConvertHelper.ConvertToUInt16(con1, valStr, out wValue);
@@ -2252,13 +2252,13 @@ namespace PELTELOR.ElreVia.Ethercat
                             sdoParam = paramSub;
                         if (dwValue == 24770 && wValue == 2 && sdoParam != null)
                         {
-                            valStr = ((IDataElement)paramSub).SubElements[(Int32)ETCConstants.CAN_PARAMETER_SDO_VALUE].Value;
+                            valStr = ((IDataElement)paramSub).SubElements[ETCConstants.CAN_PARAMETER_SDO_VALUE].Value;
                             // Only when sub-index 2 holds "253" is sub-index 1 set to the master
                             // cycle time divided by 1000. For example 4000 becomes "4".
                             if (valStr == "253")
                             {
                                 Int32 iVal = iMasterCycleTime / 1000;
-                                ((IDataElement)sdoParam).SubElements[(Int32)ETCConstants.CAN_PARAMETER_SDO_VALUE].Value = iVal.ToString();
+                                ((IDataElement)sdoParam).SubElements[ETCConstants.CAN_PARAMETER_SDO_VALUE].Value = iVal.ToString();
                             }
                         }
                     }
@@ -2287,14 +2287,14 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         UInt32 dwValue = 0;
                         string valStr;
-                        valStr = ((IDataElement)paramSub).SubElements[(Int32)ETCConstants.SERCOS_PARAMETER_SOE_IDN].Value;
+                        valStr = ((IDataElement)paramSub).SubElements[ETCConstants.SERCOS_PARAMETER_SOE_IDN].Value;
                         if (!String.IsNullOrEmpty(valStr))
                         {
                             ConvertHelper.ConvertToUInt32(con1, valStr, out dwValue);
                             // IDN entries 1 and 2 receive the master cycle time unchanged.
                             if (dwValue == 1 || dwValue == 2)
                             {
-                                ((IDataElement)paramSub).SubElements[(Int32)ETCConstants.SERCOS_PARAMETER_SOE_VALUE].Value = iMasterCycleTime.ToString();
+                                ((IDataElement)paramSub).SubElements[ETCConstants.SERCOS_PARAMETER_SOE_VALUE].Value = iMasterCycleTime.ToString();
                             }
                         }
                     }

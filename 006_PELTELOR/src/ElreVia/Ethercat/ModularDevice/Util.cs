@@ -596,7 +596,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
             pdoItem.sName = pdo.Name;
             //In : 0
             //Out: 1
-            pdoItem.Type = pdo.IOType == EthercatPDOType.In ? PDOTYPE.In : PDOTYPE.Out;
+            pdoItem.Type = pdo.IOType == EthercatPDOType.In ? PDOTYPE.TX : PDOTYPE.RX;
             
             pdoItem.uiIndex = pdo.Index;
 
