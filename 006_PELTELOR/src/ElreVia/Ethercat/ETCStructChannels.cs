@@ -4,7 +4,7 @@ namespace PELTELOR.ElreVia.Ethercat
 {
 	/// <summary>
 	/// One sync manager channel of a slave, as held in its SYNCMAN parameters.
-	/// byType: 0 output, 1 input, 2 mailbox out, 3 mailbox in.
+	/// byType tells process data from mailbox channels and their direction.
 	/// </summary>
 	public class ETCStructSyncChannel
 	{

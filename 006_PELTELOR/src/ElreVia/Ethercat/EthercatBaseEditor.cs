@@ -19,7 +19,7 @@ using _3S.CoDeSys.DeviceEditor;
 using _3S.CoDeSys.CanOpen;
 
 
-using PELTELOR.Components.Device.Resources;
+using _3S.Components.Device.Resources;
 using System.Reflection;
 using System.Resources;
 

@@ -15,7 +15,7 @@ using _3S.CoDeSys.Core.Messages;
 using _3S.CoDeSys.Core.Dialogs;
 using _3S.CoDeSys.CanOpen;
 using _3S.CoDeSys.DeviceObject.Parameters;
-using PELTELOR.Components.Device.Resources;
+using _3S.Components.Device.Resources;
 using System.Resources;
 using System.Diagnostics;
 using System.Collections;

@@ -6,8 +6,8 @@ using _3S.CoDeSys.Core;
 using _3S.CoDeSys.UtilityHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 using System.Collections;
-using _3S.CoDeSys.EtherCAT;
-using _3S.CoDeSys.EtherCATModularDevice;
+using PELTELOR.ElreVia.Ethercat;
+using _3S.CoDeSys.EthercatModularDevice;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
