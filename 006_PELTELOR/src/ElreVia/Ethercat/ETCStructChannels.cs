@@ -6,7 +6,7 @@ namespace PELTELOR.ElreVia.Ethercat
 	/// One sync manager channel of a slave, as held in its SYNCMAN parameters.
 	/// byType tells process data from mailbox channels and their direction.
 	/// </summary>
-	public class ETCStructSyncChannel
+	public struct ETCStructSyncChannel
 	{
 		public uint uiPhysStartAdr;
 		public uint uiLength;
