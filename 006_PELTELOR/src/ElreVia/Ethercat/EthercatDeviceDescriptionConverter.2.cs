@@ -98,10 +98,51 @@ namespace PELTELOR.ElreVia.Ethercat
 
 			IBuilderStringRef parsectionGenId = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETERSECTION_GENERAL, ETCConstants.ETC_PARAMETERSECTION_GENERAL);
 			IBuilderParameterSection generalsec = connector.AddParameterSection(parsectionGenId);
-			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_VENDORIDSLAVE, "VendorId", "16#" + device.sID);
-			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PRODUCTCODESLAVE, "ProductCode", ConvertToIEC(device.sProductCode));
-			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_REVNUMBEROFSLAVE, "RevisionNumber", ConvertToIEC(device.sProductRevisionNo));
-			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_SERIALOFSLAVE, "SerialNumber", ConvertToIEC(device.sSerialNo));
+			// The identity values are hex digits without a prefix (GetStringValueHex).
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_VENDORIDSLAVE, "VendorId", PREFIX_STD_DWORD, "16#" + device.sID);
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PRODUCTCODESLAVE, "ProductCode", PREFIX_STD_DWORD, "16#" + device.sProductCode);
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_REVNUMBEROFSLAVE, "RevisionNumber", PREFIX_STD_DWORD, "16#" + device.sProductRevisionNo);
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_SERIALOFSLAVE, "SerialNumber", PREFIX_STD_DWORD, "16#" + device.sSerialNo);
+
+			// The editors add parameters of these local types at run time.
+			AddSlaveStruct(builder, ETCConstants.PREFIX_TSYNCMGR, ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR, PREFIX_STD_UINT, ETCConstants.ETC_PARAMETER_SYNC_LENGTH, PREFIX_STD_UINT,
+				ETCConstants.ETC_PARAMETER_SYNC_FLAGTYPE, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_SYNC_FLAGEVENT, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_SYNC_FLAGCTRL, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_SYNC_TYPE, PREFIX_STD_BYTE);
+			AddSlaveStruct(builder, ETCConstants.PREFIX_TFMMU, ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR, PREFIX_STD_DWORD, ETCConstants.ETC_PARAMETER_MMU_LENGTH, PREFIX_STD_UINT,
+				ETCConstants.ETC_PARAMETER_MMU_STARTBIT, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_MMU_ENDBIT, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_MMU_PHYSSTARTADR, PREFIX_STD_DWORD,
+				ETCConstants.ETC_PARAMETER_MMU_LOGICALSTARTBIT, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_MMU_ACCESS, PREFIX_STD_BYTE, ETCConstants.ETC_PARAMETER_MMU_FLAGS, PREFIX_STD_DWORD);
+			AddSlaveStruct(builder, ETCConstants.CAN_STRUCT_SDO, ETCConstants.CAN_PARAMETER_SDO_INDEX, PREFIX_STD_UINT, ETCConstants.CAN_PARAMETER_SDO_SUBINDEX, PREFIX_STD_USINT,
+				ETCConstants.CAN_PARAMETER_SDO_VALUE, PREFIX_STD_STRING, ETCConstants.CAN_PARAMETER_SDO_SIZE, PREFIX_STD_UDINT, ETCConstants.CAN_PARAMETER_SDO_ABORTIFERROR, PREFIX_STD_BOOL,
+				ETCConstants.CAN_PARAMETER_SDO_JUMPTOLINE, PREFIX_STD_BOOL, ETCConstants.CAN_PARAMETER_SDO_LINE, PREFIX_STD_UINT, ETCConstants.CAN_PARAMETER_SDO_COMPLETE, PREFIX_STD_BOOL);
+			AddSlaveStruct(builder, ETCConstants.SERCOS_STRUCT_IDN, ETCConstants.SERCOS_PARAMETER_SOE_IDN, PREFIX_STD_UINT, ETCConstants.SERCOS_PARAMETER_SOE_VALUE, PREFIX_STD_STRING,
+				ETCConstants.SERCOS_PARAMETER_SOE_SIZE, PREFIX_STD_UDINT, ETCConstants.SERCOS_PARAMETER_SOE_ABORTIFERROR, PREFIX_STD_BOOL, ETCConstants.SERCOS_PARAMETER_SOE_JUMPTOLINE, PREFIX_STD_BOOL,
+				ETCConstants.SERCOS_PARAMETER_SOE_LINE, PREFIX_STD_UINT, ETCConstants.SERCOS_PARAMETER_SOE_CHN, PREFIX_STD_INT);
+
+			// Sync managers and FMMUs: a count parameter, then the entries at the following ids,
+			// in the sections the editors look them up by. The FMMU addresses are set when the
+			// master calculates the configuration.
+			IBuilderParameterSection smsec = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, "SyncManager", "SyncManager"));
+			AddSlaveParameter(builder, smsec, ETCConstants.ETC_SYNCMANPARAADR, "NumberOfSyncManagers", PREFIX_STD_UINT, device.sm.Count.ToString());
+			for (int i = 0; i < device.sm.Count; i++)
+			{
+				ETCSM sm = (ETCSM)device.sm[i];
+				string stType = (sm.sType ?? string.Empty).ToUpperInvariant();
+				AddSlaveStructParameter(builder, smsec, ETCConstants.ETC_SYNCMANPARAADR + (uint)i + 1, ETCConstants.PREFIX_TSYNCMGR, "Sync",
+					ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR, "16#" + (sm.sStartAddress ?? "0"), ETCConstants.ETC_PARAMETER_SYNC_LENGTH, sm.sDefaultSize ?? "0",
+					ETCConstants.ETC_PARAMETER_SYNC_FLAGTYPE, "16#" + (sm.sControlByte ?? "0"), ETCConstants.ETC_PARAMETER_SYNC_FLAGEVENT, "0",
+					ETCConstants.ETC_PARAMETER_SYNC_FLAGCTRL, sm.sEnable == null ? "0" : "16#" + GetStringValueHex(sm.sEnable),
+					// The kinds as the sync manager page shows them: 0 inputs, 1 outputs, 2 mailbox in, 3 mailbox out.
+					ETCConstants.ETC_PARAMETER_SYNC_TYPE, stType == "MBOXOUT" ? "3" : stType == "MBOXIN" ? "2" : stType == "OUTPUTS" ? "1" : "0");
+			}
+			IBuilderParameterSection fmmusec = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, "FMMUs", "FMMUs"));
+			AddSlaveParameter(builder, fmmusec, ETCConstants.ETC_FMMUPARAADR, "NumberOfFMMUs", PREFIX_STD_UINT, device.fmmu.Count.ToString());
+			for (int i = 0; i < device.fmmu.Count; i++)
+			{
+				ETCFMMU fmmu = (ETCFMMU)device.fmmu[i];
+				// Access bit 0x01 reads, 0x02 writes: outputs are written, inputs and mailbox state read.
+				string stAccess = (fmmu.sType ?? string.Empty).ToUpperInvariant() == "OUTPUTS" ? "2" : "1";
+				AddSlaveStructParameter(builder, fmmusec, ETCConstants.ETC_FMMUPARAADR + (uint)i + 1, ETCConstants.PREFIX_TFMMU, "FMMU",
+					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1");
+			}
 
 			CreatePdoStructs(builder);
 			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
@@ -112,11 +153,30 @@ namespace PELTELOR.ElreVia.Ethercat
 			builder.BuildDeviceDescription(stream);
 		}
 
-		private void AddSlaveParameter(IBuilder3 builder, IBuilderParameterSection section, uint uiId, string stName, string stDefault)
+		private void AddSlaveParameter(IBuilder3 builder, IBuilderParameterSection section, uint uiId, string stName, string stType, string stDefault)
 		{
-			IBuilderValueType valType = builder.CreateValueType(PREFIX_STD_DWORD);
+			IBuilderValueType valType = builder.CreateValueType(stType);
 			valType.SetDefaultValue(string.IsNullOrEmpty(stDefault) ? "0" : stDefault);
-			IBuilderParameter param = section.AddParameter((int)uiId, PREFIX_STD_DWORD, builder.AddStringRef(ETCConstants.LANG_E, stName, stName), valType);
+			IBuilderParameter param = section.AddParameter((int)uiId, stType, builder.AddStringRef(ETCConstants.LANG_E, stName, stName), valType);
+			param.SetAttributeOfflineAccess(AccessRight.Read);
+			param.SetAttributeDownload(false);
+		}
+
+		/// <summary>Adds a local struct type; components holds name and type by turns.</summary>
+		private void AddSlaveStruct(IBuilder3 builder, string stName, params string[] components)
+		{
+			IBuilderStructType structType = builder.AddStructType(stName);
+			for (int i = 0; i < components.Length; i += 2)
+				structType.AddComponent(components[i], components[i + 1], null, builder.AddStringRef(ETCConstants.LANG_E, stName + "_" + components[i], components[i]));
+		}
+
+		/// <summary>Adds a parameter of a local struct type; values holds component and value by turns.</summary>
+		private void AddSlaveStructParameter(IBuilder3 builder, IBuilderParameterSection section, uint uiId, string stType, string stName, params string[] values)
+		{
+			IBuilderValueType valType = builder.CreateValueType(stType);
+			for (int i = 0; i < values.Length; i += 2)
+				valType.AddElementValue(values[i], values[i + 1]);
+			IBuilderParameter param = section.AddParameter((int)uiId, stType, builder.AddStringRef(ETCConstants.LANG_E, stName + uiId.ToString("X"), stName), valType);
 			param.SetAttributeOfflineAccess(AccessRight.Read);
 			param.SetAttributeDownload(false);
 		}
