@@ -40,9 +40,11 @@ namespace _3S.CoDeSys.Core.Components
 			Type = type;
 			Title = assembly.GetCustomAttribute<AssemblyTitleAttribute>()?.Title ?? assembly.GetName().Name;
 			Version = assembly.GetName().Version;
+			Copyright = assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright;
 		}
 		internal Type Type { get; }
 		public string Title { get; }
+		public string Copyright { get; }
 		public Version Version { get; }
 	}
 
@@ -64,6 +66,13 @@ namespace _3S.CoDeSys.Core.Components
 			PlugInInformation info;
 			if (!ComponentManager.Singleton.PlugInCache.Types.TryGetValue(typeGuid, out info)) return null;
 			return ComponentManager.IsHostAssembly(info.Type.Assembly) || Assemblies.Contains(info.Type.Assembly.GetName().Name) ? new VersionConstraint() : null;
+		}
+
+		/// <summary>A plug-in that the profile adds to the host's own ones.</summary>
+		public bool IsExtension(Guid typeGuid)
+		{
+			PlugInInformation info;
+			return ComponentManager.Singleton.PlugInCache.Types.TryGetValue(typeGuid, out info) && Assemblies.Contains(info.Type.Assembly.GetName().Name);
 		}
 	}
 
@@ -178,6 +187,12 @@ namespace _3S.CoDeSys.Core.Components
 
 		private IEnumerable<KeyValuePair<Guid, PlugInInformation>> ActiveTypes =>
 			PlugInCache.Types.Where(t => _activeProfile.GetVersionConstraint(t.Key) != null);
+
+		/// <summary>The type guids of the active profile's plug-ins that implement the interface.</summary>
+		internal IEnumerable<Guid> GetActiveTypes(Type interfaceType)
+		{
+			return ActiveTypes.Where(t => interfaceType.IsAssignableFrom(t.Value.Type)).Select(t => t.Key);
+		}
 
 		/// <summary>Creates each [SystemInterface] type of the active profile, reporting each to the callback.</summary>
 		public void CreateSystemInstances(CreateSystemInstancesCallback callback)

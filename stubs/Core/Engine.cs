@@ -1,5 +1,7 @@
 // Stand-in for the host platform: the engine and the main window.
 using System;
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core;
@@ -12,6 +14,13 @@ namespace _3S.CoDeSys.Core
 		void Initialize();
 		IFrame Frame { get; set; }
 		void Shutdown();
+	}
+
+	/// <summary>The plug-in that brands the host: keys such as "ProductName", "Icon", "AboutDialog" (section null).</summary>
+	public interface IOEMCustomizationProvider
+	{
+		bool HasValue(string stSection, string stKey);
+		object GetValue(string stSection, string stKey);
 	}
 
 	/// <summary>The system instances of the host, found through the component manager.</summary>
@@ -52,12 +61,32 @@ namespace _3S.CoDeSys.Core.Views
 	[TypeGuid("{F9E83065-701C-4cb4-90D4-DDC4C1FB8EB6}")]
 	public class MainFrame : Form, IFrame
 	{
+		private readonly IOEMCustomizationProvider _provider;
+
 		public MainFrame()
 		{
-			Text = ComponentManager.Singleton.ActiveProfileName;
-			Size = new System.Drawing.Size(800, 600);
+			ComponentManager manager = ComponentManager.Singleton;
+			Guid[] providers = manager.GetActiveTypes(typeof(IOEMCustomizationProvider)).ToArray();
+			if (providers.Length > 0) _provider = (IOEMCustomizationProvider)manager.CreateInstance(providers[0]);
+			Text = _provider != null ? (string)_provider.GetValue(null, "ProductName") : manager.ActiveProfileName;
+			if (_provider != null) Icon = (Icon)_provider.GetValue(null, "Icon");
+			Size = new Size(800, 600);
+
+			MenuStrip menu = new MenuStrip();
+			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
+			help.DropDownItems.Add("&About", null, OnAbout);
+			menu.Items.Add(help);
+			MainMenuStrip = menu;
+			Controls.Add(menu);
 		}
 
 		public Form Form => this;
+
+		private void OnAbout(object sender, EventArgs e)
+		{
+			Form dialog = _provider?.GetValue(null, "AboutDialog") as Form;
+			if (dialog == null) return;
+			using (dialog) dialog.ShowDialog(this);
+		}
 	}
 }
