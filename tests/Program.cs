@@ -1,10 +1,12 @@
 // Helpers for the tests: start the program as a user does, and find, click and close its windows
 // on the X display (xdotool for finding and clicking; WM_DELETE_WINDOW as a window manager sends it).
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
+using DRAVEVIO.MiroLor;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,6 +18,9 @@ namespace Tests
 		public static string Dir => AppDomain.CurrentDomain.BaseDirectory;
 		public static string Exe => Path.Combine(Dir, "DRAVEVIO.ValneTix.exe");
 		public const string PROFILE = "DRAVEVIO";
+		/// <summary>The main window's title: the product name that the branding plug-in (part 004) gives.</summary>
+		public static string Title => (string)new OEMCustomizationProvider().GetValue(null, "ProductName");
+		public static string MainWindow => "^" + Title + "$";
 
 		public static Process Start(string stArgs, bool bRedirectError = false)
 		{
@@ -27,7 +32,7 @@ namespace Tests
 		public static void RefreshCache()
 		{
 			Process p = Start("--profile=" + PROFILE);
-			long w = WaitWindow("^" + PROFILE + "$", 60);
+			long w = WaitWindow(MainWindow, 60);
 			Close(w);
 			if (!p.WaitForExit(30000)) p.Kill();
 		}
@@ -56,6 +61,34 @@ namespace Tests
 			return 0;
 		}
 
+		/// <summary>The names of all windows seen, looking again and again (quick enough for the splash screen) until one is named stName.</summary>
+		public static HashSet<string> NamesUntil(string stName, int nSeconds)
+		{
+			HashSet<string> names = new HashSet<string>();
+			IntPtr display = XOpenDisplay(null);
+			DateTime end = DateTime.Now.AddSeconds(nSeconds);
+			while (!names.Contains(stName) && DateTime.Now < end)
+			{
+				XGrabServer(display); // no window goes away while the tree is read
+				AddNames(display, XDefaultRootWindow(display), names);
+				XUngrabServer(display);
+				XFlush(display);
+				Thread.Sleep(5);
+			}
+			XCloseDisplay(display);
+			return names;
+		}
+
+		static void AddNames(IntPtr display, IntPtr window, HashSet<string> names)
+		{
+			IntPtr name, root, parent, children;
+			int n;
+			if (XFetchName(display, window, out name) != 0) { names.Add(Marshal.PtrToStringAnsi(name)); XFree(name); }
+			if (XQueryTree(display, window, out root, out parent, out children, out n) == 0) return;
+			for (int i = 0; i < n; i++) AddNames(display, Marshal.ReadIntPtr(children, i * IntPtr.Size), names);
+			if (children != IntPtr.Zero) XFree(children);
+		}
+
 		public static void Click(long window, int x, int y)
 		{
 			Run("xdotool", string.Format("mousemove --window {0} {1} {2} click 1", window, x, y));
@@ -65,6 +98,13 @@ namespace Tests
 		[DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string stName, bool bOnlyIfExists);
 		[DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr display, IntPtr window, bool bPropagate, IntPtr mask, long[] ev);
 		[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+		[DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+		[DllImport("libX11.so.6")] static extern int XGrabServer(IntPtr display);
+		[DllImport("libX11.so.6")] static extern int XUngrabServer(IntPtr display);
+		[DllImport("libX11.so.6")] static extern int XFlush(IntPtr display);
+		[DllImport("libX11.so.6")] static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int n);
+		[DllImport("libX11.so.6")] static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+		[DllImport("libX11.so.6")] static extern int XFree(IntPtr data);
 
 		/// <summary>Asks the window to close, as the close button of a window manager does.</summary>
 		public static void Close(long window)

@@ -16,12 +16,12 @@ namespace Tests
 		{
 			Program.RefreshCache();
 			Process p = Program.Start("--profile=" + Program.PROFILE);
-			// the splash's profile label, then the main window (both carry the profile's name)
-			Assert.NotEqual(0, Program.WaitWindow("^" + Program.PROFILE + "$", 60));
-			long frame = Program.WaitWindow("^" + Program.PROFILE + "$", 60);
+			// the splash's profile label, then the main window (titled with the product name)
+			Assert.Contains(Program.PROFILE, Program.NamesUntil(Program.Title, 60));
+			long frame = Program.WaitWindow(Program.MainWindow, 60);
 			Thread.Sleep(1000);
 			Assert.Equal(0L, Program.WaitWindow("^Profile Name$", 1));
-			Program.Close(Program.WaitWindow("^" + Program.PROFILE + "$", 10));
+			Program.Close(Program.WaitWindow(Program.MainWindow, 10));
 			Assert.True(p.WaitForExit(30000));
 			Assert.Equal(0, p.ExitCode);
 		}
@@ -34,9 +34,9 @@ namespace Tests
 			long dialog = Program.WaitWindow("^Select profile$", 60);
 			Assert.NotEqual(0, dialog);
 			Program.Click(dialog, 227, 102); // Continue, with the first profile listed
-			long frame = Program.WaitWindow("^" + Program.PROFILE + "$", 60);
+			long frame = Program.WaitWindow(Program.MainWindow, 60);
 			Thread.Sleep(1000);
-			Program.Close(Program.WaitWindow("^" + Program.PROFILE + "$", 10));
+			Program.Close(Program.WaitWindow(Program.MainWindow, 10));
 			Assert.True(p.WaitForExit(30000));
 			Assert.Equal(0, p.ExitCode);
 
@@ -44,7 +44,7 @@ namespace Tests
 			Program.Click(Program.WaitWindow("^Select profile$", 60), 308, 102); // Exit
 			Assert.True(p.WaitForExit(30000));
 			Assert.Equal(0, p.ExitCode);
-			Assert.Equal(0L, Program.WaitWindow("^" + Program.PROFILE + "$", 1));
+			Assert.Equal(0L, Program.WaitWindow(Program.MainWindow, 1));
 		}
 
 		[Fact]
@@ -69,11 +69,11 @@ namespace Tests
 			Process p = Program.Start("--profile=" + Program.PROFILE + " --fast \"my subject\"");
 			Assert.True(p.WaitForExit(60000));
 			Assert.Equal(0, p.ExitCode);
-			long frame = Program.WaitWindow("^" + Program.PROFILE + "$", 60);
+			long frame = Program.WaitWindow(Program.MainWindow, 60);
 			Thread.Sleep(1500);
 			string stProcesses = Program.Run("pgrep", "-af DRAVEVIO.ValneTix.exe");
 			Assert.Contains("--profile=DRAVEVIO --fast my subject", stProcesses);
-			Program.Close(Program.WaitWindow("^" + Program.PROFILE + "$", 10));
+			Program.Close(Program.WaitWindow(Program.MainWindow, 10));
 			Thread.Sleep(2000);
 			Assert.Equal("", Program.Run("pgrep", "-f DRAVEVIO.ValneTix.exe"));
 		}
