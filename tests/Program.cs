@@ -65,7 +65,7 @@ namespace Tests
 		public static HashSet<string> NamesUntil(string stName, int nSeconds)
 		{
 			HashSet<string> names = new HashSet<string>();
-			IntPtr display = XOpenDisplay(null);
+			IntPtr display = OpenDisplay();
 			DateTime end = DateTime.Now.AddSeconds(nSeconds);
 			while (!names.Contains(stName) && DateTime.Now < end)
 			{
@@ -106,10 +106,21 @@ namespace Tests
 		[DllImport("libX11.so.6")] static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
 		[DllImport("libX11.so.6")] static extern int XFree(IntPtr data);
 
+		/// <summary>A connection to the display; one that is refused is tried again.</summary>
+		static IntPtr OpenDisplay()
+		{
+			for (int i = 0; i < 50; i++, Thread.Sleep(100))
+			{
+				IntPtr display = XOpenDisplay(null);
+				if (display != IntPtr.Zero) return display;
+			}
+			throw new InvalidOperationException("The X display refuses connections");
+		}
+
 		/// <summary>Asks the window to close, as the close button of a window manager does.</summary>
 		public static void Close(long window)
 		{
-			IntPtr display = XOpenDisplay(null);
+			IntPtr display = OpenDisplay();
 			long[] ev = new long[24];
 			ev[0] = 33; // ClientMessage
 			ev[3] = (long)display;

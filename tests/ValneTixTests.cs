@@ -71,11 +71,11 @@ namespace Tests
 			Assert.Equal(0, p.ExitCode);
 			long frame = Program.WaitWindow(Program.MainWindow, 60);
 			Thread.Sleep(1500);
-			string stProcesses = Program.Run("pgrep", "-af DRAVEVIO.ValneTix.exe");
+			string stProcesses = Program.Run("pgrep", "-af " + Program.Exe);
 			Assert.Contains("--profile=DRAVEVIO --fast my subject", stProcesses);
 			Program.Close(Program.WaitWindow(Program.MainWindow, 10));
 			Thread.Sleep(2000);
-			Assert.Equal("", Program.Run("pgrep", "-f DRAVEVIO.ValneTix.exe"));
+			Assert.Equal("", Program.Run("pgrep", "-f " + Program.Exe));
 		}
 
 		[Fact]
@@ -106,7 +106,7 @@ namespace Tests
 			Assert.NotEqual(0, select);
 			Program.Close(select);
 			Thread.Sleep(2000);
-			Assert.Equal("", Program.Run("pgrep", "-f DRAVEVIO.ValneTix.exe"));
+			Assert.Equal("", Program.Run("pgrep", "-f " + Program.Exe));
 		}
 	}
 }

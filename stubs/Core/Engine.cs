@@ -1,4 +1,4 @@
-// Stand-in for the host platform: the engine and the main window.
+// Stand-in for the host platform: the engine, the branding interface and the main window.
 using System;
 using System.Drawing;
 using System.Linq;
