@@ -6,7 +6,7 @@ using _3S.CoDeSys.Core.Components;
 
 using _3S.CoDeSys.Utilities;
 
-using DRAVEVIO.AC500.DeviceEditorCouplers;
+using DRAVEVIO.AC500.DeviceEditor_Couplers;
 using _3S.CoDeSys.DeviceObject;
 using System.Runtime.InteropServices;
 using _3S.CoDeSys.DeviceObject.ObjectProperties;
@@ -20,7 +20,7 @@ using System.Xml;
 
 namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 {
-	[ SystemInterface("DRAVEVIO.AC500.DeviceEditorCouplers.IDeviceEditorCouplers"), TypeGuid("{7291C9FB-C382-45c3-A9AA-19A676957353}") ]
+	[ SystemInterface("DRAVEVIO.AC500.DeviceEditor_Couplers.IDeviceEditorCouplers"), TypeGuid("{7291C9FB-C382-45c3-A9AA-19A676957353}") ]
 	class DeviceEditorCouplers : IDeviceEditorCouplers
 	{
 		#region IDeviceEditorCouplers Members
@@ -95,7 +95,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 			// that gets past the first check.
 			if (!bIsRemoving)
 			{
-				DRAVEVIO.AC500.DeviceEditorCouplers.CouplerMessage msg1 = new CouplerMessage("Stationname contains invalid characters: " + strStationName + " for Device Guid: " + objGuid.ToString(), objGuid);
+				DRAVEVIO.AC500.DeviceEditor_Couplers.CouplerMessage msg1 = new CouplerMessage("Stationname contains invalid characters: " + strStationName + " for Device Guid: " + objGuid.ToString(), objGuid);
 				if (strStationName.Contains("_"))
 				{
 					if (!list_Msg_PNIO_Slaves.ContainsKey(msg1.Text))

@@ -441,13 +441,13 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 					// [16#C0,16#A8,16#00,16#01]; splitting on brackets and commas leaves the four
 					// element strings, and parts without "16#" leave their byte at zero.
 					string[] valueparts = value0.Split(new Char[] { '[', ',', ']' }, StringSplitOptions.RemoveEmptyEntries);
-					object objVal;
-					TypeClass myType;
+					object objVal = null;
+					TypeClass myType = default(TypeClass);
 					for(int i=0;i<valueparts.Length;i++)
 					{
 						if (valueparts[i].Contains("16#"))
 						{
-							converter.GetInteger(valueparts[i], out objVal, out myType);
+							converter.GetInteger(valueparts[i], ref objVal, ref myType);
 							// Convert.ToByte throws OverflowException for an element above 255,
 							// and a literal with more than four parts overruns the four-byte
 							// array.
@@ -463,7 +463,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 					{
 						if (valueparts[i].Contains("16#"))
 						{
-							converter.GetInteger(valueparts[i], out objVal, out myType);
+							converter.GetInteger(valueparts[i], ref objVal, ref myType);
 							a[i] = System.Convert.ToByte(objVal);
 						}
 					}
@@ -476,7 +476,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 					{
 						if (valueparts[i].Contains("16#"))
 						{
-							converter.GetInteger(valueparts[i], out objVal, out myType);
+							converter.GetInteger(valueparts[i], ref objVal, ref myType);
 							a[i] = System.Convert.ToByte(objVal);
 						}
 					}

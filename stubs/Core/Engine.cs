@@ -15,7 +15,7 @@ namespace _3S.CoDeSys.Core
 	}
 
 	/// <summary>The system instances of the host, found through the component manager.</summary>
-	public static class SystemInstances
+	public static partial class SystemInstances
 	{
 		public static IEngine Engine => (IEngine)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IEngine).FullName);
 	}
