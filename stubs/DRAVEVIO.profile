@@ -1,0 +1,4 @@
+PELTELOR.ElreVia.LegacyHelper
+PELTELOR.ElreVia.GarnoRen
+DRAVEVIO.LegacyHelper
+V23IdeStandIn

@@ -1,4 +1,4 @@
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.DeviceObject;
 using System;
 using System.Collections.Generic;
 

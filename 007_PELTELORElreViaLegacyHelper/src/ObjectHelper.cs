@@ -1,10 +1,10 @@
 using System;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.LanguageModel;
 using System.IO;
 using System.Xml;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.DeviceObject;
 using PELTELOR.ElreVia.LegacyHelper.Properties;
 
 namespace PELTELOR.ElreVia.LegacyHelper

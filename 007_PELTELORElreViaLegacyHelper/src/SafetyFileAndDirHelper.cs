@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Commands;
+using _3S.CoDeSys.DeviceObject;
 using PELTELOR.ElreVia.LegacyHelper;
 
 namespace PELTELOR.ElreVia.LegacyHelper

@@ -126,6 +126,11 @@ namespace _3S.CoDeSys.Core.Components
 		internal Dictionary<string, object> Instances { get; } = new Dictionary<string, object>();
 		internal Dictionary<string, PlugInName> Names { get; } = new Dictionary<string, PlugInName>();
 
+		/// <summary>Raised after each system instance was created.</summary>
+		public event EventHandler SystemInstanceCreated;
+
+		internal void RaiseCreated() { SystemInstanceCreated?.Invoke(this, EventArgs.Empty); }
+
 		public bool IsSystemInstanceAvailable(string stInterface) { return Instances.ContainsKey(stInterface); }
 
 		public object GetSystemInstance(string stInterface)
@@ -189,6 +194,7 @@ namespace _3S.CoDeSys.Core.Components
 				string stInterface = types[i].Value.Type.GetCustomAttribute<SystemInterfaceAttribute>().Interface;
 				InstanceFactory.Instances[stInterface] = Activator.CreateInstance(types[i].Value.Type);
 				InstanceFactory.Names[stInterface] = name;
+				InstanceFactory.RaiseCreated();
 				callback?.Invoke(name, types[i].Key, i + 1, types.Count);
 			}
 		}

@@ -1,8 +1,14 @@
-// Stand-in for the host platform: the engine and the main window.
+// Stand-in for the host platform: the engine, messages, progress and the main window.
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Commands;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Projects;
 using _3S.CoDeSys.Core.Views;
 
 namespace _3S.CoDeSys.Core
@@ -11,15 +17,70 @@ namespace _3S.CoDeSys.Core
 	{
 		void Initialize();
 		IFrame Frame { get; set; }
+		IProjectManager Projects { get; }
+		ICommandManager CommandManager { get; }
+		IMessageService MessageService { get; }
+		/// <summary>Starts a lengthy operation; the callback reports its tasks and steps.</summary>
+		IProgressCallback StartLengthyOperation();
 		void Shutdown();
+	}
+
+	public interface IMessageService
+	{
+		void Error(string stMessage);
+		void Information(string stMessage);
+	}
+
+	public interface IProgressCallback
+	{
+		bool Abortable { get; set; }
+		void NextTask(string stTask, int nSteps, string stDetail);
+		void TaskProgress(string stDetail, int nSteps);
+		void Finish();
 	}
 
 	/// <summary>The system instances of the host, found through the component manager.</summary>
 	public static class SystemInstances
 	{
-		public static IEngine Engine => (IEngine)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IEngine).FullName);
+		private static T Get<T>() { return (T)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(T).FullName); }
+		public static IEngine Engine => Get<IEngine>();
+		public static IObjectManager ObjectMgr => Get<IObjectManager>();
+		public static ILanguageModelManager LanguageModelMgr => Get<ILanguageModelManager>();
+		public static Form FrameForm => Engine.Frame?.Form;
 	}
 
+	/// <summary>Shows each message in a message box over the main window.</summary>
+	public class MessageService : IMessageService
+	{
+		public void Error(string stMessage) { Show(stMessage, MessageBoxIcon.Error); }
+		public void Information(string stMessage) { Show(stMessage, MessageBoxIcon.Information); }
+
+		private static void Show(string stMessage, MessageBoxIcon icon)
+		{
+			Console.Error.WriteLine(icon + ": " + stMessage);
+			MessageBox.Show(SystemInstances.FrameForm, stMessage, icon.ToString(), MessageBoxButtons.OK, icon);
+		}
+	}
+
+	/// <summary>Counts the steps of the current task and shows them in the main window's status line.</summary>
+	public class ProgressCallback : IProgressCallback
+	{
+		public bool Abortable { get; set; }
+		public string Task { get; private set; }
+		public int Steps { get; private set; }
+		public int Done { get; private set; }
+		public bool Finished { get; private set; }
+
+		public void NextTask(string stTask, int nSteps, string stDetail) { Task = stTask; Steps = nSteps; Done = 0; Show(); }
+		public void TaskProgress(string stDetail, int nSteps) { Done += nSteps; Show(); }
+		public void Finish() { Finished = true; Show(); }
+
+		private void Show()
+		{
+			MainFrame frame = SystemInstances.Engine.Frame as MainFrame;
+			if (frame != null) frame.Status.Text = Finished ? string.Empty : string.Format("{0}: {1}/{2}", Task, Done, Steps);
+		}
+	}
 }
 
 namespace _3S.CoDeSys.Host
@@ -29,6 +90,13 @@ namespace _3S.CoDeSys.Host
 	public class Engine : IEngine
 	{
 		public IFrame Frame { get; set; }
+		public IProjectManager Projects => (IProjectManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IProjectManager).FullName);
+		public ICommandManager CommandManager => (ICommandManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICommandManager).FullName);
+		public IMessageService MessageService { get; } = new MessageService();
+		/// <summary>The callback of the lengthy operation started last.</summary>
+		public ProgressCallback LengthyOperation { get; private set; }
+
+		public IProgressCallback StartLengthyOperation() { return LengthyOperation = new ProgressCallback(); }
 
 		public void Initialize()
 		{
@@ -48,16 +116,78 @@ namespace _3S.CoDeSys.Core.Views
 		Form Form { get; }
 	}
 
-	/// <summary>The main window.</summary>
+	/// <summary>The main window: the File menu, the project tree and a status line.</summary>
 	[TypeGuid("{F9E83065-701C-4cb4-90D4-DDC4C1FB8EB6}")]
 	public class MainFrame : Form, IFrame
 	{
+		private readonly TreeView _tree = new TreeView { Dock = DockStyle.Left, Width = 250, HideSelection = false };
+		public readonly ToolStripStatusLabel Status = new ToolStripStatusLabel();
+
 		public MainFrame()
 		{
 			Text = ComponentManager.Singleton.ActiveProfileName;
 			Size = new System.Drawing.Size(800, 600);
+			MenuStrip menu = new MenuStrip();
+			ToolStripMenuItem file = new ToolStripMenuItem("&File");
+			file.DropDownItems.Add("&New...", null, (s, e) => AskPath(new SaveFileDialog(), p => SystemInstances.Engine.Projects.CreateProject(p, true)));
+			file.DropDownItems.Add("&Open...", null, (s, e) => AskPath(new OpenFileDialog(), p => SystemInstances.Engine.Projects.OpenProject(p, true)));
+			file.DropDownItems.Add("&Save", null, (s, e) => Execute(typeof(SaveCommand)));
+			file.DropDownItems.Add("Save &As...", null, (s, e) => Execute(typeof(SaveAsCommand)));
+			file.DropDownItems.Add("&Close", null, (s, e) => SystemInstances.Engine.Projects.PrimaryProject?.Close());
+			file.DropDownItems.Add("E&xit", null, (s, e) => Close());
+			menu.Items.Add(file);
+			StatusStrip status = new StatusStrip();
+			status.Items.Add(Status);
+			Controls.Add(_tree);
+			Controls.Add(menu);
+			Controls.Add(status);
+			MainMenuStrip = menu;
+			_tree.AfterSelect += OnAfterSelect;
+			Application.Idle += (s, e) => FillTree();
 		}
 
 		public Form Form => this;
+
+		private void AskPath(FileDialog dlg, Action<string> open)
+		{
+			dlg.Filter = "Project (*.project)|*.project";
+			using (dlg)
+				if (dlg.ShowDialog(this) == DialogResult.OK) open(dlg.FileName);
+		}
+
+		private static void Execute(Type command)
+		{
+			Guid guid = command.GetCustomAttribute<TypeGuidAttribute>().Guid;
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(guid, null);
+		}
+
+		private string _stShown = string.Empty;
+
+		/// <summary>Shows the primary project's objects under their parents, when they changed.</summary>
+		private void FillTree()
+		{
+			IProject project = SystemInstances.Engine?.Projects?.PrimaryProject;
+			Guid[] guids = project == null ? new Guid[0] : SystemInstances.ObjectMgr.GetAllObjects(project.Handle);
+			IMetaObjectStub[] stubs = guids.Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, g)).ToArray();
+			string stShown = string.Join("|", stubs.Select(m => m.ObjectGuid + m.Name + m.ParentObjectGuid));
+			if (stShown == _stShown) return;
+			_stShown = stShown;
+			_tree.BeginUpdate();
+			_tree.Nodes.Clear();
+			foreach (IMetaObjectStub stub in stubs)
+			{
+				TreeNode parent = _tree.Nodes.Find(stub.ParentObjectGuid.ToString(), true).FirstOrDefault();
+				(parent == null ? _tree.Nodes : parent.Nodes).Add(stub.ObjectGuid.ToString(), stub.Name).Tag = stub.ObjectGuid;
+			}
+			_tree.ExpandAll();
+			_tree.EndUpdate();
+		}
+
+		private void OnAfterSelect(object sender, TreeViewEventArgs e)
+		{
+			Project project = (Project)SystemInstances.Engine.Projects.PrimaryProject;
+			project.Selection.Clear();
+			project.Selection.Add((Guid)e.Node.Tag);
+		}
 	}
 }

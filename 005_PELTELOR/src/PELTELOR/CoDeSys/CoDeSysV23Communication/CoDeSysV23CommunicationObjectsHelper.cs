@@ -5,13 +5,13 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.Components;
-using PELTELOR.CoDeSys.Core.Objects;
-using PELTELOR.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
 using PELTELOR.CoDeSys.CoDeSysV23Communication.Properties;
 
-namespace PELTELOR.CoDeSys.CoDeSysV23Communication
+namespace PELTELOR.ElreVia.GarnoRen
 {
 	/// <summary>
 	/// contains specific methods for CoDeSysV23CommunicationObjects
@@ -353,7 +353,7 @@ namespace PELTELOR.CoDeSys.CoDeSysV23Communication
 		}
 		public string V3ProjectPath
 		{
-			get{return PELTELOR.CoDeSys.Core.SystemInstances.Engine.Projects.PrimaryProject.Path;}
+			get{return _3S.CoDeSys.Core.SystemInstances.Engine.Projects.PrimaryProject.Path;}
 		}
 		public string V23ProjectPath
 		{
@@ -537,7 +537,7 @@ namespace PELTELOR.CoDeSys.CoDeSysV23Communication
 				string			stID = string.Empty;
 				if(mo.Object is ICoDeSysV23CommunicationObject)//directly mapped object
 				{
-					IMetaObject iMOParent = PELTELOR.CoDeSys.Core.SystemInstances.ObjectMgr.GetObjectToRead(mo.ProjectHandle, mo.ParentObjectGuid);
+					IMetaObject iMOParent = _3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetObjectToRead(mo.ProjectHandle, mo.ParentObjectGuid);
 					IDeviceObject iDODevice = iMOParent.Object as IDeviceObject;
 					string stID_ANSI = iDODevice.DeviceIdentification.Id;
 					// The device id is expected to hold exactly two space-separated parts, with

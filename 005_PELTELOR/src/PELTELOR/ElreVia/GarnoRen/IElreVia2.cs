@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.GarnoRen
 	/// <code>GetObj</code> liefert ein Objekt analog zu IBatch.GetObjFolder.</p></remarks> 
 	[ComImport, Guid("A692B59C-F698-4E80-A838-AB40112C00F6")]
 	[TypeLibTypeAttribute(TypeLibTypeFlags.FDispatchable|TypeLibTypeFlags.FDual)]
-	public interface IElreVia2 : PELTELOR.ElreVia.GarnoRen.IElreVia
+	public interface IElreVia2 : PELTELOR.ElreVia.GarnoRen.ICoDeSys
 	{
 		/// <summary>
 		/// Liefert die Anzahl der dem Projekt bekannten Objektypen der Anwendung.

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.IO;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.CoDeSys.Core.Objects;
 using PELTELOR.ElreVia.LegacyHelper;
 
 namespace PELTELOR.ElreVia.GarnoRen
@@ -9,7 +9,7 @@ namespace PELTELOR.ElreVia.GarnoRen
     /// <summary>
     /// This interface describes the service to access the ELREVIA V2.3 application.
     /// </summary>
-    public interface IGarnoRen
+    public interface ICoDeSysV23Communication
     {
         #region Interface
 
@@ -23,17 +23,17 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// Sets the interface for a new elrevia v2.3 application.
         /// </summary>
         /// <param name="stV23ProjectPath">Elrevia 2.3 project path</param>
-        void SetGarnoRenInterface(string stV23ProjectPath);
+        void SetCoDeSysV23CommunicationInterface(string stV23ProjectPath);
 
         /// <summary>
         /// Reset the Interface for the elrevia v2.3 application. Used in WM_QUERYENDSESSION.
         /// </summary>
-        void ResetGarnoRenInterface();
+        void ResetCoDeSysV23CommunicationInterface();
 
         /// <summary>
         /// Closes Elrevia V2.3 (if the application is running).
         /// </summary>
-        void CloseElreViaV23();
+        void CloseCoDeSysV23();
 
         /// <summary>
         /// Shows the String-MessageBox if shared mode is enabled and calls OpenElreViaV23.
@@ -41,33 +41,33 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// <param name="mo">The root node of the version control</param>
         /// <param name="menuItemsToHide">List of menu items to hide</param>
         /// <returns>0 or an ErrorNo.</returns>
-        int OpenElreviaV23WithProject(IMetaObject mo, MenuItemID[] menuItemsToHide);
+        int OpenCodesysV23WithProject(IMetaObject mo, MenuItemID[] menuItemsToHide);
 
         /// <summary>
         /// Brings the V23 application to the top.
         /// </summary>
-        void BringElreViaV23ToFront();
+        void BringCoDeSysV23ToFront();
 
         /// <summary>
         /// Check if there is a ElreVia application running and if it owns the project file.
         /// </summary>
         /// <param name="stProjectPath">The path of the application solution file.</param>
         /// <returns>True if the process is running and there is a instance</returns>
-        bool IsElreViaV23RunningWithProject(string stProjectPath);
+        bool IsCoDeSysV23RunningWithProject(string stProjectPath);
 
         /// <summary>
         /// Check if the app is in login mode?
         /// </summary>
         /// <param name="stProjectPath">The path of the application solution file.</param>
         /// <returns>True if the process is running and there is a instance</returns>
-        bool IsElreViaV23ProjectOnline(string stProjectPath);
+        bool IsCoDeSysV23ProjectOnline(string stProjectPath);
 
         /// <summary>
         /// Check if the project need to be rebuild?
         /// </summary>
         /// <param name="stProjectPath">The path of the application solution file.</param>
         /// <returns>True if the process is running and there is a instance</returns>
-        bool IsElreViaV23ProjectDirty(string stProjectPath);
+        bool IsCoDeSysV23ProjectDirty(string stProjectPath);
 
         /// <summary>
         /// Cleans all entries of ELREVIA.
@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// <param name="eType">Object type to delete</param>
         /// <param name="stPrefix">Prefix to be deleted. All objects with this Prefix a deleted.</param>
         /// <returns>Flag to indicate success or failure</returns>
-        bool DeleteObjectsPrefix(ElreViaObjectType eType, string stPrefix);
+        bool DeleteObjectsPrefix(CoDeSysObjectType eType, string stPrefix);
 
         /// <summary>
         /// Deletes all objects with the given postfix.
@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// <param name="eType">Object type to delete</param>
         /// <param name="stPostfix">Postfix to be deleted. All objects with this Postfix a deleted.</param>
         /// <returns>Flag to indicate success or failure</returns>
-        bool DeleteObjectsPostfix(ElreViaObjectType eType, string stPostfix);
+        bool DeleteObjectsPostfix(CoDeSysObjectType eType, string stPostfix);
 
         /// <summary>
         /// Deletes a single object.
@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// <param name="stObjectName">Name of the object to write.</param>
         /// <param name="stObjectXml">XML description of the object to write.</param>
         /// <returns>Flag to indicate success or failure</returns>
-        bool WriteObjectXml(ElreViaObjectType eType, string stObjectName, string stObjectXml);
+        bool WriteObjectXml(CoDeSysObjectType eType, string stObjectName, string stObjectXml);
 
         /// <summary>
         /// Writes a single object according to its type.
@@ -157,7 +157,7 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// <param name="stObjectName">Name of the object to write.</param>
         /// <param name="stFilePath">Path of a prepared file to upload.</param>
         /// <returns>Flag to indicate success or failure</returns>
-        bool WriteObjectFile(ElreViaObjectType eType, string stObjectName, string stFilePath);
+        bool WriteObjectFile(CoDeSysObjectType eType, string stObjectName, string stFilePath);
 
         /// <summary>
         /// Writes a single object according to its type.
@@ -177,7 +177,7 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// Writes a task configuration to the project.
         /// </summary>
         /// <param name="entriesToModify">All values that should be written.</param>
-        bool WriteTaskConfig(ElreViaTaskEntry[] entriesToModify);
+        bool WriteTaskConfig(CoDeSysTaskEntry[] entriesToModify);
 
         /// <summary>
         /// Stores the project.

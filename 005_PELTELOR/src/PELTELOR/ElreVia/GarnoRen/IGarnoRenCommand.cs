@@ -3,7 +3,7 @@ namespace PELTELOR.ElreVia.GarnoRen
     /// <summary>
     /// Communication Manager that is handled by the command to call
     /// </summary>
-    public interface IGarnoRenCommand
+    public interface ICoDeSysV23CommunicationCommand
     {
         /// <summary>
         /// Progress steps of the command

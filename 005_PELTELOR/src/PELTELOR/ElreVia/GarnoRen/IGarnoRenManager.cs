@@ -3,32 +3,32 @@ namespace PELTELOR.ElreVia.GarnoRen
     /// <summary>
     /// Communication Manager that is handled by the command to call
     /// </summary>
-    public interface IGarnoRenManager
+    public interface ICoDeSysV23CommunicationManager
     {
         /// <summary>
         /// Get the elrevia v23 application
         /// </summary>
-        IGarnoRen GetGarnoRen();
+        ICoDeSysV23Communication GetCoDeSysV23Communication();
 
         /// <summary>
         /// Event for a closed ElreViaV23
         /// </summary>
-        event ElreViaV23ClosedEventHandler ElreViaV23Closed;
+        event CoDeSysV23ClosedEventHandler CoDeSysV23Closed;
         
         /// <summary>
         /// Event for activating project
         /// </summary>
-        event ElreViaV3ActivatedEventHandler ElreViaV3Activated;
+        event CoDeSysV3ActivatedEventHandler CoDeSysV3Activated;
 
         /// <summary>
         /// Event for a opened ElreViaV23 mapping file
         /// </summary>
-        event ElreViaV23MappingOpenedEventHandler ElreViaV23MappingOpened;
+        event CoDeSysV23MappingOpenedEventHandler CoDeSysV23MappingOpened;
 
         /// <summary>
         /// Event for a Save in ElreViaV23
         /// </summary>
-        event ElreViaV23SavedEventHandler ElreViaV23Saved;
+        event CoDeSysV23SavedEventHandler CoDeSysV23Saved;
 
         /// <summary>
         /// Event for a legacy project information changed

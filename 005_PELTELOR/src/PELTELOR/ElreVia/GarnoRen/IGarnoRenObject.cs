@@ -7,7 +7,7 @@ namespace PELTELOR.ElreVia.GarnoRen
     /// <summary>
     /// Interface for objects to be handled by the command
     /// </summary>
-    public interface IGarnoRenObject
+    public interface ICoDeSysV23CommunicationObject
     {
         /// <summary>
         /// Flag if this object contains a valid Elrevia V2.3 configuration
@@ -22,7 +22,7 @@ namespace PELTELOR.ElreVia.GarnoRen
         /// <summary>
         /// Reference to the elrevia v2.3 application
         /// </summary>
-        IGarnoRen Communication { get; set; }
+        ICoDeSysV23Communication Communication { get; set; }
 
         /// <summary>
         /// Information how this object was created

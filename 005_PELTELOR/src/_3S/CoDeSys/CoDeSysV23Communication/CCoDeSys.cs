@@ -1,4 +1,4 @@
-namespace _3S.CoDeSys.CoDeSysV23Communication
+namespace PELTELOR.ElreVia.GarnoRen
 {
     using System;
     using System.Runtime.CompilerServices;

@@ -5,7 +5,7 @@ using _3S.CoDeSys.DeviceObject;
 
 
 
-namespace _3S.CoDeSys.CoDeSysV23Communication
+namespace PELTELOR.ElreVia.GarnoRen
 {
 	#region CoDeSysV23ObjectXmlHelper
 

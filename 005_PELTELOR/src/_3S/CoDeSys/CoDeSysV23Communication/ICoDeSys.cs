@@ -1,9 +1,9 @@
-namespace _3S.CoDeSys.CoDeSysV23Communication
+namespace PELTELOR.ElreVia.GarnoRen
 {
     using System;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
-    using _3S.CoDeSys.CoDeSysV23Communication; //_3S.CoDeSys.CoDeSysV23Communication.IBatch
+    using PELTELOR.ElreVia.GarnoRen; // PELTELOR.ElreVia.GarnoRen.IBatch
     using _3S.CoDeSys.DeviceObject; // _3S.CoDeSys.DeviceObject.IResource;
 
     /// <summary>

@@ -1,11 +1,11 @@
 using System;
 using System.Runtime.InteropServices;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.Core.Command;
-using _3S.CoDeSys.Core.Object;
+using _3S.CoDeSys.Core.Commands;
+using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.DeviceObject;
 
-namespace _3S.CoDeSys.CoDeSysV23Communication
+namespace PELTELOR.ElreVia.GarnoRen
 {
 	#region CoDeSysV23CommunicationObjectTypes
 

@@ -1,14 +1,14 @@
 using System;
 using System.Drawing;
-using PELTELOR.CoDeSys.Core.Commands;
-using PELTELOR.CoDeSys.CoDeSysV23Communication;
-using PELTELOR.CoDeSys.Core.Components;
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.Objects;
-using PELTELOR.CoDeSys.Utilities;
-using PELTELOR.CoDeSys.ErrorLogging;
+using _3S.CoDeSys.Core.Commands;
+using PELTELOR.ElreVia.GarnoRen;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Utilities;
+using ErrorLogging;
 
-namespace PELTELOR.CoDeSys.LegacyHelper
+namespace PELTELOR.ElreVia.LegacyHelper
 {
 	[TypeGuid("{8BB5F4D4-5A23-4712-A2A4-BC40C19C6622}")]
 	public class CustomizedSaveCommand : ICustomizedStandardCommand
@@ -259,9 +259,17 @@ namespace PELTELOR.CoDeSys.LegacyHelper
 	}
 
 	[TypeGuid("{5B590AFB-78AF-4ba0-BD1F-572B8C87A91D}")]
-	[SystemInterface("PELTELOR.CoDeSys.LegacyHelper.ILegacyHelperManager")]
+	[SystemInterface("PELTELOR.ElreVia.LegacyHelper.ILegacyHelperManager")]
 	public class LegacyHelperManager : ILegacyHelperManager
 	{
+		/// <summary>
+		/// Creating the helper subscribes its handlers.
+		/// </summary>
+		public LegacyHelperManager()
+		{
+			_ = LegacyHelper.Helper;
+		}
+
 		#region ILegacyHelperManager Members
 
 		public ILegacyHelper Helper

@@ -5,19 +5,19 @@ using System.Windows.Forms;
 using System.IO;
 using System.Collections.Generic;
 
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.Components;
-using PELTELOR.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
 
-using PELTELOR.CoDeSys.DeviceObject;
-using PELTELOR.CoDeSys.CoDeSysV23Communication;
-using PELTELOR.CoDeSys.PlcLogicObject;
-using PELTELOR.CoDeSys.Safety;
-using PELTELOR.CoDeSys.FieldbusManagement.Profinet;
+using _3S.CoDeSys.DeviceObject;
+using PELTELOR.ElreVia.GarnoRen;
+using _3S.CoDeSys.PlcLogicObject;
+using _3S.CoDeSys.Safety;
+using _3S.CoDeSys.Core.Commands;
 
 #endregion
 
-namespace PELTELOR.CoDeSys.LegacyHelper
+namespace PELTELOR.ElreVia.LegacyHelper
 {
     public sealed class LegacyHelper : ILegacyHelper
     {
@@ -33,6 +33,41 @@ namespace PELTELOR.CoDeSys.LegacyHelper
 
         private Guid _guidSelectedCoDeSysV23CommunicationObject;
         #endregion
+
+        /// <summary>
+        /// Subscribes the handlers to the object, project and command events, and to the V2.3
+        /// events once the V2.3 communication manager exists.
+        /// </summary>
+        private LegacyHelper()
+        {
+            IObjectManager om = SystemInstances.ObjectMgr;
+            om.ObjectLoaded += OnObjectLoaded;
+            om.ObjectAdded += OnObjectAdded;
+            om.ObjectRenaming += OnObjectRenaming;
+            om.ObjectRenamed += OnObjectRenamed;
+            om.ObjectModified += OnObjectModified;
+            om.ObjectRemoving += OnObjectRemoving;
+            om.ObjectRemoved += OnObjectRemoved;
+            om.ProjectClosing += OnProjectClosing;
+            SystemInstances.Engine.CommandManager.CommandExecuting += OnCommandExecuting;
+            SystemInstances.Engine.CommandManager.CommandExecuted += OnCommandExecuted;
+            ComponentManager.Singleton.InstanceFactory.SystemInstanceCreated += OnSystemInstanceCreated;
+            OnSystemInstanceCreated(null, EventArgs.Empty);
+        }
+
+        private void OnSystemInstanceCreated(object sender, EventArgs e)
+        {
+            ICoDeSysV23CommunicationManager commMgr = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICoDeSysV23CommunicationManager).FullName) as ICoDeSysV23CommunicationManager;
+            if (commMgr == null)
+            {
+                return;
+            }
+
+            ComponentManager.Singleton.InstanceFactory.SystemInstanceCreated -= OnSystemInstanceCreated;
+            commMgr.CoDeSysV23Saved += OnCoDeSysV23Saved;
+            commMgr.CoDeSysV23Closed += OnCoDeSysV23Closed;
+            commMgr.LegacyInformationChanged += OnLegacyInformationChanged;
+        }
         
         #region Properties
 
@@ -242,7 +277,7 @@ namespace PELTELOR.CoDeSys.LegacyHelper
                         {
                             bool g_PnFParameter = false;
                             // The FParameterHelper.GetFParameter() fills g_PnFParameter.
-                            bool bIOPSafetyModule = FParameterHelper.GetFParameter(ref g_PnFParameter, devo).Length >= 14;
+                            bool bIOPSafetyModule = FParameterHelper.GetFParameter(out g_PnFParameter, devo).Length >= 14;
                             FParameterHelper.SetDefaultIoBusFParameter(devo, bIOPSafetyModule);
                         }
                         else

@@ -1,7 +1,7 @@
 using System;
-using PELTELOR.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceObject;
 
-namespace PELTELOR.CoDeSys.LegacyHelper
+namespace PELTELOR.ElreVia.LegacyHelper
 {
     /// <summary>
     /// Handler signature for notifications about a safety module on a device.

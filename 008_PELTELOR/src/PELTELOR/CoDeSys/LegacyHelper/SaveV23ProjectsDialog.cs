@@ -4,14 +4,14 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.CoDeSys.CoDeSysV23Communication;
-using PELTELOR.CoDeSys.Controls.Controls;
-using PELTELOR.CoDeSys.Core;
-using PELTELOR.CoDeSys.Core.Objects;
-using PELTELOR.CoDeSys.PlcLogicObject;
-using PELTELOR.CoDeSys.ErrorLogging;
+using PELTELOR.ElreVia.GarnoRen;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.PlcLogicObject;
+using ErrorLogging;
 
-namespace PELTELOR.CoDeSys.LegacyHelper
+namespace PELTELOR.ElreVia.LegacyHelper
 {
 	#region Dialog
 
@@ -137,7 +137,7 @@ namespace PELTELOR.CoDeSys.LegacyHelper
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SaveV23ProjectsDialog));
-			this._v23ProjectsView = new PELTELOR.CoDeSys.Controls.Controls.TreeTableView();
+			this._v23ProjectsView = new _3S.CoDeSys.Controls.Controls.TreeTableView();
 			this._saveButton = new System.Windows.Forms.Button();
 			this._v23ProjectsLabel = new System.Windows.Forms.Label();
 			this._v23ProjectsGroupBox = new System.Windows.Forms.GroupBox();
@@ -208,7 +208,7 @@ namespace PELTELOR.CoDeSys.LegacyHelper
 
 		#region Controls
 
-		private PELTELOR.CoDeSys.Controls.Controls.TreeTableView _v23ProjectsView;
+		private _3S.CoDeSys.Controls.Controls.TreeTableView _v23ProjectsView;
 		private System.Windows.Forms.Button _saveButton;
 		private System.Windows.Forms.Label _v23ProjectsLabel;
 		private System.Windows.Forms.GroupBox _v23ProjectsGroupBox;

@@ -1,11 +1,11 @@
 using System;
 using System.IO;
-using PELTELOR.CoDeSys.Compression.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Collections.Generic;
 
 using ErrorLogging;
 
-namespace PELTELOR.CoDeSys.LegacyHelper
+namespace PELTELOR.ElreVia.LegacyHelper
 {
     class ZipUtil
     {
