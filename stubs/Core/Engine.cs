@@ -8,7 +8,6 @@ using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Objects;
-using _3S.CoDeSys.Core.Projects;
 using _3S.CoDeSys.Core.Views;
 
 namespace _3S.CoDeSys.Core

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.Projects;
 
 namespace _3S.CoDeSys.Core.Objects
 {

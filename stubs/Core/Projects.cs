@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.Objects;
 
-namespace _3S.CoDeSys.Core.Projects
+namespace _3S.CoDeSys.Core
 {
 	public interface IProject
 	{
@@ -153,7 +153,7 @@ namespace _3S.CoDeSys.Core.Projects
 	}
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E003}")]
-	[SystemInterface("_3S.CoDeSys.Core.Projects.IProjectManager")]
+	[SystemInterface("_3S.CoDeSys.Core.IProjectManager")]
 	public class ProjectManager : IProjectManager
 	{
 		internal static readonly Dictionary<int, Project> Projects = new Dictionary<int, Project>();

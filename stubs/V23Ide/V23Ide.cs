@@ -77,6 +77,9 @@ namespace V23IdeStandIn
 			project.Running = true;
 			project.ProjectHandle = mo.ProjectHandle;
 			project.ObjectGuid = mo.ObjectGuid;
+			// Part 005 creates new V2.3 projects through a COM class that Mono cannot create: the
+			// IDE writes a missing project file when it opens one.
+			if (!File.Exists(_stProjectPath)) SaveProject();
 			return 0;
 		}
 

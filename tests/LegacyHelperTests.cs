@@ -1,0 +1,79 @@
+// Parts 005, 007 and 008: the legacy helper keeps the V2.3 projects of legacy nodes in step with
+// the project, run in-process through the plug-ins' own code as the program loads them.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.Core;
+using IProject = _3S.CoDeSys.Core.IProject;
+using _3S.CoDeSys.Core.Commands;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
+using PELTELOR.ElreVia.GarnoRen;
+using PELTELOR.ElreVia.LegacyHelper;
+using V23IdeStandIn;
+using Xunit;
+
+namespace Tests
+{
+	public class LegacyHelperTests
+	{
+		static IObjectManager ObjectMgr => SystemInstances.ObjectMgr;
+
+		static IMetaObject Add(IProject project, Guid parent, IObject obj, string stName)
+		{
+			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.AddObject(project.Handle, parent, Guid.NewGuid(), obj, stName));
+		}
+
+		static LegacyNode Node(IMetaObject mo) { return (LegacyNode)mo.Object; }
+		static string Folder(IMetaObject mo) { return Path.GetDirectoryName(Node(mo).ProjectInfo.V23ProjectPath); }
+
+		/// <summary>Opens the node's project in the V2.3 IDE and writes a program into it.</summary>
+		static void RunDirty(IMetaObject mo)
+		{
+			Node(mo).Communication.OpenCodesysV23WithProject(mo, null);
+			Node(mo).Communication.WriteObjectXml(CoDeSysObjectType.POU_OBJECT, "PLC_PRG", CoDeSysV23ObjectXmlHelper.GenerateEmptyPRGXML("PLC_PRG"));
+		}
+
+		static string[] ZipEntries(IMetaObject mo)
+		{
+			using (ZipArchive zip = new ZipArchive(new MemoryStream(Node(mo).V23Project)))
+				return zip.Entries.Select(e => e.FullName).ToArray();
+		}
+
+		[Fact]
+		public void FileSave_DialogListsRunningDirtyProjects_SavesTickedZipsEachFolderSavesProject()
+		{
+			IProject project = Host.NewProject();
+			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
+			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic"), b = Add(project, plc, new LegacyNode(), "Logic"), c = Add(project, plc, new LegacyNode(), "Logic");
+			RunDirty(a);
+			RunDirty(b);
+			string[] listed = null;
+			Host.OnDialog<SaveV23ProjectsDialog>(dlg =>
+			{
+				TreeTableView view = Host.Find<TreeTableView>(dlg);
+				listed = view.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+				System.Drawing.Rectangle row = view.Items[1].Bounds; // untick the second
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X + 5, row.Y + row.Height / 2, 0) });
+				Host.Find<Button>(dlg).PerformClick();
+			});
+			ToolStripMenuItem file = (ToolStripMenuItem)SystemInstances.FrameForm.MainMenuStrip.Items[0];
+			file.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "&Save").PerformClick();
+
+			Assert.Equal(new[] { "Logic", "Logic_1" }, listed);
+			Assert.False(V23Ide.Get(Node(a).ProjectInfo.V23ProjectPath).Dirty);
+			Assert.True(V23Ide.Get(Node(b).ProjectInfo.V23ProjectPath).Dirty);
+			Assert.Contains("PLC_PRG", File.ReadAllText(Node(a).ProjectInfo.V23ProjectPath));
+			Assert.DoesNotContain("PLC_PRG", File.ReadAllText(Node(b).ProjectInfo.V23ProjectPath));
+			Assert.Equal(new[] { "Logic.pro" }, ZipEntries(a));
+			Assert.Equal(new[] { "Logic_1.pro" }, ZipEntries(b));
+			Assert.Empty(ZipEntries(c));
+			Assert.True(File.Exists(project.Path));
+			Assert.False(project.Dirty);
+		}
+	}
+}
