@@ -22,14 +22,6 @@ namespace _3S.CoDeSys.Core.Messages
 	}
 }
 
-namespace _3S.CoDeSys.Core
-{
-	public static partial class SystemInstances
-	{
-		public static Messages.IMessageStorage MessageStorage => (Messages.IMessageStorage)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(Messages.IMessageStorage).FullName);
-	}
-}
-
 namespace _3S.CoDeSys.Host
 {
 	using _3S.CoDeSys.Core.Messages;
