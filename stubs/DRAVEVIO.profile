@@ -2,3 +2,4 @@ PELTELOR.ElreVia.LegacyHelper
 PELTELOR.ElreVia.GarnoRen
 DRAVEVIO.LegacyHelper
 V23IdeStandIn
+DRAVEVIO.AC500.DeviceEditor_Couplers

@@ -9,12 +9,10 @@ using _3S.CoDeSys.Utilities;
 using DRAVEVIO.AC500.DeviceEditor_Couplers;
 using _3S.CoDeSys.DeviceObject;
 using System.Runtime.InteropServices;
-using _3S.CoDeSys.DeviceObject.ObjectProperties;
 
 using System.Resources;
 
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.DeviceControl;
 using System.IO;
 using System.Xml;
 

@@ -14,9 +14,17 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public enum ChannelType { None, Input, Output, Default }
 
+	public enum ConnectorRole { Parent, Child }
+
+	/// <summary>Thrown when an object of the module tree is no longer in the project.</summary>
+	public class InvalidObjectGuidException : Exception
+	{
+	}
+
 	public interface IDeviceIdentification
 	{
 		string Id { get; }
+		int Type { get; }
 	}
 
 	/// <summary>A file of the device repository that belongs to a device description.</summary>
@@ -29,11 +37,14 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 		/// <summary>The additional files by their key; the indexer throws for a missing key.</summary>
 		IDictionary<string, IRepositoryFileReference> AdditionalFiles { get; }
+		int[] Categories { get; }
 	}
 
 	public interface IDataElement
 	{
 		string Value { get; set; }
+		string DefaultValue { get; }
+		string Description { get; }
 		string BaseType { get; }
 		IDataElementCollection SubElements { get; }
 	}
@@ -48,6 +59,8 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 		long Id { get; }
 		string Name { get; }
+		/// <summary>The size of the value in bits, from its type: BYTE 8, WORD 16, ARRAY[0..3] OF BYTE 32.</summary>
+		long GetBitSize();
 	}
 
 	public interface IParameter6 : IParameter
@@ -71,6 +84,7 @@ namespace _3S.CoDeSys.DeviceObject
 	public interface ICustomItemList : IEnumerable
 	{
 		int Count { get; }
+		ICustomItem this[int nIndex] { get; }
 	}
 
 	public interface ICustomItemList2 : ICustomItemList
@@ -79,6 +93,8 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public interface IConnector
 	{
+		int ConnectorId { get; }
+		ConnectorRole ConnectorRole { get; }
 		int ModuleType { get; }
 		IParameterSet HostParameterSet { get; }
 		ICustomItemList CustomItems { get; }
@@ -86,6 +102,32 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public interface IConnector5 : IConnector
 	{
+	}
+
+	public interface IConnector8 : IConnector5
+	{
+		IDeviceObject GetDeviceObject();
+		/// <summary>Walks the module tree from this connector: its device, the devices below it, and so on.</summary>
+		IIoModuleIterator CreateModuleIterator();
+	}
+
+	public interface IIoModuleEditorHelper : IDisposable
+	{
+		IConnector GetConnector(bool bToModify);
+	}
+
+	public interface IIoModuleReference
+	{
+		bool IsConnector { get; }
+		IIoModuleEditorHelper CreateEditorHelper();
+	}
+
+	public interface IIoModuleIterator
+	{
+		IIoModuleReference Current { get; }
+		bool MoveToFirstChild();
+		bool MoveToNextSibling();
+		bool MoveToParent();
 	}
 
 	public interface IConnectorCollection : IEnumerable
@@ -99,6 +141,7 @@ namespace _3S.CoDeSys.DeviceObject
 		IDeviceIdentification DeviceIdentification { get; }
 		IDeviceInfo DeviceInfo { get; }
 		IConnectorCollection Connectors { get; }
+		ICustomItemList CustomItems { get; }
 	}
 
 	public interface IDeviceObject2 : IDeviceObject
@@ -122,11 +165,18 @@ namespace _3S.CoDeSys.DeviceObject
 		[DefaultSerialization("Value")] private string _stValue = string.Empty;
 		[DefaultSerialization("BaseType")] private string _stBaseType;
 		[DefaultSerialization("SubElements")] private List<DataElement> _subElements = new List<DataElement>();
+		[DefaultSerialization("DefaultValue")] private string _stDefaultValue = string.Empty;
+		[DefaultSerialization("Description")] private string _stDescription = string.Empty;
+
+		/// <summary>Raised when the value of any element is set; the device editor reloads its pages.</summary>
+		internal static event EventHandler ValueChanged;
 
 		protected DataElement() { }
 		public DataElement(string stBaseType, params DataElement[] subElements) { _stBaseType = stBaseType; _subElements.AddRange(subElements); }
 
-		public string Value { get { return _stValue; } set { _stValue = value; } }
+		public string Value { get { return _stValue; } set { _stValue = value; ValueChanged?.Invoke(this, EventArgs.Empty); } }
+		public string DefaultValue { get { return _stDefaultValue; } internal set { _stDefaultValue = value; } }
+		public string Description { get { return _stDescription; } internal set { _stDescription = value; } }
 		public string BaseType => _stBaseType;
 		public IDataElementCollection SubElements => this;
 		int IDataElementCollection.Count => _subElements.Count;
@@ -144,6 +194,22 @@ namespace _3S.CoDeSys.DeviceObject
 
 		public long Id => _lId;
 		public string Name => _stName;
+
+		public long GetBitSize() { return BitSize(BaseType); }
+
+		private static long BitSize(string stType)
+		{
+			System.Text.RegularExpressions.Match array = System.Text.RegularExpressions.Regex.Match(stType, @"^ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(.+)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			if (array.Success) return (long.Parse(array.Groups[2].Value) - long.Parse(array.Groups[1].Value) + 1) * BitSize(array.Groups[3].Value);
+			switch (stType.Substring(stType.IndexOf(':') + 1).Trim().ToUpperInvariant())
+			{
+				case "BOOL": case "BIT": return 1;
+				case "BYTE": case "SINT": case "USINT": return 8;
+				case "WORD": case "INT": case "UINT": return 16;
+				case "DWORD": case "DINT": case "UDINT": case "REAL": return 32;
+				default: return 64;
+			}
+		}
 	}
 
 	public class ParameterSet : IParameterSet
@@ -174,20 +240,84 @@ namespace _3S.CoDeSys.DeviceObject
 		public string Data => _stData;
 	}
 
-	public class Connector : IConnector5, ICustomItemList2
+	public class CustomItemList : ICustomItemList2
 	{
+		[DefaultSerialization("Items")] private List<CustomItem> _items = new List<CustomItem>();
+		public int Count => _items.Count;
+		public ICustomItem this[int nIndex] => _items[nIndex];
+		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
+	}
+
+	public class Connector : IConnector8, ICustomItemList2
+	{
+		[DefaultSerialization("ConnectorId")] private int _nConnectorId;
+		[DefaultSerialization("ConnectorRole")] private ConnectorRole _role;
 		[DefaultSerialization("ModuleType")] private int _nModuleType;
 		[DefaultSerialization("HostParameterSet")] private ParameterSet _hostParameterSet = new ParameterSet();
 		[DefaultSerialization("CustomItems")] private List<CustomItem> _customItems = new List<CustomItem>();
 
 		private Connector() { }
 		public Connector(int nModuleType, params CustomItem[] customItems) { _nModuleType = nModuleType; _customItems.AddRange(customItems); }
+		public Connector(int nConnectorId, ConnectorRole role, int nModuleType) : this(nModuleType) { _nConnectorId = nConnectorId; _role = role; }
 
+		/// <summary>The device holding the connector, set when the device hands out its connectors.</summary>
+		internal DeviceObject Owner { get; set; }
+
+		public int ConnectorId => _nConnectorId;
+		public ConnectorRole ConnectorRole => _role;
 		public int ModuleType => _nModuleType;
 		public IParameterSet HostParameterSet => _hostParameterSet;
 		public ICustomItemList CustomItems => this;
 		int ICustomItemList.Count => _customItems.Count;
+		ICustomItem ICustomItemList.this[int nIndex] => _customItems[nIndex];
 		IEnumerator IEnumerable.GetEnumerator() { return _customItems.GetEnumerator(); }
+		public IDeviceObject GetDeviceObject() { return Owner; }
+		public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(this); }
+	}
+
+	/// <summary>The module tree: a connector's device, then the devices below it in the project, each by its first child connector.</summary>
+	internal class IoModuleIterator : IIoModuleIterator, IIoModuleReference, IIoModuleEditorHelper
+	{
+		private readonly Stack<List<Connector>> _levels = new Stack<List<Connector>>();
+		private readonly Stack<int> _positions = new Stack<int>();
+
+		internal IoModuleIterator(Connector start) { _levels.Push(new List<Connector> { start }); _positions.Push(0); }
+
+		private Connector Node => _levels.Peek()[_positions.Peek()];
+		public IIoModuleReference Current => this;
+		public bool IsConnector => true;
+		public IIoModuleEditorHelper CreateEditorHelper() { return this; }
+		public IConnector GetConnector(bool bToModify) { return Node; }
+		public void Dispose() { }
+
+		public bool MoveToFirstChild()
+		{
+			IMetaObject meta = Node.Owner?.MetaObject;
+			if (meta == null || !Core.SystemInstances.ObjectMgr.ExistsObject(meta.ProjectHandle, meta.ObjectGuid)) throw new InvalidObjectGuidException();
+			List<Connector> children = Core.SystemInstances.ObjectMgr.GetAllObjects(meta.ProjectHandle)
+				.Select(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, g))
+				.Where(m => m.ParentObjectGuid == meta.ObjectGuid && m.Object is DeviceObject)
+				.Select(m => ((DeviceObject)m.Object).ChildConnector).Where(c => c != null).ToList();
+			if (children.Count == 0) return false;
+			_levels.Push(children);
+			_positions.Push(0);
+			return true;
+		}
+
+		public bool MoveToNextSibling()
+		{
+			if (_positions.Peek() + 1 >= _levels.Peek().Count) return false;
+			_positions.Push(_positions.Pop() + 1);
+			return true;
+		}
+
+		public bool MoveToParent()
+		{
+			if (_levels.Count == 1) return false;
+			_levels.Pop();
+			_positions.Pop();
+			return true;
+		}
 	}
 
 	/// <summary>A device: its identification, its additional files and its connectors.</summary>
@@ -197,17 +327,27 @@ namespace _3S.CoDeSys.DeviceObject
 		[DefaultSerialization("Id")] private string _stId;
 		[DefaultSerialization("AdditionalFiles")] private Dictionary<string, IRepositoryFileReference> _additionalFiles = new Dictionary<string, IRepositoryFileReference>();
 		[DefaultSerialization("Connectors")] private List<Connector> _connectors = new List<Connector>();
+		[DefaultSerialization("Type")] private int _nType;
+		[DefaultSerialization("Categories")] private int[] _categories = new int[0];
+		[DefaultSerialization("CustomItems")] private CustomItemList _customItems = new CustomItemList();
 
 		private DeviceObject() { }
 		public DeviceObject(string stId, params Connector[] connectors) { _stId = stId; _connectors.AddRange(connectors); }
+		public DeviceObject(int nType, string stId, int[] categories, params Connector[] connectors) : this(stId, connectors) { _nType = nType; _categories = categories; }
 
 		public IDeviceIdentification DeviceIdentification => this;
 		public string Id => _stId;
+		public int Type => _nType;
+		public int[] Categories => _categories;
+		public ICustomItemList CustomItems => _customItems;
+		/// <summary>The connector by which the device hangs below its parent.</summary>
+		internal Connector ChildConnector => Owned.FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Child);
+		private IEnumerable<Connector> Owned => _connectors.Select(c => { c.Owner = this; return c; });
 		public IDeviceInfo DeviceInfo => this;
 		public IDictionary<string, IRepositoryFileReference> AdditionalFiles => _additionalFiles;
 		public IConnectorCollection Connectors => this;
 		int IConnectorCollection.Count => _connectors.Count;
-		IConnector IConnectorCollection.this[int nIndex] => _connectors[nIndex];
-		IEnumerator IEnumerable.GetEnumerator() { return _connectors.GetEnumerator(); }
+		IConnector IConnectorCollection.this[int nIndex] => Owned.ElementAt(nIndex);
+		IEnumerator IEnumerable.GetEnumerator() { return Owned.GetEnumerator(); }
 	}
 }
