@@ -122,6 +122,7 @@ namespace _3S.CoDeSys.Core.Views
 	{
 		private readonly TreeView _tree = new TreeView { Dock = DockStyle.Left, Width = 250, HideSelection = false };
 		public readonly ToolStripStatusLabel Status = new ToolStripStatusLabel();
+		private readonly Panel _editor = new Panel { Dock = DockStyle.Fill };
 
 		public MainFrame()
 		{
@@ -136,13 +137,19 @@ namespace _3S.CoDeSys.Core.Views
 			file.DropDownItems.Add("&Close", null, (s, e) => SystemInstances.Engine.Projects.PrimaryProject?.Close());
 			file.DropDownItems.Add("E&xit", null, (s, e) => Close());
 			menu.Items.Add(file);
+			ToolStripMenuItem addDevice = new ToolStripMenuItem("&Add device");
+			foreach (var device in Host.DeviceRepository.Devices)
+				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, (Guid?)_tree.SelectedNode?.Tag ?? Guid.Empty, device.Key));
+			menu.Items.Add(new ToolStripMenuItem("&Project", null, addDevice));
 			StatusStrip status = new StatusStrip();
 			status.Items.Add(Status);
+			Controls.Add(_editor);
 			Controls.Add(_tree);
 			Controls.Add(menu);
 			Controls.Add(status);
 			MainMenuStrip = menu;
 			_tree.AfterSelect += OnAfterSelect;
+			_tree.NodeMouseDoubleClick += (s, e) => OpenDevice((Guid)e.Node.Tag);
 			Application.Idle += (s, e) => FillTree();
 		}
 
@@ -181,6 +188,15 @@ namespace _3S.CoDeSys.Core.Views
 			}
 			_tree.ExpandAll();
 			_tree.EndUpdate();
+		}
+
+		/// <summary>Shows the device editor of a device object in the editor area.</summary>
+		public void OpenDevice(Guid objectGuid)
+		{
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			if (!(SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, objectGuid).Object is DeviceObject.IDeviceObject)) return;
+			foreach (Control old in _editor.Controls.Cast<Control>().ToArray()) old.Dispose();
+			_editor.Controls.Add(new Host.DeviceEditorView(project.Handle, objectGuid));
 		}
 
 		private void OnAfterSelect(object sender, TreeViewEventArgs e)

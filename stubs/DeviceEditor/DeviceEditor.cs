@@ -11,8 +11,6 @@ namespace _3S.CoDeSys.DeviceEditor
 
 	public class ParameterChangedEventArgs : EventArgs
 	{
-		public ParameterChangedEventArgs(IParameter parameter) { Parameter = parameter; }
-		public IParameter Parameter { get; }
 	}
 
 	public delegate void ParameterChangedEventHandler(object sender, ParameterChangedEventArgs e);

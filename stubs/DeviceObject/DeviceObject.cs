@@ -174,7 +174,16 @@ namespace _3S.CoDeSys.DeviceObject
 		protected DataElement() { }
 		public DataElement(string stBaseType, params DataElement[] subElements) { _stBaseType = stBaseType; _subElements.AddRange(subElements); }
 
-		public string Value { get { return _stValue; } set { _stValue = value; ValueChanged?.Invoke(this, EventArgs.Empty); } }
+		public string Value
+		{
+			get { return _stValue; }
+			set
+			{
+				bool bChanged = _stValue != value;
+				_stValue = value;
+				if (bChanged) ValueChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
 		public string DefaultValue { get { return _stDefaultValue; } internal set { _stDefaultValue = value; } }
 		public string Description { get { return _stDescription; } internal set { _stDescription = value; } }
 		public string BaseType => _stBaseType;
@@ -228,6 +237,7 @@ namespace _3S.CoDeSys.DeviceObject
 		}
 
 		public IEnumerator GetEnumerator() { return _parameters.GetEnumerator(); }
+		internal void Add(Parameter parameter) { _parameters.Add(parameter); }
 	}
 
 	public class CustomItem : ICustomItem

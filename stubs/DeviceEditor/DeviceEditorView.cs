@@ -1,0 +1,95 @@
+// Stand-in for the host platform: the device editor. For each connector of a device it shows the
+// pages of the connector editor that the IConnectorEditorFactory plug-in with the best GetMatch makes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.DeviceObject;
+
+namespace _3S.CoDeSys.Host
+{
+	public class DeviceEditorView : TabControl, IConnectorEditorFrame
+	{
+		private readonly int _nProjectHandle;
+		private readonly Guid _objectGuid;
+		private bool _bRaising;
+
+		public DeviceEditorView(int nProjectHandle, Guid objectGuid)
+		{
+			_nProjectHandle = nProjectHandle;
+			_objectGuid = objectGuid;
+			Dock = DockStyle.Fill;
+			IDeviceObject device = GetAssociatedDeviceObject(false);
+			List<IConnectorEditor> editors = new List<IConnectorEditor>();
+			foreach (IConnector connector in device.Connectors)
+			{
+				IConnectorEditor editor = CreateConnectorEditor(device, connector);
+				if (editor == null) continue;
+				editor.ConnectorId = connector.ConnectorId;
+				editor.ConnectorEditorFrame = this;
+				editors.Add(editor);
+				foreach (IEditorPage page in editor.Pages)
+				{
+					TabPage tab = new TabPage(page.PageName);
+					tab.Controls.Add(page.Control);
+					TabPages.Add(tab);
+					page.Reload();
+				}
+			}
+			Editors = editors.ToArray();
+			DataElement.ValueChanged += OnValueChanged;
+			Disposed += (s, e) => DataElement.ValueChanged -= OnValueChanged;
+		}
+
+		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
+		public IConnectorEditor[] Editors { get; }
+
+		/// <summary>The editor of the active profile's factory with the best match; null when every factory declines (-1).</summary>
+		public static IConnectorEditor CreateConnectorEditor(IDeviceObject device, IConnector connector)
+		{
+			ComponentManager componentMgr = ComponentManager.Singleton;
+			IConnectorEditorFactory best = null;
+			int nBest = -1;
+			foreach (KeyValuePair<Guid, PlugInInformation> type in componentMgr.PlugInCache.Types)
+			{
+				if (!typeof(IConnectorEditorFactory).IsAssignableFrom(type.Value.Type) || componentMgr.ActiveProfile.GetVersionConstraint(type.Key) == null) continue;
+				IConnectorEditorFactory factory = (IConnectorEditorFactory)componentMgr.CreateInstance(type.Key);
+				int nMatch = factory.GetMatch(device, connector);
+				if (nMatch > nBest) { best = factory; nBest = nMatch; }
+			}
+			return best?.Create(device, connector, null);
+		}
+
+		public event ParameterChangedEventHandler ParameterChanged;
+
+		/// <summary>A changed value of the device reloads the pages; a change made while they reload raises nothing more.</summary>
+		private void OnValueChanged(object sender, EventArgs e)
+		{
+			IDeviceObject device = GetAssociatedDeviceObject(false);
+			if (_bRaising || device == null || !device.Connectors.Cast<IConnector>().SelectMany(c => c.HostParameterSet.Cast<IDataElement>()).Any(p => Holds(p, sender))) return;
+			_bRaising = true;
+			try { ParameterChanged?.Invoke(this, new ParameterChangedEventArgs()); }
+			finally { _bRaising = false; }
+		}
+
+		private static bool Holds(IDataElement element, object changed)
+		{
+			return element == changed || element.SubElements.Cast<IDataElement>().Any(e => Holds(e, changed));
+		}
+
+		public IConnector GetConnector(int nConnectorId, bool bToModify)
+		{
+			return GetAssociatedDeviceObject(bToModify)?.Connectors.Cast<IConnector>().FirstOrDefault(c => c.ConnectorId == nConnectorId);
+		}
+
+		public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
+		{
+			IMetaObject mo = bToModify ? SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid) : SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
+			return mo?.Object as IDeviceObject;
+		}
+	}
+}

@@ -1,0 +1,53 @@
+// Stand-in for the host platform: the device repository, the plain device descriptions
+// (*.devdesc.xml: identification, connectors, parameters) in the Devices folder beside the exe.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.DeviceObject;
+
+namespace _3S.CoDeSys.Host
+{
+	public static class DeviceRepository
+	{
+		private static IEnumerable<XElement> Descriptions =>
+			Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices"), "*.devdesc.xml").OrderBy(f => f).Select(f => XElement.Load(f));
+
+		/// <summary>The devices of the repository: identification id and name.</summary>
+		public static IEnumerable<KeyValuePair<string, string>> Devices =>
+			Descriptions.Select(d => new KeyValuePair<string, string>((string)d.Attribute("Id"), (string)d.Attribute("Name")));
+
+		/// <summary>"Add device": a device object made from the description, added below the parent.</summary>
+		public static Guid AddDevice(int nProjectHandle, Guid parentGuid, string stId)
+		{
+			XElement description = Descriptions.First(d => (string)d.Attribute("Id") == stId);
+			int[] categories = ((string)description.Attribute("Categories") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+			DeviceObject.DeviceObject device = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, categories, description.Elements("Connector").Select(CreateConnector).ToArray());
+			return SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
+		}
+
+		private static Connector CreateConnector(XElement description)
+		{
+			ConnectorRole role = (ConnectorRole)Enum.Parse(typeof(ConnectorRole), (string)description.Attribute("Role"));
+			Connector connector = new Connector((int)description.Attribute("Id"), role, (int)description.Attribute("ModuleType"));
+			foreach (XElement parameter in description.Elements("Parameter"))
+				((ParameterSet)connector.HostParameterSet).Add(Init(new Parameter((long)parameter.Attribute("Id"), (string)parameter.Attribute("Name"), (string)parameter.Attribute("Type"), Elements(parameter)), parameter));
+			return connector;
+		}
+
+		private static DataElement[] Elements(XElement description)
+		{
+			return description.Elements("Element").Select(e => Init(new DataElement((string)e.Attribute("Type"), Elements(e)), e)).ToArray();
+		}
+
+		private static T Init<T>(T element, XElement description) where T : DataElement
+		{
+			element.DefaultValue = (string)description.Attribute("Default") ?? string.Empty;
+			element.Value = element.DefaultValue;
+			element.Description = (string)description.Attribute("Description") ?? string.Empty;
+			return element;
+		}
+	}
+}
