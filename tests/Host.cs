@@ -43,7 +43,7 @@ namespace Tests
 			Timer timer = new Timer { Interval = 100 };
 			timer.Tick += (s, e) =>
 			{
-				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
 				if (form == null) return;
 				timer.Dispose();
 				action(form);

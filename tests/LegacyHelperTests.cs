@@ -75,5 +75,33 @@ namespace Tests
 			Assert.True(File.Exists(project.Path));
 			Assert.False(project.Dirty);
 		}
+
+		[Fact]
+		public void SaveAs_RefusedWhileV23Runs_ElseCopiesEachFolderBesideNewPathZipsAndSavesThere()
+		{
+			IProject project = Host.NewProject();
+			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
+			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic");
+			RunDirty(a);
+			string stOldFolder = Folder(a), stOldPath = project.Path;
+			StringWriter messages = new StringWriter();
+			TextWriter error = Console.Error;
+			Console.SetError(messages);
+			Host.OnDialog<Form>(box => box.Close());
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), null);
+			Console.SetError(error);
+			Assert.Contains("Please close the V2.3 program", messages.ToString());
+			Assert.Equal(stOldPath, project.Path);
+
+			Node(a).Communication.SaveProject();
+			Node(a).Communication.CloseCoDeSysV23();
+			string stNewPath = Path.Combine(Path.GetDirectoryName(stOldPath), "New.project");
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), new[] { stNewPath });
+			Assert.Equal(stNewPath, project.Path);
+			Assert.True(File.Exists(stNewPath));
+			Assert.False(Directory.Exists(stOldFolder));
+			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(Path.GetDirectoryName(stNewPath), "New__PLC__Logic", "Logic.pro")));
+			Assert.Equal(new[] { "Logic.pro" }, ZipEntries(a));
+		}
 	}
 }
