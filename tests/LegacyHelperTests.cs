@@ -103,5 +103,41 @@ namespace Tests
 			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(Path.GetDirectoryName(stNewPath), "New__PLC__Logic", "Logic.pro")));
 			Assert.Equal(new[] { "Logic.pro" }, ZipEntries(a));
 		}
+
+		[Fact]
+		public void LegacyNode_UniqueNameAndFolder_RenameCheckedMovesFolder_DeviceChangeMarksOutOfDate_LoadUnzips_RemoveDeletes()
+		{
+			IProject project = Host.NewProject();
+			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
+			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic"), b = Add(project, plc, new LegacyNode(), "Logic");
+			Assert.Equal("Logic_1", b.Name);
+			Assert.True(Directory.Exists(Folder(a)) && Directory.Exists(Folder(b)));
+			Assert.Equal("Name is empty.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, " ")).Message);
+			Assert.Equal("Name is not unique.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, "Logic")).Message);
+
+			RunDirty(b);
+			Node(b).Communication.SaveProject();
+			Node(b).Communication.CloseCoDeSysV23();
+			string stOldFolder = Folder(b);
+			ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, "Motor");
+			string stMotorProject = Node(b).ProjectInfo.V23ProjectPath;
+			Assert.False(Directory.Exists(stOldFolder));
+			Assert.Equal("Motor.pro", Path.GetFileName(Directory.GetFiles(Folder(b)).Single()));
+
+			Node(a).ProjectInfo.ConfigUpToDate = true;
+			IMetaObject io = Add(project, plc, new DeviceObject("1020 0001"), "IO");
+			ObjectMgr.SetObject(ObjectMgr.GetObjectToModify(project.Handle, io.ObjectGuid), true);
+			Assert.False(Node(a).ProjectInfo.ConfigUpToDate);
+			Assert.True(Node(a).ProjectInfo.ShowNotUpToDateDialog);
+
+			string stPath = project.Path;
+			project.Save();
+			project.Close();
+			Assert.False(File.Exists(stMotorProject));
+			project = SystemInstances.Engine.Projects.OpenProject(stPath, true);
+			Assert.Contains("PLC_PRG", File.ReadAllText(stMotorProject));
+			ObjectMgr.RemoveObject(project.Handle, b.ObjectGuid);
+			Assert.False(Directory.Exists(Path.GetDirectoryName(stMotorProject)));
+		}
 	}
 }
