@@ -75,5 +75,69 @@ namespace Tests
 			Assert.True(File.Exists(project.Path));
 			Assert.False(project.Dirty);
 		}
+
+		[Fact]
+		public void SaveAs_RefusedWhileV23Runs_ElseCopiesEachFolderBesideNewPathZipsAndSavesThere()
+		{
+			IProject project = Host.NewProject();
+			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
+			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic");
+			RunDirty(a);
+			string stOldFolder = Folder(a), stOldPath = project.Path;
+			StringWriter messages = new StringWriter();
+			TextWriter error = Console.Error;
+			Console.SetError(messages);
+			Host.OnDialog<Form>(box => box.Close());
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), null);
+			Console.SetError(error);
+			Assert.Contains("Please close the V2.3 program", messages.ToString());
+			Assert.Equal(stOldPath, project.Path);
+
+			Node(a).Communication.SaveProject();
+			Node(a).Communication.CloseCoDeSysV23();
+			string stNewPath = Path.Combine(Path.GetDirectoryName(stOldPath), "New.project");
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), new[] { stNewPath });
+			Assert.Equal(stNewPath, project.Path);
+			Assert.True(File.Exists(stNewPath));
+			Assert.False(Directory.Exists(stOldFolder));
+			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(Path.GetDirectoryName(stNewPath), "New__PLC__Logic", "Logic.pro")));
+			Assert.Equal(new[] { "Logic.pro" }, ZipEntries(a));
+		}
+
+		[Fact]
+		public void LegacyNode_UniqueNameAndFolder_RenameCheckedMovesFolder_DeviceChangeMarksOutOfDate_LoadUnzips_RemoveDeletes()
+		{
+			IProject project = Host.NewProject();
+			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
+			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic"), b = Add(project, plc, new LegacyNode(), "Logic");
+			Assert.Equal("Logic_1", b.Name);
+			Assert.True(Directory.Exists(Folder(a)) && Directory.Exists(Folder(b)));
+			Assert.Equal("Name is empty.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, " ")).Message);
+			Assert.Equal("Name is not unique.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, "Logic")).Message);
+
+			RunDirty(b);
+			Node(b).Communication.SaveProject();
+			Node(b).Communication.CloseCoDeSysV23();
+			string stOldFolder = Folder(b);
+			ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, "Motor");
+			string stMotorProject = Node(b).ProjectInfo.V23ProjectPath;
+			Assert.False(Directory.Exists(stOldFolder));
+			Assert.Equal("Motor.pro", Path.GetFileName(Directory.GetFiles(Folder(b)).Single()));
+
+			Node(a).ProjectInfo.ConfigUpToDate = true;
+			IMetaObject io = Add(project, plc, new DeviceObject("1020 0001"), "IO");
+			ObjectMgr.SetObject(ObjectMgr.GetObjectToModify(project.Handle, io.ObjectGuid), true);
+			Assert.False(Node(a).ProjectInfo.ConfigUpToDate);
+			Assert.True(Node(a).ProjectInfo.ShowNotUpToDateDialog);
+
+			string stPath = project.Path;
+			project.Save();
+			project.Close();
+			Assert.False(File.Exists(stMotorProject));
+			project = SystemInstances.Engine.Projects.OpenProject(stPath, true);
+			Assert.Contains("PLC_PRG", File.ReadAllText(stMotorProject));
+			ObjectMgr.RemoveObject(project.Handle, b.ObjectGuid);
+			Assert.False(Directory.Exists(Path.GetDirectoryName(stMotorProject)));
+		}
 	}
 }
