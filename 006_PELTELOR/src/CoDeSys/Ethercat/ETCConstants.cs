@@ -5,7 +5,7 @@ using System.Resources;
 using System.Reflection;
 using System.IO;
 
-namespace PELTELOR.CoDeSys.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	/// <summary>
     /// XML-&Auml;hnliche Deklaration in .NET: http://msdn.microsoft.com/en-us/library/ms229029.aspx#Anchor_12
@@ -22,6 +22,9 @@ namespace PELTELOR.CoDeSys.Ethercat
         public static readonly int MODULE_TYPE_PARENT = 0x0043;
         public static readonly int MODULE_TYPE = 0x0044;
 		#endregion
+
+		// CoE object of the PDO assignment of sync manager 0; sync manager n uses this + n
+		public static readonly int ETC_SM0_PDO_ASSIGN = 0x1C10;
 
 		#region language
 		public static readonly string LANG_DE = "de-de";
@@ -477,7 +480,7 @@ namespace PELTELOR.CoDeSys.Ethercat
             // basic functions
             public static string GetString(string id)
             {
-                return PELTELOR.CoDeSys.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), id);
+                return _3S.CoDeSys.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), id);
             }
         }
 
