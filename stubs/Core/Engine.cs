@@ -114,6 +114,8 @@ namespace _3S.CoDeSys.Core.Views
 	public interface IFrame
 	{
 		Form Form { get; }
+		/// <summary>The view of the editor area.</summary>
+		IView ActiveView { get; }
 	}
 
 	/// <summary>The main window: the File menu, the project tree and a status line.</summary>
@@ -154,6 +156,7 @@ namespace _3S.CoDeSys.Core.Views
 		}
 
 		public Form Form => this;
+		public IView ActiveView => new EditorAreaView(_editor);
 
 		private void AskPath(FileDialog dlg, Action<string> open)
 		{

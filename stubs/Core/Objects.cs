@@ -49,6 +49,11 @@ namespace _3S.CoDeSys.Core.Objects
 	{
 		IObject Object { get; }
 		bool IsToModify { get; }
+		/// <summary>The guids of the children, in the order they were added.</summary>
+		Guid[] SubObjectGuids { get; }
+		bool OrderedSubObjects { get; }
+		/// <summary>The object's position among its parent's children.</summary>
+		int Index { get; }
 	}
 
 	internal class MetaObject : IMetaObject
@@ -64,6 +69,10 @@ namespace _3S.CoDeSys.Core.Objects
 		public Type ObjectType => Object.GetType();
 		public IObject Object { get; }
 		public bool IsToModify { get; internal set; }
+		private IEnumerable<MetaObject> Siblings(Guid parent) { return ((ObjectManager)SystemInstances.ObjectMgr).Stores[ProjectHandle].Objects.Values.Where(m => m.ParentObjectGuid == parent); }
+		public Guid[] SubObjectGuids => Siblings(ObjectGuid).Select(m => m.ObjectGuid).ToArray();
+		public bool OrderedSubObjects => true;
+		public int Index => Siblings(ParentObjectGuid).TakeWhile(m => m.ObjectGuid != ObjectGuid).Count();
 		internal MetaObject View(bool bToModify) { return new MetaObject(ProjectHandle, ParentObjectGuid, ObjectGuid, Object, Name) { IsToModify = bToModify }; }
 	}
 
@@ -71,6 +80,8 @@ namespace _3S.CoDeSys.Core.Objects
 	public interface ISVNode
 	{
 		IMetaObject GetObjectToRead();
+		IMetaObjectStub GetMetaObjectStub();
+		ISVNode[] Children { get; }
 	}
 
 	public class ObjectEventArgs : EventArgs

@@ -37,6 +37,8 @@ namespace _3S.CoDeSys.Core
 		internal int ProjectHandle { get; }
 		internal Guid ObjectGuid { get; }
 		public IMetaObject GetObjectToRead() { return SystemInstances.ObjectMgr.GetObjectToRead(ProjectHandle, ObjectGuid); }
+		public IMetaObjectStub GetMetaObjectStub() { return SystemInstances.ObjectMgr.GetMetaObjectStub(ProjectHandle, ObjectGuid); }
+		public ISVNode[] Children => GetObjectToRead().SubObjectGuids.Select(g => (ISVNode)new SVNode(ProjectHandle, g)).ToArray();
 	}
 
 	internal class Project : IProject

@@ -89,6 +89,11 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public interface ICustomItemList2 : ICustomItemList
 	{
+		/// <summary>The indices of the items with that name.</summary>
+		int[] FindCustomItems(string stName);
+		void RemoveAt(int nIndex);
+		/// <summary>Inserts an item at the index; its name is the name of the data's XML element.</summary>
+		void Add(string stData, int nIndex);
 	}
 
 	public interface IConnector
@@ -248,6 +253,8 @@ namespace _3S.CoDeSys.DeviceObject
 		public CustomItem(string stName, string stData) { _stName = stName; _stData = stData; }
 		public string Name => _stName;
 		public string Data => _stData;
+		internal static CustomItem FromData(string stData) { return new CustomItem(System.Xml.Linq.XElement.Parse(stData).Name.LocalName, stData); }
+		internal static int[] Find(List<CustomItem> items, string stName) { return Enumerable.Range(0, items.Count).Where(i => items[i].Name == stName).ToArray(); }
 	}
 
 	public class CustomItemList : ICustomItemList2
@@ -256,6 +263,9 @@ namespace _3S.CoDeSys.DeviceObject
 		public int Count => _items.Count;
 		public ICustomItem this[int nIndex] => _items[nIndex];
 		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
+		public int[] FindCustomItems(string stName) { return CustomItem.Find(_items, stName); }
+		public void RemoveAt(int nIndex) { _items.RemoveAt(nIndex); }
+		public void Add(string stData, int nIndex) { _items.Insert(nIndex, CustomItem.FromData(stData)); }
 	}
 
 	public class Connector : IConnector8, ICustomItemList2
@@ -281,6 +291,9 @@ namespace _3S.CoDeSys.DeviceObject
 		int ICustomItemList.Count => _customItems.Count;
 		ICustomItem ICustomItemList.this[int nIndex] => _customItems[nIndex];
 		IEnumerator IEnumerable.GetEnumerator() { return _customItems.GetEnumerator(); }
+		int[] ICustomItemList2.FindCustomItems(string stName) { return CustomItem.Find(_customItems, stName); }
+		void ICustomItemList2.RemoveAt(int nIndex) { _customItems.RemoveAt(nIndex); }
+		void ICustomItemList2.Add(string stData, int nIndex) { _customItems.Insert(nIndex, CustomItem.FromData(stData)); }
 		public IDeviceObject GetDeviceObject() { return Owner; }
 		public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(this); }
 	}

@@ -1,7 +1,7 @@
 using System;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core.Objects;
-using _3S.CoDeSys.Core.SystemInstances;
+using static _3S.CoDeSys.Core.SystemInstances;
 using System.Drawing;
 
 namespace GarteDor

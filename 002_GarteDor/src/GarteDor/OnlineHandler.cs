@@ -1,4 +1,4 @@
-using _3S.CoDeSys.Core.SystemInstances;
+using static _3S.CoDeSys.Core.SystemInstances;
 using _3S.CoDeSys.Core.Objects;
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using _3S.CoDeSys.DeviceEditor;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 using ErrorLogging;
 
 namespace GarteDor

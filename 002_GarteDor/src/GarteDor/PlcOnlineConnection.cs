@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using _3S.CoDeSys.Online;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Objects;
 

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using _3S.CoDeSys.Core.Commands;
-using _3S.CoDeSys.Core.Forms;
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 
 namespace GarteDor
 {

@@ -1,9 +1,9 @@
 using System;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core.Objects;
-using _3S.CoDeSys.Core.SystemInstances;
+using static _3S.CoDeSys.Core.SystemInstances;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 using System.Xml;
 
 namespace DRAVEVIO.ProfinetScan

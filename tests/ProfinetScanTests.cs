@@ -1,0 +1,183 @@
+// Part 002: the PROFINET scan page on the endpoint adapter below a netX coupler, run in-process
+// through the plug-in's own code against the gateway stand-in (stations from a copy of its data file).
+using System;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Host;
+using Xunit;
+
+namespace Tests
+{
+	public class ProfinetScanTests
+	{
+		static IProject project;
+		static Guid coupler;
+		static string stStations;
+
+		/// <summary>A coupler with an endpoint adapter below it, the adapter's editor shown in a window.</summary>
+		static DeviceEditorView OpenAdapter()
+		{
+			project = Host.NewProject();
+			coupler = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "0000 8B6A");
+			stStations = Path.Combine(Path.GetDirectoryName(project.Path), "Stations.txt");
+			File.Copy(Path.Combine(Program.Dir, "GHandleStations.txt"), stStations);
+			Environment.SetEnvironmentVariable("GHANDLE_STATIONS", stStations);
+			return Open(DeviceRepository.AddDevice(project.Handle, coupler, "0000 0080"));
+		}
+
+		static DeviceEditorView Open(Guid device)
+		{
+			Form form = new Form();
+			DeviceEditorView view = new DeviceEditorView(project.Handle, device);
+			form.Controls.Add(view);
+			form.Show();
+			return view;
+		}
+
+		static T Get<T>(Control view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
+
+		static void Click(Control view, string stButton, bool bConfirm = false)
+		{
+			if (bConfirm) Host.OnDialog<Form>(box => box.DialogResult = DialogResult.OK);
+			Get<Button>(view, stButton).PerformClick();
+		}
+
+		static string Status(Control view) { return Host.Find<StatusStrip>(view).Items.Cast<ToolStripItem>().Single().Text; }
+
+		static string Text(string stName) { return new ResourceManager("GarteDor.Properties.Resources", typeof(GarteDor.ProfinetScanControl).Assembly).GetString(stName); }
+
+		static DeviceEditorView LoggedIn()
+		{
+			DeviceEditorView view = OpenAdapter();
+			Click(view, "SelectGateway");
+			return view;
+		}
+
+		/// <summary>Scans and returns the list's rows, each as its columns joined by ';'.</summary>
+		static string[] Scan(Control view)
+		{
+			Click(view, "ScanSlaves");
+			DateTime end = DateTime.Now.AddSeconds(60);
+			while (!Get<Button>(view, "ScanSlaves").Enabled && DateTime.Now < end) Application.DoEvents();
+			return Get<ListView>(view, "listView1").Items.Cast<ListViewItem>().Select(i => string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
+		}
+
+		static ICustomItemList2 RootItems() { return (ICustomItemList2)((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, coupler).Object).CustomItems; }
+
+		static string LedFile => Application.StartupPath + "\\ProfinetScanLed.xml";
+
+		/// <summary>The LED state the page keeps for the MAC address.</summary>
+		static string Led(string stMac)
+		{
+			return XDocument.Load(LedFile).Descendants("LED_STATE").Single(e => (string)e.Element("MacAddress") == stMac).Element("LedState").Value;
+		}
+
+		static void Select(Control view, int nRow) { Get<ListView>(view, "listView1").Items[nRow].Selected = true; }
+
+		/// <summary>The data file's stations in the list's column order: name, type, IP, MAC, vendor, device, role, mask, gateway.</summary>
+		static string[] Stations()
+		{
+			return File.ReadAllLines(stStations).Where(l => !l.StartsWith("#")).Select(l => l.Split(';')).Select(f => string.Join(";", f[0], f[1], f[2], f[5], f[6], f[7], f[8], f[3], f[4])).ToArray();
+		}
+
+		[Fact]
+		public void ScanFactory_GivesTheModuleType80ConnectorItsPage_OtherConnectorsNone()
+		{
+			DeviceEditorView view = OpenAdapter();
+			Assert.Equal(new[] { "Assign Station name" }, view.TabPages.Cast<TabPage>().Select(p => p.Text));
+			Assert.Equal("ProfinetScanControl", view.Editors.Single().GetType().Name);
+			Assert.Equal(2, view.GetAssociatedDeviceObject(false).Connectors.Count);
+			Assert.Empty(Open(coupler).TabPages);
+		}
+
+		[Fact]
+		public void SelectGateway_StoresTheGatewaySettingsInTheRootDevice_NextLoginReadsThemBack()
+		{
+			DeviceEditorView view = LoggedIn();
+			Assert.True(Get<Button>(view, "ScanSlaves").Enabled);
+			Assert.False(Get<Button>(view, "SelectGateway").Enabled);
+			Assert.Equal(new[] { "GatewayDevDesc", "GatewayParameter" }, RootItems().Cast<ICustomItem>().Select(i => i.Name).OrderBy(n => n));
+			string stStored = Convert.ToBase64String(new byte[] { 7, 0, 0, 0, 5, 0, 0, 0, 1, 2, 3, 4, 5 });
+			IMetaObject root = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, coupler);
+			ICustomItemList2 items = (ICustomItemList2)((IDeviceObject)root.Object).CustomItems;
+			items.RemoveAt(items.FindCustomItems("GatewayParameter").Single());
+			items.Add("<GatewayParameter>" + stStored + "</GatewayParameter>", 0);
+			SystemInstances.ObjectMgr.SetObject(root, true);
+			Click(view, "Logout");
+			Click(view, "SelectGateway");
+			Assert.True(Get<Button>(view, "ScanSlaves").Enabled);
+			ICustomItemList2 read = RootItems();
+			Assert.Equal("<GatewayParameter>" + stStored + "</GatewayParameter>", read[read.FindCustomItems("GatewayParameter").Single()].Data);
+		}
+
+		[Fact]
+		public void Scan_ListsEachStationOfTheDataFile()
+		{
+			DeviceEditorView view = LoggedIn();
+			Assert.Equal(Stations(), Scan(view));
+			Assert.Equal(Text("ActualFoundSlaves") + Stations().Length, Status(view));
+		}
+
+		[Fact]
+		public void SetStationNameAndIp_NextScanShowsThem_BadIpAddressRefused()
+		{
+			DeviceEditorView view = LoggedIn();
+			Scan(view);
+			Select(view, 2);
+			Get<ComboBox>(view, "ConfStationName").Text = "drive-1";
+			Click(view, "SendConf", true);
+			Assert.Equal(Text("AssignSuccess"), Status(view));
+			Select(view, 2);
+			Get<ComboBox>(view, "IPAddressCombo").Text = "10.0.0.7";
+			Get<TextBox>(view, "NetworkMaskOfSlave").Text = "255.0.0.0";
+			Get<TextBox>(view, "GatewayAddr").Text = "10.0.0.1";
+			Click(view, "AssignIPAddress");
+			Assert.Equal(Text("AssignIPSuccess"), Status(view));
+			Assert.Equal("drive-1;PN drive;10.0.0.7;00-30-11-00-00-03;286;1027;1;255.0.0.0;10.0.0.1", Scan(view)[2]);
+			Assert.Equal(Stations(), Scan(view));
+			Select(view, 0);
+			Get<ComboBox>(view, "IPAddressCombo").Text = "127.0.0.5";
+			Click(view, "AssignIPAddress");
+			Assert.Equal(Text("IpaddressInvalid"), Status(view));
+			Assert.Equal(Stations()[0], Scan(view)[0]);
+		}
+
+		[Fact]
+		public void FlashLed_OnAndOffKeptInLedFile_FactoryResetClearsNameAndIp()
+		{
+			File.Delete(LedFile);
+			DeviceEditorView view = LoggedIn();
+			Scan(view);
+			Select(view, 1);
+			Click(view, "SetLED");
+			Assert.Equal(Text("SetLEDSuccess"), Status(view));
+			Assert.Equal(Text("StopLEDSignal"), Get<Button>(view, "SetLED").Text);
+			Assert.Equal("true", Led("00-30-11-00-00-02"));
+			Click(view, "SetLED");
+			Assert.Equal(Text("ResetLEDSuccess"), Status(view));
+			Assert.Equal(Text("SetLEDSignal"), Get<Button>(view, "SetLED").Text);
+			Assert.Equal("false", Led("00-30-11-00-00-02"));
+			Click(view, "FactoryReset");
+			Assert.Equal(Text("FactoryResetSuccess"), Status(view));
+			Assert.Equal(";PN IO device;0.0.0.0;00-30-11-00-00-02;286;515;1;0.0.0.0;0.0.0.0", Scan(view)[1]);
+		}
+
+		[Fact]
+		public void Logout_ClearsTheListAndOffersTheGatewayAgain()
+		{
+			DeviceEditorView view = LoggedIn();
+			Assert.NotEmpty(Scan(view));
+			Click(view, "Logout");
+			Assert.Empty(Get<ListView>(view, "listView1").Items);
+			Assert.True(Get<Button>(view, "SelectGateway").Enabled);
+			Assert.False(Get<Button>(view, "ScanSlaves").Enabled);
+			Assert.False(Get<Button>(view, "Logout").Enabled);
+		}
+	}
+}
