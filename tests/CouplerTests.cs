@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
 using DRAVEVIO.AC500.DeviceEditor_Couplers;
@@ -13,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class CouplerTests
+	public class CouplerTests : IDisposable
 	{
 		const string CPU = "1020 1000", PN_MASTER = "1020 0080", PN_SLAVE = "1020 0081", PB_MASTER = "1020 0032", PB_SLAVE = "1020 0033", CAN_BUS = "1020 0035", CAN_SLAVE = "0000 0018";
 		static IProject project;
@@ -22,15 +23,17 @@ namespace Tests
 
 		static Guid NewCpu() { project = Host.NewProject(); return Add(Guid.Empty, CPU); }
 
-		/// <summary>The device's editor shown in a window, as the main window shows it.</summary>
+		/// <summary>The device's editor, opened in the main window as a double click on the device opens it.</summary>
 		static DeviceEditorView Open(Guid device)
 		{
-			Form form = new Form();
-			DeviceEditorView view = new DeviceEditorView(project.Handle, device);
-			form.Controls.Add(view);
-			form.Show();
-			return view;
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(device);
+			return Host.Find<DeviceEditorView>(frame);
 		}
+
+		/// <summary>Hides the main window again for the tests that follow.</summary>
+		public void Dispose() { SystemInstances.Engine.Frame.Form.Hide(); }
 
 		static T Get<T>(DeviceEditorView view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
 
