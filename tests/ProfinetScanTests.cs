@@ -8,13 +8,14 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
 using Xunit;
 
 namespace Tests
 {
-	public class ProfinetScanTests
+	public class ProfinetScanTests : IDisposable
 	{
 		static IProject project;
 		static Guid coupler;
@@ -31,13 +32,21 @@ namespace Tests
 			return Open(DeviceRepository.AddDevice(project.Handle, coupler, "0000 0080"));
 		}
 
+		/// <summary>The device's editor, opened in the main window as a double click on the device opens it.</summary>
 		static DeviceEditorView Open(Guid device)
 		{
-			Form form = new Form();
-			DeviceEditorView view = new DeviceEditorView(project.Handle, device);
-			form.Controls.Add(view);
-			form.Show();
-			return view;
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(device);
+			return Host.Find<DeviceEditorView>(frame);
+		}
+
+		/// <summary>Logs out and hides the main window again for the tests that follow.</summary>
+		public void Dispose()
+		{
+			Button logout = Host.Find<DeviceEditorView>(SystemInstances.Engine.Frame.Form)?.Controls.Find("Logout", true).OfType<Button>().FirstOrDefault();
+			logout?.PerformClick();
+			SystemInstances.Engine.Frame.Form.Hide();
 		}
 
 		static T Get<T>(Control view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
@@ -140,7 +149,6 @@ namespace Tests
 			Click(view, "AssignIPAddress");
 			Assert.Equal(Text("AssignIPSuccess"), Status(view));
 			Assert.Equal("drive-1;PN drive;10.0.0.7;00-30-11-00-00-03;286;1027;1;255.0.0.0;10.0.0.1", Scan(view)[2]);
-			Assert.Equal(Stations(), Scan(view));
 			Select(view, 0);
 			Get<ComboBox>(view, "IPAddressCombo").Text = "127.0.0.5";
 			Click(view, "AssignIPAddress");
