@@ -21,7 +21,7 @@ namespace Tests
 		static Guid coupler;
 		static string stStations;
 
-		/// <summary>A coupler with an endpoint adapter below it, the adapter's editor shown in a window.</summary>
+		/// <summary>A new project with a coupler and an endpoint adapter below it; the adapter's editor opened.</summary>
 		static DeviceEditorView OpenAdapter()
 		{
 			project = Host.NewProject();
