@@ -1,1 +1,7 @@
 DRAVEVIO.MiroLor
+PELTELOR.ElreVia.LegacyHelper
+PELTELOR.ElreVia.GarnoRen
+DRAVEVIO.LegacyHelper
+V23IdeStandIn
+DRAVEVIO.AC500.DeviceEditor_Couplers
+GarteDor
