@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.Views;
+using V23IdeStandIn;
 
 namespace Tests
 {
@@ -20,7 +21,15 @@ namespace Tests
 			s_bStarted = true;
 			ComponentManager5 componentMgr = new ComponentManager5();
 			bool bActivationNeeded;
+			// a profile naming the test assembly, so that the command manager finds its commands
+			// (the program's plug-in cache file is kept as it was)
+			string stProfile = Path.Combine(Program.Dir, "Tests.profile"), stCache = Path.Combine(Program.Dir, "PlugInCache.txt");
+			string stCacheContent = File.Exists(stCache) ? File.ReadAllText(stCache) : null;
+			File.WriteAllText(stProfile, "Tests");
 			componentMgr.InitializePlugInCache(null, out bActivationNeeded);
+			File.Delete(stProfile);
+			if (stCacheContent == null) File.Delete(stCache);
+			else File.WriteAllText(stCache, stCacheContent);
 			componentMgr.ActiveProfileName = Program.PROFILE;
 			componentMgr.CreateSystemInstances(null);
 			SystemInstances.Engine.Initialize();
@@ -31,6 +40,7 @@ namespace Tests
 		public static IProject NewProject()
 		{
 			Start();
+			foreach (V23Project project in V23Ide.Projects.Values) project.Running = false; // the user closed the V2.3 IDE
 			SystemInstances.Engine.Projects.PrimaryProject?.Close();
 			string stDir = Path.Combine(Path.GetTempPath(), "DravevioTests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(stDir);

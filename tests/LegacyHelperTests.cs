@@ -139,5 +139,51 @@ namespace Tests
 			ObjectMgr.RemoveObject(project.Handle, b.ObjectGuid);
 			Assert.False(Directory.Exists(Path.GetDirectoryName(stMotorProject)));
 		}
+
+		[Fact]
+		public void LegacyCommand_HelperPerformAndStopProgress_DriveHostProgress_ThenV23ProjectWritten()
+		{
+			IProject project = Host.NewProject();
+			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
+			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic");
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{7E4A1C55-2B1D-4B8E-9C61-0F3A2D5B7E01}"), new[] { a.ObjectGuid.ToString() });
+			Assert.Equal(new[] { "Create configuration: 2/3", "" }, LegacyCommand.StatusSeen);
+			Assert.True(((LegacyCommand)SystemInstances.Engine.CommandManager.GetCommand(new Guid("{7E4A1C55-2B1D-4B8E-9C61-0F3A2D5B7E01}"))).Succeeded);
+			Assert.True(File.Exists(Node(a).ProjectInfo.V23ProjectPath));
+		}
+
+		/// <summary>A safe device with its SDD file and, in the project, its safety parameter files.</summary>
+		static IMetaObject AddSafeDevice(IProject project, Guid parent, string stName, Connector connector)
+		{
+			string stSdd = Path.Combine(Path.GetDirectoryName(project.Path), stName + ".xml");
+			File.WriteAllText(stSdd, "<sdd><params_facet name='F-Parameter' motorola='true'/><stack_params_info><blob_section bit_offset='16' bit_length='112'/></stack_params_info></sdd>");
+			DeviceObject device = new DeviceObject("2000 0001", connector);
+			device.AdditionalFiles[SafetyFileAndDirHelper.FILEKEY_COMMON_SAFETYSDD] = new RepositoryFileReference(stSdd);
+			Guid guid = Guid.NewGuid();
+			byte[] blob = { 9, 9, 1, 2, 0, 5, 0, 7, 1, 44, 0x12, 0x34, 0x56, 0x78, 0xAB, 0xCD };
+			ObjectMgr.SetAuxiliaryFileEntry(project.Handle, "safeparam_" + guid + ".blop", new MemoryStream(blob));
+			ObjectMgr.SetAuxiliaryFileEntry(project.Handle, "safeparam_" + guid + ".val", new MemoryStream(new byte[] { 1 }));
+			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.AddObject(project.Handle, parent, guid, device, stName));
+		}
+
+		static string Value(IMetaObject device, long lId) { return ((IDeviceObject)device.Object).Connectors[0].HostParameterSet.GetParameter(lId).Value; }
+
+		[Fact]
+		public void AddSafeDevice_AddsSafetyModuleAndDefaultFParameters_FromSdd_SafetyFilesCopiedAndToolOpened()
+		{
+			IProject project = Host.NewProject();
+			Guid coupler = Add(project, Guid.Empty, new DeviceObject("2000 0002", new Connector(33020, new Parameter[0])), "Coupler").ObjectGuid;
+			IMetaObject io = AddSafeDevice(project, coupler, "SafeIO", new Connector(1, new[] { new Parameter(1, "Input", "std:BYTE") }));
+			Assert.Equal(new[] { "1", "1", "2", "5", "7", "300", "305419896", "43981" }, new long[] { 10894, 10900, 10901, 10902, 10903, 10904, 10905, 10906 }.Select(id => Value(io, id)));
+			Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(SafetyFileAndDirHelper.GetValFilePath(io.ObjectGuid)));
+			Assert.Equal(new[] { Path.Combine(Path.GetDirectoryName(project.Path), "SafeIO.xml"), SafetyFileAndDirHelper.GetBlobFilePath(io.ObjectGuid), "F-Parameter" }, _3S.CoDeSys.Safety.SafetyParameterTool.LastView);
+
+			Guid pn = Add(project, Guid.Empty, new DeviceObject("2000 0003"), "PN").ObjectGuid;
+			Parameter record = new Parameter(1024, "F_Parameter", "localTypes:TF_ParameterRecordData", new DataElement("std:UINT"), new DataElement("std:UINT"), new DataElement("std:UINT"), new DataElement("ARRAY [0..13] OF BYTE"));
+			IMetaObject module = AddSafeDevice(project, pn, "SafePN", new Connector(82, new[] { record }, new CustomItem("Profinet", "<Profinet><RecordDataIndex_FPar>100</RecordDataIndex_FPar></Profinet>")));
+			Assert.Equal("1", Value(module, 10894));
+			Assert.Equal("100", record.SubElements[1].Value);
+			Assert.Equal("[1, 2, 0, 5, 0, 7, 1, 44, 18, 52, 86, 120, 171, 205]", record.SubElements[3].Value);
+		}
 	}
 }

@@ -150,6 +150,8 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
 
+		internal List<Parameter> Parameters => _parameters;
+
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
 		public IParameter GetParameter(long lParameterId) { return _parameters.FirstOrDefault(p => p.Id == lParameterId); }
@@ -181,7 +183,12 @@ namespace _3S.CoDeSys.DeviceObject
 		[DefaultSerialization("CustomItems")] private List<CustomItem> _customItems = new List<CustomItem>();
 
 		private Connector() { }
-		public Connector(int nModuleType, params CustomItem[] customItems) { _nModuleType = nModuleType; _customItems.AddRange(customItems); }
+		public Connector(int nModuleType, Parameter[] hostParameters, params CustomItem[] customItems)
+		{
+			_nModuleType = nModuleType;
+			_hostParameterSet.Parameters.AddRange(hostParameters);
+			_customItems.AddRange(customItems);
+		}
 
 		public int ModuleType => _nModuleType;
 		public IParameterSet HostParameterSet => _hostParameterSet;
