@@ -185,5 +185,42 @@ namespace Tests
 			Assert.Equal("100", record.SubElements[1].Value);
 			Assert.Equal("[1, 2, 0, 5, 0, 7, 1, 44, 18, 52, 86, 120, 171, 205]", record.SubElements[3].Value);
 		}
+
+		[Fact]
+		public void GenerateXml_WellFormed_TaskConfigKeepsSiblingsAndReplacesSystemEvents()
+		{
+			foreach (string stXml in new[] {
+				CoDeSysV23ObjectXmlHelper.GenerateGVLXML("GVL", "Globals", "VAR_GLOBAL x : INT; END_VAR", ObjectAccessLevels.ACCESS_LEVEL_READ),
+				CoDeSysV23ObjectXmlHelper.GenerateStructXML("S", "", "TYPE S : STRUCT a : INT; END_STRUCT END_TYPE", ""),
+				CoDeSysV23ObjectXmlHelper.GenerateFunctionXML("F", "Pous", new[] { "FUNCTION F : INT", "F := 1;" }, ""),
+				CoDeSysV23ObjectXmlHelper.GenerateTargetSettingsXML("26"),
+				CoDeSysV23ObjectXmlHelper.GenerateEmptyPRGXML("PLC_PRG") })
+				System.Xml.Linq.XDocument.Parse(stXml);
+			string stTasks = CoDeSysV23ObjectXmlHelper.GenerateTaskConfigXML("<task-list><task><name>Main</name></task><task><name>Fast</name></task><systemevent><calledpou>Old</calledpou><id>5</id></systemevent><debug-task><name>D</name></debug-task></task-list>", new[] { new CoDeSysTaskEntry("5", "New") });
+			System.Xml.Linq.XElement tasks = System.Xml.Linq.XDocument.Parse(stTasks).Root;
+			Assert.Equal(new[] { "task", "task", "systemevent", "debug-task" }, tasks.Elements().Select(e => e.Name.LocalName));
+			Assert.Equal(new[] { "Main", "Fast" }, tasks.Elements("task").Select(e => (string)e.Element("name")));
+			Assert.Equal("New", (string)tasks.Element("systemevent").Element("calledpou"));
+		}
+
+		[Fact]
+		public void UniqueIdentifiers_LegacyNodesUniqueInProject_DevicesUniqueWithinTopLevelDevice()
+		{
+			IProject project = Host.NewProject();
+			int h = project.Handle;
+			IMetaObject plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC"), plc2 = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC2");
+			Add(project, plc.ObjectGuid, new DeviceObject("1020 0001"), "IO");
+			IMetaObject logic = Add(project, plc.ObjectGuid, new LegacyNode(), "Logic");
+			Assert.False(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, "Logic"));
+			Assert.False(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, ""));
+			Assert.True(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, "IO"));
+			Assert.True(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, "Logic", logic));
+			Assert.Equal("Logic_1", CoDeSysV23CommunicationObjectsHelper.CreateUniqueIdentifier(h, "Logic"));
+			Assert.Equal("Logic", CoDeSysV23CommunicationObjectsHelper.CreateUniqueIdentifier(h, logic));
+			Assert.Equal("IO_1", ObjectHelper.CreateUniqueIdentifier(h, "IO", plc.ObjectGuid));
+			Assert.Equal("IO", ObjectHelper.CreateUniqueIdentifier(h, "IO", plc2.ObjectGuid));
+			Assert.True(ObjectHelper.CheckUniqueIdentifier(h, "Logic", plc.ObjectGuid));
+			Assert.False(ObjectHelper.CheckUniqueIdentifier(h, "PLC", plc.ObjectGuid));
+		}
 	}
 }

@@ -355,11 +355,9 @@ namespace PELTELOR.ElreVia.GarnoRen
 					}
 					else if (xmlTextReader.NodeType == XmlNodeType.Element && (xmlTextReader.LocalName != "xml" && xmlTextReader.LocalName != "task-list"))
 					{
-						// WriteNode already moves the reader past the copied element, so this
-						// extra Read skips the node that follows it, usually a sibling element,
-						// which is then lost.
+						// WriteNode already moves the reader past the copied element, onto the
+						// node that follows it.
 						xmlTextWriter.WriteNode(xmlTextReader,false);
-						xmlTextReader.Read();
 					}
 					else
 					{
