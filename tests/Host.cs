@@ -34,6 +34,7 @@ namespace Tests
 			componentMgr.CreateSystemInstances(null);
 			SystemInstances.Engine.Initialize();
 			SystemInstances.Engine.Frame = (IFrame)componentMgr.CreateInstance(new Guid("{F9E83065-701C-4cb4-90D4-DDC4C1FB8EB6}"));
+			SystemInstances.FrameForm.Text = "In-process tests"; // not found as the program's window by the process tests
 		}
 
 		/// <summary>Closes the primary project and creates a new one in a new folder.</summary>

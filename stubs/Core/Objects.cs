@@ -132,8 +132,40 @@ namespace _3S.CoDeSys.Core.Objects
 	public delegate void ProjectClosingEventHandler(object sender, ProjectClosingEventArgs e);
 	public delegate void ProjectClosedEventHandler(object sender, ProjectClosedEventArgs e);
 
+	public class UndoEventArgs : EventArgs
+	{
+	}
+
+	public delegate void UndoEventHandler(object sender, UndoEventArgs e);
+
+	public interface IUndoManager
+	{
+		bool InCompoundAction { get; }
+	}
+
+	/// <summary>The undo manager of a project; the stand-in keeps no undo steps, so it is never undoing or redoing.</summary>
+	public interface IUndoManager2 : IUndoManager
+	{
+		bool InUndo { get; }
+		bool InRedo { get; }
+		event EventHandler AfterEndCompoundAction;
+		event UndoEventHandler ActionUndone;
+		event UndoEventHandler ActionRedone;
+	}
+
+	internal class UndoManager : IUndoManager2
+	{
+		public bool InCompoundAction => false;
+		public bool InUndo => false;
+		public bool InRedo => false;
+		public event EventHandler AfterEndCompoundAction;
+		public event UndoEventHandler ActionUndone;
+		public event UndoEventHandler ActionRedone;
+	}
+
 	public interface IObjectManager
 	{
+		IUndoManager GetUndoManager(int nProjectHandle);
 		IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid);
 		IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid);
 		IMetaObject GetObjectToModify(IMetaObject metaObject);
@@ -166,6 +198,7 @@ namespace _3S.CoDeSys.Core.Objects
 	{
 		internal readonly Dictionary<Guid, MetaObject> Objects = new Dictionary<Guid, MetaObject>();
 		internal readonly Dictionary<string, byte[]> AuxiliaryFiles = new Dictionary<string, byte[]>();
+		internal readonly UndoManager UndoManager = new UndoManager();
 	}
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E002}")]
@@ -191,6 +224,7 @@ namespace _3S.CoDeSys.Core.Objects
 			return Stores.TryGetValue(nProjectHandle, out store) && store.Objects.TryGetValue(objectGuid, out mo) ? mo : null;
 		}
 
+		public IUndoManager GetUndoManager(int nProjectHandle) { return Stores[nProjectHandle].UndoManager; }
 		public IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid) { return Find(nProjectHandle, objectGuid)?.View(false); }
 		public IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid) { return Find(nProjectHandle, objectGuid)?.View(true); }
 		public IMetaObject GetObjectToModify(IMetaObject metaObject) { return GetObjectToModify(metaObject.ProjectHandle, metaObject.ObjectGuid); }
