@@ -230,6 +230,8 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
 
+		internal List<Parameter> Parameters => _parameters;
+
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
 		public IParameter GetParameter(long lParameterId) { return _parameters.FirstOrDefault(p => p.Id == lParameterId); }
@@ -279,6 +281,12 @@ namespace _3S.CoDeSys.DeviceObject
 		private Connector() { }
 		public Connector(int nModuleType, params CustomItem[] customItems) { _nModuleType = nModuleType; _customItems.AddRange(customItems); }
 		public Connector(int nConnectorId, ConnectorRole role, int nModuleType) : this(nModuleType) { _nConnectorId = nConnectorId; _role = role; }
+		public Connector(int nModuleType, Parameter[] hostParameters, params CustomItem[] customItems)
+		{
+			_nModuleType = nModuleType;
+			_hostParameterSet.Parameters.AddRange(hostParameters);
+			_customItems.AddRange(customItems);
+		}
 
 		/// <summary>The device holding the connector, set when the device hands out its connectors.</summary>
 		internal DeviceObject Owner { get; set; }
