@@ -3,16 +3,29 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using DRAVEVIO.MiroLor;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Tests.CollectionsByName", "Tests")]
 
 namespace Tests
 {
+	/// <summary>Runs the collections by name: the program's processes ("1 Program processes") come before
+	/// the in-process tests, whose windows would stand in the way of the window searches.</summary>
+	public class CollectionsByName : ITestCollectionOrderer
+	{
+		public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+		{
+			return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+		}
+	}
+
 	public static class Program
 	{
 		public static string Dir => AppDomain.CurrentDomain.BaseDirectory;
@@ -35,6 +48,8 @@ namespace Tests
 			long w = WaitWindow(MainWindow, 60);
 			Close(w);
 			if (!p.WaitForExit(30000)) p.Kill();
+			// after an activation the window belongs to the restarted process: wait until it is gone
+			for (int i = 0; i < 150 && WaitWindow(MainWindow, 0) != 0; i++) Thread.Sleep(200);
 		}
 
 		public static string Run(string stFile, string stArgs)

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Tests
 {
+	[Collection("1 Program processes")]
 	public class ValneTixTests
 	{
 		[Fact]
