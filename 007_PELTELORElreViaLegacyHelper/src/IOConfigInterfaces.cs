@@ -78,7 +78,25 @@ namespace PELTELOR.ElreVia.LegacyHelper
         /// <summary> 0x8412: AC31 Profibus-slave module </summary>
         CT_AI581S = 0x8412,
         /// <summary> 0x80FC: Generic I/O bus module (e.g. for PC104) </summary>
-        CT_IOBUSMODULETYPE = 0x80FC
+        CT_IOBUSMODULETYPE = 0x80FC,
+        // Module types of the connectors in the device descriptions, as the configuration
+        // writer of the legacy PLC node sorts them (the fieldbus ones are written into the
+        // configuration file as their family code).
+        CAN_VI = 0x9010,
+        CAN_VI_MASTER = 0x9011,
+        CAN_VI_SLAVE = 0x9012,
+        DP2BASE = 0x9013,
+        PROFIBUS = 0x0020,
+        PROFIBUS_EXT = 0x9020,
+        PROFIBUS_EXT_MASTER = 0x9021,
+        ABBDRIVEPROFIBUS = 0x9022,
+        ETHERCAT = 0x0040,
+        PROFINET = 0x0050,
+        PROFINET_SLAVE = 0x0051,
+        PROFINET_EXT = 0x9050,
+        PROFINET_EXT_MASTER = 0x9051,
+        BUSSAFETY_FIRST = 0x9100,
+        BUSSAFETY_LAST = 0x91FF
     }
 
     /// <summary>
@@ -91,7 +109,14 @@ namespace PELTELOR.ElreVia.LegacyHelper
         /// ValueOrPointer should be read against whichever bit is set.
         /// </summary>
         Pointer = 0x02,
-        Value = 0x04
+        Value = 0x04,
+        // Flags of the legacy PLC node's configuration parameters.
+        PAFF_IS_INPUT_BIT = 0x01,
+        PAFF_INIT_DONE_BIT = 0x08,
+        FLAG_IEC_VISIBLE = 0x10,
+        FLAG_3S_PROTECTED = 0x20,
+        /// <summary> A user-defined parameter is written as a pointer to its data. </summary>
+        eCg_IoPm_UserDefined = 0x40 | Pointer
     }
 
     /// <summary>

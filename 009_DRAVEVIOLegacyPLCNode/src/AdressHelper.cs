@@ -42,32 +42,32 @@ namespace DRAVEVIO.LegacyPLCNode
             // resolve flat or hierachical adress and mark it
             switch (variableSize)
             {
-                case IEC.DirectVariableSize.VsBit:
+                case IEC.DirectVariableSize.DVSIZE_BIT:
                     if (nAdrLevel == 3)
                         _adrLevel = AdressLevel.hierachic;
                     else
                         _adrLevel = AdressLevel.flat;
                     break;
-                case IEC.DirectVariableSize.VsByte:
+                case IEC.DirectVariableSize.DVSIZE_BYTE:
                     if (nAdrLevel == 2)
                         _adrLevel = AdressLevel.hierachic;
                     else
                         _adrLevel = AdressLevel.flat;
                     break;
-                case IEC.DirectVariableSize.VsDouble:
+                case IEC.DirectVariableSize.DVSIZE_DWORD:
                     if (nAdrLevel == 2)
                         _adrLevel = AdressLevel.hierachic;
                     else
                         _adrLevel = AdressLevel.flat;
                     break;
-                case IEC.DirectVariableSize.VsLongWord:
+                case IEC.DirectVariableSize.DVSIZE_LWORD:
                     if (nAdrLevel == 2)
                         _adrLevel = AdressLevel.hierachic;
                     else
                         _adrLevel = AdressLevel.flat;
                     break;
                 
-                case IEC.DirectVariableSize.VsWord:
+                case IEC.DirectVariableSize.DVSIZE_WORD:
                     if (nAdrLevel == 2)
                         _adrLevel = AdressLevel.hierachic;
                     else
@@ -86,22 +86,22 @@ namespace DRAVEVIO.LegacyPLCNode
             switch (stAdress[2])
             {
                 case 'X':
-                    _variableSize = IEC.DirectVariableSize.VsBit;
+                    _variableSize = IEC.DirectVariableSize.DVSIZE_BIT;
                     break;
                 case 'B':
-                    _variableSize = IEC.DirectVariableSize.VsByte;
+                    _variableSize = IEC.DirectVariableSize.DVSIZE_BYTE;
                     break;
                 case 'D':
-                    _variableSize = IEC.DirectVariableSize.VsDouble;
+                    _variableSize = IEC.DirectVariableSize.DVSIZE_DWORD;
                     break;
                 case 'L':
-                    _variableSize = IEC.DirectVariableSize.VsLongWord;
+                    _variableSize = IEC.DirectVariableSize.DVSIZE_LWORD;
                     break;
                 case 'W':
-                    _variableSize = IEC.DirectVariableSize.VsWord;
+                    _variableSize = IEC.DirectVariableSize.DVSIZE_WORD;
                     break;
                 default:
-                    _variableSize = IEC.DirectVariableSize.VsNone;
+                    _variableSize = IEC.DirectVariableSize.DVSIZE_NONE;
                     break;
             }
         }
@@ -133,22 +133,22 @@ namespace DRAVEVIO.LegacyPLCNode
 
                 switch (_variableSize)
                 {
-                    case DirectVariableSize.VsBit:
+                    case DirectVariableSize.DVSIZE_BIT:
                         // The second part is a byte index within the block for bits and bytes, and
                         // an index in units of the variable size otherwise.
                         nRelativeOffset += nBitOffset * 8;
                         nRelativeOffset += int.Parse(stValuePart[2]);
                         break;
-                    case DirectVariableSize.VsByte:
+                    case DirectVariableSize.DVSIZE_BYTE:
                         nRelativeOffset += nBitOffset * 8;
                         break;
-                    case DirectVariableSize.VsWord:
+                    case DirectVariableSize.DVSIZE_WORD:
                         nRelativeOffset += nBitOffset * 2 * 8;
                         break;
-                    case DirectVariableSize.VsDouble:
+                    case DirectVariableSize.DVSIZE_DWORD:
                         nRelativeOffset += nBitOffset * 4 * 8;
                         break;
-                    case DirectVariableSize.VsLongWord:
+                    case DirectVariableSize.DVSIZE_LWORD:
                         nRelativeOffset += nBitOffset * 8 * 8;
                         break;
                     default:
@@ -159,22 +159,22 @@ namespace DRAVEVIO.LegacyPLCNode
             {
                 switch (_variableSize)
                 {
-                    case DirectVariableSize.VsBit:
+                    case DirectVariableSize.DVSIZE_BIT:
                         // Flat offsets scale the first number by the variable size in bytes, then
                         // by 8; e.g. %IW3 gives 3 * 2 * 8 = 48 bits, and %IX2.5 gives 21.
                         nRelativeOffset += nByteOffset * 8;
                         nRelativeOffset += int.Parse(stValuePart[1]);
                         break;
-                    case DirectVariableSize.VsByte:
+                    case DirectVariableSize.DVSIZE_BYTE:
                         nRelativeOffset += nByteOffset * 8;
                         break;
-                    case DirectVariableSize.VsWord:
+                    case DirectVariableSize.DVSIZE_WORD:
                         nRelativeOffset += nByteOffset * 2 * 8;
                         break;
-                    case DirectVariableSize.VsDouble:
+                    case DirectVariableSize.DVSIZE_DWORD:
                         nRelativeOffset += nByteOffset * 4 * 8;
                         break;
-                    case DirectVariableSize.VsLongWord:
+                    case DirectVariableSize.DVSIZE_LWORD:
                         nRelativeOffset += nByteOffset * 8 * 8;
                         break;
                     default:

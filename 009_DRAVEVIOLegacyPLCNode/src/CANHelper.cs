@@ -340,7 +340,7 @@ namespace DRAVEVIO.LegacyPLCNode
         /// <param name="pdo">The pdo.</param>
         private void BuildPDOMapping(PDOEntry pdo)
         {
-            IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
 
             SDOITEM item = new SDOITEM();
 
@@ -601,7 +601,7 @@ namespace DRAVEVIO.LegacyPLCNode
                 return;
 
             IConverterFromIEC converterFrom = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
-            IConverterToIEC converterTo = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converterTo = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
             TypeClass tpHappy = default(TypeClass);
             object front = null;
             string sVal;
@@ -1039,7 +1039,7 @@ namespace DRAVEVIO.LegacyPLCNode
         private void SaveSDOItem(SDOITEM item, int iAddress, IParameterSet2 paramset, IParameterSection2 section, bool bReuseSections)
         {
             //save in paramter list 
-            IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
 
             IStringRef Comment;
             IStringRef Name;
@@ -1535,7 +1535,7 @@ namespace DRAVEVIO.LegacyPLCNode
                 return false;
 
             IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
-            IConverterToIEC di = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC di = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
             string sPDOIndex;
             int iVal;
             uint nodeId;

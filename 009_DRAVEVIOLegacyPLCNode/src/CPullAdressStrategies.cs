@@ -449,13 +449,13 @@ namespace DRAVEVIO.LegacyPLCNode
 					((IDataElement)param).IoMapping.IecAddress = "XXX";
 				switch(param.ChannelType)
 				{
-					case ChannelType.ctInput:
+					case ChannelType.Input:
 						inputList.Add(param);
 						break;
-					case ChannelType.ctOutput:
+					case ChannelType.Output:
 						outputList.Add(param);
 						break;
-					case ChannelType.ctInputOutput:
+					case ChannelType.InputOutput:
 						// Input/output channels are addressed in the output area only.
 						outputList.Add(param);
 						break;

@@ -157,7 +157,7 @@ namespace DRAVEVIO.LegacyPLCNode
             if (con == null)
                 return;
             IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
-            IConverterToIEC converterTo = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converterTo = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
 
             try
             {
@@ -398,7 +398,7 @@ namespace DRAVEVIO.LegacyPLCNode
         static bool CalcCobID(bool bCheckOnly, string stText, IParameter param, string stSubElement, Tristate state
              , uint uiNodeId, out uint uiCobId)
         {
-            IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
             try
             {
                 bool bCalcNeeded = false;

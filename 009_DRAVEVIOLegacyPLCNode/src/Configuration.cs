@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 
 namespace DRAVEVIO.LegacyPLCNode
 {

@@ -1,15 +1,9 @@
 using System;
-using _3S.CoDeSys.CommunicationSampleCore;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LogicObject;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.Core.Object;
 using System.Collections;
 using System.Collections.Generic;
 using _3S.CoDeSys.EdsFiles;
-using _3S.CoDeSys.CANbusEditorExtension;
-using _3S.CoDeSys.Core.Parsing;
-using _3S.CoDeSys.Core.SourceHelper;
 using System.Windows.Forms;
 
 namespace DRAVEVIO.LegacyPLCNode

@@ -4,9 +4,9 @@ using _3S.CoDeSys.Core.Objects;
 using System.Runtime.InteropServices;
 using System.Security;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 using DRAVEVIO.LegacyPLCNode.Properties;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using System.IO;
 
 namespace DRAVEVIO.LegacyPLCNode

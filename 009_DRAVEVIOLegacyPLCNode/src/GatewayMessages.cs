@@ -7,7 +7,7 @@ using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.DeviceScan;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using DRAVEVIO.OnlineDiagnostics.OnlineAccess;
 
 namespace DRAVEVIO.LegacyPLCNode

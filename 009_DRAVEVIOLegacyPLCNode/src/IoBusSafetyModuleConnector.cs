@@ -1,5 +1,5 @@
 using System;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 using System.Xml;
 using _3S.CoDeSys.DeviceObject;
@@ -74,7 +74,7 @@ namespace DRAVEVIO.LegacyPLCNode
                             int nId = -1;
                             TypeClass type = TypeClass.None; // invalid datatype
                             short length = 0;
-                            _3S.CoDeSys.LegacyHelper.Flags flags = _3S.CoDeSys.LegacyHelper.Flags.PAFF_INIT_DONE_BIT;
+                            PELTELOR.ElreVia.LegacyHelper.Flags flags = PELTELOR.ElreVia.LegacyHelper.Flags.PAFF_INIT_DONE_BIT;
                             string stValueP = "";
                             if (stValue.ToUpperInvariant() == "PARAM") // hardware identification parameters
                             {
@@ -117,7 +117,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                         stValueP = nOffsetOut.ToString();
                                         nOffsetOut += length;
                                     }
-                                    flags = _3S.CoDeSys.LegacyHelper.Flags.PAFF_IS_INPUT_BIT;
+                                    flags = PELTELOR.ElreVia.LegacyHelper.Flags.PAFF_IS_INPUT_BIT;
                                     // Channels are ordered by the sequence they appear in the
                                     // document, counted across inputs and outputs together.
                                     nInternalOrder = nIndexOder;

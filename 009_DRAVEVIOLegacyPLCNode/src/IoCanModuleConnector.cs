@@ -4,7 +4,7 @@ using System.Collections;
 using System.Text;
 using System.Xml;
 using System.Diagnostics;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Objects;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 
 namespace DRAVEVIO.LegacyPLCNode
 {

@@ -1,8 +1,8 @@
 using System;
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.DeviceEditor;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core;
 
@@ -19,7 +19,7 @@ namespace DRAVEVIO.LegacyPLCNode
         protected int _nFilePosition;
         protected string _stValue;
         protected bool _bIsChannel = false;
-        protected ChannelType _channelType = ChannelType.ChannelNone;
+        protected ChannelType _channelType = ChannelType.None;
         protected string _stBaseType = string.Empty;
         protected long _nParameterOrderIndex;
         protected bool _bIsUnion;
@@ -30,7 +30,7 @@ namespace DRAVEVIO.LegacyPLCNode
         }
         
         public IoConfigParameter(int nID, TypeClass dataType, short nLengthInBits, IoConfigConnector connnector, 
-                                 string stValue, _3S.CoDeSys.LegacyHelper.Flags flags, ChannelType channel)
+                                 string stValue, PELTELOR.ElreVia.LegacyHelper.Flags flags, ChannelType channel)
         {
             _nParameterId = nID;
             _dataType = dataType;
@@ -40,7 +40,7 @@ namespace DRAVEVIO.LegacyPLCNode
             
             // Only input and output channels count as channels; other channel types leave
             // IsChannel false.
-            if (channel == ChannelType.ChannelInput || channel == ChannelType.ChannelOutput)
+            if (channel == ChannelType.Input || channel == ChannelType.Output)
                 _bIsChannel = true;
             else
                 _bIsChannel = false;
@@ -101,7 +101,7 @@ namespace DRAVEVIO.LegacyPLCNode
 
         public bool IsPointer
         {
-            get { return ((_flags & Flags.IsPointer) == Flags.IsPointer); }
+            get { return ((_flags & Flags.Pointer) == Flags.Pointer); }
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 
 namespace DRAVEVIO.LegacyPLCNode

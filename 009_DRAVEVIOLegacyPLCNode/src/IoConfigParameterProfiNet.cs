@@ -1,5 +1,5 @@
 using System;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 
 namespace DRAVEVIO.LegacyPLCNode

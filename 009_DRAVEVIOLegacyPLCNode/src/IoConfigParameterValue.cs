@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Diagnostics;
 
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.DeviceObject;
@@ -104,10 +104,10 @@ namespace DRAVEVIO.LegacyPLCNode
                     object objValue = null;
                     
                     // convert to int
-                    if (scanner.Match(TokenType.Int, true, ref token) > 0)
+                    if (scanner.Match(TokenType.Integer, true, out token) > 0)
                     {
                         Debug.Assert(!(token == null));
-                        scanner.GetInteger(token, ref td, ref isSigend, ref op, ref isNegativ);
+                        scanner.GetInteger(token, out td, out isSigend, out op, out isNegativ);
                     }
                     
 
@@ -137,18 +137,17 @@ namespace DRAVEVIO.LegacyPLCNode
                     break;
 
                 case TypeClass.Date:
-                case TypeClass.Tod:
-                case TypeClass.DT:
-                case TypeClass.Dtod:
+                case TypeClass.TimeOfDay:
+                case TypeClass.DateAndTime:
 
                     DateTime dt = new DateTime();
 
                     try
                     {
-                        if (scanner.Match(TokenType.Date, false, ref token) > 0)
+                        if (scanner.Match(TokenType.Date, false, out token) > 0)
                         {
                             Debug.Assert(!(token == null));
-                            scanner.GetDateAndTime(token, ref dt, ref isNegativ);
+                            scanner.GetDateAndTime(token, out dt, out isNegativ);
                         }
 
                         WriteDateValue(dt, configurationStream);
@@ -169,10 +168,10 @@ namespace DRAVEVIO.LegacyPLCNode
                 case TypeClass.Real:
                 case TypeClass.LReal:
                     double dNumber = 0;
-                    if (scanner.Match(TokenType.Real, true, ref token) > 0)
+                    if (scanner.Match(TokenType.Real, true, out token) > 0)
                     {
                         Debug.Assert(!(token == null));
-                        scanner.GetReal(token, ref dNumber, ref op, ref isNegativ);
+                        scanner.GetReal(token, out dNumber, out op, out isNegativ);
                     }
                     WriteValue(configurationStream, dNumber, nBitLength);
                     break;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Components;

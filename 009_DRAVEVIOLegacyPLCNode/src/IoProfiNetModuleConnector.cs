@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Objects;
 using LanguageModel = _3S.CoDeSys.Core.LanguageModel;
@@ -549,7 +549,7 @@ namespace DRAVEVIO.LegacyPLCNode
                             IoConfigParameter parameter = null;
                             try
                             {
-                                ChannelType nChannelType = stModuleTypeName == "Input" ? ChannelType.INPUT : ChannelType.OUTPUT;
+                                ChannelType nChannelType = stModuleTypeName == "Input" ? ChannelType.Input : ChannelType.Output;
                                 #region READ_PARAMETER
 
                                 int nParamID = Int32.Parse(xReader.GetAttribute("ID"));
@@ -557,7 +557,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                 Int16 nBitSize = Int16.Parse(xReader.GetAttribute("Length"));
                                 string stValue = "";
 
-                                if (nChannelType ==  ChannelType.INPUT)
+                                if (nChannelType ==  ChannelType.Input)
                                 {
                                     if (_nInputOffsets.Count > 0)
                                     {
@@ -681,7 +681,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                                            this,
                                                            parameter.Value,
                                                           Flags.FLAG_3S_PROTECTED,
-                                                          ChannelType.NONE);
+                                                          ChannelType.None);
 
                     _parameters.Add(itemNoOfDefIOParam);
                 }
@@ -705,11 +705,11 @@ namespace DRAVEVIO.LegacyPLCNode
                     if (parameter.Id == 10896)
                         parameter.Value = "0";
                  
-                    if (parameter.ChannelType == ChannelType.INPUT || parameter.ChannelType == ChannelType.OUTPUT)
+                    if (parameter.ChannelType == ChannelType.Input || parameter.ChannelType == ChannelType.Output)
                     {
                         AdressHelper adr = new AdressHelper(parameter.IoMapping.IecAddress);
                         int nOffset = adr.GetOffset();
-                        if(parameter.ChannelType==ChannelType.INPUT)
+                        if(parameter.ChannelType==ChannelType.Input)
                             _nInputOffsets.Add(nOffset);
                         else
                             _nOutputOffsets.Add(nOffset);

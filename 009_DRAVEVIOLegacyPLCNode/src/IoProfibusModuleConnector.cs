@@ -4,7 +4,7 @@ using System.Text;
 
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using LanguageModel = _3S.CoDeSys.Core.LanguageModel;
 
 namespace DRAVEVIO.LegacyPLCNode
@@ -116,7 +116,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                type = LanguageModel.TypeClass.Word;
                                nBitSize = 32;
                                flags = Flags.FLAG_3S_PROTECTED;
-                               parameter = new IoConfigParameter(nParamID, type, nBitSize, this, stValue, flags, ChannelType.NONE);
+                               parameter = new IoConfigParameter(nParamID, type, nBitSize, this, stValue, flags, ChannelType.None);
                            }
                            else if (stModuleTypeName.Equals("Input") ||
                                         stModuleTypeName.Equals("Output"))
@@ -150,7 +150,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                    stValue = _nLastOutputOffset.ToString();
                                    _nLastOutputOffset += nBitSize;
                                }//if(stModuleTypeName.Equals("Input"))...else...
-                               ChannelType nChannelType = stModuleTypeName.Equals("Input") ? ChannelType.INPUT : ChannelType.OUTPUT;
+                               ChannelType nChannelType = stModuleTypeName.Equals("Input") ? ChannelType.Input : ChannelType.Output;
                                flags = Flags.FLAG_IEC_VISIBLE;
                                parameter = new IoConfigParameter(nParamID, type, nBitSize, this, stValue, flags, nChannelType);
                                // Marks the parameter as an I/O channel rather than a configuration
@@ -229,13 +229,13 @@ namespace DRAVEVIO.LegacyPLCNode
         //Now populate _parameters collection from the soreted hostParameters.
         foreach (IParameter6 parameter in hostParameters)
         {
-          if (parameter.ChannelType == ChannelType.INPUT || parameter.ChannelType == ChannelType.OUTPUT)
+          if (parameter.ChannelType == ChannelType.Input || parameter.ChannelType == ChannelType.Output)
           {
             // The offset taken from the IEC address later seeds the running offsets used for
             // channel values.
             AdressHelper adr = new AdressHelper(parameter.IoMapping.IecAddress);
             int nOffset = adr.GetOffset();
-            if(parameter.ChannelType == ChannelType.INPUT)
+            if(parameter.ChannelType == ChannelType.Input)
                 _nInputOffsets.Add(nOffset);
             else
                 _nOutputOffsets.Add(nOffset);

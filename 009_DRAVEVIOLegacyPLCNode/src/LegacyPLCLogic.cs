@@ -9,9 +9,9 @@ using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.Messages;
 using _3S.CoDeSys.Core.Objects;
 using static _3S.CoDeSys.Core.SystemInstances;
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.PlcLogicObject;
 
 namespace DRAVEVIO.LegacyPLCNode

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using _3S.CoDeSys.Core.Commands;
 using System.Drawing;
 using DRAVEVIO.LegacyPLCNode.Properties;
-using _3S.CoDeSys.CoDeSysV23Communication;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.GarnoRen;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core;
 using System.Collections;
@@ -210,10 +210,10 @@ namespace DRAVEVIO.LegacyPLCNode
                         // Delete objects named with *_Module_Mapping and *_Mapping_Structure in old project.
                         // This is necessary if we are updating an existing project otherwise in such a project there will be mapped variables
                         // which are declared but not used in the current configuration
-                        plc.Communication.DeleteObjectsPostfix(CoDeSysObjectType.Variable, "_Module_Mapping");
+                        plc.Communication.DeleteObjectsPostfix(CoDeSysObjectType.GVL_OBJECT, "_Module_Mapping");
                         // Old mapping objects are removed first so variables from earlier
                         // configurations do not stay declared.
-                        plc.Communication.DeleteObjectsPostfix(CoDeSysObjectType.Type, "_Mapping_Structure");
+                        plc.Communication.DeleteObjectsPostfix(CoDeSysObjectType.DUT_OBJECT, "_Mapping_Structure");
 
                         // Write variables to V2.3
                         VariableListManager manager = new VariableListManager(plc.Communication);

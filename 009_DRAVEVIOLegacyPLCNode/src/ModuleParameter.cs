@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.DeviceObject;
 using System.Collections;

@@ -92,7 +92,7 @@ namespace DRAVEVIO.LegacyPLCNode
 			// fails here instead of returning.
 			IConnector con =  _device.Connectors[0];
 			IConverterFromIEC con_from;
-			TypeClass type = TypeClass.BOOL;
+			TypeClass type = TypeClass.Bool;
 			Object oVar = null;
 			if (con == null)
 				return;
@@ -494,9 +494,9 @@ namespace DRAVEVIO.LegacyPLCNode
 					{
 						string strValue;
 						IConverterToIEC convTo = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Decimal);
-						strValue = convTo.GetInteger(pdoMapping.uiIndex,TypeClass.UINT);
+						strValue = convTo.GetInteger(pdoMapping.uiIndex,TypeClass.UInt);
 						if (param.SubElements[CANConstants.CAN_PARAMETER_PDO_INDEX].Value != strValue) return true;
-						strValue = convTo.GetInteger(pdoMapping.usSubIndex,TypeClass.USINT);
+						strValue = convTo.GetInteger(pdoMapping.usSubIndex,TypeClass.USInt);
 						if (param.SubElements[CANConstants.CAN_PARAMETER_PDO_SUBINDEX].Value != strValue) return true;
 						if (param.SubElements[CANConstants.CAN_PARAMETER_PDO_STARTBIT].Value != (pdoMapping.usStartbit + i).ToString()) return true;
 						if (param.SubElements[CANConstants.CAN_PARAMETER_PDO_ENDBIT].Value != (pdoMapping.usStartbit + iend + i - 1).ToString()) return true;
@@ -601,9 +601,9 @@ namespace DRAVEVIO.LegacyPLCNode
 					{
 						string strValue;
 						IConverterToIEC convTo = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Decimal);
-						strValue = convTo.GetInteger(pdoMapping.uiIndex,TypeClass.UINT);
+						strValue = convTo.GetInteger(pdoMapping.uiIndex,TypeClass.UInt);
 						param.SubElements[CANConstants.CAN_PARAMETER_PDO_INDEX].Value = strValue;
-						strValue = convTo.GetInteger(pdoMapping.usSubIndex,TypeClass.USINT);
+						strValue = convTo.GetInteger(pdoMapping.usSubIndex,TypeClass.USInt);
 						param.SubElements[CANConstants.CAN_PARAMETER_PDO_SUBINDEX].Value = strValue;
 						param.SubElements[CANConstants.CAN_PARAMETER_PDO_STARTBIT].Value = (pdoMapping.usStartbit + i).ToString();
 						// The end bit is inclusive. Example: start 0, width 8 gives end bit 7.
@@ -1122,7 +1122,7 @@ namespace DRAVEVIO.LegacyPLCNode
 	                    long lAddress = lstartaddress + (iMaxPDO * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO);
 						
 						string strGenericCobId = "'" + onePDO.stGenericCobID + "'";
-						string stridx = conv.GetInteger(onePDO.uiPDOIndex, TypeClass.UINT);
+						string stridx = conv.GetInteger(onePDO.uiPDOIndex, TypeClass.UInt);
 						string strname = "PDO " + stridx;
 
 						IParameterSection2 container3 = GetOrCreateSection(param, container1, strname);
@@ -1168,7 +1168,7 @@ namespace DRAVEVIO.LegacyPLCNode
 						
 						if (tmpparam != null)
 						{
-							strname = conv.GetInteger(onePDO.pdodata.uiCobID, TypeClass.DWORD);
+							strname = conv.GetInteger(onePDO.pdodata.uiCobID, TypeClass.DWord);
 							if (tmpparam is IParameter4)
 							{
 								IParameter4 param4 = tmpparam as IParameter4;
@@ -1183,7 +1183,7 @@ namespace DRAVEVIO.LegacyPLCNode
 							}
 							tmpparam.SubElements[CANConstants.CAN_PARAMETER_PDO_COBID].Value = strname;
 
-							strname = conv.GetInteger(onePDO.pdodata.usTransmissionType, TypeClass.USINT);
+							strname = conv.GetInteger(onePDO.pdodata.usTransmissionType, TypeClass.USInt);
 							
 							tmpparam.SubElements[CANConstants.CAN_PARAMETER_PDO_TRANSMISSIONTYPE].Value = strname;
 							
@@ -1241,9 +1241,9 @@ namespace DRAVEVIO.LegacyPLCNode
 										}	
 									}
 		
-									strname = conv.GetInteger(onePDOMapping.uiIndex, TypeClass.UINT);
+									strname = conv.GetInteger(onePDOMapping.uiIndex, TypeClass.UInt);
 									tmpparam.SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_INDEX].Value = strname;
-									strname = conv.GetInteger(onePDOMapping.usSubIndex, TypeClass.USINT);
+									strname = conv.GetInteger(onePDOMapping.usSubIndex, TypeClass.USInt);
 									tmpparam.SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_SUBINDEX].Value = strname;
 									tmpparam.SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_OBJECTLENGTH].Value = onePDOMapping.uiLength.ToString();
 								}

@@ -13,7 +13,7 @@ namespace DRAVEVIO.LegacyPLCNode
         /// </summary>
         static internal UInt64 ReadFromScanner(string stValue)
         {
-            TokenType tkType = TokenType.TOKEN_CLASS_BASE_LITERAL | TokenType.TOKEN_CLASS_BASE_INTEGER;
+            TokenType tkType = TokenType.Integer;
             UInt64 uValue = 0;
             IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(stValue, false, false, false, false);
             IToken tk;

@@ -96,7 +96,7 @@ namespace DRAVEVIO.LegacyPLCNode
         {
             // Only read and write channels are collected; every variable mapping adds one
             // MappedParameter, and sub-elements are then added recursively.
-            if (parameter.ChannelType == ChannelType.Read || parameter.ChannelType == ChannelType.Write)
+            if (parameter.ChannelType == ChannelType.Input || parameter.ChannelType == ChannelType.Output)
             {
                 IVariableMappingCollection vmc = parameter.IoMapping.VariableMappings;
 
@@ -122,7 +122,7 @@ namespace DRAVEVIO.LegacyPLCNode
                 foreach (IDataElement param in parameter.SubElements)
                 {
 
-                    if (channelType == ChannelType.Read || channelType == ChannelType.Write)
+                    if (channelType == ChannelType.Input || channelType == ChannelType.Output)
                     {
                         if (param.IoMapping != null)
                         {

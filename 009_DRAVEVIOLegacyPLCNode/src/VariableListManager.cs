@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using _3S.CoDeSys.CoDeSysV23Communication;
+using PELTELOR.ElreVia.GarnoRen;
 
 namespace DRAVEVIO.LegacyPLCNode
 {
@@ -71,7 +71,7 @@ namespace DRAVEVIO.LegacyPLCNode
             string stTempFile = mappedParameter.BaseType;
             try
             {
-                _communication.DeleteObject(new V23Object(CoDeSysObjectType.DUT, stTempFile, string.Empty));
+                _communication.DeleteObject(new V23Object(CoDeSysObjectType.DUT_OBJECT, stTempFile, string.Empty));
             }
             catch{}
 
@@ -93,7 +93,7 @@ namespace DRAVEVIO.LegacyPLCNode
             {
                 string stFileName = e.FileName;
                 string stObjectName = e.ObjectName;
-                _communication.WriteObjectFile(CoDeSysObjectType.DUT, stObjectName, stFileName);
+                _communication.WriteObjectFile(CoDeSysObjectType.DUT_OBJECT, stObjectName, stFileName);
             }
             catch
             {
@@ -112,7 +112,7 @@ namespace DRAVEVIO.LegacyPLCNode
             string temp = stream.ReadToEnd();
             stream.Close();
 
-            bool result =  _communication.WriteObjectFile(CoDeSysObjectType.GVL, e.ObjectName, e.FileName);
+            bool result =  _communication.WriteObjectFile(CoDeSysObjectType.GVL_OBJECT, e.ObjectName, e.FileName);
             
             if (!result) 
                 deleteFile.Delete();

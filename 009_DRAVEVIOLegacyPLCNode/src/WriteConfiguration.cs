@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 using System.Collections;
-using _3S.CoDeSys.LegacyHelper;
+using PELTELOR.ElreVia.LegacyHelper;
 using System.Diagnostics;
 
 namespace DRAVEVIO.LegacyPLCNode

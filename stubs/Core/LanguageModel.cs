@@ -7,9 +7,9 @@ using _3S.CoDeSys.Core.Components;
 
 namespace _3S.CoDeSys.Core.LanguageModel
 {
-	public enum TokenType { Integer, Real, Bool, String, WString, Time, LTime, Date_and_Time, Time_Of_Day, Identifier, Operator, Error, EndOfCode }
+	public enum TokenType { Integer, Real, Bool, String, WString, Time, LTime, Date_and_Time, Time_Of_Day, Identifier, Operator, Error, EndOfCode, Date }
 
-	public enum TypeClass { Bool, Bit, Byte, Word, DWord, LWord, SInt, Int, DInt, LInt, USInt, UInt, UDInt, ULInt, Real, LReal, String, WString, Time, LTime, DateAndTime, TimeOfDay, Array }
+	public enum TypeClass { Bool, Bit, Byte, Word, DWord, LWord, SInt, Int, DInt, LInt, USInt, UInt, UDInt, ULInt, Real, LReal, String, WString, Time, LTime, DateAndTime, TimeOfDay, Array, Date, Pointer, None }
 
 	public enum Operator { None, Plus, Minus }
 

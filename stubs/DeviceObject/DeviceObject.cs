@@ -12,7 +12,7 @@ namespace _3S.CoDeSys.DeviceObject
 {
 	public enum AccessRight { None, Read, Write, ReadWrite, Default }
 
-	public enum ChannelType { None, Input, Output, Default }
+	public enum ChannelType { None, Input, Output, Default, InputOutput }
 
 	public enum ConnectorRole { Parent, Child }
 
