@@ -183,7 +183,7 @@ namespace DRAVEVIO.LegacyPLCNode
             }
 
             // The offset is in bits; a non-numeric part throws from int.Parse rather than
-            // returning -1, and VsNone yields 0 or the block base.
+            // returning -1, and DVSIZE_NONE yields 0 or the block base.
             return nRelativeOffset;
         }
     }

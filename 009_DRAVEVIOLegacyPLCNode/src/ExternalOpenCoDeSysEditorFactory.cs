@@ -4,6 +4,7 @@ using _3S.CoDeSys.Core.Objects;
 using System.Runtime.InteropServices;
 using System.Security;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Commands;
 using PELTELOR.ElreVia.GarnoRen;
 using DRAVEVIO.LegacyPLCNode.Properties;
 using PELTELOR.ElreVia.LegacyHelper;

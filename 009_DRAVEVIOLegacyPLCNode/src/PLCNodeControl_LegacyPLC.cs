@@ -27,27 +27,20 @@ namespace DRAVEVIO.LegacyPLCNode
     /// <summary>
     /// Struct for Gateway Dialog parameters
     /// </summary>
-    [StructLayout(LayoutKind.Explicit)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct GHDialogParameters
     {
         /// <summary>
-        /// The offsets assume each GHGatewayParameters is 16 bytes and each IntPtr is 4 bytes,
-        /// which holds only for a 32-bit process. Under 64-bit the fields would overlap the native
-        /// layout.
+        /// Laid out in order as the gateway library declares it, so it matches on 32 and 64 bit.
         /// </summary>
-        [FieldOffset(0)]
         public GHGatewayParameters gpIn;
-        [FieldOffset(16)]
         public GHGatewayParameters gpOut;
-        [FieldOffset(32)]
         public IntPtr hdtUser;
-        [FieldOffset(36)]
         public IntPtr hddCurrent;
         /// <summary>
-        /// The caption is marshalled inline as a fixed buffer of 255 characters, so longer captions
-        /// are cut off.
+        /// The caption is passed as a pointer to its text.
         /// </summary>
-        [FieldOffset(40), MarshalAs(UnmanagedType.ByValTStr, SizeConst = 255)]
+        [MarshalAs(UnmanagedType.LPStr)]
         public string pszCaption;
     }
     /// <summary>
@@ -60,9 +53,9 @@ namespace DRAVEVIO.LegacyPLCNode
         public UInt32 ulDataSize;
         public IntPtr pData;
         /// <summary>
-        /// The password is marshalled inline as a fixed buffer of 255 characters.
+        /// The password is passed as a pointer to its text, as the gateway library expects.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 255)]
+        [MarshalAs(UnmanagedType.LPStr)]
         public string pszPassword;
     }
 

@@ -9,7 +9,7 @@ using System.Reflection;
 namespace _3S.CoDeSys.Core.Components
 {
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Enum | AttributeTargets.Struct)]
-	public class TypeGuidAttribute : Attribute
+	public partial class TypeGuidAttribute : Attribute
 	{
 		public TypeGuidAttribute(string stGuid) { Guid = new Guid(stGuid); }
 		public Guid Guid { get; }

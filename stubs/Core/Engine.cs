@@ -12,7 +12,7 @@ using _3S.CoDeSys.Core.Views;
 
 namespace _3S.CoDeSys.Core
 {
-	public interface IEngine
+	public partial interface IEngine
 	{
 		void Initialize();
 		IFrame Frame { get; set; }
@@ -24,7 +24,7 @@ namespace _3S.CoDeSys.Core
 		void Shutdown();
 	}
 
-	public interface IMessageService
+	public partial interface IMessageService
 	{
 		void Error(string stMessage);
 		void Information(string stMessage);
@@ -50,7 +50,7 @@ namespace _3S.CoDeSys.Core
 	}
 
 	/// <summary>Shows each message in a message box over the main window.</summary>
-	public class MessageService : IMessageService
+	public partial class MessageService : IMessageService
 	{
 		public void Error(string stMessage) { Show(stMessage, MessageBoxIcon.Error); }
 		public void Information(string stMessage) { Show(stMessage, MessageBoxIcon.Information); }
@@ -87,7 +87,7 @@ namespace _3S.CoDeSys.Host
 {
 	[SystemInterface("_3S.CoDeSys.Core.IEngine")]
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E001}")]
-	public class Engine : IEngine
+	public partial class Engine : IEngine
 	{
 		public IFrame Frame { get; set; }
 		public IProjectManager Projects => (IProjectManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IProjectManager).FullName);
@@ -118,7 +118,7 @@ namespace _3S.CoDeSys.Core.Views
 
 	/// <summary>The main window: the File menu, the project tree and a status line.</summary>
 	[TypeGuid("{F9E83065-701C-4cb4-90D4-DDC4C1FB8EB6}")]
-	public class MainFrame : Form, IFrame
+	public partial class MainFrame : Form, IFrame
 	{
 		private readonly TreeView _tree = new TreeView { Dock = DockStyle.Left, Width = 250, HideSelection = false };
 		public readonly ToolStripStatusLabel Status = new ToolStripStatusLabel();
@@ -194,6 +194,7 @@ namespace _3S.CoDeSys.Core.Views
 		public void OpenDevice(Guid objectGuid)
 		{
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			if (OpenExternal(project.Handle, objectGuid)) return;
 			if (!(SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, objectGuid).Object is DeviceObject.IDeviceObject)) return;
 			foreach (Control old in _editor.Controls.Cast<Control>().ToArray()) old.Dispose();
 			_editor.Controls.Add(new Host.DeviceEditorView(project.Handle, objectGuid));

@@ -20,7 +20,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		TokenType Type { get; }
 	}
 
-	public interface IScanner
+	public partial interface IScanner
 	{
 		void Initialize(string stCode);
 		void GetNext(ref IToken token);
@@ -30,14 +30,14 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		void GetLDuration(IToken token, out ulong ulNanoseconds, out bool bNegative);
 	}
 
-	public interface ICompiledType
+	public partial interface ICompiledType
 	{
 		TypeClass Class { get; }
 		/// <summary>The element type of an array.</summary>
 		ICompiledType BaseType { get; }
 	}
 
-	public interface IParser
+	public partial interface IParser
 	{
 	}
 
@@ -80,7 +80,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		internal string Text { get; }
 	}
 
-	internal class CompiledType : ICompiledType
+	internal partial class CompiledType : ICompiledType
 	{
 		internal CompiledType(TypeClass typeClass, ICompiledType baseType) { Class = typeClass; BaseType = baseType; }
 		public TypeClass Class { get; }
@@ -88,7 +88,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		public override string ToString() { return Class.ToString().ToUpperInvariant(); }
 	}
 
-	internal class Scanner : IScanner, IParser2
+	internal partial class Scanner : IScanner, IParser2
 	{
 		private static readonly Regex s_token = new Regex(
 			@"\G\s*(?:(?<time>(?:L?TIME|L?T)#-?[0-9dhms_.]+)|(?<dt>(?:DT|DATE_AND_TIME)#[0-9:-]+)|(?<tod>(?:TOD|TIME_OF_DAY)#[0-9:.]+)" +

@@ -45,13 +45,13 @@ namespace _3S.CoDeSys.Core.Objects
 		Type ObjectType { get; }
 	}
 
-	public interface IMetaObject : IMetaObjectStub
+	public partial interface IMetaObject : IMetaObjectStub
 	{
 		IObject Object { get; }
 		bool IsToModify { get; }
 	}
 
-	internal class MetaObject : IMetaObject
+	internal partial class MetaObject : IMetaObject
 	{
 		internal MetaObject(int nProjectHandle, Guid parent, Guid guid, IObject obj, string stName)
 		{
@@ -68,7 +68,7 @@ namespace _3S.CoDeSys.Core.Objects
 	}
 
 	/// <summary>A node of the project tree (the structured view).</summary>
-	public interface ISVNode
+	public partial interface ISVNode
 	{
 		IMetaObject GetObjectToRead();
 	}
@@ -132,7 +132,7 @@ namespace _3S.CoDeSys.Core.Objects
 	public delegate void ProjectClosingEventHandler(object sender, ProjectClosingEventArgs e);
 	public delegate void ProjectClosedEventHandler(object sender, ProjectClosedEventArgs e);
 
-	public interface IObjectManager
+	public partial interface IObjectManager
 	{
 		IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid);
 		IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid);
@@ -170,7 +170,7 @@ namespace _3S.CoDeSys.Core.Objects
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E002}")]
 	[SystemInterface("_3S.CoDeSys.Core.Objects.IObjectManager")]
-	public class ObjectManager : IObjectManager
+	public partial class ObjectManager : IObjectManager
 	{
 		internal readonly Dictionary<int, ObjectStore> Stores = new Dictionary<int, ObjectStore>();
 
@@ -211,6 +211,7 @@ namespace _3S.CoDeSys.Core.Objects
 
 		public Guid AddObject(int nProjectHandle, Guid parentGuid, Guid objectGuid, IObject obj, string stName)
 		{
+			RaiseAdding(nProjectHandle, parentGuid, obj, stName);
 			Insert(nProjectHandle, parentGuid, objectGuid, obj, stName);
 			ObjectAdded?.Invoke(this, new ObjectEventArgs(nProjectHandle, objectGuid));
 			return objectGuid;

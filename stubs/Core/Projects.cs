@@ -13,7 +13,7 @@ using _3S.CoDeSys.Core.Objects;
 
 namespace _3S.CoDeSys.Core
 {
-	public interface IProject
+	public partial interface IProject
 	{
 		int Handle { get; }
 		string Path { get; }
@@ -31,7 +31,7 @@ namespace _3S.CoDeSys.Core
 		IProject OpenProject(string stPath, bool bPrimary);
 	}
 
-	internal class SVNode : ISVNode
+	internal partial class SVNode : ISVNode
 	{
 		internal SVNode(int nProjectHandle, Guid objectGuid) { ProjectHandle = nProjectHandle; ObjectGuid = objectGuid; }
 		internal int ProjectHandle { get; }
@@ -39,7 +39,7 @@ namespace _3S.CoDeSys.Core
 		public IMetaObject GetObjectToRead() { return SystemInstances.ObjectMgr.GetObjectToRead(ProjectHandle, ObjectGuid); }
 	}
 
-	internal class Project : IProject
+	internal partial class Project : IProject
 	{
 		/// <summary>The guids of the nodes selected in the project tree.</summary>
 		internal readonly List<Guid> Selection = new List<Guid>();

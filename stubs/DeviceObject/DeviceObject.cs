@@ -28,19 +28,19 @@ namespace _3S.CoDeSys.DeviceObject
 	}
 
 	/// <summary>A file of the device repository that belongs to a device description.</summary>
-	public interface IRepositoryFileReference
+	public partial interface IRepositoryFileReference
 	{
 		Stream OpenFileStream();
 	}
 
-	public interface IDeviceInfo
+	public partial interface IDeviceInfo
 	{
 		/// <summary>The additional files by their key; the indexer throws for a missing key.</summary>
 		IDictionary<string, IRepositoryFileReference> AdditionalFiles { get; }
 		int[] Categories { get; }
 	}
 
-	public interface IDataElement
+	public partial interface IDataElement
 	{
 		string Value { get; set; }
 		string DefaultValue { get; }
@@ -49,13 +49,13 @@ namespace _3S.CoDeSys.DeviceObject
 		IDataElementCollection SubElements { get; }
 	}
 
-	public interface IDataElementCollection : IEnumerable
+	public partial interface IDataElementCollection : IEnumerable
 	{
 		int Count { get; }
 		IDataElement this[int nIndex] { get; }
 	}
 
-	public interface IParameter : IDataElement
+	public partial interface IParameter : IDataElement
 	{
 		long Id { get; }
 		string Name { get; }
@@ -63,11 +63,11 @@ namespace _3S.CoDeSys.DeviceObject
 		long GetBitSize();
 	}
 
-	public interface IParameter6 : IParameter
+	public partial interface IParameter6 : IParameter
 	{
 	}
 
-	public interface IParameterSet : IEnumerable
+	public partial interface IParameterSet : IEnumerable
 	{
 		int Count { get; }
 		bool Contains(long lParameterId);
@@ -87,11 +87,11 @@ namespace _3S.CoDeSys.DeviceObject
 		ICustomItem this[int nIndex] { get; }
 	}
 
-	public interface ICustomItemList2 : ICustomItemList
+	public partial interface ICustomItemList2 : ICustomItemList
 	{
 	}
 
-	public interface IConnector
+	public partial interface IConnector
 	{
 		int ConnectorId { get; }
 		ConnectorRole ConnectorRole { get; }
@@ -100,7 +100,7 @@ namespace _3S.CoDeSys.DeviceObject
 		ICustomItemList CustomItems { get; }
 	}
 
-	public interface IConnector5 : IConnector
+	public partial interface IConnector5 : IConnector
 	{
 	}
 
@@ -116,13 +116,13 @@ namespace _3S.CoDeSys.DeviceObject
 		IConnector GetConnector(bool bToModify);
 	}
 
-	public interface IIoModuleReference
+	public partial interface IIoModuleReference
 	{
 		bool IsConnector { get; }
 		IIoModuleEditorHelper CreateEditorHelper();
 	}
 
-	public interface IIoModuleIterator
+	public partial interface IIoModuleIterator
 	{
 		IIoModuleReference Current { get; }
 		bool MoveToFirstChild();
@@ -144,15 +144,15 @@ namespace _3S.CoDeSys.DeviceObject
 		ICustomItemList CustomItems { get; }
 	}
 
-	public interface IDeviceObject2 : IDeviceObject
+	public partial interface IDeviceObject2 : IDeviceObject
 	{
 	}
 
-	public interface IDeviceObject3 : IDeviceObject2
+	public partial interface IDeviceObject3 : IDeviceObject2
 	{
 	}
 
-	public class RepositoryFileReference : IRepositoryFileReference
+	public partial class RepositoryFileReference : IRepositoryFileReference
 	{
 		[DefaultSerialization("Path")] private string _stPath;
 		private RepositoryFileReference() { }
@@ -160,7 +160,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public Stream OpenFileStream() { return new FileStream(_stPath, FileMode.Open, FileAccess.Read); }
 	}
 
-	public class DataElement : IDataElement, IDataElementCollection
+	public partial class DataElement : IDataElement, IDataElementCollection
 	{
 		[DefaultSerialization("Value")] private string _stValue = string.Empty;
 		[DefaultSerialization("BaseType")] private string _stBaseType;
@@ -193,7 +193,7 @@ namespace _3S.CoDeSys.DeviceObject
 		IEnumerator IEnumerable.GetEnumerator() { return _subElements.GetEnumerator(); }
 	}
 
-	public class Parameter : DataElement, IParameter6
+	public partial class Parameter : DataElement, IParameter6
 	{
 		[DefaultSerialization("Id")] private long _lId;
 		[DefaultSerialization("Name")] private string _stName;
@@ -221,7 +221,7 @@ namespace _3S.CoDeSys.DeviceObject
 		}
 	}
 
-	public class ParameterSet : IParameterSet
+	public partial class ParameterSet : IParameterSet
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
 
@@ -250,7 +250,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public string Data => _stData;
 	}
 
-	public class CustomItemList : ICustomItemList2
+	public partial class CustomItemList : ICustomItemList2
 	{
 		[DefaultSerialization("Items")] private List<CustomItem> _items = new List<CustomItem>();
 		public int Count => _items.Count;
@@ -258,7 +258,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
 	}
 
-	public class Connector : IConnector8, ICustomItemList2
+	public partial class Connector : IConnector8, ICustomItemList2
 	{
 		[DefaultSerialization("ConnectorId")] private int _nConnectorId;
 		[DefaultSerialization("ConnectorRole")] private ConnectorRole _role;
@@ -286,7 +286,7 @@ namespace _3S.CoDeSys.DeviceObject
 	}
 
 	/// <summary>The module tree: a connector's device, then the devices below it in the project, each by its first child connector.</summary>
-	internal class IoModuleIterator : IIoModuleIterator, IIoModuleReference, IIoModuleEditorHelper
+	internal partial class IoModuleIterator : IIoModuleIterator, IIoModuleReference, IIoModuleEditorHelper
 	{
 		private readonly Stack<List<Connector>> _levels = new Stack<List<Connector>>();
 		private readonly Stack<int> _positions = new Stack<int>();
@@ -332,7 +332,7 @@ namespace _3S.CoDeSys.DeviceObject
 
 	/// <summary>A device: its identification, its additional files and its connectors.</summary>
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E006}")]
-	public class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection
+	public partial class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection
 	{
 		[DefaultSerialization("Id")] private string _stId;
 		[DefaultSerialization("AdditionalFiles")] private Dictionary<string, IRepositoryFileReference> _additionalFiles = new Dictionary<string, IRepositoryFileReference>();

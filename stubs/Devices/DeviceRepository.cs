@@ -10,7 +10,7 @@ using _3S.CoDeSys.DeviceObject;
 
 namespace _3S.CoDeSys.Host
 {
-	public static class DeviceRepository
+	public static partial class DeviceRepository
 	{
 		private static IEnumerable<XElement> Descriptions =>
 			Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices"), "*.devdesc.xml").OrderBy(f => f).Select(f => XElement.Load(f));
@@ -25,13 +25,17 @@ namespace _3S.CoDeSys.Host
 			XElement description = Descriptions.First(d => (string)d.Attribute("Id") == stId);
 			int[] categories = ((string)description.Attribute("Categories") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 			DeviceObject.DeviceObject device = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, categories, description.Elements("Connector").Select(CreateConnector).ToArray());
-			return SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
+			Describe(device, description);
+			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
+			AddFunctionalChildren(nProjectHandle, deviceGuid, description);
+			return deviceGuid;
 		}
 
 		private static Connector CreateConnector(XElement description)
 		{
 			ConnectorRole role = (ConnectorRole)Enum.Parse(typeof(ConnectorRole), (string)description.Attribute("Role"));
 			Connector connector = new Connector((int)description.Attribute("Id"), role, (int)description.Attribute("ModuleType"));
+			connector.Interface = (string)description.Attribute("Interface") ?? string.Empty;
 			foreach (XElement parameter in description.Elements("Parameter"))
 				((ParameterSet)connector.HostParameterSet).Add(Init(new Parameter((long)parameter.Attribute("Id"), (string)parameter.Attribute("Name"), (string)parameter.Attribute("Type"), Elements(parameter)), parameter));
 			return connector;

@@ -21,6 +21,9 @@ namespace V23IdeStandIn
 		public Guid ObjectGuid { get; set; }
 		/// <summary>The objects written into the project: "type/name" to XML or file content.</summary>
 		public Dictionary<string, string> Objects { get; } = new Dictionary<string, string>();
+		/// <summary>The libraries added to the project and the menu items hidden while it is open.</summary>
+		public List<string> Libraries { get; } = new List<string>();
+		public MenuItemID[] HiddenMenuItems { get; set; }
 	}
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E008}")]
@@ -77,6 +80,7 @@ namespace V23IdeStandIn
 			project.Running = true;
 			project.ProjectHandle = mo.ProjectHandle;
 			project.ObjectGuid = mo.ObjectGuid;
+			project.HiddenMenuItems = menuItemsToHide;
 			// Part 005 creates new V2.3 projects through a COM class that Mono cannot create: the
 			// IDE writes a missing project file when it opens one.
 			if (!File.Exists(_stProjectPath)) SaveProject();
@@ -131,7 +135,7 @@ namespace V23IdeStandIn
 		}
 
 		public bool DisableMenuCommands(MenuItemID[] menuItems) { return true; }
-		public void AddV23Library(string library) { _libraries.Add(library); }
+		public void AddV23Library(string library) { _libraries.Add(library); Project.Libraries.Add(library); }
 		public bool InstallAddedV23Libraries() { return true; }
 		public void ClearV23Libraries() { _libraries.Clear(); }
 	}

@@ -1,0 +1,28 @@
+// Stand-in for the host platform's device repository: what a description adds to a device beyond
+// its connectors (name, vendor, the functional children it lists, each created below the device).
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+
+namespace _3S.CoDeSys.Host
+{
+	public static partial class DeviceRepository
+	{
+		private static void Describe(DeviceObject.DeviceObject device, XElement description)
+		{
+			device.Name = (string)description.Attribute("Name");
+			device.Vendor = (string)description.Attribute("Vendor") ?? string.Empty;
+			device.FunctionalChildrenTypeGuids = description.Elements("FunctionalChild").Select(f => new Guid((string)f.Attribute("TypeGuid"))).ToArray();
+		}
+
+		/// <summary>Creates each functional child the description lists (by type guid) below the device.</summary>
+		private static void AddFunctionalChildren(int nProjectHandle, Guid deviceGuid, XElement description)
+		{
+			foreach (XElement child in description.Elements("FunctionalChild"))
+				SystemInstances.ObjectMgr.AddObject(nProjectHandle, deviceGuid, Guid.NewGuid(), (IObject)ComponentManager.Singleton.CreateInstance(new Guid((string)child.Attribute("TypeGuid"))), (string)child.Attribute("Name"));
+		}
+	}
+}

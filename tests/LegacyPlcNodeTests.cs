@@ -1,0 +1,61 @@
+// Part 009: the legacy PLC logic node, run in-process through the plug-ins' own code as the
+// program loads them, on devices from the stand-in's repository.
+using System;
+using System.IO;
+using System.Linq;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Views;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceScan;
+using _3S.CoDeSys.Host;
+using DRAVEVIO.LegacyPLCNode;
+using PELTELOR.ElreVia.GarnoRen;
+using V23IdeStandIn;
+using IProject = _3S.CoDeSys.Core.IProject;
+using Xunit;
+
+namespace Tests
+{
+	public class LegacyPlcNodeTests
+	{
+		static IObjectManager ObjectMgr => SystemInstances.ObjectMgr;
+
+		/// <summary>A new project with the PLC of the repository and its legacy PLC logic node.</summary>
+		static IMetaObject NewPlc(out Guid plc)
+		{
+			IProject project = Host.NewProject();
+			plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
+			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.GetObjectToRead(project.Handle, plc).SubObjectGuids.Single());
+		}
+
+		[Fact]
+		public void AddPlc_CreatesNodeBelow_SecondNodeRefused_CheckNameRefusesNonAsciiAndReservedNames()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			LegacyPLCLogic logic = Assert.IsType<LegacyPLCLogic>(node.Object);
+			Assert.Equal("AC500 PLC", logic.DeviceName);
+			Assert.Throws<InvalidOperationException>(() => ObjectMgr.AddObject(node.ProjectHandle, plc, Guid.NewGuid(), new LegacyPLCLogic(), "Logic2"));
+			Assert.Single(ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).SubObjectGuids);
+			Assert.True(logic.CheckName("Logic_1"));
+			Assert.False(logic.CheckName("Lögik"));
+			Assert.False(logic.CheckName("com1"));
+			Assert.False(logic.CheckName("a:b"));
+		}
+
+		[Fact]
+		public void TestGateway_ScansThroughGatewayLibrary_GivesItsDeviceItem()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IDeviceObject device = (IDeviceObject)ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).Object;
+			IScannerGateway gateway = (IScannerGateway)ComponentManager.Singleton.CreateInstance(new Guid("{EC3CFCC6-B54E-4f2e-95C2-FD5CEB6579F8}"));
+			ScannerDeviceItem item = gateway.ScanForDevices(device).Single();
+			Assert.Equal(1020, item.iVendorId);
+			Assert.Equal("1020 0001", item.DeviceType);
+			Assert.Equal(new long[] { 10600, 10601 }, item.AdditionalParams.Select(p => p.lParameterID));
+		}
+	}
+}
