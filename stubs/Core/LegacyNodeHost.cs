@@ -63,7 +63,6 @@ namespace _3S.CoDeSys.Core.Objects
 	public partial interface IObjectManager
 	{
 		event ObjectAddingEventHandler ObjectAdding;
-		IUndoManager GetUndoManager(int nProjectHandle);
 		IStructuredView GetStructuredView(int nProjectHandle, Guid viewGuid);
 	}
 
@@ -80,7 +79,6 @@ namespace _3S.CoDeSys.Core.Objects
 
 	public partial class ObjectManager : IObjectManager2, IStructuredView
 	{
-		private readonly UndoManager _undoManager = new UndoManager();
 		public event ObjectAddingEventHandler ObjectAdding;
 
 		/// <summary>Asks the object whether it takes the parent and its name, then the adding handlers; a refusal throws its reason.</summary>
@@ -101,7 +99,6 @@ namespace _3S.CoDeSys.Core.Objects
 			return check == null || (bool)check.Invoke(obj, new[] { argument });
 		}
 
-		public IUndoManager GetUndoManager(int nProjectHandle) { return _undoManager; }
 		public IStructuredView GetStructuredView(int nProjectHandle, Guid viewGuid) { return this; }
 		public ISVNode GetNode(Guid objectGuid) { return new SVNode(Engine.Projects.PrimaryProject.Handle, objectGuid); }
 		private static IEngine Engine => Core.SystemInstances.Engine;
@@ -110,37 +107,6 @@ namespace _3S.CoDeSys.Core.Objects
 
 namespace _3S.CoDeSys.Core
 {
-	public class UndoEventArgs : EventArgs
-	{
-	}
-
-	public delegate void UndoEventHandler(object sender, UndoEventArgs e);
-
-	public interface IUndoManager
-	{
-	}
-
-	public interface IUndoManager2 : IUndoManager
-	{
-		bool InCompoundAction { get; }
-		bool InUndo { get; }
-		bool InRedo { get; }
-		event EventHandler AfterEndCompoundAction;
-		event UndoEventHandler ActionUndone;
-		event UndoEventHandler ActionRedone;
-	}
-
-	/// <summary>One compound level; the stand-in runs no undo, so no action is ever in progress.</summary>
-	public class UndoManager : IUndoManager2
-	{
-		public bool InCompoundAction => false;
-		public bool InUndo => false;
-		public bool InRedo => false;
-		public event EventHandler AfterEndCompoundAction;
-		public event UndoEventHandler ActionUndone;
-		public event UndoEventHandler ActionRedone;
-	}
-
 	public interface IEditor
 	{
 		Guid ObjectGuid { get; }
