@@ -46,6 +46,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void OpenNode_OffersStaleConfiguration_CreatesIt_OpensV23ProjectHidingItsMenuItems()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			MessageService.Answer = PromptResult.Yes;
+			try { ((MainFrame)SystemInstances.Engine.Frame).OpenDevice(node.ObjectGuid); }
+			finally { MessageService.Answer = null; }
+			LegacyPLCLogic logic = (LegacyPLCLogic)ObjectMgr.GetObjectToRead(node.ProjectHandle, node.ObjectGuid).Object;
+			Assert.True(logic.ProjectInfo.ConfigUpToDate);
+			Assert.True(File.Exists(logic.ProjectInfo.ConfigFilePath));
+			V23Project v23 = V23Ide.Get(logic.ProjectInfo.V23ProjectPath);
+			Assert.True(v23.Running);
+			Assert.Equal(new[] { MenuItemID.MI_V23_ALLCMP, MenuItemID.MI_V23_MC, MenuItemID.MI_V23_CPS, MenuItemID.MI_V23_TRG, MenuItemID.MI_V23_SET }, v23.HiddenMenuItems);
+			logic.Communication.CloseCoDeSysV23();
+		}
+
+		[Fact]
 		public void TestGateway_ScansThroughGatewayLibrary_GivesItsDeviceItem()
 		{
 			Guid plc;
