@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
@@ -43,6 +44,32 @@ namespace Tests
 			Assert.False(logic.CheckName("Lögik"));
 			Assert.False(logic.CheckName("com1"));
 			Assert.False(logic.CheckName("a:b"));
+		}
+
+		[Fact]
+		public void CreateConfiguration_WritesTargetIniAndConfigFile_ReadOnlyProjectFileStopsIt()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+			Guid create = new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}");
+			commands.ExecuteCommand(create, new[] { node.ObjectGuid.ToString() });
+			ProjectInformation info = ((LegacyPLCLogic)ObjectMgr.GetObjectToRead(node.ProjectHandle, node.ObjectGuid).Object).ProjectInfo;
+			Assert.True(info.ConfigUpToDate);
+			Assert.True(File.Exists(info.IniFilePath));
+			Assert.True(V23Ide.Get(info.V23ProjectPath).Objects.ContainsKey("TARGETSETTINGS/Target"));
+			Assert.True(new FileInfo(info.ConfigFilePath).Length >= 24 + 3 * 20); // header, the device's and its two connectors' records
+
+			File.SetAttributes(info.V23ProjectPath, FileAttributes.ReadOnly);
+			StringWriter messages = new StringWriter();
+			TextWriter error = Console.Error;
+			Console.SetError(messages);
+			Host.OnDialog<System.Windows.Forms.Form>(box => box.Close());
+			try { commands.ExecuteCommand(create, new[] { node.ObjectGuid.ToString() }); }
+			finally { Console.SetError(error); File.SetAttributes(info.V23ProjectPath, FileAttributes.Normal); }
+			Assert.Contains("The selected Path isn't writable", messages.ToString());
 		}
 
 		[Fact]
