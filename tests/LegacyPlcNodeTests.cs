@@ -6,6 +6,7 @@ using System.Linq;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
@@ -70,6 +71,23 @@ namespace Tests
 			try { commands.ExecuteCommand(create, new[] { node.ObjectGuid.ToString() }); }
 			finally { Console.SetError(error); File.SetAttributes(info.V23ProjectPath, FileAttributes.Normal); }
 			Assert.Contains("The selected Path isn't writable", messages.ToString());
+		}
+
+		[Fact]
+		public void AddressAssignment_FromConnectorCustomItems_ThreeLevelAndFlat()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IAddressAssignmentStrategy strategy = (IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"));
+			foreach (string stId in new[] { "1020 0200", "1020 0201" })
+			{
+				IDeviceObject module = (IDeviceObject)ObjectMgr.GetObjectToRead(node.ProjectHandle, DeviceRepository.AddDevice(node.ProjectHandle, plc, stId)).Object;
+				IIoProvider connector = (IIoProvider)module.Connectors[0];
+				strategy.UpdateAddresses(connector);
+				Assert.Equal(stId == "1020 0200" ? "%IB2.0" : "%IX0.0", strategy.ResolveBaseAddress(DirectVariableLocation.DVLOC_INPUT, connector).ToString());
+				Assert.Equal(stId == "1020 0200" ? new[] { "%IB2.0", "%IB2.1", "%QW2.0" } : new[] { "%IB0", "%IB1", "%QW0" },
+					connector.ParameterSet.Cast<IParameter>().Select(p => p.IoMapping.IecAddress));
+			}
 		}
 
 		[Fact]

@@ -310,6 +310,66 @@ namespace _3S.CoDeSys.DeviceObject
 		public ICustomItem Add(string stName, PROTECTIONLEVEL level) { CustomItem item = new CustomItem(stName, string.Empty); _items.Add(item); return item; }
 	}
 
+	/// <summary>An address relative to its I/O provider.</summary>
+	public class DirectVariable : IDirectVariable
+	{
+		public DirectVariableSize Size { get; set; }
+		public DirectVariableLocation Location { get; set; }
+		public int[] Components { get; set; }
+		public bool Incomplete => true;
+	}
+
+	/// <summary>
+	/// A connector as I/O provider: a child connector hangs below the parent connector of the same
+	/// interface of its device's parent, a parent connector below its device's child connector.
+	/// </summary>
+	public partial class Connector : IIoProvider
+	{
+		private IEnumerable<DeviceObject> Devices(Guid parent) => parent == Guid.Empty ? new DeviceObject[0] :
+			Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, parent).SubObjectGuids.Select(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, g).Object as DeviceObject).Where(d => d != null);
+
+		public IIoProvider Parent
+		{
+			get
+			{
+				if (ConnectorRole == ConnectorRole.Parent) return Owner.ChildConnector;
+				IMetaObject parent = Owner.MetaObject.ParentObjectGuid == Guid.Empty ? null : Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, Owner.MetaObject.ParentObjectGuid);
+				return (parent?.Object as DeviceObject)?.ParentConnectors.FirstOrDefault(c => c.Interface == Interface);
+			}
+		}
+
+		public IIoProvider[] Children => ConnectorRole == ConnectorRole.Child ? Owner.ParentConnectors.ToArray<IIoProvider>() :
+			Devices(Owner.MetaObject.ObjectGuid).Select(d => d.ChildConnector).Where(c => c != null && c.Interface == Interface).ToArray<IIoProvider>();
+
+		public IParameterSet ParameterSet => _hostParameterSet;
+		public int TypeId => _nModuleType;
+		public string GetUserBaseAddress(DirectVariableLocation location) { return string.Empty; }
+		public int GetGranularity(DirectVariableLocation location) { return 1; }
+		public IMetaObject GetMetaObject() { return Owner.MetaObject; }
+		public bool IoProviderEquals(IIoProvider other) { return ReferenceEquals(this, other); }
+
+		/// <summary>Two or three address components (AdressOffsetDimension of the connector or above it).</summary>
+		private int Dimension
+		{
+			get
+			{
+				CustomItem item = _customItems.FirstOrDefault(c => c.Name == "AdressOffsetDimension");
+				return item != null ? int.Parse(System.Xml.Linq.XElement.Parse(item.Data).Value) : (Parent as Connector)?.Dimension ?? 2;
+			}
+		}
+
+		/// <summary>The address after the connector's own channels of the location, relative to it, in bits.</summary>
+		public IDirectVariable GetNextUnusedAddress(DirectVariableLocation location)
+		{
+			ChannelType channel = location == DirectVariableLocation.DVLOC_INPUT ? ChannelType.Input : ChannelType.Output;
+			int[] components = new int[Dimension];
+			components[components.Length - 1] = (int)_hostParameterSet.Parameters.Where(p => p.ChannelType == channel).Sum(p => p.GetBitSize());
+			return new DirectVariable { Location = location, Size = DirectVariableSize.DVSIZE_BIT, Components = components };
+		}
+
+		internal void AddCustomItem(string stName, string stData) { _customItems.Add(new CustomItem(stName, stData)); }
+	}
+
 	public partial class Connector
 	{
 		[DefaultSerialization("Interface")] private string _stInterface = string.Empty;

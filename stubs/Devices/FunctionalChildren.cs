@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
 
 namespace _3S.CoDeSys.Host
 {
@@ -16,6 +17,13 @@ namespace _3S.CoDeSys.Host
 			device.Name = (string)description.Attribute("Name");
 			device.Vendor = (string)description.Attribute("Vendor") ?? string.Empty;
 			device.FunctionalChildrenTypeGuids = description.Elements("FunctionalChild").Select(f => new Guid((string)f.Attribute("TypeGuid"))).ToArray();
+			foreach (XElement connectorDescription in description.Elements("Connector"))
+			{
+				Connector connector = device.Connectors.Cast<Connector>().First(c => c.ConnectorId == (int)connectorDescription.Attribute("Id"));
+				foreach (XElement item in connectorDescription.Elements("CustomItem")) connector.AddCustomItem((string)item.Attribute("Name"), item.Elements().First().ToString());
+				foreach (XElement parameter in connectorDescription.Elements("Parameter").Where(p => p.Attribute("Channel") != null))
+					((Parameter)connector.HostParameterSet.GetParameter((long)parameter.Attribute("Id"))).ChannelType = (ChannelType)Enum.Parse(typeof(ChannelType), (string)parameter.Attribute("Channel"));
+			}
 		}
 
 		/// <summary>Creates each functional child the description lists (by type guid) below the device.</summary>
