@@ -169,7 +169,9 @@ namespace DRAVEVIO.LegacyPLCNode
                                 Int16 nLength = (Int16)arrConfigData.Length;
                                 Int32 nBitLength = nLength * 8; //nLengh * byte
                                 string stType = "ARRAY[0.." + (nLength - 1) + "] OF BYTE";
-                                parameter = new IoConfigParameterUserDefined(nParamID, stType,(Int16)nBitLength, this, stValue, Flags.FLAG_IEC_VISIBLE);
+                                // Wrapped in brackets like every array value, as WriteArrayValues
+                                // strips the first and last character.
+                                parameter = new IoConfigParameterUserDefined(nParamID, stType,(Int16)nBitLength, this, "[" + stValue + "]", Flags.FLAG_IEC_VISIBLE);
                             } 
                                
                                 //Add the parameter in configparameter list 
