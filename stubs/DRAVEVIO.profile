@@ -5,3 +5,4 @@ DRAVEVIO.LegacyHelper
 V23IdeStandIn
 DRAVEVIO.AC500.DeviceEditor_Couplers
 GarteDor
+DRAVEVIO.LegacyPLCNode

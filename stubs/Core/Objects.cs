@@ -45,7 +45,7 @@ namespace _3S.CoDeSys.Core.Objects
 		Type ObjectType { get; }
 	}
 
-	public interface IMetaObject : IMetaObjectStub
+	public partial interface IMetaObject : IMetaObjectStub
 	{
 		IObject Object { get; }
 		bool IsToModify { get; }
@@ -56,7 +56,7 @@ namespace _3S.CoDeSys.Core.Objects
 		int Index { get; }
 	}
 
-	internal class MetaObject : IMetaObject
+	internal partial class MetaObject : IMetaObject
 	{
 		internal MetaObject(int nProjectHandle, Guid parent, Guid guid, IObject obj, string stName)
 		{
@@ -77,7 +77,7 @@ namespace _3S.CoDeSys.Core.Objects
 	}
 
 	/// <summary>A node of the project tree (the structured view).</summary>
-	public interface ISVNode
+	public partial interface ISVNode
 	{
 		IMetaObject GetObjectToRead();
 		IMetaObjectStub GetMetaObjectStub();
@@ -174,7 +174,7 @@ namespace _3S.CoDeSys.Core.Objects
 		public event UndoEventHandler ActionRedone;
 	}
 
-	public interface IObjectManager
+	public partial interface IObjectManager
 	{
 		IUndoManager GetUndoManager(int nProjectHandle);
 		IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid);
@@ -214,7 +214,7 @@ namespace _3S.CoDeSys.Core.Objects
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E002}")]
 	[SystemInterface("_3S.CoDeSys.Core.Objects.IObjectManager")]
-	public class ObjectManager : IObjectManager
+	public partial class ObjectManager : IObjectManager
 	{
 		internal readonly Dictionary<int, ObjectStore> Stores = new Dictionary<int, ObjectStore>();
 
@@ -256,6 +256,7 @@ namespace _3S.CoDeSys.Core.Objects
 
 		public Guid AddObject(int nProjectHandle, Guid parentGuid, Guid objectGuid, IObject obj, string stName)
 		{
+			RaiseAdding(nProjectHandle, parentGuid, obj, stName);
 			Insert(nProjectHandle, parentGuid, objectGuid, obj, stName);
 			ObjectAdded?.Invoke(this, new ObjectEventArgs(nProjectHandle, objectGuid));
 			return objectGuid;

@@ -1,0 +1,125 @@
+// Part 009: the legacy PLC logic node, run in-process through the plug-ins' own code as the
+// program loads them, on devices from the stand-in's repository.
+using System;
+using System.IO;
+using System.Linq;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Commands;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Views;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceScan;
+using _3S.CoDeSys.Host;
+using DRAVEVIO.LegacyPLCNode;
+using PELTELOR.ElreVia.GarnoRen;
+using V23IdeStandIn;
+using IProject = _3S.CoDeSys.Core.IProject;
+using Xunit;
+
+namespace Tests
+{
+	public class LegacyPlcNodeTests
+	{
+		static IObjectManager ObjectMgr => SystemInstances.ObjectMgr;
+
+		/// <summary>A new project with the PLC of the repository and its legacy PLC logic node.</summary>
+		static IMetaObject NewPlc(out Guid plc)
+		{
+			IProject project = Host.NewProject();
+			plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
+			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.GetObjectToRead(project.Handle, plc).SubObjectGuids.Single());
+		}
+
+		[Fact]
+		public void AddPlc_CreatesNodeBelow_SecondNodeRefused_CheckNameRefusesNonAsciiAndReservedNames()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			LegacyPLCLogic logic = Assert.IsType<LegacyPLCLogic>(node.Object);
+			Assert.Equal("AC500 PLC", logic.DeviceName);
+			Assert.Throws<InvalidOperationException>(() => ObjectMgr.AddObject(node.ProjectHandle, plc, Guid.NewGuid(), new LegacyPLCLogic(), "Logic2"));
+			Assert.Single(ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).SubObjectGuids);
+			Assert.True(logic.CheckName("Logic_1"));
+			Assert.False(logic.CheckName("Lögik"));
+			Assert.False(logic.CheckName("com1"));
+			Assert.False(logic.CheckName("a:b"));
+		}
+
+		[Fact]
+		public void CreateConfiguration_WritesTargetIniAndConfigFile_ReadOnlyProjectFileStopsIt()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+			Guid create = new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}");
+			commands.ExecuteCommand(create, new[] { node.ObjectGuid.ToString() });
+			ProjectInformation info = ((LegacyPLCLogic)ObjectMgr.GetObjectToRead(node.ProjectHandle, node.ObjectGuid).Object).ProjectInfo;
+			Assert.True(info.ConfigUpToDate);
+			Assert.True(File.Exists(info.IniFilePath));
+			Assert.True(V23Ide.Get(info.V23ProjectPath).Objects.ContainsKey("TARGETSETTINGS/Target"));
+			Assert.True(new FileInfo(info.ConfigFilePath).Length >= 24 + 3 * 20); // header, the device's and its two connectors' records
+
+			File.SetAttributes(info.V23ProjectPath, FileAttributes.ReadOnly);
+			StringWriter messages = new StringWriter();
+			TextWriter error = Console.Error;
+			Console.SetError(messages);
+			Host.OnDialog<System.Windows.Forms.Form>(box => box.Close());
+			try { commands.ExecuteCommand(create, new[] { node.ObjectGuid.ToString() }); }
+			finally { Console.SetError(error); File.SetAttributes(info.V23ProjectPath, FileAttributes.Normal); }
+			Assert.Contains("The selected Path isn't writable", messages.ToString());
+		}
+
+		[Fact]
+		public void AddressAssignment_FromConnectorCustomItems_ThreeLevelAndFlat()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IAddressAssignmentStrategy strategy = (IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"));
+			foreach (string stId in new[] { "1020 0200", "1020 0201" })
+			{
+				IDeviceObject module = (IDeviceObject)ObjectMgr.GetObjectToRead(node.ProjectHandle, DeviceRepository.AddDevice(node.ProjectHandle, plc, stId)).Object;
+				IIoProvider connector = (IIoProvider)module.Connectors[0];
+				strategy.UpdateAddresses(connector);
+				Assert.Equal(stId == "1020 0200" ? "%IB2.0" : "%IX0.0", strategy.ResolveBaseAddress(DirectVariableLocation.DVLOC_INPUT, connector).ToString());
+				Assert.Equal(stId == "1020 0200" ? new[] { "%IB2.0", "%IB2.1", "%QW2.0" } : new[] { "%IB0", "%IB1", "%QW0" },
+					connector.ParameterSet.Cast<IParameter>().Select(p => p.IoMapping.IecAddress));
+			}
+		}
+
+		[Fact]
+		public void OpenNode_OffersStaleConfiguration_CreatesIt_OpensV23ProjectHidingItsMenuItems()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			MessageService.Answer = PromptResult.Yes;
+			try { ((MainFrame)SystemInstances.Engine.Frame).OpenDevice(node.ObjectGuid); }
+			finally { MessageService.Answer = null; }
+			LegacyPLCLogic logic = (LegacyPLCLogic)ObjectMgr.GetObjectToRead(node.ProjectHandle, node.ObjectGuid).Object;
+			Assert.True(logic.ProjectInfo.ConfigUpToDate);
+			Assert.True(File.Exists(logic.ProjectInfo.ConfigFilePath));
+			V23Project v23 = V23Ide.Get(logic.ProjectInfo.V23ProjectPath);
+			Assert.True(v23.Running);
+			Assert.Equal(new[] { MenuItemID.MI_V23_ALLCMP, MenuItemID.MI_V23_MC, MenuItemID.MI_V23_CPS, MenuItemID.MI_V23_TRG, MenuItemID.MI_V23_SET }, v23.HiddenMenuItems);
+			logic.Communication.CloseCoDeSysV23();
+		}
+
+		[Fact]
+		public void TestGateway_ScansThroughGatewayLibrary_GivesItsDeviceItem()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IDeviceObject device = (IDeviceObject)ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).Object;
+			IScannerGateway gateway = (IScannerGateway)ComponentManager.Singleton.CreateInstance(new Guid("{EC3CFCC6-B54E-4f2e-95C2-FD5CEB6579F8}"));
+			ScannerDeviceItem item = gateway.ScanForDevices(device).Single();
+			Assert.Equal(1020, item.iVendorId);
+			Assert.Equal("1020 0001", item.DeviceType);
+			Assert.Equal(new long[] { 10600, 10601 }, item.AdditionalParams.Select(p => p.lParameterID));
+		}
+	}
+}
