@@ -21,7 +21,7 @@ namespace _3S.CoDeSys.Controls.Controls
 		void SwapChildren(int nIndex1, int nIndex2);
 	}
 
-	public enum CellBoundsPortion { Whole }
+	public enum CellBoundsPortion { Whole, Contents, Value }
 
 	/// <summary>A cell showing an icon and a label.</summary>
 	public class IconLabelTreeTableViewCellData
@@ -76,6 +76,11 @@ namespace _3S.CoDeSys.Controls.Controls
 
 		public void AddColumn(string stName, HorizontalAlignment alignment, object renderer, object editor, bool bResizable) { Columns.Add(stName); }
 		public void AddRootNode(ITreeTableNode node) { _sentinel.Children.Add(node); }
+		public void InsertRootNode(int nIndex, ITreeTableNode node) { _sentinel.Children.Insert(nIndex, node); RaiseRebuilt(); }
+		public void RemoveRootNode(int nIndex) { _sentinel.Children.RemoveAt(nIndex); RaiseRebuilt(); }
+		/// <summary>Raised when the root nodes changed: the view shows them anew.</summary>
+		internal event EventHandler Rebuilt;
+		private void RaiseRebuilt() { Rebuilt?.Invoke(this, EventArgs.Empty); }
 		public void RaiseChanged(TreeTableModelEventArgs e) { Changed?.Invoke(this, e); }
 	}
 
@@ -84,7 +89,10 @@ namespace _3S.CoDeSys.Controls.Controls
 	{
 		internal TreeTableViewNode(ListViewItem item) { Item = item; }
 		internal ListViewItem Item { get; }
-		public bool Selected => Item.Selected;
+		public bool Selected { get { return Item.Selected; } set { Item.Selected = value; } }
+		public TreeTableView View => (TreeTableView)Item.ListView;
+		/// <summary>The values of the row's cells, from the model node.</summary>
+		public object[] CellValues => Enumerable.Range(0, View.Model.Columns.Count).Select(c => View.GetModelNode(this).GetValue(c)).ToArray();
 		public Rectangle GetBounds(int nColumnIndex, CellBoundsPortion portion) { return Item.SubItems[nColumnIndex].Bounds; }
 	}
 
@@ -92,7 +100,13 @@ namespace _3S.CoDeSys.Controls.Controls
 	{
 		private DefaultTreeTableModel _model;
 
-		public TreeTableView() { View = View.Details; FullRowSelect = true; }
+		public TreeTableView() { View = View.Details; FullRowSelect = true; SelectedIndexChanged += (s, e) => SelectionChanged?.Invoke(this, e); }
+
+		public event EventHandler SelectionChanged;
+		public event TreeTableViewEditEventHandler AfterEditAccepted;
+		public TreeTableViewNode[] Nodes => Items.Cast<ListViewItem>().Select(i => new TreeTableViewNode(i)).ToArray();
+		public TreeTableViewNode TopNode => Items.Count == 0 ? null : new TreeTableViewNode(TopItem ?? Items[0]);
+		public void AdjustColumnWidth(int nColumnIndex, bool bIncludeHeader) { Columns[nColumnIndex].AutoResize(bIncludeHeader ? ColumnHeaderAutoResizeStyle.HeaderSize : ColumnHeaderAutoResizeStyle.ColumnContent); }
 
 		public bool DoNotShrinkColumnsAutomatically { get; set; }
 		public bool ImmediateEdit { get; set; }
@@ -114,6 +128,7 @@ namespace _3S.CoDeSys.Controls.Controls
 				if (_model == null) return;
 				foreach (string stColumn in _model.Columns) Columns.Add(stColumn);
 				_model.Changed += (s, e) => Show(Items.Cast<ListViewItem>().FirstOrDefault(i => i.Tag == e.Node), e.Node);
+				_model.Rebuilt += (s, e) => { Items.Clear(); for (int i = 0; i < _model.Sentinel.ChildCount; i++) Show(null, _model.Sentinel.GetChild(i)); };
 				Items.Clear();
 				SmallImageList = new ImageList();
 				for (int i = 0; i < _model.Sentinel.ChildCount; i++)

@@ -19,6 +19,8 @@ namespace _3S.CoDeSys.Core
 		IProjectManager Projects { get; }
 		ICommandManager CommandManager { get; }
 		IMessageService MessageService { get; }
+		IEditorManager EditorManager { get; }
+		EngineResourceManager ResourceManager { get; }
 		/// <summary>Starts a lengthy operation; the callback reports its tasks and steps.</summary>
 		IProgressCallback StartLengthyOperation();
 		void Shutdown();
@@ -28,6 +30,7 @@ namespace _3S.CoDeSys.Core
 	{
 		void Error(string stMessage);
 		void Information(string stMessage);
+		PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult);
 	}
 
 	public interface IProgressCallback
@@ -46,6 +49,7 @@ namespace _3S.CoDeSys.Core
 		public static IObjectManager ObjectMgr => Get<IObjectManager>();
 		public static ILanguageModelManager LanguageModelMgr => Get<ILanguageModelManager>();
 		public static Messages.IMessageStorage MessageStorage => Get<Messages.IMessageStorage>();
+		public static Online.IOnlineManager OnlineMgr => Get<Online.IOnlineManager>();
 		public static Form FrameForm => Engine.Frame?.Form;
 	}
 
@@ -54,6 +58,12 @@ namespace _3S.CoDeSys.Core
 	{
 		public void Error(string stMessage) { Show(stMessage, MessageBoxIcon.Error); }
 		public void Information(string stMessage) { Show(stMessage, MessageBoxIcon.Information); }
+
+		public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult)
+		{
+			Console.Error.WriteLine("Prompt: " + stMessage);
+			return MessageBox.Show(SystemInstances.FrameForm, stMessage, "Prompt", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes ? PromptResult.Yes : PromptResult.No;
+		}
 
 		private static void Show(string stMessage, MessageBoxIcon icon)
 		{
@@ -93,6 +103,8 @@ namespace _3S.CoDeSys.Host
 		public IProjectManager Projects => (IProjectManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IProjectManager).FullName);
 		public ICommandManager CommandManager => (ICommandManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICommandManager).FullName);
 		public IMessageService MessageService { get; } = new MessageService();
+		public IEditorManager EditorManager { get; } = new EditorManager();
+		public EngineResourceManager ResourceManager { get; } = new EngineResourceManager();
 		/// <summary>The callback of the lengthy operation started last.</summary>
 		public ProgressCallback LengthyOperation { get; private set; }
 

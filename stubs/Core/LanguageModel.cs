@@ -7,13 +7,13 @@ using _3S.CoDeSys.Core.Components;
 
 namespace _3S.CoDeSys.Core.LanguageModel
 {
-	public enum TokenType { Integer, Real, Bool, String, WString, Time, LTime, Date_and_Time, Time_Of_Day, Identifier, Operator, Error, EndOfCode }
+	public enum TokenType { Integer, Real, Bool, String, WString, Time, LTime, Date_and_Time, Time_Of_Day, Identifier, Operator, Error, EndOfCode, Comma }
 
-	public enum TypeClass { Bool, Bit, Byte, Word, DWord, LWord, SInt, Int, DInt, LInt, USInt, UInt, UDInt, ULInt, Real, LReal, String, WString, Time, LTime, DateAndTime, TimeOfDay, Array }
+	public enum TypeClass { Bool, Bit, Byte, Word, DWord, LWord, SInt, Int, DInt, LInt, USInt, UInt, UDInt, ULInt, Real, LReal, String, WString, Time, LTime, DateAndTime, TimeOfDay, Array, Any }
 
 	public enum Operator { None, Plus, Minus }
 
-	public enum DisplayMode { Decimal, Hexadecimal }
+	public enum DisplayMode { Decimal, Hexadecimal, Iec, Translated }
 
 	public interface IToken
 	{
@@ -28,6 +28,9 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		void GetReal(IToken token, out double dValue, out Operator op, out bool bNegative);
 		void GetDuration(IToken token, out uint uMilliseconds, out bool bNegative);
 		void GetLDuration(IToken token, out ulong ulNanoseconds, out bool bNegative);
+		/// <summary>Reads the next token if it is what is asked for (LanguageModelAdapter); 1 for a match, else 0.</summary>
+		int Match(int nWhat, bool bSkipWhitespace, out IToken token);
+		void GetDirectVariable(IToken token, out DirectVariableLocation location, out DirectVariableSize size, out int[] address, out bool bIllegal);
 	}
 
 	public interface ICompiledType
@@ -56,6 +59,8 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		TimeSpan GetTimeOfDay(string stLiteral);
 		/// <summary>Reads 192, 16#C0, 2#1100_0000 or 8#300, with or without a type prefix (BYTE#16#C0).</summary>
 		void GetInteger(string stLiteral, ref object value, ref TypeClass typeClass);
+		/// <summary>Reads an integer, real, boolean or string literal.</summary>
+		void GetLiteralValue(string stLiteral, out object value, out TypeClass typeClass);
 	}
 
 	public interface IConverterToIEC
@@ -71,6 +76,14 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		IConverterToIEC GetConverterToIEC(bool b1, bool b2, DisplayMode mode);
 		IScanner CreateScanner(string stCode, bool b1, bool b2, bool b3, bool b4);
 		IParser CreateParser(IScanner scanner);
+		IScanner CreateScanner(string stCode);
+		IConverterToIEC GetConverterToIEC(bool b1, bool b2);
+		event Compiler.CompileEventHandler BeforeCompile;
+		void PutLanguageModel(ILanguageModelProvider provider, bool bReplace);
+		ICompileContext GetCompileContext(Guid applicationGuid);
+		IVarRef GetVarReference(Guid applicationGuid, string stExpression);
+		/// <summary>The value as the bytes of its type (integers and arrays of them), in the given byte order.</summary>
+		byte[] ConvertToRaw(object value, ICompiledType type, Guid applicationGuid, ByteOrder byteOrder);
 	}
 
 	internal class Token : IToken
@@ -113,6 +126,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 				if (m.Groups[groups[i]].Success)
 				{
 					string stText = m.Groups[groups[i]].Value;
+					if (stText == ",") { token = new Token(TokenType.Comma, stText); return; }
 					TokenType type = types[i] == TokenType.Time && stText.StartsWith("L", StringComparison.OrdinalIgnoreCase) ? TokenType.LTime : types[i];
 					token = new Token(type == TokenType.Integer && !IntegerInRange(stText) ? TokenType.Error : type, stText);
 					return;
@@ -179,6 +193,19 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		public void GetLDuration(IToken token, out ulong ulNanoseconds, out bool bNegative) { ulNanoseconds = (ulong)(Milliseconds(((Token)token).Text, out bNegative) * 1000000); }
 
 		/// <summary>Parses the code given at creation as a type: an elementary type or ARRAY [a..b] OF type.</summary>
+		public int Match(int nWhat, bool bSkipWhitespace, out IToken token)
+		{
+			token = new Token(TokenType.Identifier, _stCode.Substring(_nPosition));
+			bool bMatch = DirectAddress.Pattern.IsMatch(((Token)token).Text);
+			if (bMatch) _nPosition = _stCode.Length;
+			return bMatch ? 1 : 0;
+		}
+
+		public void GetDirectVariable(IToken token, out DirectVariableLocation location, out DirectVariableSize size, out int[] address, out bool bIllegal)
+		{
+			DirectAddress.Parse(((Token)token).Text, out location, out size, out address, out bIllegal);
+		}
+
 		public ICompiledType ParseTypeDeclaration()
 		{
 			Match array = Regex.Match(_stCode, @"^\s*ARRAY\s*\[[^\]]*\]\s*OF\s+(.+)$", RegexOptions.IgnoreCase);
@@ -203,6 +230,16 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		public DateTime GetDateAndTime(string stLiteral) { return DateTime.ParseExact(Value(stLiteral), "yyyy-MM-dd-HH:mm:ss", CultureInfo.InvariantCulture); }
 		public TimeSpan GetTimeOfDay(string stLiteral) { return TimeSpan.Parse(Value(stLiteral), CultureInfo.InvariantCulture); }
 
+		public void GetLiteralValue(string stLiteral, out object value, out TypeClass typeClass)
+		{
+			value = null; typeClass = TypeClass.Any;
+			string stTrimmed = stLiteral.Trim();
+			if (stTrimmed.StartsWith("'")) { value = GetSingleByteString(stTrimmed); typeClass = TypeClass.String; }
+			else if (Regex.IsMatch(stTrimmed, @"^(BOOL#)?(TRUE|FALSE)$", RegexOptions.IgnoreCase)) { value = GetBoolean(stTrimmed); typeClass = TypeClass.Bool; }
+			else if (Regex.IsMatch(stTrimmed, @"^(\w+#)?-?[0-9]+\.[0-9]+(E[+-]?[0-9]+)?$", RegexOptions.IgnoreCase)) GetReal(stTrimmed, out value, out typeClass);
+			else GetInteger(stTrimmed, ref value, ref typeClass);
+		}
+
 		public void GetInteger(string stLiteral, ref object value, ref TypeClass typeClass)
 		{
 			string[] parts = stLiteral.Trim().Replace("_", "").Split('#');
@@ -224,7 +261,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 
 		public string GetInteger(object value, TypeClass typeClass)
 		{
-			if (_mode == DisplayMode.Decimal) return Convert.ToString(value, CultureInfo.InvariantCulture);
+			if (_mode != DisplayMode.Hexadecimal) return Convert.ToString(value, CultureInfo.InvariantCulture);
 			int nBits = typeClass == TypeClass.Byte || typeClass == TypeClass.SInt || typeClass == TypeClass.USInt ? 8 : typeClass == TypeClass.Word || typeClass == TypeClass.Int || typeClass == TypeClass.UInt ? 16 : 64;
 			ulong ulValue = unchecked((ulong)Convert.ToInt64(value, CultureInfo.InvariantCulture));
 			return "16#" + (nBits == 64 ? ulValue : ulValue & ((1UL << nBits) - 1)).ToString("X");
@@ -239,5 +276,30 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		public IConverterToIEC GetConverterToIEC(bool b1, bool b2, DisplayMode mode) { return new ConverterToIEC(mode); }
 		public IScanner CreateScanner(string stCode, bool b1, bool b2, bool b3, bool b4) { return new Scanner(stCode); }
 		public IParser CreateParser(IScanner scanner) { return (Scanner)scanner; }
+		public IScanner CreateScanner(string stCode) { return new Scanner(stCode); }
+		public IConverterToIEC GetConverterToIEC(bool b1, bool b2) { return new ConverterToIEC(DisplayMode.Decimal); }
+		public event Compiler.CompileEventHandler BeforeCompile;
+		/// <summary>The declarations put in last, by provider type.</summary>
+		public readonly System.Collections.Generic.Dictionary<Type, string> LanguageModels = new System.Collections.Generic.Dictionary<Type, string>();
+		public void PutLanguageModel(ILanguageModelProvider provider, bool bReplace) { LanguageModels[provider.GetType()] = provider.GetLanguageModel(); }
+		public ICompileContext GetCompileContext(Guid applicationGuid) { return null; }
+		public IVarRef GetVarReference(Guid applicationGuid, string stExpression) { return new VarRef(applicationGuid, stExpression); }
+
+		public byte[] ConvertToRaw(object value, ICompiledType type, Guid applicationGuid, ByteOrder byteOrder)
+		{
+			if (value is Array)
+			{
+				System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
+				foreach (object item in (Array)value) bytes.AddRange(ConvertToRaw(item, type.BaseType, applicationGuid, byteOrder));
+				return bytes.ToArray();
+			}
+			TypeClass c = type.Class;
+			int nBytes = c == TypeClass.Bool || c == TypeClass.Byte || c == TypeClass.SInt || c == TypeClass.USInt ? 1 : c == TypeClass.Word || c == TypeClass.Int || c == TypeClass.UInt ? 2
+				: c == TypeClass.DWord || c == TypeClass.DInt || c == TypeClass.UDInt ? 4 : 8;
+			ulong ulValue = value is bool ? ((bool)value ? 1UL : 0UL) : unchecked((ulong)Convert.ToInt64(value, CultureInfo.InvariantCulture));
+			byte[] raw = new byte[nBytes];
+			for (int i = 0; i < nBytes; i++) raw[byteOrder == ByteOrder.Motorola ? nBytes - 1 - i : i] = (byte)(ulValue >> (8 * i));
+			return raw;
+		}
 	}
 }

@@ -43,6 +43,8 @@ namespace _3S.CoDeSys.Core.Objects
 		Guid ParentObjectGuid { get; }
 		string Name { get; }
 		Type ObjectType { get; }
+		IObjectProperty[] Properties { get; }
+		Guid[] SubObjectGuids { get; }
 	}
 
 	public interface IMetaObject : IMetaObjectStub
@@ -62,6 +64,8 @@ namespace _3S.CoDeSys.Core.Objects
 		public Guid ParentObjectGuid { get; internal set; }
 		public string Name { get; internal set; }
 		public Type ObjectType => Object.GetType();
+		public IObjectProperty[] Properties => (Object as IObjectProperty) != null ? new[] { (IObjectProperty)Object } : new IObjectProperty[0];
+		public Guid[] SubObjectGuids => ((ObjectManager)Core.SystemInstances.ObjectMgr).Stores[ProjectHandle].Objects.Values.Where(m => m.ParentObjectGuid == ObjectGuid).Select(m => m.ObjectGuid).ToArray();
 		public IObject Object { get; }
 		public bool IsToModify { get; internal set; }
 		internal MetaObject View(bool bToModify) { return new MetaObject(ProjectHandle, ParentObjectGuid, ObjectGuid, Object, Name) { IsToModify = bToModify }; }
@@ -70,6 +74,8 @@ namespace _3S.CoDeSys.Core.Objects
 	/// <summary>A node of the project tree (the structured view).</summary>
 	public interface ISVNode
 	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
 		IMetaObject GetObjectToRead();
 	}
 
@@ -149,6 +155,7 @@ namespace _3S.CoDeSys.Core.Objects
 		bool ExistsAuxiliaryFileEntry(int nProjectHandle, string stName);
 		void GetAuxiliaryFileEntry(int nProjectHandle, string stName, Stream target);
 		void SetAuxiliaryFileEntry(int nProjectHandle, string stName, Stream source);
+		IUndoManager GetUndoManager(int nProjectHandle);
 
 		event ObjectEventHandler ObjectAdded;
 		event ObjectEventHandler ObjectLoaded;
@@ -170,7 +177,7 @@ namespace _3S.CoDeSys.Core.Objects
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E002}")]
 	[SystemInterface("_3S.CoDeSys.Core.Objects.IObjectManager")]
-	public class ObjectManager : IObjectManager
+	public class ObjectManager : IObjectManager5
 	{
 		internal readonly Dictionary<int, ObjectStore> Stores = new Dictionary<int, ObjectStore>();
 
@@ -183,6 +190,12 @@ namespace _3S.CoDeSys.Core.Objects
 		public event ObjectRemovedEventHandler ObjectRemoved;
 		public event ProjectClosingEventHandler ProjectClosing;
 		public event ProjectClosedEventHandler ProjectClosed;
+		public event ObjectRemovingEventHandler ObjectRemoving2;
+		public event ProjectSavingEventHandler ProjectSaving;
+		private readonly UndoManager _undoManager = new UndoManager();
+
+		public IUndoManager GetUndoManager(int nProjectHandle) { return _undoManager; }
+		internal void RaiseSaving(int nProjectHandle) { ProjectSaving?.Invoke(this, new ProjectSavingEventArgs(nProjectHandle)); }
 
 		private MetaObject Find(int nProjectHandle, Guid objectGuid)
 		{
@@ -235,6 +248,7 @@ namespace _3S.CoDeSys.Core.Objects
 			ObjectCancelEventArgs removing = new ObjectCancelEventArgs(nProjectHandle, objectGuid);
 			ObjectRemoving?.Invoke(this, removing);
 			if (removing.CancelException != null) throw removing.CancelException;
+			ObjectRemoving2?.Invoke(this, new ObjectRemovingEventArgs(nProjectHandle, objectGuid));
 			MetaObject mo = Find(nProjectHandle, objectGuid);
 			Stores[nProjectHandle].Objects.Remove(objectGuid);
 			ProjectManager.Find(nProjectHandle).Dirty = true;

@@ -19,6 +19,8 @@ namespace _3S.CoDeSys.Core
 		string Path { get; }
 		bool Dirty { get; }
 		ISVNode[] SelectedSVNodes { get; }
+		/// <summary>The application that a login goes to: the first application object of the project.</summary>
+		Guid ActiveApplication { get; }
 		void Save();
 		void SaveAs(string stPath);
 		void Close();
@@ -27,6 +29,7 @@ namespace _3S.CoDeSys.Core
 	public interface IProjectManager
 	{
 		IProject PrimaryProject { get; }
+		event PrimaryProjectSwitchedEventHandler AfterPrimaryProjectSwitched;
 		IProject CreateProject(string stPath, bool bPrimary);
 		IProject OpenProject(string stPath, bool bPrimary);
 	}
@@ -34,8 +37,8 @@ namespace _3S.CoDeSys.Core
 	internal class SVNode : ISVNode
 	{
 		internal SVNode(int nProjectHandle, Guid objectGuid) { ProjectHandle = nProjectHandle; ObjectGuid = objectGuid; }
-		internal int ProjectHandle { get; }
-		internal Guid ObjectGuid { get; }
+		public int ProjectHandle { get; }
+		public Guid ObjectGuid { get; }
 		public IMetaObject GetObjectToRead() { return SystemInstances.ObjectMgr.GetObjectToRead(ProjectHandle, ObjectGuid); }
 	}
 
@@ -53,10 +56,13 @@ namespace _3S.CoDeSys.Core
 
 		public ISVNode[] SelectedSVNodes => Selection.Where(g => Store.Objects.ContainsKey(g)).Select(g => (ISVNode)new SVNode(Handle, g)).ToArray();
 
+		public Guid ActiveApplication => Store.Objects.Values.Where(m => m.Object is ApplicationObject.IApplicationObject).Select(m => m.ObjectGuid).FirstOrDefault();
+
 		public void Save() { SaveAs(Path); }
 
 		public void SaveAs(string stPath)
 		{
+			ObjectMgr.RaiseSaving(Handle);
 			XElement root = new XElement("project");
 			foreach (MetaObject mo in Store.Objects.Values)
 				root.Add(ProjectFile.Write(new XElement("object", new XAttribute("guid", mo.ObjectGuid), new XAttribute("parent", mo.ParentObjectGuid), new XAttribute("name", mo.Name)), mo.Object));
@@ -162,6 +168,7 @@ namespace _3S.CoDeSys.Core
 		internal static Project Find(int nHandle) { return Projects[nHandle]; }
 
 		public IProject PrimaryProject { get; private set; }
+		public event PrimaryProjectSwitchedEventHandler AfterPrimaryProjectSwitched;
 
 		private Project Create(string stPath, bool bPrimary)
 		{

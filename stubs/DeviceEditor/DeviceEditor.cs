@@ -25,12 +25,24 @@ namespace _3S.CoDeSys.DeviceEditor
 	{
 		IConnector GetConnector(int nConnectorId, bool bToModify);
 		IDeviceObject GetAssociatedDeviceObject(bool bToModify);
+		Control Control { get; }
+	}
+
+	public interface IParameterSetEditorFrame2 : IParameterSetEditorFrame
+	{
+		/// <summary>Shows the pages again (after a connector editor changed what it shows).</summary>
+		void UpdatePages(IConnectorEditor editor);
+	}
+
+	/// <summary>A connector editor that decides whether its pages are shown.</summary>
+	public interface IVisibleEditor
+	{
+		bool IsHidden { get; }
 	}
 
 	public interface IEditorPage
 	{
 		void Reload();
-		void Save(bool bCommit);
 		Control Control { get; }
 		Icon Icon { get; }
 		string PageName { get; }

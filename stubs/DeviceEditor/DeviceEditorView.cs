@@ -12,7 +12,7 @@ using _3S.CoDeSys.DeviceObject;
 
 namespace _3S.CoDeSys.Host
 {
-	public class DeviceEditorView : TabControl, IConnectorEditorFrame
+	public class DeviceEditorView : TabControl, IConnectorEditorFrame, IParameterSetEditorFrame2
 	{
 		private readonly int _nProjectHandle;
 		private readonly Guid _objectGuid;
@@ -85,6 +85,9 @@ namespace _3S.CoDeSys.Host
 		{
 			return GetAssociatedDeviceObject(bToModify)?.Connectors.Cast<IConnector>().FirstOrDefault(c => c.ConnectorId == nConnectorId);
 		}
+
+		public Control Control => this;
+		public void UpdatePages(IConnectorEditor changed) { foreach (IConnectorEditor editor in Editors) foreach (IEditorPage page in editor.Pages) page.Reload(); }
 
 		public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
 		{

@@ -14,7 +14,7 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public enum ChannelType { None, Input, Output, Default }
 
-	public enum ConnectorRole { Parent, Child }
+	public enum ConnectorRole { Parent, Child, Host }
 
 	/// <summary>Thrown when an object of the module tree is no longer in the project.</summary>
 	public class InvalidObjectGuidException : Exception
@@ -47,12 +47,70 @@ namespace _3S.CoDeSys.DeviceObject
 		string Description { get; }
 		string BaseType { get; }
 		IDataElementCollection SubElements { get; }
+		string VisibleName { get; }
+		bool HasSubElements { get; }
+		bool IsEnumeration { get; }
+		IEnumerationValue EnumerationValue { get; set; }
+		IIoMapping IoMapping { get; }
+		long GetBitSize();
+	}
+
+	public interface IDataElement2 : IDataElement
+	{
+		bool HasBaseType { get; }
+	}
+
+	public interface IEnumerationValue
+	{
+		string VisibleName { get; }
+	}
+
+	public interface IEnumerationDataElement : IDataElement
+	{
+		IEnumerationValue[] EnumerationValues { get; }
+	}
+
+	public interface IVariableMapping
+	{
+		string Variable { get; }
+	}
+
+	/// <summary>Where an I/O channel lands: its IEC address and the variables mapped to it.</summary>
+	public interface IIoMapping
+	{
+		bool AutomaticIecAddress { get; }
+		string IecAddress { get; }
+		IList<IVariableMapping> VariableMappings { get; }
+	}
+
+	/// <summary>Texts of a parameter set (names and descriptions of sections and parameters).</summary>
+	public interface IStringRef
+	{
+		string Default { get; }
+	}
+
+	public interface IStringTable
+	{
+		IStringRef CreateStringRef(string stNamespace, string stIdentifier, string stDefault);
+	}
+
+	public interface IParameterSection
+	{
+		string Name { get; }
+	}
+
+	public interface IParameterSection2 : IParameterSection
+	{
+		IParameterSection2[] SubSections { get; }
+		IParameterSection2 AddSubSection(IStringRef name, IStringRef description, int nPosition);
 	}
 
 	public interface IDataElementCollection : IEnumerable
 	{
 		int Count { get; }
 		IDataElement this[int nIndex] { get; }
+		IDataElement this[string stIdentifier] { get; }
+		bool Contains(string stIdentifier);
 	}
 
 	public interface IParameter : IDataElement
@@ -60,10 +118,23 @@ namespace _3S.CoDeSys.DeviceObject
 		long Id { get; }
 		string Name { get; }
 		/// <summary>The size of the value in bits, from its type: BYTE 8, WORD 16, ARRAY[0..3] OF BYTE 32.</summary>
-		long GetBitSize();
+		new long GetBitSize();
+		bool Download { get; }
+		IParameterSection Section { get; }
+		AccessRight GetAccessRight(bool bOnline);
+		string GetTypeString();
 	}
 
-	public interface IParameter6 : IParameter
+	public interface IParameter4 : IParameter
+	{
+		void SetDownload(bool bDownload);
+	}
+
+	public interface IParameter5 : IParameter4
+	{
+	}
+
+	public interface IParameter6 : IParameter5
 	{
 	}
 
@@ -73,6 +144,15 @@ namespace _3S.CoDeSys.DeviceObject
 		bool Contains(long lParameterId);
 		IParameter GetParameter(long lParameterId);
 		IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType);
+		void RemoveParameter(long lParameterId);
+	}
+
+	public interface IParameterSet2 : IParameterSet
+	{
+		IStringTable StringTable { get; }
+		IParameterSection2[] GetTopLevelSections();
+		IParameterSection2 AddParameterSection(IStringRef name, IStringRef description, int nPosition);
+		IParameter AddParameter(long lParameterId, IStringRef name, IStringRef description, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType, IParameterSection2 section);
 	}
 
 	public interface ICustomItem
@@ -98,9 +178,22 @@ namespace _3S.CoDeSys.DeviceObject
 		int ModuleType { get; }
 		IParameterSet HostParameterSet { get; }
 		ICustomItemList CustomItems { get; }
+		IAdapter[] Adapters { get; }
+		IDeviceObject GetDeviceObject();
 	}
 
-	public interface IConnector5 : IConnector
+	/// <summary>A slot of a parent connector: the guids of the devices plugged into it.</summary>
+	public interface IAdapter
+	{
+		Guid[] Modules { get; }
+	}
+
+	public interface IConnector3 : IConnector
+	{
+		IDeviceObject GetHost();
+	}
+
+	public interface IConnector5 : IConnector3
 	{
 	}
 
@@ -142,10 +235,14 @@ namespace _3S.CoDeSys.DeviceObject
 		IDeviceInfo DeviceInfo { get; }
 		IConnectorCollection Connectors { get; }
 		ICustomItemList CustomItems { get; }
+		bool AllowsDirectCommunication { get; }
+		bool Disable { get; }
+		bool Exclude { get; }
 	}
 
 	public interface IDeviceObject2 : IDeviceObject
 	{
+		IDriverInfo DriverInfo { get; }
 	}
 
 	public interface IDeviceObject3 : IDeviceObject2
@@ -167,6 +264,8 @@ namespace _3S.CoDeSys.DeviceObject
 		[DefaultSerialization("SubElements")] private List<DataElement> _subElements = new List<DataElement>();
 		[DefaultSerialization("DefaultValue")] private string _stDefaultValue = string.Empty;
 		[DefaultSerialization("Description")] private string _stDescription = string.Empty;
+		[DefaultSerialization("Identifier")] private string _stIdentifier = string.Empty;
+		[DefaultSerialization("IoMapping")] private IoMapping _ioMapping = new IoMapping();
 
 		/// <summary>Raised when the value of any element is set; the device editor reloads its pages.</summary>
 		internal static event EventHandler ValueChanged;
@@ -191,12 +290,58 @@ namespace _3S.CoDeSys.DeviceObject
 		int IDataElementCollection.Count => _subElements.Count;
 		IDataElement IDataElementCollection.this[int nIndex] => _subElements[nIndex];
 		IEnumerator IEnumerable.GetEnumerator() { return _subElements.GetEnumerator(); }
+		/// <summary>The name of a sub-element in its structured type.</summary>
+		public string Identifier { get { return _stIdentifier; } internal set { _stIdentifier = value; } }
+		public virtual string VisibleName => _stIdentifier;
+		public bool HasSubElements => _subElements.Count > 0;
+		public bool IsEnumeration => false;
+		public IEnumerationValue EnumerationValue { get; set; }
+		public IIoMapping IoMapping => _ioMapping;
+		public long GetBitSize() { return Parameter.BitSize(_stBaseType); }
+		IDataElement IDataElementCollection.this[string stIdentifier] => _subElements.First(e => e.Identifier == stIdentifier);
+		bool IDataElementCollection.Contains(string stIdentifier) { return _subElements.Any(e => e.Identifier == stIdentifier); }
+	}
+
+	/// <summary>An I/O channel maps automatically to an address; no variables are mapped in the stand-in.</summary>
+	public class IoMapping : IIoMapping
+	{
+		[DefaultSerialization("IecAddress")] private string _stIecAddress = string.Empty;
+		public bool AutomaticIecAddress => true;
+		public string IecAddress => _stIecAddress;
+		public IList<IVariableMapping> VariableMappings { get; } = new List<IVariableMapping>();
+	}
+
+	public class StringRef : IStringRef
+	{
+		public StringRef(string stDefault) { Default = stDefault; }
+		public string Default { get; }
+	}
+
+	public class ParameterSection : IParameterSection2
+	{
+		[DefaultSerialization("Name")] private string _stName;
+		[DefaultSerialization("SubSections")] private List<ParameterSection> _subSections = new List<ParameterSection>();
+		private ParameterSection() { }
+		public ParameterSection(string stName) { _stName = stName; }
+		public string Name => _stName;
+		public IParameterSection2[] SubSections => _subSections.ToArray();
+
+		public IParameterSection2 AddSubSection(IStringRef name, IStringRef description, int nPosition)
+		{
+			ParameterSection section = new ParameterSection(name.Default);
+			_subSections.Add(section);
+			return section;
+		}
 	}
 
 	public class Parameter : DataElement, IParameter6
 	{
 		[DefaultSerialization("Id")] private long _lId;
 		[DefaultSerialization("Name")] private string _stName;
+		[DefaultSerialization("Download")] private bool _bDownload = true;
+		[DefaultSerialization("OnlineAccess")] private AccessRight _onlineAccess = AccessRight.Read;
+		[DefaultSerialization("OfflineAccess")] private AccessRight _offlineAccess = AccessRight.ReadWrite;
+		[DefaultSerialization("Section")] private ParameterSection _section;
 
 		private Parameter() { }
 		public Parameter(long lId, string stName, string stBaseType, params DataElement[] subElements) : base(stBaseType, subElements) { _lId = lId; _stName = stName; }
@@ -205,8 +350,19 @@ namespace _3S.CoDeSys.DeviceObject
 		public string Name => _stName;
 
 		public long GetBitSize() { return BitSize(BaseType); }
+		public override string VisibleName => _stName;
+		public bool Download => _bDownload;
+		public IParameterSection Section => _section;
+		public AccessRight GetAccessRight(bool bOnline) { return bOnline ? _onlineAccess : _offlineAccess; }
+		public string GetTypeString() { return BaseType; }
+		public void SetDownload(bool bDownload) { _bDownload = bDownload; }
 
-		private static long BitSize(string stType)
+		internal void SetAttributes(AccessRight onlineAccess, AccessRight offlineAccess, ParameterSection section)
+		{
+			_onlineAccess = onlineAccess; _offlineAccess = offlineAccess; _section = section;
+		}
+
+		internal static long BitSize(string stType)
 		{
 			System.Text.RegularExpressions.Match array = System.Text.RegularExpressions.Regex.Match(stType, @"^ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(.+)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 			if (array.Success) return (long.Parse(array.Groups[2].Value) - long.Parse(array.Groups[1].Value) + 1) * BitSize(array.Groups[3].Value);
@@ -221,9 +377,30 @@ namespace _3S.CoDeSys.DeviceObject
 		}
 	}
 
-	public class ParameterSet : IParameterSet
+	public class ParameterSet : IParameterSet2, IStringTable
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
+		[DefaultSerialization("Sections")] private List<ParameterSection> _sections = new List<ParameterSection>();
+
+		public IStringTable StringTable => this;
+		public IStringRef CreateStringRef(string stNamespace, string stIdentifier, string stDefault) { return new StringRef(stDefault); }
+		public IParameterSection2[] GetTopLevelSections() { return _sections.ToArray(); }
+		public void RemoveParameter(long lParameterId) { _parameters.RemoveAll(p => p.Id == lParameterId); }
+
+		public IParameterSection2 AddParameterSection(IStringRef name, IStringRef description, int nPosition)
+		{
+			ParameterSection section = new ParameterSection(name.Default);
+			_sections.Add(section);
+			return section;
+		}
+
+		public IParameter AddParameter(long lParameterId, IStringRef name, IStringRef description, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType, IParameterSection2 section)
+		{
+			Parameter parameter = (Parameter)AddParameter(lParameterId, name.Default, onlineAccess, offlineAccess, channelType, stType);
+			parameter.Description = description.Default;
+			parameter.SetAttributes(onlineAccess, offlineAccess, (ParameterSection)section);
+			return parameter;
+		}
 
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
@@ -232,6 +409,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
 			Parameter parameter = new Parameter(lParameterId, stName, stType);
+			parameter.SetAttributes(onlineAccess, offlineAccess, null);
 			_parameters.Add(parameter);
 			return parameter;
 		}
@@ -282,7 +460,24 @@ namespace _3S.CoDeSys.DeviceObject
 		ICustomItem ICustomItemList.this[int nIndex] => _customItems[nIndex];
 		IEnumerator IEnumerable.GetEnumerator() { return _customItems.GetEnumerator(); }
 		public IDeviceObject GetDeviceObject() { return Owner; }
+
+		/// <summary>A parent connector has one slot holding the devices below its device.</summary>
+		public IAdapter[] Adapters => _role == ConnectorRole.Child || Owner?.MetaObject == null ? new IAdapter[0] : new IAdapter[] { new Adapter(Owner.MetaObject.SubObjectGuids.Where(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, g).Object is IDeviceObject).ToArray()) };
+
+		/// <summary>The device above the connector's device.</summary>
+		public IDeviceObject GetHost()
+		{
+			IMetaObject meta = Owner?.MetaObject;
+			return meta == null || meta.ParentObjectGuid == Guid.Empty ? null : Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid)?.Object as IDeviceObject;
+		}
+
 		public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(this); }
+	}
+
+	internal class Adapter : IAdapter
+	{
+		internal Adapter(Guid[] modules) { Modules = modules; }
+		public Guid[] Modules { get; }
 	}
 
 	/// <summary>The module tree: a connector's device, then the devices below it in the project, each by its first child connector.</summary>
@@ -332,8 +527,17 @@ namespace _3S.CoDeSys.DeviceObject
 
 	/// <summary>A device: its identification, its additional files and its connectors.</summary>
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E006}")]
-	public class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection
+	public class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection, IIoProvider
 	{
+		public bool AllowsDirectCommunication => false;
+		public bool Disable => false;
+		public bool Exclude => false;
+		public IDriverInfo DriverInfo => null;
+		public string TypeId => _nType.ToString();
+		public IMetaObject GetMetaObject() { return MetaObject; }
+		/// <summary>The devices below this one in the project.</summary>
+		public IIoProvider[] Children => MetaObject.SubObjectGuids.Select(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(MetaObject.ProjectHandle, g).Object).OfType<IIoProvider>().ToArray();
+
 		[DefaultSerialization("Id")] private string _stId;
 		[DefaultSerialization("AdditionalFiles")] private Dictionary<string, IRepositoryFileReference> _additionalFiles = new Dictionary<string, IRepositoryFileReference>();
 		[DefaultSerialization("Connectors")] private List<Connector> _connectors = new List<Connector>();

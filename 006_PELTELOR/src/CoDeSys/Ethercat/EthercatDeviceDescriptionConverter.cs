@@ -8,10 +8,9 @@ namespace PELTELOR.ElreVia.Ethercat {
   using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
   using _3S.CoDeSys.Core.Objects;
   using _3S.CoDeSys.Core.Components;
-  using IO;
+  using DeviceDescriptionBuilder = _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
   using System.Drawing;
   using System.Windows.Forms;
-  using CAA;
   using System.Reflection;
   ///
   /// Converter for generating DeviceDescriptions out of a project object

@@ -367,7 +367,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			}
 		}
 
-		private void _ehParameterChanged(object sender, _3S.CoDeSys.DeviceObject.ParameterChangedEventArgs e)
+		private void _ehParameterChanged(object sender, _3S.CoDeSys.DeviceEditor.ParameterChangedEventArgs e)
 		{
             // This only marks the page stale. The lists are rebuilt on the next visibility change,
             // not immediately.

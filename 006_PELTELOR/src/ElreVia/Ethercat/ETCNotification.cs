@@ -11,7 +11,6 @@ using _3S.CoDeSys.Core.Messages;
 using PELTELOR.ElreVia.Ethercat;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Compiler;
-using _3S.CoDeSys.LanguageModelInterface;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

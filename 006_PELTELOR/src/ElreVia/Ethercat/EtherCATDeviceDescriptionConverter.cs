@@ -4,13 +4,11 @@ using System.ComponentModel.Design;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.Documents;
 using _3S.CoDeSys.ApplicationObject;
 using System.Xml;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Ethercat.EtherCATInfoClass;
 using _3S.CoDeSys.Core.LanguageModel;
-using _3S.CoDeSys.DeviceObject.Models;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
 
 namespace PELTELOR.ElreVia.Ethercat

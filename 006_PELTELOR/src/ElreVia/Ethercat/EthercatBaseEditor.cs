@@ -2,24 +2,14 @@ using System;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.ApplicationObject;
-using _3S.CoDeSys.OnlineUI;
 using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.Encoding;
 using _3S.CoDeSys.Core.Commands;
-using _3S.CoDeSys.Core.Projects;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.Core.Standard;
-using _3S.CoDeSys.Core.Variables;
-using _3S.CoDeSys.Core.Globalization;
 using _3S.CoDeSys.Core.Online;
 using _3S.CoDeSys.Core.Messages;
-using _3S.CoDeSys.Core.Dialogs;
-using _3S.CoDeSys.DeviceObject.Parameters;
 using _3S.CoDeSys.DeviceEditor;
-using _3S.CoDeSys.CanOpen;
 
 
-using _3S.Components.Device.Resources;
 using System.Reflection;
 using System.Resources;
 

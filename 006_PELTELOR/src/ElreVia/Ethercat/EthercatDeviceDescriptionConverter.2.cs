@@ -7,7 +7,6 @@ using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Utilities;
 using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
-using _3S.CoDeSys.CanEdsFile;
 using _3S.CoDeSys.Controls;
 
 

@@ -4,11 +4,9 @@ using System.Text;
 using System.Xml.Serialization;
 
 using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.Application;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
-using _3S.CoDeSys.Core.Project;
 using _3S.CoDeSys.Controls;
 
 namespace PELTELOR.ElreVia.Ethercat

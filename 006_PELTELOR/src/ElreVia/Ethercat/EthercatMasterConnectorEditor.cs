@@ -2,19 +2,12 @@ using System;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.DeviceEditor;
-using _3S.CoDeSys.Core.Encoding;
 using _3S.CoDeSys.Core.Commands;
-using _3S.CoDeSys.Core.Projects;
-using _3S.CoDeSys.Core.Standard;
-using _3S.CoDeSys.Core.Variables;
-using _3S.CoDeSys.Core.Globalization;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Online;
 using _3S.CoDeSys.Core.Messages;
-using _3S.CoDeSys.Core.Dialogs;
 using _3S.CoDeSys.Core;
 
-using _3S.CoDeSys.DeviceEditorEthercat;
 using PELTELOR.ElreVia.Ethercat.ModularDevice;
 
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using _3S.CoDeSys.Core.Objects;
-using _3S.CoDeSys.Core.Reporting;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Online;
 

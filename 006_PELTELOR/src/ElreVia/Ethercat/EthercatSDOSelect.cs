@@ -1,15 +1,8 @@
 using System;
-using CANdb;
-using CANdbPlugIn;
-using EdsFile;
-using EDS;
 using _3S.CoDeSys;
 using _3S.CoDeSys.Controls.Controls;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.DeviceObjectAccess;
-using _3S.CoDeSys.LanguageModelAccess;
-using _3S.CoDeSys.DeviceObject.Parameters;
 using System.Windows.Forms;
 using System.Collections;
 using _3S.CoDeSys.DeviceEditor;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.UtilityHelper;
 using _3S.CoDeSys.Core.LanguageModel;
 using System.Collections;
 using PELTELOR.ElreVia.Ethercat;

@@ -1,7 +1,6 @@
 using System;
 using _3S.CoDeSys.Controls.Controls;
 using System.Windows.Forms;
-using _3S.CoDeSys.LanguageModelUtil;
 using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core;
 

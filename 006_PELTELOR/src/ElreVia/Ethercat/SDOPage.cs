@@ -81,12 +81,12 @@ namespace PELTELOR.ElreVia.Ethercat
 				if (value == null && _ParentFrame != null)
 				{
 					// Unregister to changed events before connection to frame is reseted.
-					_ParentFrame.ParameterChanged -= new _3S.CoDeSys.DeviceObject.ParameterChangedEventHandler(_ehParameterChanged);
+					_ParentFrame.ParameterChanged -= new _3S.CoDeSys.DeviceEditor.ParameterChangedEventHandler(_ehParameterChanged);
 					return;
 				}
 				_ParentFrame = value;
 					// Register to changed events when connection to frame is initialized.
-				_ParentFrame.ParameterChanged += new _3S.CoDeSys.DeviceObject.ParameterChangedEventHandler(_ehParameterChanged);
+				_ParentFrame.ParameterChanged += new _3S.CoDeSys.DeviceEditor.ParameterChangedEventHandler(_ehParameterChanged);
 			}
 		}
 
@@ -231,7 +231,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <summary>
 		/// called when the SDO object list changed and the page have to be reloaded
 		/// </summary>
-		private void _ehParameterChanged(object sender, _3S.CoDeSys.DeviceObject.ParameterChangedEventArgs e)
+		private void _ehParameterChanged(object sender, _3S.CoDeSys.DeviceEditor.ParameterChangedEventArgs e)
 		{
 			_bReload = true;
 		}

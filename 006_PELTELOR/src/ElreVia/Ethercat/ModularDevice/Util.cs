@@ -181,7 +181,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
             objManager.ObjectRemoving2 += new ObjectRemovingEventHandler(OnObjectRemoving2);
             objManager.ObjectModified += new ObjectModifiedEventHandler(OnObjectModified);
 
-            _3S.CoDeSys.Core.SystemInstances.LanguageModelMgr.BeforeCompile += new _3S.CoDeSys.Core.LanguageModel.CompileEventHandler(OnBeforeCompile);
+            _3S.CoDeSys.Core.SystemInstances.LanguageModelMgr.BeforeCompile += new _3S.CoDeSys.Core.Compiler.CompileEventHandler(OnBeforeCompile);
 
 
             _3S.CoDeSys.Core.SystemInstances.Engine.Projects.AfterPrimaryProjectSwitched += new _3S.CoDeSys.Core.PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
@@ -197,7 +197,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
             RebuildProfiles();
         }
 
-        private void OnBeforeCompile(object sender, _3S.CoDeSys.Core.LanguageModel.CompileEventArgs e) {
+        private void OnBeforeCompile(object sender, _3S.CoDeSys.Core.Compiler.CompileEventArgs e) {
             RebuildProfiles();
         }
 

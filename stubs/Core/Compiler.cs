@@ -1,0 +1,89 @@
+// Stand-in for the host platform: the compiler's events, the language-model providers a part
+// puts in before a compile, variable references, POUs and direct (%I/%Q/%M) addresses.
+using System;
+using System.Text.RegularExpressions;
+
+namespace _3S.CoDeSys.Core.Compiler
+{
+	public class CompileEventArgs : EventArgs
+	{
+		public CompileEventArgs(Guid applicationGuid) { ApplicationGuid = applicationGuid; }
+		public Guid ApplicationGuid { get; }
+	}
+
+	public delegate void CompileEventHandler(object sender, CompileEventArgs e);
+}
+
+namespace _3S.CoDeSys.Core.LanguageModel
+{
+	public enum ByteOrder { Intel, Motorola }
+
+	public enum DirectVariableLocation { Input, Output, Memory }
+
+	public enum DirectVariableSize { Bit, Byte, Word, DWord, LWord }
+
+	public static class CompileAttributes
+	{
+		public const string ATTRIBUTE_SIGNATURE_FLAG = "signatureflag";
+	}
+
+	/// <summary>What a scanner can be asked to match.</summary>
+	public static class LanguageModelAdapter
+	{
+		public const int DirectVariable = 1;
+	}
+
+	/// <summary>A plug-in's declarations, given to the language model before a compile.</summary>
+	public interface ILanguageModelProvider
+	{
+		string GetLanguageModel();
+	}
+
+	public interface ICodeGenerator
+	{
+		bool MotorolaByteOrder { get; }
+	}
+
+	public interface ICompileContext
+	{
+		ICodeGenerator Codegenerator { get; }
+	}
+
+	/// <summary>A variable of an application, by its path.</summary>
+	public interface IVarRef
+	{
+		Guid ApplicationGuid { get; }
+		string Expression { get; }
+	}
+
+	public interface IPouObject
+	{
+		string Name { get; }
+		string Comment { get; }
+	}
+
+	internal class VarRef : IVarRef
+	{
+		internal VarRef(Guid applicationGuid, string stExpression) { ApplicationGuid = applicationGuid; Expression = stExpression; }
+		public Guid ApplicationGuid { get; }
+		public string Expression { get; }
+	}
+
+	internal static class DirectAddress
+	{
+		internal static readonly Regex Pattern = new Regex(@"^\s*%([IQM])([XBWDL]?)(\d+(?:\.\d+)*)\s*$", RegexOptions.IgnoreCase);
+
+		/// <summary>%IX2.5: input, bit, {2, 5}; %QW3: output, word, {3}.</summary>
+		internal static void Parse(string stText, out DirectVariableLocation location, out DirectVariableSize size, out int[] address, out bool bIllegal)
+		{
+			Match m = Pattern.Match(stText);
+			bIllegal = !m.Success;
+			location = DirectVariableLocation.Input; size = DirectVariableSize.Bit; address = new int[0];
+			if (bIllegal) return;
+			location = (DirectVariableLocation)"IQM".IndexOf(char.ToUpperInvariant(m.Groups[1].Value[0]));
+			string stSize = m.Groups[2].Value.ToUpperInvariant();
+			size = (DirectVariableSize)(stSize.Length == 0 ? 0 : "XBWDL".IndexOf(stSize[0]));
+			address = Array.ConvertAll(m.Groups[3].Value.Split('.'), int.Parse);
+		}
+	}
+}

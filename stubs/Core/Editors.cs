@@ -1,0 +1,106 @@
+// Stand-in for the host platform: the open editors (EditorManager), prompts, the engine's
+// resource lookup, the undo manager's events and the object manager's removing and saving events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Resources;
+using _3S.CoDeSys.Core.Objects;
+
+namespace _3S.CoDeSys.Core
+{
+	public enum PromptChoice { OK, YesNo }
+
+	public enum PromptResult { OK, Yes, No }
+
+	/// <summary>An open editor of an object.</summary>
+	public interface IEditor
+	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
+		IMetaObject GetObjectToRead();
+		IMetaObject GetObjectToModify();
+		void Reload();
+		void Save(bool bCommit);
+	}
+
+	public interface IEditorManager
+	{
+		IEditor[] GetEditors();
+		IEditor[] GetEditors(int nProjectHandle, Guid objectGuid);
+	}
+
+	/// <summary>The editors the main window has open; an editor registers itself while it is shown.</summary>
+	public class EditorManager : IEditorManager
+	{
+		public readonly List<IEditor> Editors = new List<IEditor>();
+		public IEditor[] GetEditors() { return Editors.ToArray(); }
+		public IEditor[] GetEditors(int nProjectHandle, Guid objectGuid) { return Editors.Where(e => e.ProjectHandle == nProjectHandle && e.ObjectGuid == objectGuid).ToArray(); }
+	}
+
+	/// <summary>Finds a part's strings: the resources named after the type, in the type's assembly.</summary>
+	public class EngineResourceManager
+	{
+		public string GetString(Type type, string stName) { return new ResourceManager(type.FullName, type.Assembly).GetString(stName); }
+	}
+
+	public delegate void PrimaryProjectSwitchedEventHandler(IProject oldProject, IProject newProject);
+}
+
+namespace _3S.CoDeSys.Core.Objects
+{
+	public interface IHiddenObject { }
+
+	/// <summary>A property an object carries in the project (device identification, build settings, ...).</summary>
+	public interface IObjectProperty { }
+
+	public interface IBuildProperty : IObjectProperty
+	{
+		bool ExcludeFromBuild { get; }
+	}
+
+	public class ObjectRemovingEventArgs : ObjectEventArgs
+	{
+		public ObjectRemovingEventArgs(int nProjectHandle, Guid objectGuid) : base(nProjectHandle, objectGuid) { }
+	}
+
+	public class ProjectSavingEventArgs : EventArgs
+	{
+		public ProjectSavingEventArgs(int nProjectHandle) { ProjectHandle = nProjectHandle; }
+		public int ProjectHandle { get; }
+	}
+
+	public class UndoEventArgs : EventArgs { }
+
+	public delegate void ObjectRemovingEventHandler(object sender, ObjectRemovingEventArgs e);
+	public delegate void ProjectSavingEventHandler(object sender, ProjectSavingEventArgs e);
+	public delegate void UndoEventHandler(object sender, UndoEventArgs e);
+
+	public interface IObjectManager5 : IObjectManager
+	{
+		event ObjectRemovingEventHandler ObjectRemoving2;
+		event ProjectSavingEventHandler ProjectSaving;
+	}
+
+	public interface IUndoManager { }
+
+	/// <summary>The undo manager of a project: the stand-in keeps no actions, so nothing is undone or redone.</summary>
+	public interface IUndoManager2 : IUndoManager
+	{
+		bool InCompoundAction { get; }
+		bool InUndo { get; }
+		bool InRedo { get; }
+		event UndoEventHandler ActionUndone;
+		event UndoEventHandler ActionRedone;
+		event EventHandler AfterEndCompoundAction;
+	}
+
+	internal class UndoManager : IUndoManager2
+	{
+		public bool InCompoundAction => false;
+		public bool InUndo => false;
+		public bool InRedo => false;
+		public event UndoEventHandler ActionUndone;
+		public event UndoEventHandler ActionRedone;
+		public event EventHandler AfterEndCompoundAction;
+	}
+}

@@ -1,0 +1,71 @@
+// Stand-in for the host platform: the task configuration, its tasks and the POUs a task calls,
+// and the application object and library loader the parts look up.
+using System.Collections.Generic;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.LanguageModel;
+using _3S.CoDeSys.Core.Objects;
+
+namespace _3S.CoDeSys.TaskConfig
+{
+	public enum KindOfTask { Cyclic, Freewheeling, Event }
+
+	public interface ITaskConfigObject : IObject { }
+
+	public class TaskWatchdog
+	{
+		public bool Enabled { get; set; }
+	}
+
+	public interface ITaskObject : IObject
+	{
+		string Name { get; }
+		KindOfTask KindOf { get; set; }
+		string Priority { get; set; }
+		string Interval { get; set; }
+		string IntervalUnit { get; set; }
+		TaskWatchdog Watchdog { get; }
+		List<IPouObject> POUs { get; }
+		IPouObject CreatePOU(string stName);
+	}
+
+	internal class TaskPou : IPouObject
+	{
+		internal TaskPou(string stName) { Name = stName; }
+		public string Name { get; }
+		public string Comment => string.Empty;
+	}
+
+	[TypeGuid("{AE1DE277-A207-4a28-9EFB-456C06BD52F3}")]
+	public class TaskConfigObject : GenericObject, ITaskConfigObject { }
+
+	[TypeGuid("{98A2708A-9B18-4f31-82ED-A1465B24FA2D}")]
+	public class TaskObject : GenericObject, ITaskObject
+	{
+		public string Name => MetaObject?.Name;
+		public KindOfTask KindOf { get; set; }
+		public string Priority { get; set; } = "0";
+		public string Interval { get; set; } = string.Empty;
+		public string IntervalUnit { get; set; } = "ms";
+		public TaskWatchdog Watchdog { get; } = new TaskWatchdog();
+		public List<IPouObject> POUs { get; } = new List<IPouObject>();
+		public IPouObject CreatePOU(string stName) { return new TaskPou(stName); }
+	}
+}
+
+namespace _3S.CoDeSys.ApplicationObject
+{
+	public interface IApplicationObject : IObject { }
+}
+
+namespace _3S.CoDeSys.LibManObject
+{
+	using System;
+
+	public interface ILibraryLoader { }
+
+	public interface ILibraryLoader3 : ILibraryLoader
+	{
+		/// <summary>The ids of the libraries an application references.</summary>
+		string[] GetReferencedLibraries(int nProjectHandle, Guid applicationGuid, object filter, object context);
+	}
+}
