@@ -80,7 +80,7 @@ namespace _3S.CoDeSys.Controls.Controls
 		public void RemoveRootNode(int nIndex) { _sentinel.Children.RemoveAt(nIndex); RaiseRebuilt(); }
 		/// <summary>Raised when the root nodes changed: the view shows them anew.</summary>
 		internal event EventHandler Rebuilt;
-		private void RaiseRebuilt() { Rebuilt?.Invoke(this, EventArgs.Empty); }
+		protected void RaiseRebuilt() { Rebuilt?.Invoke(this, EventArgs.Empty); }
 		public void RaiseChanged(TreeTableModelEventArgs e) { Changed?.Invoke(this, e); }
 	}
 
@@ -91,6 +91,7 @@ namespace _3S.CoDeSys.Controls.Controls
 		internal ListViewItem Item { get; }
 		public bool Selected { get { return Item.Selected; } set { Item.Selected = value; } }
 		public TreeTableView View => (TreeTableView)Item.ListView;
+		public void EnsureVisible(int nColumnIndex) { Item.EnsureVisible(); }
 		/// <summary>The values of the row's cells, from the model node.</summary>
 		public object[] CellValues => Enumerable.Range(0, View.Model.Columns.Count).Select(c => View.GetModelNode(this).GetValue(c)).ToArray();
 		public Rectangle GetBounds(int nColumnIndex, CellBoundsPortion portion) { return Item.SubItems[nColumnIndex].Bounds; }
@@ -104,7 +105,7 @@ namespace _3S.CoDeSys.Controls.Controls
 
 		public event EventHandler SelectionChanged;
 		public event TreeTableViewEditEventHandler AfterEditAccepted;
-		public TreeTableViewNode[] Nodes => Items.Cast<ListViewItem>().Select(i => new TreeTableViewNode(i)).ToArray();
+		public List<TreeTableViewNode> Nodes => Items.Cast<ListViewItem>().Select(i => new TreeTableViewNode(i)).ToList();
 		public TreeTableViewNode TopNode => Items.Count == 0 ? null : new TreeTableViewNode(TopItem ?? Items[0]);
 		public void AdjustColumnWidth(int nColumnIndex, bool bIncludeHeader) { Columns[nColumnIndex].AutoResize(bIncludeHeader ? ColumnHeaderAutoResizeStyle.HeaderSize : ColumnHeaderAutoResizeStyle.ColumnContent); }
 
@@ -156,7 +157,7 @@ namespace _3S.CoDeSys.Controls.Controls
 		}
 
 		public ITreeTableNode GetModelNode(TreeTableViewNode node) { return (ITreeTableNode)node.Item.Tag; }
-		public TreeTableViewNode[] SelectedNodes => SelectedItems.Cast<ListViewItem>().Select(i => new TreeTableViewNode(i)).ToArray();
+		public List<TreeTableViewNode> SelectedNodes => SelectedItems.Cast<ListViewItem>().Select(i => new TreeTableViewNode(i)).ToList();
 		public TreeTableViewNode FocusedNode => FocusedItem == null ? null : new TreeTableViewNode(FocusedItem);
 	}
 }

@@ -135,5 +135,17 @@ namespace _3S.CoDeSys.Controls.Controls
 		protected DefaultTreeTableModel UnderlyingModel => this;
 		protected void RaiseInserted(TreeTableModelEventArgs e) { RaiseChanged(e); }
 		protected void RaiseStructureChanged(TreeTableModelEventArgs e) { RaiseChanged(e); }
+		protected void RaiseRemoved(TreeTableModelEventArgs e) { RaiseRebuilt(); }
+
+		/// <summary>Sorts the root nodes (the stand-in's view shows no deeper levels).</summary>
+		public void Sort(ITreeTableNode node, bool bRecursive, IComparer comparer)
+		{
+			ITreeTableNode[] roots = new ITreeTableNode[Sentinel.ChildCount];
+			for (int i = 0; i < roots.Length; i++) roots[i] = Sentinel.GetChild(i);
+			Array.Sort(roots, comparer);
+			for (int i = roots.Length - 1; i >= 0; i--) RemoveRootNode(i);
+			foreach (ITreeTableNode root in roots) AddRootNode(root);
+			RaiseRebuilt();
+		}
 	}
 }

@@ -59,7 +59,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 	public interface IPouObject
 	{
 		string Name { get; }
-		string Comment { get; }
+		string Comment { get; set; }
 	}
 
 	internal class VarRef : IVarRef

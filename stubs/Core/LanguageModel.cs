@@ -13,7 +13,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 
 	public enum Operator { None, Plus, Minus }
 
-	public enum DisplayMode { Decimal, Hexadecimal, Iec, Translated }
+	public enum DisplayMode { Decimal, Hexadecimal, Iec, Translated, LegacySyntax }
 
 	public interface IToken
 	{

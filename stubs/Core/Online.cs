@@ -49,6 +49,7 @@ namespace _3S.CoDeSys.Core.Online
 		void Write(ushort value);
 		void Write(uint value);
 		void Write(byte[] value);
+		void Write(byte[] value, int nOffset, int nCount);
 		void AlignWithFillByte(byte fill);
 	}
 
@@ -136,6 +137,7 @@ namespace _3S.CoDeSys.Core.Online
 		public void Write(ushort value) { _writer.Write(value); }
 		public void Write(uint value) { _writer.Write(value); }
 		public void Write(byte[] value) { _writer.Write(value); }
+		public void Write(byte[] value, int nOffset, int nCount) { _writer.Write(value, nOffset, nCount); }
 		public void AlignWithFillByte(byte fill) { while (_writer.BaseStream.Length % 4 != 0) _writer.Write(fill); }
 	}
 

@@ -30,6 +30,7 @@ namespace _3S.CoDeSys.DeviceObject
 	/// <summary>A file of the device repository that belongs to a device description.</summary>
 	public interface IRepositoryFileReference
 	{
+		string Name { get; }
 		Stream OpenFileStream();
 	}
 
@@ -38,6 +39,7 @@ namespace _3S.CoDeSys.DeviceObject
 		/// <summary>The additional files by their key; the indexer throws for a missing key.</summary>
 		IDictionary<string, IRepositoryFileReference> AdditionalFiles { get; }
 		int[] Categories { get; }
+		string Name { get; }
 	}
 
 	public interface IDataElement
@@ -143,6 +145,7 @@ namespace _3S.CoDeSys.DeviceObject
 		int Count { get; }
 		bool Contains(long lParameterId);
 		IParameter GetParameter(long lParameterId);
+		IParameter this[int nIndex] { get; }
 		IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType);
 		void RemoveParameter(long lParameterId);
 	}
@@ -255,6 +258,7 @@ namespace _3S.CoDeSys.DeviceObject
 		private RepositoryFileReference() { }
 		public RepositoryFileReference(string stPath) { _stPath = stPath; }
 		public Stream OpenFileStream() { return new FileStream(_stPath, FileMode.Open, FileAccess.Read); }
+		public string Name => Path.GetFileNameWithoutExtension(_stPath);
 	}
 
 	public class DataElement : IDataElement, IDataElementCollection
@@ -405,6 +409,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
 		public IParameter GetParameter(long lParameterId) { return _parameters.FirstOrDefault(p => p.Id == lParameterId); }
+		public IParameter this[int nIndex] => _parameters[nIndex];
 
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
@@ -530,6 +535,8 @@ namespace _3S.CoDeSys.DeviceObject
 	public class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection, IIoProvider
 	{
 		public bool AllowsDirectCommunication => false;
+		/// <summary>The device's name in the repository: its object name.</summary>
+		string IDeviceInfo.Name => MetaObject?.Name;
 		public bool Disable => false;
 		public bool Exclude => false;
 		public IDriverInfo DriverInfo => null;

@@ -32,7 +32,7 @@ namespace _3S.CoDeSys.TaskConfig
 	{
 		internal TaskPou(string stName) { Name = stName; }
 		public string Name { get; }
-		public string Comment => string.Empty;
+		public string Comment { get; set; } = string.Empty;
 	}
 
 	[TypeGuid("{AE1DE277-A207-4a28-9EFB-456C06BD52F3}")]

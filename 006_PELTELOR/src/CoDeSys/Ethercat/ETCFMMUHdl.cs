@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.Ethercat
             // At most sixteen entries are kept per device.
             if (nNumberOfFMMUs >= 16) return false;
 
-            IConverterToIEC converterHex = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converterHex = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
             IConverterToIEC converterDez = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Decimal);
 
             // create new device parameter for FMMU
@@ -121,14 +121,14 @@ namespace PELTELOR.ElreVia.Ethercat
                 {
                     // Addresses are written in hex and the remaining fields in decimal;
                     // GetFMMUsFromDevice reads both forms back through the same IEC converter.
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR].Value = converterHex.GetInteger(mmu.dwGlobStartAdr, TypeClass.DWORD);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LENGTH].Value = converterDez.GetInteger(mmu.uiLength, TypeClass.UINT);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_STARTBIT].Value = converterDez.GetInteger(mmu.byStartBit, TypeClass.BYTE);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ENDBIT].Value = converterDez.GetInteger(mmu.byEndBit, TypeClass.BYTE);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_PHYSSTARTADR].Value = converterHex.GetInteger(mmu.uiPhysStartAdr, TypeClass.DWORD);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LOGICALSTARTBIT].Value = converterDez.GetInteger(mmu.byLogicalStartBit, TypeClass.BYTE);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ACCESS].Value = converterDez.GetInteger(mmu.byAccess, TypeClass.BYTE);
-                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_FLAGS].Value = converterDez.GetInteger(mmu.dwFlags, TypeClass.DWORD);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR].Value = converterHex.GetInteger(mmu.dwGlobStartAdr, TypeClass.DWord);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LENGTH].Value = converterDez.GetInteger(mmu.uiLength, TypeClass.UInt);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_STARTBIT].Value = converterDez.GetInteger(mmu.byStartBit, TypeClass.Byte);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ENDBIT].Value = converterDez.GetInteger(mmu.byEndBit, TypeClass.Byte);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_PHYSSTARTADR].Value = converterHex.GetInteger(mmu.uiPhysStartAdr, TypeClass.DWord);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LOGICALSTARTBIT].Value = converterDez.GetInteger(mmu.byLogicalStartBit, TypeClass.Byte);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ACCESS].Value = converterDez.GetInteger(mmu.byAccess, TypeClass.Byte);
+                    param.SubElements[ETCConstants.ETC_PARAMETER_MMU_FLAGS].Value = converterDez.GetInteger(mmu.dwFlags, TypeClass.DWord);
                 }
             }
 
@@ -157,21 +157,21 @@ namespace PELTELOR.ElreVia.Ethercat
                 Debug.Assert(false); return false;
             }
 
-            IConverterToIEC converterHex = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hex);
+            IConverterToIEC converterHex = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
             IConverterToIEC converterDez = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Decimal);
 
             // edit existing device parameter 
             IParameter param = con.HostParameterSet.GetParameter( (uint)((int)ETCConstants.ETC_FMMUPARAADR + nPos + 1) );
 
             // format: "GlobStartAdr|Length|StartBit|EndBit|PhysStartAdr|LogicalStartBit|Access|Flags"
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR].Value = converterHex.GetInteger(mmu.dwGlobStartAdr, TypeClass.DWORD);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LENGTH].Value = converterDez.GetInteger(mmu.uiLength, TypeClass.UINT);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_STARTBIT].Value = converterDez.GetInteger(mmu.byStartBit, TypeClass.BYTE);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ENDBIT].Value = converterDez.GetInteger(mmu.byEndBit, TypeClass.BYTE);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_PHYSSTARTADR].Value = converterHex.GetInteger(mmu.uiPhysStartAdr, TypeClass.UINT);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LOGICALSTARTBIT].Value = converterDez.GetInteger(mmu.byLogicalStartBit, TypeClass.BYTE);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ACCESS].Value = converterHex.GetInteger(mmu.byAccess, TypeClass.BYTE);
-            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_FLAGS].Value = converterDez.GetInteger(mmu.dwFlags, TypeClass.DWORD);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR].Value = converterHex.GetInteger(mmu.dwGlobStartAdr, TypeClass.DWord);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LENGTH].Value = converterDez.GetInteger(mmu.uiLength, TypeClass.UInt);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_STARTBIT].Value = converterDez.GetInteger(mmu.byStartBit, TypeClass.Byte);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ENDBIT].Value = converterDez.GetInteger(mmu.byEndBit, TypeClass.Byte);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_PHYSSTARTADR].Value = converterHex.GetInteger(mmu.uiPhysStartAdr, TypeClass.UInt);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_LOGICALSTARTBIT].Value = converterDez.GetInteger(mmu.byLogicalStartBit, TypeClass.Byte);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_ACCESS].Value = converterHex.GetInteger(mmu.byAccess, TypeClass.Byte);
+            param.SubElements[ETCConstants.ETC_PARAMETER_MMU_FLAGS].Value = converterDez.GetInteger(mmu.dwFlags, TypeClass.DWord);
 
             return true;
         }

@@ -670,9 +670,9 @@ namespace PELTELOR.ElreVia.Ethercat
         /// </summary>
         static internal bool CheckValues(string stValues)
         {
-            IPTransferSyntax currentToken;
+            IPTransferSyntax currentToken = null;
             bool bSigned = false;
-            Core.LanguageModel.Operator op = Core.LanguageModel.Operator.Add;
+            _3S.CoDeSys.Core.LanguageModel.Operator op = _3S.CoDeSys.Core.LanguageModel.Operator.Plus;
             try
             {
                 // Each comma-separated item is prefixed with BYTE# so the IEC scanner reads it as
@@ -682,10 +682,10 @@ namespace PELTELOR.ElreVia.Ethercat
                 int iToken = 0;
                 // The first token is read before the loop, so an empty string is still checked
                 // once before Eos ends the loop.
-                aLocalScanner.GetNext(out currentToken);
+                aLocalScanner.GetNext(ref currentToken);
                 do
                 {
-                    if (currentToken.Type == Core.LanguageModel.TokenType.IntegerLiteral)
+                    if (currentToken.Type == _3S.CoDeSys.Core.LanguageModel.TokenType.Integer)
                     {
                         bool bLength = false;
                         ulong iValue;
@@ -695,17 +695,17 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (bLength)
                             throw new Exception();
                     }
-                    if (currentToken.Type == Core.LanguageModel.TokenType.Invalid)
+                    if (currentToken.Type == _3S.CoDeSys.Core.LanguageModel.TokenType.Error)
                     {
                         throw new Exception();
                     }
-                    if (currentToken.Type != Core.LanguageModel.TokenType.Comma)
+                    if (currentToken.Type != _3S.CoDeSys.Core.LanguageModel.TokenType.Comma)
                     {
                         iToken++;
                     }
-                    aLocalScanner.GetNext(out currentToken);
+                    aLocalScanner.GetNext(ref currentToken);
                 }
-                while (currentToken.Type != Core.LanguageModel.TokenType.Eos);         // End
+                while (currentToken.Type != _3S.CoDeSys.Core.LanguageModel.TokenType.EndOfCode);         // End
                 return true;
             }
             catch

@@ -165,8 +165,8 @@ namespace PELTELOR.ElreVia.Ethercat
             
 			//Avoid keyword corruptions. Append underscore if any IEC61131 keyword occurs.
 			IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(sbTempString, false, false, false, false);
-			IToken token;
-			scanner.GetNext(out token);
+			IToken token = null;
+			scanner.GetNext(ref token);
 			// If the whole text scans as a keyword or any other non-identifier token, a trailing
 			// underscore turns it into an identifier.
 			if (token.Type != TokenType.Identifier) 

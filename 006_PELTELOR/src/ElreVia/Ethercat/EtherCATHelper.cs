@@ -26,13 +26,13 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToInt32(IConverterFromIEC conv, string stValue, out Int32 iValue)
 		{
-			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
-			object o;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass = _3S.CoDeSys.Core.LanguageModel.TypeClass.Any;
+			object o = null;
 			try
 			{
 				// GetInteger parses IEC-style literals, so hex text such as "0x100" gives 256; the
 				// boxed result is then narrowed to the requested type.
-				conv.GetInteger(stValue, out o, out nTypeClass);
+				conv.GetInteger(stValue, ref o, ref nTypeClass);
 				// Any parse failure or out-of-range value throws and is caught below, returning
 				// false with a zero result instead of letting the exception through.
 				iValue = System.Convert.ToInt32(o);
@@ -55,11 +55,11 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToUInt32(IConverterFromIEC conv, string stValue, out UInt32 uiValue)
 		{
-			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
-			object o;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass = _3S.CoDeSys.Core.LanguageModel.TypeClass.Any;
+			object o = null;
 			try
 			{
-				conv.GetInteger(stValue, out o, out nTypeClass);
+				conv.GetInteger(stValue, ref o, ref nTypeClass);
 				// A negative literal makes ToUInt32 throw, so "-1" fails here rather than wrapping
 				// to 4294967295.
 				uiValue = System.Convert.ToUInt32(o);
@@ -81,11 +81,11 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToInt16(IConverterFromIEC conv, string stValue, out Int16 iValue)
 		{
-			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
-			object o;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass = _3S.CoDeSys.Core.LanguageModel.TypeClass.Any;
+			object o = null;
 			try
 			{
-                conv.GetInteger(stValue, out o, out nTypeClass);
+                conv.GetInteger(stValue, ref o, ref nTypeClass);
 				// Values outside -32768..32767 overflow here and are reported as a failed
 				// conversion.
 				iValue = System.Convert.ToInt16(o);
@@ -108,11 +108,11 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns>true if conversion worked, false otherwise</returns>
 		public static bool ConvertToUInt16(IConverterFromIEC conv, string stValue, out UInt16 uiValue)
 		{
-			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass;
-			object o;
+			_3S.CoDeSys.Core.LanguageModel.TypeClass nTypeClass = _3S.CoDeSys.Core.LanguageModel.TypeClass.Any;
+			object o = null;
 			try
 			{
-				conv.GetInteger(stValue, out o, out nTypeClass);
+				conv.GetInteger(stValue, ref o, ref nTypeClass);
 				uiValue = System.Convert.ToUInt16(o);
 				return true;
 			}

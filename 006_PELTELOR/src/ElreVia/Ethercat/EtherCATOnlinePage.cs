@@ -1027,7 +1027,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				{
 					string sText = "";
 						
-					if (varRef.State != VarRefState.OK)
+					if (varRef.State != VarRefState.Ok)
 						sText = "< " + varRef.State.ToString() + " >";
 					else 
 					{

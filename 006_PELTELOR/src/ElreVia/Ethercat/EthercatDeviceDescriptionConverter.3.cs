@@ -237,7 +237,7 @@ namespace PELTELOR.ElreVia.Ethercat
 					// (iPdoIds). It is not downloaded, because it only describes the
 					// configuration.
 					param = outSection.AddParameter(iPdoIds + 1, typeName, strrefExclude, valType);
-					param.SetAttributeOfflineAccess(AccessRight.Set | AccessRight.Get);
+					param.SetAttributeOfflineAccess(AccessRight.Write | AccessRight.Read);
 					param.SetAttributeDownload(false);
 				}
 
@@ -283,7 +283,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 					//Add Parameter with custom Type and fill it with ValueType valType
 					param = innerSection.AddParameter(iPdoIds + entryNum + 1, ETCConstants.ETC_PARAMETER_PDO_ENTRY, strrefInfoPdoEntryName, valType);
-					param.SetAttributeOfflineAccess(AccessRight.Set | AccessRight.Get);
+					param.SetAttributeOfflineAccess(AccessRight.Write | AccessRight.Read);
 					param.SetAttributeDownload(true);
 
 					//ValueType
@@ -299,7 +299,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 					//Parameter
 					param = innerSection.AddParameter(iInfoPdoIds + entryNum + 1, ETCConstants.ETC_PARAMETER_PDO_INFO, strrefInfoPdoEntryName, valType);
-					param.SetAttributeOfflineAccess(AccessRight.Set | AccessRight.Get);
+					param.SetAttributeOfflineAccess(AccessRight.Write | AccessRight.Read);
 					param.SetAttributeDownload(false);
 
 					
@@ -385,7 +385,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				// The PDO parameter is added after its entries but still takes the base ID,
 				// iPdoIds. Entries and the exclude array sit at the IDs above it.
 				param = outSection.AddParameter(iPdoIds, ETCConstants.ETC_PARAMETER_PDO_TYPE_RXTX, strrefPdoType, valType);
-				param.SetAttributeOfflineAccess(AccessRight.Set | AccessRight.Get);
+				param.SetAttributeOfflineAccess(AccessRight.Write | AccessRight.Read);
 				param.SetAttributeDownload(true);
 
 				// Both ID ranges move forward by the same step for each PDO, so every PDO gets its

@@ -777,7 +777,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
                 if (varRef == _ovr[i])
                 {
-                    if (varRef.State != VarRefState.OK)
+                    if (varRef.State != VarRefState.Ok)
                     {
                         _tbSlaveState.Text = "< " + varRef.State.ToString() + " >";
                     }
@@ -1428,7 +1428,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     else
                     {
                         // Add Parameter
-                        param = con.HostParameterSet.AddParameter((Int32)ETCConstants.ETC_DC_SETTING, "DCSetting", AccessRight.None, AccessRight.None, ChannelType.NONE, "std:WORD");
+                        param = con.HostParameterSet.AddParameter((Int32)ETCConstants.ETC_DC_SETTING, "DCSetting", AccessRight.None, AccessRight.None, ChannelType.None, "std:WORD");
                         if (param != null && param is IParameter5)
                         {
                             (param as IParameter5).SetDownload(false);
@@ -2128,7 +2128,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 IStringRef stOwner = st.CreateStringRef(String.Empty, String.Empty, String.Empty);
                 IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, stName);
                 IParameter newParam = null;
-                newParam = parSet.AddParameter(lId, stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, stType, pSec);
+                newParam = parSet.AddParameter(lId, stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, stType, pSec);
 
                 return newParam;
             }
@@ -2364,7 +2364,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 else
                 {
                     param = con.HostParameterSet.AddParameter((Int32)ETCConstants.ETC_EXPERTSETTINGS,
-                        "EnableExpertSettings", AccessRight.None, AccessRight.None, ChannelType.NONE, "std:BOOL");
+                        "EnableExpertSettings", AccessRight.None, AccessRight.None, ChannelType.None, "std:BOOL");
                     if (param != null)
                     {
                         ((IDataElement)param).Value = _ckbExpert.Checked.ToString();
@@ -2391,7 +2391,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, ETCConstants.ETC_DESCR_PRODUCTCODECHECK);
                         IParameter newParam1 = null;
-                        newParam1 = parSet.AddParameter((ETCConstants.ETC_CHECKPRODUCTID), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, "std:BOOL", pSec);
+                        newParam1 = parSet.AddParameter((ETCConstants.ETC_CHECKPRODUCTID), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:BOOL", pSec);
                         if (newParam1 != null)
                         {
                             ((IDataElement)newParam1).Value = _ckbProductID.Checked.ToString();
@@ -2401,7 +2401,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, ETCConstants.ETC_DESCR_VENDORCODECHECK);
                         IParameter newParam2 = null;
-                        newParam2 = parSet.AddParameter((ETCConstants.ETC_CHECKVENDORID), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, "std:BOOL", pSec);
+                        newParam2 = parSet.AddParameter((ETCConstants.ETC_CHECKVENDORID), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:BOOL", pSec);
                         if (newParam2 != null)
                         {
                             ((IDataElement)newParam2).Value = _ckbVendorID.Checked.ToString();
@@ -2412,7 +2412,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, "Timeout SDO Access");
                         IParameter newParam2 = null;
-                        newParam2 = parSet.AddParameter((ETCConstants.ETC_SDOTIMEOUT), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, "std:DWORD", pSec);
+                        newParam2 = parSet.AddParameter((ETCConstants.ETC_SDOTIMEOUT), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:DWORD", pSec);
                         if (newParam2 != null)
                         {
                             ((IDataElement)newParam2).Value = _numSDOAccess.Value.ToString();
@@ -2422,7 +2422,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, "Timeout Init to Preop");
                         IParameter newParam2 = null;
-                        newParam2 = parSet.AddParameter((ETCConstants.ETC_INITPREOPTIMEOUT), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, "std:DWORD", pSec);
+                        newParam2 = parSet.AddParameter((ETCConstants.ETC_INITPREOPTIMEOUT), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:DWORD", pSec);
                         if (newParam2 != null)
                         {
                             ((IDataElement)newParam2).Value = _numInitPreop.Value.ToString();
@@ -2432,7 +2432,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, "Timeout Preop to Safeop");
                         IParameter newParam2 = null;
-                        newParam2 = parSet.AddParameter((ETCConstants.ETC_PREOPOPTIMEOUT), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, "std:DWORD", pSec);
+                        newParam2 = parSet.AddParameter((ETCConstants.ETC_PREOPOPTIMEOUT), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:DWORD", pSec);
                         if (newParam2 != null)
                         {
                             ((IDataElement)newParam2).Value = _numPreopSafe.Value.ToString();
@@ -2899,7 +2899,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         IStringRef stOwner = st.CreateStringRef(String.Empty, String.Empty, String.Empty);
                         IStringRef stDescr = st.CreateStringRef(String.Empty, String.Empty, ETCConstants.ETC_DESCR_STATIONALIAS);
-                        return parSet.AddParameter((ETCConstants.ETC_STATIONALIAS), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.NONE, "std:WORD", pSec);
+                        return parSet.AddParameter((ETCConstants.ETC_STATIONALIAS), stDescr, stOwner, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:WORD", pSec);
                     }
                 }
             }

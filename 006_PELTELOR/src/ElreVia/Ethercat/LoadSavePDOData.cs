@@ -57,7 +57,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				object ov = null;
 				TypeClass tc = TypeClass.Any;
 				string st = PDOParams.SubElements[ETCConstants.ETC_PARAMETER_PDO_INDEX].Value;
-				conv.GetInteger(st, out ov, out tc);
+				conv.GetInteger(st, ref ov, ref tc);
 				// Throws InvalidCastException unless the converter yields a boxed ulong. That
 				// exception is swallowed by the catch below like every other failure here.
 				ulong uiTemp = (ulong)ov;
@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.Ethercat
 					values  = stValueExclude.Split(chars, (int)uiExcludeCount);
 					foreach (string stValue in values)
 					{
-						conv.GetInteger(stValue, out ov, out tc);
+						conv.GetInteger(stValue, ref ov, ref tc);
 						uiTemp = (ulong)ov;
 						if (uiTemp < 0 || uiTemp > 65535) throw new System.FormatException();
 						item.Exclude.Add((uint)uiTemp);
@@ -130,7 +130,7 @@ namespace PELTELOR.ElreVia.Ethercat
 						if (param.SubElements.Contains(ETCConstants.ETC_PARAMETER_ENTRY_INDEX))
 						{ 
 							st = param.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_INDEX].Value;
-							conv.GetInteger(st, out ov, out tc);
+							conv.GetInteger(st, ref ov, ref tc);
 							uiTemp = (ulong)ov;
 							if (uiTemp < 0 || uiTemp > 65535) throw new System.FormatException();
 							entry.uiIndex = (uint)uiTemp;
@@ -140,7 +140,7 @@ namespace PELTELOR.ElreVia.Ethercat
 							st = param.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_SUBINDEX].Value;
 							if (!string.IsNullOrEmpty(st))
 							{
-								conv.GetInteger(st, out ov, out tc);
+								conv.GetInteger(st, ref ov, ref tc);
 								uiTemp = (ulong)ov;
 								if (uiTemp < 0 || uiTemp > 65535) throw new System.FormatException();
 								entry.usSubIndex = (ushort)uiTemp;
@@ -149,7 +149,7 @@ namespace PELTELOR.ElreVia.Ethercat
 						if (param.SubElements.Contains(ETCConstants.ETC_PARAMETER_ENTRY_SIZE))
 						{
 							st = param.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_SIZE].Value;
-							conv.GetInteger(st, out ov, out tc);
+							conv.GetInteger(st, ref ov, ref tc);
 							uiTemp = (ulong)ov;
 							if (uiTemp < 0 || uiTemp > 65535) throw new System.FormatException();
 							entry.uiSize = (uint)uiTemp;

@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.Ethercat
             // Hex display mode is used for index and subindex. The subindex is padded to at least
             // two characters.
             IConverterToIEC converter = SystemInstances.LanguageModelMgr.GetConverterToIEC(
-               true, true, DisplayMode.Hex);
+               true, true, DisplayMode.Hexadecimal);
             switch(nColumnIndex)
             {
             case COLUMN_LINE:
@@ -74,8 +74,8 @@ namespace PELTELOR.ElreVia.Ethercat
                 }
                 else
                 {
-                    string index = converter.GetInteger(_node.uiIndex, TypeClass.INT);
-                    string subindex = converter.GetInteger(_node.usSubIndex, TypeClass.SINT);
+                    string index = converter.GetInteger(_node.uiIndex, TypeClass.Int);
+                    string subindex = converter.GetInteger(_node.usSubIndex, TypeClass.SInt);
                     subindex = subindex.PadLeft(2, '0');
                     index = index + ":" + subindex;
                     return index;
