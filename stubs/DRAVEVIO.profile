@@ -3,3 +3,4 @@ PELTELOR.ElreVia.GarnoRen
 DRAVEVIO.LegacyHelper
 V23IdeStandIn
 DRAVEVIO.AC500.DeviceEditor_Couplers
+PELTELOR.ElreVia.Ethercat

@@ -39,7 +39,7 @@ namespace _3S.CoDeSys.Host
 
 		private static DataElement[] Elements(XElement description)
 		{
-			return description.Elements("Element").Select(e => Init(new DataElement((string)e.Attribute("Type"), Elements(e)), e)).ToArray();
+			return description.Elements("Element").Select(e => Init(new DataElement((string)e.Attribute("Type"), Elements(e)) { Identifier = (string)e.Attribute("Name") ?? string.Empty }, e)).ToArray();
 		}
 
 		private static T Init<T>(T element, XElement description) where T : DataElement
