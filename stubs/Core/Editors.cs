@@ -1,5 +1,5 @@
 // Stand-in for the host platform: the open editors (EditorManager), prompts, the engine's
-// resource lookup, the undo manager's events and the object manager's removing and saving events.
+// resource lookup, and the object manager's removing and saving events.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,38 +69,12 @@ namespace _3S.CoDeSys.Core.Objects
 		public int ProjectHandle { get; }
 	}
 
-	public class UndoEventArgs : EventArgs { }
-
 	public delegate void ObjectRemovingEventHandler(object sender, ObjectRemovingEventArgs e);
 	public delegate void ProjectSavingEventHandler(object sender, ProjectSavingEventArgs e);
-	public delegate void UndoEventHandler(object sender, UndoEventArgs e);
 
 	public interface IObjectManager5 : IObjectManager
 	{
 		event ObjectRemovingEventHandler ObjectRemoving2;
 		event ProjectSavingEventHandler ProjectSaving;
-	}
-
-	public interface IUndoManager { }
-
-	/// <summary>The undo manager of a project: the stand-in keeps no actions, so nothing is undone or redone.</summary>
-	public interface IUndoManager2 : IUndoManager
-	{
-		bool InCompoundAction { get; }
-		bool InUndo { get; }
-		bool InRedo { get; }
-		event UndoEventHandler ActionUndone;
-		event UndoEventHandler ActionRedone;
-		event EventHandler AfterEndCompoundAction;
-	}
-
-	internal class UndoManager : IUndoManager2
-	{
-		public bool InCompoundAction => false;
-		public bool InUndo => false;
-		public bool InRedo => false;
-		public event UndoEventHandler ActionUndone;
-		public event UndoEventHandler ActionRedone;
-		public event EventHandler AfterEndCompoundAction;
 	}
 }
