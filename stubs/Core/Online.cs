@@ -187,7 +187,7 @@ namespace _3S.CoDeSys.Core.Online
 		public bool IsLoggedIn => false;
 	}
 
-	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E007}")]
+	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E201}")]
 	[SystemInterface("_3S.CoDeSys.Core.Online.IOnlineManager")]
 	public class OnlineManager : IOnlineManager
 	{

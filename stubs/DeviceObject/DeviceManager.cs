@@ -76,7 +76,7 @@ namespace _3S.CoDeSys.DeviceObject
 		}
 	}
 
-	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E008}")]
+	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E202}")]
 	[SystemInterface("_3S.CoDeSys.DeviceObject.IDeviceManager")]
 	public class DeviceManager : IDeviceManager
 	{
