@@ -6,3 +6,4 @@ V23IdeStandIn
 DRAVEVIO.AC500.DeviceEditor_Couplers
 GarteDor
 DRAVEVIO.LegacyPLCNode
+PELTELOR.ElreVia.Ethercat

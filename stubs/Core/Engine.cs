@@ -20,6 +20,8 @@ namespace _3S.CoDeSys.Core
 		IProjectManager Projects { get; }
 		ICommandManager CommandManager { get; }
 		IMessageService MessageService { get; }
+		IEditorManager EditorManager { get; }
+		EngineResourceManager ResourceManager { get; }
 		/// <summary>Starts a lengthy operation; the callback reports its tasks and steps.</summary>
 		IProgressCallback StartLengthyOperation();
 		void Shutdown();
@@ -54,6 +56,7 @@ namespace _3S.CoDeSys.Core
 		public static IObjectManager ObjectMgr => Get<IObjectManager>();
 		public static ILanguageModelManager LanguageModelMgr => Get<ILanguageModelManager>();
 		public static Messages.IMessageStorage MessageStorage => Get<Messages.IMessageStorage>();
+		public static Online.IOnlineManager OnlineMgr => Get<Online.IOnlineManager>();
 		public static Form FrameForm => Engine.Frame?.Form;
 	}
 
@@ -101,6 +104,8 @@ namespace _3S.CoDeSys.Host
 		public IProjectManager Projects => (IProjectManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IProjectManager).FullName);
 		public ICommandManager CommandManager => (ICommandManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICommandManager).FullName);
 		public IMessageService MessageService { get; } = new MessageService();
+		public IEditorManager EditorManager { get; } = new EditorManager();
+		public EngineResourceManager ResourceManager { get; } = new EngineResourceManager();
 		/// <summary>The callback of the lengthy operation started last.</summary>
 		public ProgressCallback LengthyOperation { get; private set; }
 

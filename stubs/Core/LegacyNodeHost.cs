@@ -93,37 +93,9 @@ namespace _3S.CoDeSys.Core.Objects
 
 namespace _3S.CoDeSys.Core
 {
-	public interface IEditor
-	{
-		Guid ObjectGuid { get; }
-		void Save(bool bCommit);
-	}
-
-	public interface IEditorManager
-	{
-		IEditor[] GetEditors();
-		void SaveAllEditors(bool bCommit);
-	}
-
-	/// <summary>The open editors: the stand-in's editors keep no unsaved state.</summary>
-	public class EditorManager : IEditorManager
-	{
-		public IEditor[] GetEditors() { return new IEditor[0]; }
-		public void SaveAllEditors(bool bCommit) { }
-	}
-
-	public enum PromptChoice { OK, OKCancel, YesNo, YesNoCancel }
-
-	public enum PromptResult { OK, Cancel, Yes, No }
-
 	public partial interface IMessageService
 	{
 		PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult);
-	}
-
-	public partial interface IEngine
-	{
-		IEditorManager EditorManager { get; }
 	}
 
 	public partial interface IProject
@@ -198,7 +170,6 @@ namespace _3S.CoDeSys.Host
 {
 	public partial class Engine
 	{
-		public IEditorManager EditorManager { get; } = new EditorManager();
 	}
 }
 

@@ -43,6 +43,8 @@ namespace _3S.CoDeSys.Core.Objects
 		Guid ParentObjectGuid { get; }
 		string Name { get; }
 		Type ObjectType { get; }
+		IObjectProperty[] Properties { get; }
+		Guid[] SubObjectGuids { get; }
 	}
 
 	public partial interface IMetaObject : IMetaObjectStub
@@ -67,6 +69,7 @@ namespace _3S.CoDeSys.Core.Objects
 		public Guid ParentObjectGuid { get; internal set; }
 		public string Name { get; internal set; }
 		public Type ObjectType => Object.GetType();
+		public IObjectProperty[] Properties => (Object as IObjectProperty) != null ? new[] { (IObjectProperty)Object } : new IObjectProperty[0];
 		public IObject Object { get; }
 		public bool IsToModify { get; internal set; }
 		private IEnumerable<MetaObject> Siblings(Guid parent) { return ((ObjectManager)SystemInstances.ObjectMgr).Stores[ProjectHandle].Objects.Values.Where(m => m.ParentObjectGuid == parent); }
@@ -79,6 +82,8 @@ namespace _3S.CoDeSys.Core.Objects
 	/// <summary>A node of the project tree (the structured view).</summary>
 	public partial interface ISVNode
 	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
 		IMetaObject GetObjectToRead();
 		IMetaObjectStub GetMetaObjectStub();
 		ISVNode[] Children { get; }
@@ -214,7 +219,7 @@ namespace _3S.CoDeSys.Core.Objects
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E002}")]
 	[SystemInterface("_3S.CoDeSys.Core.Objects.IObjectManager")]
-	public partial class ObjectManager : IObjectManager
+	public partial class ObjectManager : IObjectManager5
 	{
 		internal readonly Dictionary<int, ObjectStore> Stores = new Dictionary<int, ObjectStore>();
 
@@ -227,6 +232,9 @@ namespace _3S.CoDeSys.Core.Objects
 		public event ObjectRemovedEventHandler ObjectRemoved;
 		public event ProjectClosingEventHandler ProjectClosing;
 		public event ProjectClosedEventHandler ProjectClosed;
+		public event ObjectRemovingEventHandler ObjectRemoving2;
+		public event ProjectSavingEventHandler ProjectSaving;
+		internal void RaiseSaving(int nProjectHandle) { ProjectSaving?.Invoke(this, new ProjectSavingEventArgs(nProjectHandle)); }
 
 		private MetaObject Find(int nProjectHandle, Guid objectGuid)
 		{
@@ -281,6 +289,7 @@ namespace _3S.CoDeSys.Core.Objects
 			ObjectCancelEventArgs removing = new ObjectCancelEventArgs(nProjectHandle, objectGuid);
 			ObjectRemoving?.Invoke(this, removing);
 			if (removing.CancelException != null) throw removing.CancelException;
+			ObjectRemoving2?.Invoke(this, new ObjectRemovingEventArgs(nProjectHandle, objectGuid));
 			MetaObject mo = Find(nProjectHandle, objectGuid);
 			Stores[nProjectHandle].Objects.Remove(objectGuid);
 			ProjectManager.Find(nProjectHandle).Dirty = true;

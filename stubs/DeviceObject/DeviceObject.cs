@@ -14,7 +14,7 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public enum ChannelType { None, Input, Output, Default, InputOutput }
 
-	public enum ConnectorRole { Parent, Child }
+	public enum ConnectorRole { Parent, Child, Host }
 
 	/// <summary>Thrown when an object of the module tree is no longer in the project.</summary>
 	public class InvalidObjectGuidException : Exception
@@ -47,12 +47,27 @@ namespace _3S.CoDeSys.DeviceObject
 		string Description { get; }
 		string BaseType { get; }
 		IDataElementCollection SubElements { get; }
+		string VisibleName { get; }
+		bool IsEnumeration { get; }
+		IEnumerationValue EnumerationValue { get; set; }
+		long GetBitSize();
+	}
+
+	public interface IEnumerationValue
+	{
+		string VisibleName { get; }
+	}
+
+	public interface IEnumerationDataElement : IDataElement
+	{
+		IEnumerationValue[] EnumerationValues { get; }
 	}
 
 	public partial interface IDataElementCollection : IEnumerable
 	{
 		int Count { get; }
 		IDataElement this[int nIndex] { get; }
+		bool Contains(string stIdentifier);
 	}
 
 	public partial interface IParameter : IDataElement
@@ -60,10 +75,12 @@ namespace _3S.CoDeSys.DeviceObject
 		long Id { get; }
 		string Name { get; }
 		/// <summary>The size of the value in bits, from its type: BYTE 8, WORD 16, ARRAY[0..3] OF BYTE 32.</summary>
-		long GetBitSize();
+		new long GetBitSize();
+		bool Download { get; }
+		string GetTypeString();
 	}
 
-	public partial interface IParameter6 : IParameter
+	public partial interface IParameter6 : IParameter5
 	{
 	}
 
@@ -72,8 +89,10 @@ namespace _3S.CoDeSys.DeviceObject
 		int Count { get; }
 		bool Contains(long lParameterId);
 		IParameter GetParameter(long lParameterId);
+		IParameter this[int nIndex] { get; }
 		IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType);
 	}
+
 
 	public interface ICustomItem
 	{
@@ -103,9 +122,22 @@ namespace _3S.CoDeSys.DeviceObject
 		int ModuleType { get; }
 		IParameterSet HostParameterSet { get; }
 		ICustomItemList CustomItems { get; }
+		IAdapter[] Adapters { get; }
+		IDeviceObject GetDeviceObject();
 	}
 
-	public partial interface IConnector5 : IConnector
+	/// <summary>A slot of a parent connector: the guids of the devices plugged into it.</summary>
+	public interface IAdapter
+	{
+		Guid[] Modules { get; }
+	}
+
+	public interface IConnector3 : IConnector
+	{
+		IDeviceObject GetHost();
+	}
+
+	public partial interface IConnector5 : IConnector3
 	{
 	}
 
@@ -147,10 +179,14 @@ namespace _3S.CoDeSys.DeviceObject
 		IDeviceInfo DeviceInfo { get; }
 		IConnectorCollection Connectors { get; }
 		ICustomItemList CustomItems { get; }
+		bool AllowsDirectCommunication { get; }
+		bool Disable { get; }
+		bool Exclude { get; }
 	}
 
 	public partial interface IDeviceObject2 : IDeviceObject
 	{
+		IDriverInfo DriverInfo { get; }
 	}
 
 	public partial interface IDeviceObject3 : IDeviceObject2
@@ -196,6 +232,11 @@ namespace _3S.CoDeSys.DeviceObject
 		int IDataElementCollection.Count => _subElements.Count;
 		IDataElement IDataElementCollection.this[int nIndex] => _subElements[nIndex];
 		IEnumerator IEnumerable.GetEnumerator() { return _subElements.GetEnumerator(); }
+		public virtual string VisibleName => Identifier;
+		public bool IsEnumeration => false;
+		public IEnumerationValue EnumerationValue { get; set; }
+		public long GetBitSize() { return Parameter.BitSize(_stBaseType); }
+		bool IDataElementCollection.Contains(string stIdentifier) { return _subElements.Any(e => e.Identifier == stIdentifier); }
 	}
 
 	public partial class Parameter : DataElement, IParameter6
@@ -210,8 +251,11 @@ namespace _3S.CoDeSys.DeviceObject
 		public string Name => _stName;
 
 		public long GetBitSize() { return BitSize(BaseType); }
+		public override string VisibleName => _stName;
+		public bool Download => _bDownload;
+		public string GetTypeString() { return BaseType; }
 
-		private static long BitSize(string stType)
+		internal static long BitSize(string stType)
 		{
 			System.Text.RegularExpressions.Match array = System.Text.RegularExpressions.Regex.Match(stType, @"^ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(.+)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 			if (array.Success) return (long.Parse(array.Groups[2].Value) - long.Parse(array.Groups[1].Value) + 1) * BitSize(array.Groups[3].Value);
@@ -226,7 +270,7 @@ namespace _3S.CoDeSys.DeviceObject
 		}
 	}
 
-	public partial class ParameterSet : IParameterSet
+	public partial class ParameterSet : IParameterSet2
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
 
@@ -235,6 +279,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
 		public IParameter GetParameter(long lParameterId) { return _parameters.FirstOrDefault(p => p.Id == lParameterId); }
+		public IParameter this[int nIndex] => _parameters[nIndex];
 
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
@@ -303,7 +348,24 @@ namespace _3S.CoDeSys.DeviceObject
 		void ICustomItemList2.RemoveAt(int nIndex) { _customItems.RemoveAt(nIndex); }
 		void ICustomItemList2.Add(string stData, int nIndex) { _customItems.Insert(nIndex, CustomItem.FromData(stData)); }
 		public IDeviceObject GetDeviceObject() { return Owner; }
+
+		/// <summary>A parent connector has one slot holding the devices below its device.</summary>
+		public IAdapter[] Adapters => _role == ConnectorRole.Child || Owner?.MetaObject == null ? new IAdapter[0] : new IAdapter[] { new Adapter(Owner.MetaObject.SubObjectGuids.Where(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, g).Object is IDeviceObject).ToArray()) };
+
+		/// <summary>The device above the connector's device.</summary>
+		public IDeviceObject GetHost()
+		{
+			IMetaObject meta = Owner?.MetaObject;
+			return meta == null || meta.ParentObjectGuid == Guid.Empty ? null : Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid)?.Object as IDeviceObject;
+		}
+
 		public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(this); }
+	}
+
+	internal class Adapter : IAdapter
+	{
+		internal Adapter(Guid[] modules) { Modules = modules; }
+		public Guid[] Modules { get; }
 	}
 
 	/// <summary>The module tree: a connector's device, then the devices below it in the project, each by its first child connector.</summary>
@@ -353,8 +415,23 @@ namespace _3S.CoDeSys.DeviceObject
 
 	/// <summary>A device: its identification, its additional files and its connectors.</summary>
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E006}")]
-	public partial class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection
+	public partial class DeviceObject : GenericObject, IDeviceObject3, IDeviceIdentification, IDeviceInfo, IConnectorCollection, IIoProvider
 	{
+		public bool AllowsDirectCommunication => false;
+		public bool Disable => false;
+		public bool Exclude => false;
+		public IDriverInfo DriverInfo => null;
+		public int TypeId => _nType;
+		public IMetaObject GetMetaObject() { return MetaObject; }
+		IIoProvider IIoProvider.Parent => ChildConnector?.Parent;
+		IParameterSet IIoProvider.ParameterSet => ChildConnector?.HostParameterSet;
+		string IIoProvider.GetUserBaseAddress(Core.LanguageModel.DirectVariableLocation location) { return string.Empty; }
+		Core.LanguageModel.IDirectVariable IIoProvider.GetNextUnusedAddress(Core.LanguageModel.DirectVariableLocation location) { return null; }
+		int IIoProvider.GetGranularity(Core.LanguageModel.DirectVariableLocation location) { return 1; }
+		bool IIoProvider.IoProviderEquals(IIoProvider other) { return ReferenceEquals(this, other); }
+		/// <summary>The devices below this one in the project.</summary>
+		public IIoProvider[] Children => MetaObject.SubObjectGuids.Select(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(MetaObject.ProjectHandle, g).Object).OfType<IIoProvider>().ToArray();
+
 		[DefaultSerialization("Id")] private string _stId;
 		[DefaultSerialization("AdditionalFiles")] private Dictionary<string, IRepositoryFileReference> _additionalFiles = new Dictionary<string, IRepositoryFileReference>();
 		[DefaultSerialization("Connectors")] private List<Connector> _connectors = new List<Connector>();

@@ -63,6 +63,7 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public interface IIoMapping
 	{
+		bool AutomaticIecAddress { get; }
 		string IecAddress { get; set; }
 		IVariableMappingCollection VariableMappings { get; }
 	}
@@ -156,7 +157,6 @@ namespace _3S.CoDeSys.DeviceObject
 	public partial interface IConnector
 	{
 		string Interface { get; }
-		IDeviceObject GetDeviceObject();
 	}
 
 	public partial interface IConnector5
@@ -233,6 +233,7 @@ namespace _3S.CoDeSys.DeviceObject
 	public class IoMapping : IIoMapping
 	{
 		[DefaultSerialization("IecAddress")] private string _stIecAddress = string.Empty;
+		public bool AutomaticIecAddress => true;
 		public string IecAddress { get { return _stIecAddress; } set { _stIecAddress = value; } }
 		public IVariableMappingCollection VariableMappings { get; } = new VariableMappingCollection();
 	}
@@ -275,7 +276,6 @@ namespace _3S.CoDeSys.DeviceObject
 		[DefaultSerialization("IndexInDevDesc")] private int _nIndexInDevDesc;
 
 		internal static long BitSizeOf(string stType) { return BitSize(stType); }
-		public string VisibleName => _stName;
 		public ChannelType ChannelType { get { return _channelType; } internal set { _channelType = value; } }
 		public ICustomItemList CustomItems => _customItems;
 		public IParameterSection Section { get { return _section; } internal set { _section = (ParameterSection)value; } }

@@ -4,13 +4,11 @@ using System.ComponentModel.Design;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.Documents;
 using _3S.CoDeSys.ApplicationObject;
 using System.Xml;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Ethercat.EtherCATInfoClass;
 using _3S.CoDeSys.Core.LanguageModel;
-using _3S.CoDeSys.DeviceObject.Models;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
 
 namespace PELTELOR.ElreVia.Ethercat
@@ -167,8 +165,8 @@ namespace PELTELOR.ElreVia.Ethercat
             
 			//Avoid keyword corruptions. Append underscore if any IEC61131 keyword occurs.
 			IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(sbTempString, false, false, false, false);
-			IToken token;
-			scanner.GetNext(out token);
+			IToken token = null;
+			scanner.GetNext(ref token);
 			// If the whole text scans as a keyword or any other non-identifier token, a trailing
 			// underscore turns it into an identifier.
 			if (token.Type != TokenType.Identifier) 

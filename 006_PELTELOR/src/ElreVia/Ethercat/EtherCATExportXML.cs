@@ -628,23 +628,23 @@ namespace PELTELOR.ElreVia.Ethercat
                 {
                     switch (size)
                     {
-                        case DirectVariableSize.Byte:
+                        case DirectVariableSize.DVSIZE_BYTE:
                             // The return value is a bit offset measured from the start of the
                             // area. The last address part is scaled by the element size. For
                             // example, %IW3 gives 3*16 = 48, and %IX2.5 gives 2*8+5 = 21. Input
                             // that fails to match, or that is flagged illegal, gives 0.
                             iRet = arrAddress[arrAddress.Length - 1] * 8;
                             break;
-                        case DirectVariableSize.Word:
+                        case DirectVariableSize.DVSIZE_WORD:
                             iRet = arrAddress[arrAddress.Length - 1] * 16;
                             break;
-                        case DirectVariableSize.DWord:
+                        case DirectVariableSize.DVSIZE_DWORD:
                             iRet = arrAddress[arrAddress.Length - 1] * 32;
                             break;
-                        case DirectVariableSize.LWord:
+                        case DirectVariableSize.DVSIZE_LWORD:
                             iRet = arrAddress[arrAddress.Length - 1] * 64;
                             break;
-                        case DirectVariableSize.Bit:
+                        case DirectVariableSize.DVSIZE_BIT:
                             iRet = arrAddress[arrAddress.Length - 2] * 8 + arrAddress[arrAddress.Length - 1];
                             break;
                     }

@@ -458,7 +458,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				return true;	//we found the master device
 
 			// Childs are unknown
-			string objTypeId = ioProvider.TypeId;
+			object objTypeId = ioProvider.TypeId;
 			object objInstance = htInstanceCounter[objTypeId];
 			uint uiInstance;
 			if(objInstance == null)
@@ -1027,7 +1027,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				{
 					string sText = "";
 						
-					if (varRef.State != VarRefState.OK)
+					if (varRef.State != VarRefState.Ok)
 						sText = "< " + varRef.State.ToString() + " >";
 					else 
 					{
