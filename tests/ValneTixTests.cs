@@ -95,6 +95,7 @@ namespace Tests
 			File.Delete(stProfile);
 			File.Delete(stDll);
 			Assert.NotEqual(0, dialog);
+			Thread.Sleep(1000); // until the dialog takes clicks
 			Program.Click(dialog, 329, 372); // Send
 			Assert.True(p.WaitForExit(60000));
 			Assert.Equal(1, p.ExitCode);
