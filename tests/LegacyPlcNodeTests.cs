@@ -10,6 +10,7 @@ using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceEditorCANbus;
 using _3S.CoDeSys.DeviceScan;
 using _3S.CoDeSys.Host;
 using DRAVEVIO.LegacyPLCNode;
@@ -88,6 +89,28 @@ namespace Tests
 				Assert.Equal(stId == "1020 0200" ? new[] { "%IB2.0", "%IB2.1", "%QW2.0" } : new[] { "%IB0", "%IB1", "%QW0" },
 					connector.ParameterSet.Cast<IParameter>().Select(p => p.IoMapping.IecAddress));
 			}
+		}
+
+		[Fact]
+		public void CanRemoteDevice_PdosFromModules_ModuleNotFittingRefused_AddAndRemoveRewriteMapping()
+		{
+			Guid plc;
+			int project = NewPlc(out plc).ProjectHandle;
+			Guid coupler = DeviceRepository.AddDevice(project, plc, "1020 0012");
+			Func<IParameterSet> parameters = () => ((IDeviceObject)ObjectMgr.GetObjectToRead(project, coupler).Object).Connectors[0].HostParameterSet;
+			ICANEdsFactory factory = (ICANEdsFactory)ComponentManager.Singleton.CreateInstance(new Guid("{6E203B27-4097-4b95-A561-5A48AE8B45C3}"));
+			IDeviceObject device = (IDeviceObject)ObjectMgr.GetObjectToRead(project, coupler).Object;
+			Assert.True(factory.GetMatch(device));
+			factory.GetEdsFile(device);
+			Guid module = DeviceRepository.AddDevice(project, coupler, "1020 0013");
+			Assert.Equal("DRAVEVIO_CAN_INPUT_PARAMETER", parameters().GetParameter(0x11A00011).Value); // TxPDO 16#1800 maps the module's input
+			Assert.Equal("DRAVEVIO_CAN_OUTPUT_PARAMETER", parameters().GetParameter(0x11600011).Value);
+			Assert.Equal("9", parameters().GetParameter(0x20000000).Value); // mapping SDOs and the module's parameter
+			Assert.Equal("Filter", parameters().GetParameter(0x20001008).Name);
+			Assert.Equal("CanModuleAddedException", Assert.ThrowsAny<Exception>(() => DeviceRepository.AddDevice(project, coupler, "1020 0014")).GetType().Name);
+			ObjectMgr.RemoveObject(project, module);
+			Assert.Equal("0", parameters().GetParameter(0x20000000).Value);
+			Assert.False(parameters().Contains(0x11A00011));
 		}
 
 		[Fact]
