@@ -54,6 +54,12 @@ namespace Tests
 			Guid plc;
 			IMetaObject node = NewPlc(out plc);
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			Guid profibus = DeviceRepository.AddDevice(project.Handle, plc, "1020 0032"), profinet = DeviceRepository.AddDevice(project.Handle, plc, "1020 0080");
+			DeviceRepository.AddDevice(project.Handle, profibus, "1020 0033");
+			DeviceRepository.AddDevice(project.Handle, profinet, "1020 0081");
+			DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9013"), "1020 0013");
+			IIoProvider safety = (IIoProvider)((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9100")).Object).Connectors[0];
+			((IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"))).UpdateAddresses(safety);
 			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
 			ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
 			Guid create = new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}");
@@ -62,7 +68,9 @@ namespace Tests
 			Assert.True(info.ConfigUpToDate);
 			Assert.True(File.Exists(info.IniFilePath));
 			Assert.True(V23Ide.Get(info.V23ProjectPath).Objects.ContainsKey("TARGETSETTINGS/Target"));
-			Assert.True(new FileInfo(info.ConfigFilePath).Length >= 24 + 3 * 20); // header, the device's and its two connectors' records
+			byte[] ccf = File.ReadAllBytes(info.ConfigFilePath); // after the 24-byte header, 20-byte connector records led by their module type
+			Assert.Equal(new[] { 0x1000, 1, 2, 0x9022, 0x21, 2, 0x50, 0x51, 0x9013, 0x9013, 0x13, 0x80DC, 0x9100 }, // PROFIBUS, PROFINET, CAN module, IO-bus safety
+				Enumerable.Range(0, 13).Select(i => ccf[24 + 20 * i + 2] << 8 | ccf[24 + 20 * i + 3]));
 
 			File.SetAttributes(info.V23ProjectPath, FileAttributes.ReadOnly);
 			StringWriter messages = new StringWriter();
