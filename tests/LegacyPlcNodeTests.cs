@@ -10,6 +10,7 @@ using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.DeviceEditorCANbus;
 using _3S.CoDeSys.DeviceScan;
 using _3S.CoDeSys.Host;
 using DRAVEVIO.LegacyPLCNode;
@@ -53,6 +54,12 @@ namespace Tests
 			Guid plc;
 			IMetaObject node = NewPlc(out plc);
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			Guid profibus = DeviceRepository.AddDevice(project.Handle, plc, "1020 0032"), profinet = DeviceRepository.AddDevice(project.Handle, plc, "1020 0080");
+			DeviceRepository.AddDevice(project.Handle, profibus, "1020 0033");
+			DeviceRepository.AddDevice(project.Handle, profinet, "1020 0081");
+			DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9013"), "1020 0013");
+			IIoProvider safety = (IIoProvider)((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9100")).Object).Connectors[0];
+			((IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"))).UpdateAddresses(safety);
 			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
 			ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
 			Guid create = new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}");
@@ -61,7 +68,9 @@ namespace Tests
 			Assert.True(info.ConfigUpToDate);
 			Assert.True(File.Exists(info.IniFilePath));
 			Assert.True(V23Ide.Get(info.V23ProjectPath).Objects.ContainsKey("TARGETSETTINGS/Target"));
-			Assert.True(new FileInfo(info.ConfigFilePath).Length >= 24 + 3 * 20); // header, the device's and its two connectors' records
+			byte[] ccf = File.ReadAllBytes(info.ConfigFilePath); // after the 24-byte header, 20-byte connector records led by their module type
+			Assert.Equal(new[] { 0x1000, 1, 2, 0x9022, 0x21, 2, 0x50, 0x51, 0x9013, 0x9013, 0x13, 0x80DC, 0x9100 }, // PROFIBUS, PROFINET, CAN module, IO-bus safety
+				Enumerable.Range(0, 13).Select(i => ccf[24 + 20 * i + 2] << 8 | ccf[24 + 20 * i + 3]));
 
 			File.SetAttributes(info.V23ProjectPath, FileAttributes.ReadOnly);
 			StringWriter messages = new StringWriter();
@@ -88,6 +97,28 @@ namespace Tests
 				Assert.Equal(stId == "1020 0200" ? new[] { "%IB2.0", "%IB2.1", "%QW2.0" } : new[] { "%IB0", "%IB1", "%QW0" },
 					connector.ParameterSet.Cast<IParameter>().Select(p => p.IoMapping.IecAddress));
 			}
+		}
+
+		[Fact]
+		public void CanRemoteDevice_PdosFromModules_ModuleNotFittingRefused_AddAndRemoveRewriteMapping()
+		{
+			Guid plc;
+			int project = NewPlc(out plc).ProjectHandle;
+			Guid coupler = DeviceRepository.AddDevice(project, plc, "1020 0012");
+			Func<IParameterSet> parameters = () => ((IDeviceObject)ObjectMgr.GetObjectToRead(project, coupler).Object).Connectors[0].HostParameterSet;
+			ICANEdsFactory factory = (ICANEdsFactory)ComponentManager.Singleton.CreateInstance(new Guid("{6E203B27-4097-4b95-A561-5A48AE8B45C3}"));
+			IDeviceObject device = (IDeviceObject)ObjectMgr.GetObjectToRead(project, coupler).Object;
+			Assert.True(factory.GetMatch(device));
+			factory.GetEdsFile(device);
+			Guid module = DeviceRepository.AddDevice(project, coupler, "1020 0013");
+			Assert.Equal("DRAVEVIO_CAN_INPUT_PARAMETER", parameters().GetParameter(0x11A00011).Value); // TxPDO 16#1800 maps the module's input
+			Assert.Equal("DRAVEVIO_CAN_OUTPUT_PARAMETER", parameters().GetParameter(0x11600011).Value);
+			Assert.Equal("9", parameters().GetParameter(0x20000000).Value); // mapping SDOs and the module's parameter
+			Assert.Equal("Filter", parameters().GetParameter(0x20001008).Name);
+			Assert.Equal("CanModuleAddedException", Assert.ThrowsAny<Exception>(() => DeviceRepository.AddDevice(project, coupler, "1020 0014")).GetType().Name);
+			ObjectMgr.RemoveObject(project, module);
+			Assert.Equal("0", parameters().GetParameter(0x20000000).Value);
+			Assert.False(parameters().Contains(0x11A00011));
 		}
 
 		[Fact]
