@@ -1,10 +1,15 @@
 // Stand-in for the host platform: the online manager and the online PLC device. The stand-in's
-// device keeps no connection to hardware: it connects when asked and answers every service with
-// an empty response; applications are logged out until a job logs them in.
+// device keeps no connection to hardware: it connects when asked and answers the services the parts
+// send from state it keeps (EtherCAT: the machine's network adapters, slave states, FoE files and
+// EEPROM bytes); other services get an empty response. Applications are logged out until a job
+// logs them in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Text;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.LanguageModel;
 
@@ -127,49 +132,174 @@ namespace _3S.CoDeSys.Core.Online
 		IOnlineVarRef CreateWatch(IVarRef varRef);
 	}
 
-	/// <summary>A service request: its tags are written into a buffer that nobody reads back.</summary>
-	internal class ServiceWriter : ITaggedServiceWriter, IComplexNodeWriter, IDataNodeWriter
+	/// <summary>A tag of a service request or response: a data tag holds bytes (read in order), a complex tag holds tags.</summary>
+	internal class ServiceTag : IComplexNodeWriter, IDataNodeWriter, IServiceTagReader
 	{
-		private readonly BinaryWriter _writer = new BinaryWriter(new MemoryStream());
-		public IComplexNodeWriter AddComplexTag(int nTagId) { _writer.Write(nTagId); return this; }
-		public IDataNodeWriter AddDataTag(int nTagId, ContentAlignment alignment) { _writer.Write(nTagId); return this; }
-		public void Write(byte value) { _writer.Write(value); }
-		public void Write(ushort value) { _writer.Write(value); }
-		public void Write(uint value) { _writer.Write(value); }
-		public void Write(byte[] value) { _writer.Write(value); }
-		public void Write(byte[] value, int nOffset, int nCount) { _writer.Write(value, nOffset, nCount); }
-		public void AlignWithFillByte(byte fill) { while (_writer.BaseStream.Length % 4 != 0) _writer.Write(fill); }
+		private readonly MemoryStream _data = new MemoryStream();
+		private readonly List<ServiceTag> _tags = new List<ServiceTag>();
+		private int _nRead;
+
+		internal ServiceTag(int nTagId, bool bIsDataTag) { TagId = nTagId; IsDataTag = bIsDataTag; }
+		public bool IsDataTag { get; }
+		public int TagId { get; }
+		internal ServiceTag Add(int nTagId, bool bIsDataTag) { ServiceTag tag = new ServiceTag(nTagId, bIsDataTag); _tags.Add(tag); return tag; }
+		internal ServiceTag Find(int nTagId) { return _tags.FirstOrDefault(t => t.TagId == nTagId); }
+		public IDataNodeWriter AddDataTag(int nTagId, ContentAlignment alignment) { return Add(nTagId, true); }
+		public void Write(byte value) { _data.WriteByte(value); }
+		public void Write(ushort value) { Write(BitConverter.GetBytes(value)); }
+		public void Write(uint value) { Write(BitConverter.GetBytes(value)); }
+		public void Write(byte[] value) { Write(value, 0, value.Length); }
+		public void Write(byte[] value, int nOffset, int nCount) { _data.Write(value, nOffset, nCount); }
+		/// <summary>Fills the data tag up to a multiple of 4 bytes.</summary>
+		public void AlignWithFillByte(byte fill) { while (_data.Length % 4 != 0) _data.WriteByte(fill); }
+		public IEnumerator GetEnumerator() { return _tags.GetEnumerator(); }
+		public byte ReadByte() { return ReadBytes(1)[0]; }
+		public ushort ReadUShort() { return BitConverter.ToUInt16(ReadBytes(2), 0); }
+		public uint ReadUInt() { return BitConverter.ToUInt32(ReadBytes(4), 0); }
+		public byte[] ReadBytes() { return ReadBytes((int)_data.Length - _nRead); }
+
+		public byte[] ReadBytes(int nCount)
+		{
+			if (_nRead + nCount > _data.Length) throw new EndOfBufferException();
+			byte[] bytes = new byte[nCount];
+			Array.Copy(_data.GetBuffer(), _nRead, bytes, 0, nCount);
+			_nRead += nCount;
+			return bytes;
+		}
+
+		/// <summary>The rest of the data tag up to its first zero byte.</summary>
+		public string ReadString(Encoding encoding) { return encoding.GetString(ReadBytes()).Split('\0')[0]; }
 	}
 
-	/// <summary>The empty response of the stand-in's device.</summary>
-	internal class EmptyResponse : IServiceReader, IAsyncResult
+	/// <summary>A service request: its group, its number and its tags.</summary>
+	internal class ServiceWriter : ITaggedServiceWriter
 	{
-		internal EmptyResponse(object state) { AsyncState = state; }
-		public IEnumerator GetEnumerator() { return new IServiceTagReader[0].GetEnumerator(); }
+		internal ServiceWriter(long lServiceGroup, ushort usService) { Group = lServiceGroup; Service = usService; }
+		internal long Group { get; }
+		internal ushort Service { get; }
+		internal ServiceTag Tags { get; } = new ServiceTag(0, false);
+		public IComplexNodeWriter AddComplexTag(int nTagId) { return Tags.Add(nTagId, false); }
+	}
+
+	/// <summary>A response of the stand-in's device, ready when the service returns.</summary>
+	internal class ServiceResult : IAsyncResult
+	{
+		internal ServiceResult(IServiceReader response, object state) { Response = response; AsyncState = state; }
+		internal IServiceReader Response { get; }
 		public object AsyncState { get; }
 		public System.Threading.WaitHandle AsyncWaitHandle => new System.Threading.ManualResetEvent(true);
 		public bool CompletedSynchronously => true;
 		public bool IsCompleted => true;
 	}
 
-	internal class OnlineDevice : IOnlineDevice3
+	/// <summary>The online PLC device. It keeps, per EtherCAT slave (module instance of its master, slave
+	/// address), the state last set, the FoE files downloaded (by file name) and the EEPROM bytes written.</summary>
+	public class OnlineDevice : IOnlineDevice3
 	{
+		private const long ETC_ADAPTERS_GROUP = 7, ETC_GROUP = 17;
+		private const ushort ETC_ADAPTERS = 119, ETC_SERVICE = 1;
+		private const byte SET_OPMODE = 1, FILE_DOWNLOAD = 2, FILE_UPLOAD = 3, EEPROM_DOWNLOAD = 4;
+		private const byte READ_RESPONSE = 1, WRITE_RESPONSE = 2, ERROR_RESPONSE = 3;
+		private const int PACKET_SIZE = 1000;
+
+		internal OnlineDevice() { }
+		public Dictionary<(uint, ushort), byte> SlaveStates { get; } = new Dictionary<(uint, ushort), byte>();
+		private readonly Dictionary<(uint, ushort, string), byte[]> _files = new Dictionary<(uint, ushort, string), byte[]>();
+
 		public bool IsConnected { get; private set; }
 		public void Connect() { IsConnected = true; }
 		public void Disconnect() { IsConnected = false; }
 		public void SharedConnect(object connector) { Connect(); }
 		public void SharedDisconnect(object connector) { Disconnect(); }
-		public ITaggedServiceWriter CreateService(long lServiceGroup, ushort usService) { return new ServiceWriter(); }
-		public IServiceReader ExecuteService(ITaggedServiceWriter writer) { return new EmptyResponse(null); }
+		public ITaggedServiceWriter CreateService(long lServiceGroup, ushort usService) { return new ServiceWriter(lServiceGroup, usService); }
 
-		public IAsyncResult BeginExecuteService(ITaggedServiceWriter writer, AsyncCallback callback, object state)
+		public IServiceReader ExecuteService(ITaggedServiceWriter writer)
 		{
-			EmptyResponse result = new EmptyResponse(state);
-			callback?.Invoke(result);
-			return result;
+			if (!IsConnected) throw new DeviceNotConnectedException("The device is not connected.");
+			ServiceWriter request = (ServiceWriter)writer;
+			ServiceTag response = new ServiceTag(0, false);
+			if (request.Group == ETC_ADAPTERS_GROUP && request.Service == ETC_ADAPTERS) AddAdapters(response);
+			else if (request.Group == ETC_GROUP && request.Service == ETC_SERVICE)
+				foreach (ServiceTag service in request.Tags) EtherCATService(service, response.Add(service.TagId, false));
+			return response;
 		}
 
-		public IServiceReader EndExecuteService(IAsyncResult result) { return (EmptyResponse)result; }
+		/// <summary>Answers at once: the response is ready when this returns, and the caller, seeing it
+		/// completed synchronously, runs the callback itself.</summary>
+		public IAsyncResult BeginExecuteService(ITaggedServiceWriter writer, AsyncCallback callback, object state) { return new ServiceResult(ExecuteService(writer), state); }
+
+		public IServiceReader EndExecuteService(IAsyncResult result) { return ((ServiceResult)result).Response; }
+
+		/// <summary>The machine's network adapters that have a MAC address: a complex tag each, with the
+		/// MAC (tag 4), name (2) and description (3).</summary>
+		private static void AddAdapters(ServiceTag response)
+		{
+			foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
+			{
+				byte[] mac = adapter.GetPhysicalAddress().GetAddressBytes();
+				if (mac.Length != 6) continue;
+				ServiceTag entry = response.Add(0x81, false);
+				entry.Add(4, true).Write(mac);
+				entry.Add(2, true).Write(Encoding.ASCII.GetBytes(adapter.Name + "\0"));
+				entry.Add(3, true).Write(Encoding.ASCII.GetBytes(adapter.Description + "\0"));
+			}
+		}
+
+		/// <summary>An EtherCAT service: the header (tag 1: module instance, slave address, reference, service
+		/// type) and its data (tag 3); the answer gives back the reference (tag 2) and the answer's data (tag 4).</summary>
+		private void EtherCATService(ServiceTag service, ServiceTag response)
+		{
+			ServiceTag header = service.Find(1), data = service.Find(3);
+			uint uiInstance = header.ReadUInt();
+			ushort usAddress = header.ReadUShort();
+			response.Add(2, true).Write(header.ReadBytes(16));
+			byte byType = header.ReadByte();
+			ServiceTag answer = response.Add(4, true);
+			if (byType == SET_OPMODE)
+			{
+				SlaveStates[(uiInstance, usAddress)] = data.ReadByte();
+				return;
+			}
+			// a file transfer: FoE file name (81 bytes and fill), password, response, total size, offset of the packet
+			byte[] name = data.ReadBytes(84);
+			uint uiPassword = data.ReadUInt();
+			data.ReadBytes(4);
+			uint uiSize = data.ReadUInt(), uiOffset = data.ReadUInt();
+			bool bFoE = byType <= FILE_UPLOAD;
+			var key = (uiInstance, usAddress, bFoE ? Encoding.ASCII.GetString(name).Split('\0')[0] : null);
+			byte[] content, packet = new byte[0];
+			byte byResponse = WRITE_RESPONSE;
+			if (byType == FILE_DOWNLOAD || byType == EEPROM_DOWNLOAD)
+			{
+				byte[] received = data.ReadBytes(data.ReadUShort());
+				if (uiOffset == 0 || !_files.TryGetValue(key, out content) || content.Length != uiSize) _files[key] = content = new byte[uiSize];
+				Array.Copy(received, 0, content, uiOffset, received.Length);
+			}
+			else if (_files.TryGetValue(key, out content) || !bFoE)
+			{
+				// an upload: the next packet; an EEPROM never written reads as the size asked, all zero
+				content = content ?? new byte[uiSize];
+				byResponse = READ_RESPONSE;
+				packet = content.Skip((int)uiOffset).Take(PACKET_SIZE).ToArray();
+				uiSize = (uint)content.Length;
+			}
+			else
+			{
+				// FoE error 1: file not found (error code, then its text)
+				byResponse = ERROR_RESPONSE;
+				packet = BitConverter.GetBytes(1u).Concat(Encoding.ASCII.GetBytes("Not found")).ToArray();
+				uiSize = (uint)packet.Length;
+				uiOffset = 0;
+			}
+			answer.Write(name);
+			answer.Write(uiPassword);
+			answer.Write(byResponse);
+			answer.AlignWithFillByte(0);
+			answer.Write(uiSize);
+			answer.Write(uiOffset);
+			answer.Write((ushort)packet.Length);
+			answer.Write(packet);
+		}
 	}
 
 	internal class OnlineVarRef : IOnlineVarRef
@@ -183,8 +313,9 @@ namespace _3S.CoDeSys.Core.Online
 
 	internal class OnlineApplication : IOnlineApplication
 	{
-		public ApplicationState ApplicationState => ApplicationState.LoggedOut;
-		public bool IsLoggedIn => false;
+		internal OnlineApplication(bool bLoggedIn) { IsLoggedIn = bLoggedIn; }
+		public ApplicationState ApplicationState => IsLoggedIn ? ApplicationState.LoggedIn : ApplicationState.LoggedOut;
+		public bool IsLoggedIn { get; }
 	}
 
 	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E201}")]
@@ -200,7 +331,17 @@ namespace _3S.CoDeSys.Core.Online
 		public event ApplicationStateChangedEventHandler ApplicationStateChanged;
 		public event OperatingStateChangedEventHandler OperatingStateChanged;
 
-		public IOnlineApplication GetApplication(Guid applicationGuid) { return new OnlineApplication(); }
+		private readonly HashSet<Guid> _loggedIn = new HashSet<Guid>();
+
+		public IOnlineApplication GetApplication(Guid applicationGuid) { return new OnlineApplication(_loggedIn.Contains(applicationGuid)); }
+
+		/// <summary>Logs the application in, as the user's Online > Login does, and tells the subscribers.</summary>
+		public void Login(Guid applicationGuid)
+		{
+			_loggedIn.Add(applicationGuid);
+			AfterApplicationLogin?.Invoke(this, new OnlineEventArgs(applicationGuid));
+			ApplicationStateChanged?.Invoke(this, new OnlineEventArgs(applicationGuid));
+		}
 
 		public IOnlineDevice CreateOnlineDevice(Guid deviceGuid)
 		{
