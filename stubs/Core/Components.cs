@@ -194,7 +194,7 @@ namespace _3S.CoDeSys.Core.Components
 			PlugInCache.Types.Where(t => _activeProfile.GetVersionConstraint(t.Key) != null);
 
 		/// <summary>The type guids of the active profile's plug-ins that implement the interface.</summary>
-		internal IEnumerable<Guid> GetActiveTypes(Type interfaceType)
+		public IEnumerable<Guid> GetActiveTypes(Type interfaceType)
 		{
 			return ActiveTypes.Where(t => interfaceType.IsAssignableFrom(t.Value.Type)).Select(t => t.Key);
 		}

@@ -158,9 +158,15 @@ namespace _3S.CoDeSys.Core.Views
 			file.DropDownItems.Add("E&xit", null, (s, e) => Close());
 			menu.Items.Add(file);
 			ToolStripMenuItem addDevice = new ToolStripMenuItem("&Add device");
-			foreach (var device in Host.DeviceRepository.Devices)
-				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, (Guid?)_tree.SelectedNode?.Tag ?? Guid.Empty, device.Key));
-			menu.Items.Add(new ToolStripMenuItem("&Project", null, addDevice));
+			addDevice.DropDownItems.Add("-");
+			addDevice.DropDownOpening += (s, e) => FillAddDevice(addDevice);
+			ToolStripMenuItem import = new ToolStripMenuItem("&Import device description");
+			foreach (Guid converter in manager.GetActiveTypes(typeof(DeviceObject.IDeviceDescriptionConverterFactory)))
+			{
+				DeviceObject.IDeviceDescriptionConverterFactory factory = (DeviceObject.IDeviceDescriptionConverterFactory)manager.CreateInstance(converter);
+				import.DropDownItems.Add(factory.Name + "...", null, (s, e) => AskPath(new OpenFileDialog(), factory.FileFilter, p => Host.DeviceRepository.Import(factory, p)));
+			}
+			menu.Items.Add(new ToolStripMenuItem("&Project", null, addDevice, import));
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&About", null, OnAbout);
 			menu.Items.Add(help);
@@ -186,9 +192,19 @@ namespace _3S.CoDeSys.Core.Views
 			using (dialog) dialog.ShowDialog(this);
 		}
 
-		private void AskPath(FileDialog dlg, Action<string> open)
+		/// <summary>The devices of the repository, imported ones included.</summary>
+		private void FillAddDevice(ToolStripMenuItem addDevice)
 		{
-			dlg.Filter = "Project (*.project)|*.project";
+			addDevice.DropDownItems.Clear();
+			foreach (var device in Host.DeviceRepository.Devices)
+				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, (Guid?)_tree.SelectedNode?.Tag ?? Guid.Empty, device.Key));
+		}
+
+		private void AskPath(FileDialog dlg, Action<string> open) { AskPath(dlg, "Project (*.project)|*.project", open); }
+
+		private void AskPath(FileDialog dlg, string stFilter, Action<string> open)
+		{
+			dlg.Filter = stFilter;
 			using (dlg)
 				if (dlg.ShowDialog(this) == DialogResult.OK) open(dlg.FileName);
 		}

@@ -31,6 +31,23 @@ namespace _3S.CoDeSys.Host
 			return deviceGuid;
 		}
 
+		/// <summary>"Import device description": each description the converter writes joins the repository.</summary>
+		public static void Import(IDeviceDescriptionConverterFactory factory, string stPath)
+		{
+			IDeviceDescriptionConverter converter = factory.Create();
+			using (Stream stream = File.OpenRead(stPath))
+				converter.Import(stream, stPath);
+			for (int i = 0; i < converter.DeviceDescriptionCount; i++)
+			{
+				MemoryStream description = new MemoryStream();
+				converter.GetDeviceDescription(i, description);
+				description.Position = 0;
+				XElement device = XElement.Load(description);
+				string stFile = string.Concat(((string)device.Attribute("Id") + "_" + (string)device.Attribute("Version")).Select(c => char.IsLetterOrDigit(c) ? c : '_'));
+				device.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stFile + ".devdesc.xml"));
+			}
+		}
+
 		private static Connector CreateConnector(XElement description)
 		{
 			ConnectorRole role = (ConnectorRole)Enum.Parse(typeof(ConnectorRole), (string)description.Attribute("Role"));
