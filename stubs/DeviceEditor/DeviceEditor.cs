@@ -55,6 +55,7 @@ namespace _3S.CoDeSys.DeviceEditor
 
 	public interface IBaseDeviceEditor
 	{
+		void Reload();
 	}
 
 	public interface IConnectorEditor

@@ -31,6 +31,7 @@ namespace _3S.CoDeSys.Host
 				if (editor == null) continue;
 				editor.ConnectorId = connector.ConnectorId;
 				editor.ConnectorEditorFrame = this;
+				if (!(editor is IEditorPage)) (editor as IBaseDeviceEditor)?.Reload(); // an editor apart from its pages makes them
 				editors.Add(editor);
 				foreach (IEditorPage page in editor.Pages)
 				{
@@ -42,7 +43,11 @@ namespace _3S.CoDeSys.Host
 			}
 			Editors = editors.ToArray();
 			DataElement.ValueChanged += OnValueChanged;
-			Disposed += (s, e) => DataElement.ValueChanged -= OnValueChanged;
+			Disposed += (s, e) =>
+			{
+				DataElement.ValueChanged -= OnValueChanged;
+				foreach (IConnectorEditor editor in Editors) { editor.ConnectorEditorFrame = null; (editor as IDisposable)?.Dispose(); }
+			};
 		}
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>

@@ -26,6 +26,8 @@ namespace _3S.CoDeSys.Host
 			int[] categories = ((string)description.Attribute("Categories") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 			DeviceObject.DeviceObject device = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, categories, description.Elements("Connector").Select(CreateConnector).ToArray());
 			Describe(device, description);
+			foreach (XElement file in description.Elements("File")) // the description's files (e.g. the imported file it came from), beside it
+				device.AdditionalFiles[(string)file.Attribute("Key")] = new RepositoryFileReference(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")));
 			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
 			AddFunctionalChildren(nProjectHandle, deviceGuid, description);
 			return deviceGuid;
@@ -37,6 +39,7 @@ namespace _3S.CoDeSys.Host
 			IDeviceDescriptionConverter converter = factory.Create();
 			using (Stream stream = File.OpenRead(stPath))
 				converter.Import(stream, stPath);
+			File.Copy(stPath, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", Path.GetFileName(stPath)), true);
 			for (int i = 0; i < converter.DeviceDescriptionCount; i++)
 			{
 				MemoryStream description = new MemoryStream();

@@ -320,12 +320,12 @@ namespace PELTELOR.ElreVia.Ethercat
         }
 
         /// <summary>
-        /// The master connector above this slave, or null when the editor has no host yet.
+        /// The master connector above this slave, or null when the editor has no device yet.
         /// </summary>
         internal IConnector GetConnectorMaster()
         {
-            IMetaObject host = GetHost();
-            return host == null ? null : ETCHelper.GetConnectorMaster(host.ObjectGuid, host.ProjectHandle);
+            IMetaObject slave = ConnectorEditorFrame?.GetAssociatedDeviceObject(false)?.MetaObject;
+            return slave == null ? null : ETCHelper.GetConnectorMaster(slave.ObjectGuid, slave.ProjectHandle);
         }
     }
 }
