@@ -740,7 +740,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (conn.HostParameterSet.Contains(ETCConstants.ETC_PRODUCTCODESLAVE))
                         {
                             stValue = ((IDataElement)conn.HostParameterSet.GetParameter(ETCConstants.ETC_PRODUCTCODESLAVE)).Value;
-                            int.TryParse(stValue, out slaveData.iProductCode);
+                            ConvertHelper.ConvertToInt32(converterFromIEC, stValue, out slaveData.iProductCode);
                         }
 
                         if (conn.HostParameterSet.Contains(ETCConstants.ETC_CHECKPRODUCTID))
@@ -752,12 +752,12 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (conn.HostParameterSet.Contains(ETCConstants.ETC_SERIALOFSLAVE))
                         {
                             stValue = ((IDataElement)conn.HostParameterSet.GetParameter(ETCConstants.ETC_SERIALOFSLAVE)).Value;
-                            int.TryParse(stValue, out slaveData.iSerialNo);
+                            ConvertHelper.ConvertToInt32(converterFromIEC, stValue, out slaveData.iSerialNo);
                         }
                         if (conn.HostParameterSet.Contains(ETCConstants.ETC_REVNUMBEROFSLAVE))
                         {
                             stValue = ((IDataElement)conn.HostParameterSet.GetParameter(ETCConstants.ETC_REVNUMBEROFSLAVE)).Value;
-                            int.TryParse(stValue, out slaveData.iRevisionNo);
+                            ConvertHelper.ConvertToInt32(converterFromIEC, stValue, out slaveData.iRevisionNo);
                         }
                         if (conn.HostParameterSet.Contains(ETCConstants.ETC_AUTOINCPARAADR))
                         {
