@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Objects;
@@ -29,11 +30,12 @@ namespace Tests
 			Func<int, int> at = i => ccf[i] << 24 | ccf[i + 1] << 16 | ccf[i + 2] << 8 | ccf[i + 3];
 			int record = Enumerable.Range(0, (at(16) - 24) / 20).Select(i => 24 + 20 * i).Single(r => at(r) == 0x40); // the master's connector record
 			int parameters = at(record + 12); // parameter 1 points at the XML, parameter 2 holds its size
-			string xml = Encoding.GetEncoding("ISO8859-1").GetString(ccf, at(parameters + 4), at(parameters + 20));
-			Assert.StartsWith("<?xml", xml);
-			Assert.EndsWith("</EtherCATConfig>", xml);
-			Assert.Contains("<Slave><Info><Name>Test IO 16</Name><PhysAddr>1001</PhysAddr><AutoIncAddr>0</AutoIncAddr><Physics>YY</Physics><VendorId>2457</VendorId><ProductCode>4660</ProductCode><RevisionNo>65536</RevisionNo>", xml);
-			Assert.Contains("<Name>Test SoE drive</Name><PhysAddr>1002</PhysAddr>", xml);
+			XElement config = XElement.Parse(Encoding.GetEncoding("ISO8859-1").GetString(ccf, at(parameters + 4), at(parameters + 20))).Element("Config");
+			Assert.Equal("FFFFFFFFFFFF", (string)config.Element("Master").Element("Info").Element("Destination"));
+			XElement[] slaves = config.Elements("Slave").ToArray(); // in ring order, auto-addressed, their mailbox protocol from the ESI
+			Assert.Equal(new[] { "Test IO 16:1001:4660:CoE:#x1600", "Test SoE drive:1002:22136:SoE:#x1600" }, slaves.Select(s => string.Join(":", (string)s.Element("Info").Element("Name"), (string)s.Element("Info").Element("PhysAddr"),
+				(string)s.Element("Info").Element("ProductCode"), (string)s.Element("Mailbox").Element("Protocol"), (string)s.Element("ProcessData").Element("RxPdo").Element("Index"))));
+			Assert.Equal("2", (string)config.Element("Cyclic").Element("Frame").Element("Cmd").Element("Cnt")); // the state read counts both slaves
 		}
 	}
 }

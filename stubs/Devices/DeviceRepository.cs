@@ -26,6 +26,8 @@ namespace _3S.CoDeSys.Host
 			int[] categories = ((string)description.Attribute("Categories") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 			DeviceObject.DeviceObject device = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, categories, description.Elements("Connector").Select(CreateConnector).ToArray());
 			Describe(device, description);
+			foreach (XElement file in description.Elements("File")) // the files the description names, kept beside it
+				device.AdditionalFiles[(string)file.Attribute("Key")] = new RepositoryFileReference(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")));
 			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
 			AddFunctionalChildren(nProjectHandle, deviceGuid, description);
 			return deviceGuid;
@@ -45,6 +47,8 @@ namespace _3S.CoDeSys.Host
 				XElement device = XElement.Load(description);
 				string stFile = string.Concat(((string)device.Attribute("Id") + "_" + (string)device.Attribute("Version")).Select(c => char.IsLetterOrDigit(c) ? c : '_'));
 				device.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stFile + ".devdesc.xml"));
+				foreach (XElement file in device.Elements("File")) // a file the converter names beside the imported one
+					File.Copy(Path.Combine(Path.GetDirectoryName(stPath), (string)file.Attribute("Path")), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")), true);
 			}
 		}
 
