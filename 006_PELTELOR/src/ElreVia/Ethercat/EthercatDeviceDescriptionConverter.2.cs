@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 using _3S.CoDeSys.Core;
@@ -144,8 +145,12 @@ namespace PELTELOR.ElreVia.Ethercat
 			}
 
 			CreatePdoStructs(builder);
-			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
-			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_TX, (int)ETCConstants.ETC_NOTXPDO, "Parameter_NumberOfTx", device.txpdo, (int)ETCConstants.ETC_TXPDO_ENTRIES, (int)ETCConstants.ETC_TXPDO_INFOENTRIES);
+			EtherCATModuleClass.PdoType[] rxPdos = AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
+			EtherCATModuleClass.PdoType[] txPdos = AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_TX, (int)ETCConstants.ETC_NOTXPDO, "Parameter_NumberOfTx", device.txpdo, (int)ETCConstants.ETC_TXPDO_ENTRIES, (int)ETCConstants.ETC_TXPDO_INFOENTRIES);
+			// The I/O channels: outputs from the RxPDOs after ETC_OUT, inputs from the TxPDOs after ETC_INP.
+			int iOut = 0, iInp = 0;
+			CreateInOutputs(builder, connector, ETCConstants.ETC_OUT, ChannelType.Output, rxPdos.Where(p => p.Entry != null).ToArray(), ref iOut);
+			CreateInOutputs(builder, connector, ETCConstants.ETC_INP, ChannelType.Input, txPdos.Where(p => p.Entry != null).ToArray(), ref iInp);
 
 			IBuilderFileRef xmlfileref = builder.AddFileRef(null, "local", "XMLFile", Path.GetFileName(device.sFileName));
 			info.AddFileRef(ETCConstants.FILEKEY_COMMON_XML, xmlfileref);
@@ -182,9 +187,9 @@ namespace PELTELOR.ElreVia.Ethercat
 
 		/// <summary>
 		/// Adds the count parameter and, through FillPdoStructs, the PDOs of one direction; the
-		/// PDOs read from the slave XML are passed on in the module's PDO form.
+		/// PDOs read from the slave XML are passed on in the module's PDO form and returned.
 		/// </summary>
-		private void AddSlavePdoSection(IBuilder3 builder, IBuilderConnector2 connector, string stSection, int iCountId, string stCountName,
+		private EtherCATModuleClass.PdoType[] AddSlavePdoSection(IBuilder3 builder, IBuilderConnector2 connector, string stSection, int iCountId, string stCountName,
 			System.Collections.ArrayList pdos, int iPdoIds, int iInfoPdoIds)
 		{
 			IBuilderParameterSection section = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, stSection, stSection));
@@ -227,6 +232,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				pdoTypes[i] = p;
 			}
 			FillPdoStructs(builder, connector, section, pdoTypes, iPdoIds, iInfoPdoIds);
+			return pdoTypes;
 		}
 
 		public void CreateModuleDevice(Stream stream, ETCModule module)
