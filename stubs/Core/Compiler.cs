@@ -1,7 +1,10 @@
 // Stand-in for the host platform: the compiler's events, the language-model providers a part
-// puts in before a compile, variable references, POUs and direct (%I/%Q/%M) addresses.
+// puts in before a compile, variable references, POUs and direct (%I/%Q/%M) addresses, and Build.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 
 namespace _3S.CoDeSys.Core.Compiler
 {
@@ -80,6 +83,32 @@ namespace _3S.CoDeSys.Core.LanguageModel
 			string stSize = m.Groups[2].Value.ToUpperInvariant();
 			size = (DirectVariableSize)(stSize.Length == 0 ? 0 : "XBWDL".IndexOf(stSize[0]));
 			address = Array.ConvertAll(m.Groups[3].Value.Split('.'), int.Parse);
+		}
+	}
+}
+
+namespace _3S.CoDeSys.Host
+{
+	using _3S.CoDeSys.Core;
+	using _3S.CoDeSys.Core.LanguageModel;
+
+	/// <summary>Project > Build: raises the compile events for the application, then reads the global constant
+	/// lists of the language models put in (&lt;global-interface name=".."&gt;&lt;interface&gt;VAR_GLOBAL CONSTANT ..).</summary>
+	public static class Compiler
+	{
+		/// <summary>The global constant lists of the last build: list name, then each constant's name and value.</summary>
+		public static readonly Dictionary<string, Dictionary<string, string>> GlobalConstants = new Dictionary<string, Dictionary<string, string>>();
+
+		public static void Build(Guid applicationGuid)
+		{
+			LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+			languageModelMgr.LanguageModels.Clear();
+			GlobalConstants.Clear();
+			languageModelMgr.RaiseBeforeCompile(applicationGuid);
+			foreach (string stModel in languageModelMgr.LanguageModels.Values.Where(s => s.Length > 0))
+				foreach (XElement list in XElement.Parse(stModel).Elements("global-interface"))
+					GlobalConstants[(string)list.Attribute("name")] = Regex.Matches((string)list.Element("interface"), @"(\w+)\s*:\s*\w+\s*:=\s*([^;]+);")
+						.Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim());
 		}
 	}
 }

@@ -161,6 +161,7 @@ namespace _3S.CoDeSys.Core.Views
 			foreach (var device in Host.DeviceRepository.Devices)
 				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, (Guid?)_tree.SelectedNode?.Tag ?? Guid.Empty, device.Key));
 			menu.Items.Add(new ToolStripMenuItem("&Project", null, addDevice));
+			((ToolStripMenuItem)menu.Items[1]).DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication));
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&About", null, OnAbout);
 			menu.Items.Add(help);
@@ -168,6 +169,7 @@ namespace _3S.CoDeSys.Core.Views
 			status.Items.Add(Status);
 			Controls.Add(_editor);
 			Controls.Add(_tree);
+			Controls.Add(new Host.MessageView());
 			Controls.Add(menu);
 			Controls.Add(status);
 			MainMenuStrip = menu;

@@ -279,6 +279,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 		public IScanner CreateScanner(string stCode) { return new Scanner(stCode); }
 		public IConverterToIEC GetConverterToIEC(bool b1, bool b2) { return new ConverterToIEC(DisplayMode.Decimal); }
 		public event Compiler.CompileEventHandler BeforeCompile;
+		internal void RaiseBeforeCompile(Guid applicationGuid) { BeforeCompile?.Invoke(this, new Compiler.CompileEventArgs(applicationGuid)); }
 		/// <summary>The declarations put in last, by provider type.</summary>
 		public readonly System.Collections.Generic.Dictionary<Type, string> LanguageModels = new System.Collections.Generic.Dictionary<Type, string>();
 		public void PutLanguageModel(ILanguageModelProvider provider, bool bReplace) { LanguageModels[provider.GetType()] = provider.GetLanguageModel(); }

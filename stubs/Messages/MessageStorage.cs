@@ -1,4 +1,4 @@
-// Stand-in for the host platform: the message storage behind the message view.
+// Stand-in for the host platform: the message storage and the message view of the main window.
 using System.Collections.Generic;
 using _3S.CoDeSys.Core.Components;
 
@@ -24,6 +24,10 @@ namespace _3S.CoDeSys.Core.Messages
 
 namespace _3S.CoDeSys.Host
 {
+	using System;
+	using System.Linq;
+	using System.Windows.Forms;
+	using _3S.CoDeSys.Core;
 	using _3S.CoDeSys.Core.Messages;
 
 	/// <summary>Keeps the messages of each category in the order they came.</summary>
@@ -38,14 +42,32 @@ namespace _3S.CoDeSys.Host
 			List<IMessage> list;
 			if (!_messages.TryGetValue(category, out list)) _messages[category] = list = new List<IMessage>();
 			list.Add(message);
+			Changed?.Invoke(this, EventArgs.Empty);
 		}
 
-		public void ClearMessages(IMessageCategory category) { _messages.Remove(category); }
+		public void ClearMessages(IMessageCategory category) { _messages.Remove(category); Changed?.Invoke(this, EventArgs.Empty); }
+
+		public event EventHandler Changed;
+
+		/// <summary>Each message as "category: text".</summary>
+		public string[] Lines => _messages.SelectMany(p => p.Value.Select(m => p.Key.Text + ": " + m.Text)).ToArray();
 
 		public IMessage[] GetMessages(IMessageCategory category)
 		{
 			List<IMessage> list;
 			return _messages.TryGetValue(category, out list) ? list.ToArray() : new IMessage[0];
+		}
+	}
+
+	/// <summary>The message view below the project tree: the messages of all categories.</summary>
+	public class MessageView : ListBox
+	{
+		public MessageView()
+		{
+			Dock = DockStyle.Bottom;
+			Height = 100;
+			MessageStorage storage = (MessageStorage)SystemInstances.MessageStorage;
+			storage.Changed += (s, e) => { Items.Clear(); Items.AddRange(storage.Lines); };
 		}
 	}
 }

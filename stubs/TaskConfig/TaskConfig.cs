@@ -1,5 +1,5 @@
 // Stand-in for the host platform: the task configuration, its tasks and the POUs a task calls,
-// and the application object and library loader the parts look up.
+// the application object (with the ids of the libraries it references) and the library loader.
 using System.Collections.Generic;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.Core.LanguageModel;
@@ -55,6 +55,12 @@ namespace _3S.CoDeSys.TaskConfig
 namespace _3S.CoDeSys.ApplicationObject
 {
 	public interface IApplicationObject : IObject { }
+
+	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E3C1}")]
+	public class ApplicationObject : GenericObject, IApplicationObject
+	{
+		[DefaultSerialization("Libraries")] public List<string> Libraries = new List<string>();
+	}
 }
 
 namespace _3S.CoDeSys.LibManObject
@@ -67,5 +73,15 @@ namespace _3S.CoDeSys.LibManObject
 	{
 		/// <summary>The ids of the libraries an application references.</summary>
 		string[] GetReferencedLibraries(int nProjectHandle, Guid applicationGuid, object filter, object context);
+	}
+
+	[SystemInterface("_3S.CoDeSys.LibManObject.ILibraryLoader")]
+	[TypeGuid("{6C1F0F5E-2D39-4C4B-9E55-3A51C1B0E3C2}")]
+	public class LibraryLoader : ILibraryLoader3
+	{
+		public string[] GetReferencedLibraries(int nProjectHandle, Guid applicationGuid, object filter, object context)
+		{
+			return ((ApplicationObject.ApplicationObject)_3S.CoDeSys.Core.SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, applicationGuid).Object).Libraries.ToArray();
+		}
 	}
 }
