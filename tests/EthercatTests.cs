@@ -26,12 +26,14 @@ namespace Tests
 			}
 		}
 
-		/// <summary>A new project: the test ESI imported, a PLC, an EtherCAT master below it and the CoE and SoE slaves below that.</summary>
-		public static Guid NewMasterWithSlaves(out Guid ioSlave, out Guid soeSlave)
+		/// <summary>A new project: the test ESI imported, a PLC (given to addToPlc), an EtherCAT master below it and the CoE and SoE slaves below that.</summary>
+		public static Guid NewMasterWithSlaves(out Guid ioSlave, out Guid soeSlave, Action<Guid> addToPlc = null)
 		{
 			IProject project = Host.NewProject();
 			DeviceRepository.Import(Converter, Path.Combine(Program.Dir, "Data", "EtherCAT_Test.xml"));
-			Guid master = DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100"), MASTER);
+			Guid plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
+			addToPlc?.Invoke(plc);
+			Guid master = DeviceRepository.AddDevice(project.Handle, plc, MASTER);
 			ioSlave = DeviceRepository.AddDevice(project.Handle, master, IO_SLAVE);
 			soeSlave = DeviceRepository.AddDevice(project.Handle, master, SOE_SLAVE);
 			return master;

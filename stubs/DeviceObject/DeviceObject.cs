@@ -14,7 +14,7 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public enum ChannelType { None, Input, Output, Default, InputOutput }
 
-	public enum ConnectorRole { Parent, Child, Host }
+	public enum ConnectorRole { Parent, Child }
 
 	/// <summary>Thrown when an object of the module tree is no longer in the project.</summary>
 	public class InvalidObjectGuidException : Exception

@@ -360,7 +360,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
                         foreach (IConnector connector in device.Connectors)
                         {
-                            if (connector.ConnectorRole != ConnectorRole.Host)
+                            if (connector.ConnectorRole != ConnectorRole.Parent)
                             {
                                 continue;
                             }
@@ -374,6 +374,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                     IDeviceObject sldevice = (IDeviceObject)slave.Object;
                                     if (sldevice != null)
                                     {
+                                        iDevCounter++; // the slave itself; the modules below it are counted next
                                         IConnector slavecon = sldevice.Connectors[0];
                                         if (slavecon != null)
                                         {

@@ -138,9 +138,12 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				ETCFMMU fmmu = (ETCFMMU)device.fmmu[i];
 				// Access bit 0x01 reads, 0x02 writes: outputs are written, inputs and mailbox state read.
-				string stAccess = (fmmu.sType ?? string.Empty).ToUpperInvariant() == "OUTPUTS" ? "2" : "1";
+				string stType = (fmmu.sType ?? string.Empty).ToUpperInvariant();
+				string stAccess = stType == "OUTPUTS" ? "2" : "1";
+				// The length is the process data of the PDOs assigned to a sync manager: RxPDOs are the outputs, TxPDOs the inputs.
 				AddSlaveStructParameter(builder, fmmusec, ETCConstants.ETC_FMMUPARAADR + (uint)i + 1, ETCConstants.PREFIX_TFMMU, "FMMU",
-					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1");
+					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1",
+					ETCConstants.ETC_PARAMETER_MMU_LENGTH, PdoBytes(stType == "OUTPUTS" ? device.rxpdo : stType == "INPUTS" ? device.txpdo : null));
 			}
 
 			CreatePdoStructs(builder);
@@ -159,6 +162,21 @@ namespace PELTELOR.ElreVia.Ethercat
 			IBuilderParameter param = section.AddParameter((int)uiId, stType, builder.AddStringRef(ETCConstants.LANG_E, stName, stName), valType);
 			param.SetAttributeOfflineAccess(AccessRight.Read);
 			param.SetAttributeDownload(false);
+		}
+
+		/// <summary>The bytes of the entries of the PDOs assigned to a sync manager.</summary>
+		private static string PdoBytes(System.Collections.ArrayList pdos)
+		{
+			int iBits = 0;
+			foreach (RXTXPDO pdo in pdos ?? new System.Collections.ArrayList())
+				if (pdo.iSm >= 0 && pdo.Entry != null)
+					foreach (XMLPDOENTRY e in pdo.Entry)
+					{
+						int iBitLen;
+						int.TryParse(e.sSize, out iBitLen);
+						iBits += iBitLen;
+					}
+			return ((iBits + 7) / 8).ToString();
 		}
 
 		/// <summary>Adds a local struct type; components holds name and type by turns.</summary>
