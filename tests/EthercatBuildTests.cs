@@ -6,8 +6,10 @@ using System.Windows.Forms;
 using _3S.CoDeSys.ApplicationObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
 using _3S.CoDeSys.TaskConfig;
+using PELTELOR.ElreVia.Ethercat;
 using Xunit;
 
 namespace Tests
@@ -33,6 +35,27 @@ namespace Tests
 			IMetaObject taskConfig = ObjectMgr.GetObjectToRead(h, ObjectMgr.GetObjectToRead(h, application).SubObjectGuids.Single());
 			ITaskObject task = Assert.IsAssignableFrom<ITaskObject>(ObjectMgr.GetObjectToRead(h, taskConfig.SubObjectGuids.Single()).Object);
 			Assert.Equal("EtherCAT master 4000 µs EtherCAT master.EtherCAT_Task", string.Join(" ", task.Name, task.Interval, task.IntervalUnit, task.POUs.Single().Name));
+		}
+
+		/// <summary>Changes a parameter of the master's EtherCAT connector and stores the master.</summary>
+		static void SetMasterParameter(Guid master, uint id, string stValue)
+		{
+			IMetaObject mo = ObjectMgr.GetObjectToModify(SystemInstances.Engine.Projects.PrimaryProject.Handle, master);
+			((IDeviceObject)mo.Object).Connectors[1].HostParameterSet.GetParameter(id).Value = stValue;
+			ObjectMgr.SetObject(mo, true);
+		}
+
+		[Fact]
+		public void MasterWithoutSourceMac_ShowsEtherCATMessageInMessageView_UntilMacIsSet()
+		{
+			Guid ioSlave, soeSlave;
+			Guid master = EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
+			ListBox view = Host.Find<MessageView>(SystemInstances.FrameForm);
+			const string MESSAGE = "Ethercat: EtherCAT master : The source MAC address could not be set.";
+			SetMasterParameter(master, ETCConstants.ETC_MASTER_CYCLETIME, "2000");
+			Assert.Contains(MESSAGE, view.Items.Cast<string>());
+			SetMasterParameter(master, ETCConstants.ETC_MACADR1, "1");
+			Assert.DoesNotContain(MESSAGE, view.Items.Cast<string>());
 		}
 	}
 }
