@@ -104,6 +104,7 @@ namespace _3S.CoDeSys.Host
 			LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
 			languageModelMgr.LanguageModels.Clear();
 			GlobalConstants.Clear();
+			if (applicationGuid == Guid.Empty) return; // no project or no application: nothing to build
 			languageModelMgr.RaiseBeforeCompile(applicationGuid);
 			foreach (string stModel in languageModelMgr.LanguageModels.Values.Where(s => s.Length > 0))
 				foreach (XElement list in XElement.Parse(stModel).Elements("global-interface"))

@@ -167,7 +167,7 @@ namespace _3S.CoDeSys.Core.Views
 				import.DropDownItems.Add(factory.Name + "...", null, (s, e) => AskPath(new OpenFileDialog(), factory.FileFilter, p => Host.DeviceRepository.Import(factory, p)));
 			}
 			menu.Items.Add(new ToolStripMenuItem("&Project", null, addDevice, import));
-			((ToolStripMenuItem)menu.Items[1]).DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication));
+			((ToolStripMenuItem)menu.Items[1]).DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject?.ActiveApplication ?? Guid.Empty));
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&About", null, OnAbout);
 			menu.Items.Add(help);
