@@ -7,7 +7,6 @@ using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using _3S.CoDeSys.ApplicationObject;
 using _3S.CoDeSys.Core;
-using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Online;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.Host;
@@ -18,8 +17,6 @@ namespace Tests
 {
 	public class EthercatOnlineTests : IDisposable
 	{
-		class Application : GenericObject, IApplicationObject { }
-
 		static Guid plc, ioSlave, soeSlave;
 
 		/// <summary>The test ESI's master and slaves below a PLC; an application below the PLC's logic node, logged in.</summary>
@@ -29,7 +26,7 @@ namespace Tests
 			int nProject = SystemInstances.Engine.Projects.PrimaryProject.Handle;
 			plc = SystemInstances.ObjectMgr.GetObjectToRead(nProject, master).ParentObjectGuid;
 			Guid logic = SystemInstances.ObjectMgr.GetObjectToRead(nProject, plc).SubObjectGuids.First();
-			((OnlineManager)SystemInstances.OnlineMgr).Login(SystemInstances.ObjectMgr.AddObject(nProject, logic, Guid.NewGuid(), new Application(), "Application"));
+			((OnlineManager)SystemInstances.OnlineMgr).Login(SystemInstances.ObjectMgr.AddObject(nProject, logic, Guid.NewGuid(), new ApplicationObject(), "Application"));
 			return master;
 		}
 
