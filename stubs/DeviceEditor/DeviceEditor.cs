@@ -64,6 +64,9 @@ namespace _3S.CoDeSys.DeviceEditor
 		IConnectorEditorFrame ConnectorEditorFrame { get; set; }
 		int ConnectorId { get; set; }
 		HideParameterDelegate GetParameterFilter();
+		/// <summary>Called once the editor has its frame and connector id: it (re)builds its pages.</summary>
+		void Reload();
+		void Save(bool bCommit);
 	}
 
 	/// <summary>A plug-in making the editor of a connector; the one with the best GetMatch (-1: none) is used.</summary>

@@ -32,12 +32,12 @@ namespace _3S.CoDeSys.Host
 				editor.ConnectorId = connector.ConnectorId;
 				editor.ConnectorEditorFrame = this;
 				editors.Add(editor);
+				editor.Reload();
 				foreach (IEditorPage page in editor.Pages)
 				{
 					TabPage tab = new TabPage(page.PageName);
 					tab.Controls.Add(page.Control);
 					TabPages.Add(tab);
-					page.Reload();
 				}
 			}
 			Editors = editors.ToArray();

@@ -215,6 +215,11 @@ namespace _3S.CoDeSys.DeviceObject.DeviceDescriptionBuilder
 
 		public IBuilderDevice2 CreateDevice2(bool bHide, IBuilderDeviceIdentification identification, IBuilderDeviceInfo info) { return new Node(this, _device); }
 
-		public void BuildDeviceDescription(Stream stream) { _device.Save(stream); }
+		/// <summary>The local struct types go into the description, so that parameters of them can be added later.</summary>
+		public void BuildDeviceDescription(Stream stream)
+		{
+			_device.Add(_structTypes.Select(t => new XElement("Type", new XAttribute("Name", t.Key), t.Value.Elements())));
+			_device.Save(stream);
+		}
 	}
 }

@@ -237,6 +237,8 @@ namespace _3S.CoDeSys.DeviceObject
 		public IEnumerationValue EnumerationValue { get; set; }
 		public long GetBitSize() { return Parameter.BitSize(_stBaseType); }
 		bool IDataElementCollection.Contains(string stIdentifier) { return _subElements.Any(e => e.Identifier == stIdentifier); }
+		/// <summary>New elements like the sub-elements, with their defaults as values.</summary>
+		internal DataElement[] Copy() { return _subElements.Select(e => new DataElement(e._stBaseType, e.Copy()) { Identifier = e.Identifier, DefaultValue = e.DefaultValue, Value = e.DefaultValue, Description = e.Description }).ToArray(); }
 	}
 
 	public partial class Parameter : DataElement, IParameter6
@@ -274,7 +276,11 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
 
+		[DefaultSerialization("Types")] private List<DataElement> _types = new List<DataElement>();
+
 		internal List<Parameter> Parameters => _parameters;
+		/// <summary>The local struct types of the device description: an element each, its components below it.</summary>
+		internal List<DataElement> Types => _types;
 
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
@@ -283,7 +289,8 @@ namespace _3S.CoDeSys.DeviceObject
 
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
-			Parameter parameter = new Parameter(lParameterId, stName, stType);
+			DataElement type = _types.FirstOrDefault(t => t.Identifier == stType.Substring(stType.IndexOf(':') + 1));
+			Parameter parameter = new Parameter(lParameterId, stName, stType, type == null ? new DataElement[0] : type.Copy());
 			_parameters.Add(parameter);
 			return parameter;
 		}

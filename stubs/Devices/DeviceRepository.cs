@@ -45,6 +45,8 @@ namespace _3S.CoDeSys.Host
 				XElement device = XElement.Load(description);
 				string stFile = string.Concat(((string)device.Attribute("Id") + "_" + (string)device.Attribute("Version")).Select(c => char.IsLetterOrDigit(c) ? c : '_'));
 				device.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stFile + ".devdesc.xml"));
+				foreach (string stName in device.Elements("File").Select(f => (string)f.Attribute("Path")).Where(f => File.Exists(Path.Combine(Path.GetDirectoryName(stPath), f))))
+					File.Copy(Path.Combine(Path.GetDirectoryName(stPath), stName), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stName), true);
 			}
 		}
 
@@ -53,6 +55,7 @@ namespace _3S.CoDeSys.Host
 			ConnectorRole role = (ConnectorRole)Enum.Parse(typeof(ConnectorRole), (string)description.Attribute("Role"));
 			Connector connector = new Connector((int)description.Attribute("Id"), role, (int)description.Attribute("ModuleType"));
 			connector.Interface = (string)description.Attribute("Interface") ?? string.Empty;
+			((ParameterSet)connector.HostParameterSet).Types.AddRange(description.Parent.Elements("Type").Select(t => new DataElement(null, Elements(t)) { Identifier = (string)t.Attribute("Name") }));
 			foreach (XElement parameter in description.Elements("Parameter"))
 				((ParameterSet)connector.HostParameterSet).Add(Init(new Parameter((long)parameter.Attribute("Id"), (string)parameter.Attribute("Name"), (string)parameter.Attribute("Type"), Elements(parameter)), parameter));
 			return connector;
