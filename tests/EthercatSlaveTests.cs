@@ -14,25 +14,53 @@ namespace Tests
 {
 	public class EthercatSlaveTests : IDisposable
 	{
-		static DeviceEditorView Open(out IConnector connector)
+		/// <summary>The CoE slave's editor opened in the main window; the master's auto-configuration set first.</summary>
+		static DeviceEditorView Open(string stAutoConfig, out IConnector slave)
 		{
 			Guid ioSlave, soeSlave;
-			EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
+			Guid master = EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
+			Func<Guid, int, IConnector> connector = (g, type) => ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, g).Object).Connectors.Cast<IConnector>().First(c => c.ModuleType == type);
+			connector(master, ETCConstants.MASTER_TYPE).HostParameterSet.GetParameter(ETCConstants.ETC_AUTOCONFIG).Value = stAutoConfig;
+			slave = connector(ioSlave, ETCConstants.SLAVE_TYPE);
 			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
 			frame.Show();
 			frame.OpenDevice(ioSlave);
-			connector = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, ioSlave).Object).Connectors.Cast<IConnector>().Single();
 			return Host.Find<DeviceEditorView>(frame);
 		}
 
 		public void Dispose() { SystemInstances.Engine.Frame.Form.Hide(); }
 
+		static T Get<T>(Control view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
+
+		static void Select(ComboBox box, string stItem) { box.SelectedIndex = box.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(stItem); }
+
+		static string[] Values(IConnector connector, params uint[] ids) { return ids.Select(id => connector.HostParameterSet.GetParameter(id)?.Value).ToArray(); }
+
 		[Fact]
-		public void SlaveEditor_Opens()
+		public void GeneralPage_AddressesAliasDcAndExpertSettings_SavedInSlaveParameters()
 		{
-			IConnector connector;
-			DeviceEditorView view = Open(out connector);
-			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Process Data", "Startup Parameters" }, view.TabPages.Cast<TabPage>().Select(t => t.Text).ToArray());
+			IConnector slave;
+			DeviceEditorView view = Open("0", out slave);
+			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Process Data", "Startup Parameters" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
+			Control page = view.TabPages[0].Controls[0];
+			Get<NumericUpDown>(page, "_numETCAdr").Value = 1005;
+			Get<NumericUpDown>(page, "_numAutoIncAdr").Value = -2;
+			Get<CheckBox>(page, "_ckbExpert").Checked = true;
+			Get<CheckBox>(page, "_ckbVendorID").Checked = true;
+			Get<NumericUpDown>(page, "_numSDOAccess").Value = 2500;
+			Get<CheckBox>(page, "_ckbStationAlias").Checked = true;
+			Get<NumericUpDown>(page, "_numStationAlias").Value = 7;
+			Select(Get<ComboBox>(page, "_cbSelectDC"), "DC-Synchron");
+			Select(Get<ComboBox>(page, "_cbSync0UnitCycle"), "x 2");
+			Get<NumericUpDown>(page, "_numShiftTime0").Value = 100;
+			Get<CheckBox>(page, "_ckbSync1").Checked = true;
+			Select(Get<ComboBox>(page, "_cbSync1UnitCycle"), "x 3");
+			view.SelectedIndex = 1; // leaving the page commits it
+			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Expert Process Data", "Process Data", "Startup Parameters" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
+			Assert.Equal(new[] { "1005", "4294967294", "True", "True", "False", "2500", "7" }, Values(slave, ETCConstants.ETC_PHYSADRPARAADR, ETCConstants.ETC_AUTOINCPARAADR,
+				ETCConstants.ETC_EXPERTSETTINGS, ETCConstants.ETC_CHECKVENDORID, ETCConstants.ETC_CHECKPRODUCTID, ETCConstants.ETC_SDOTIMEOUT, ETCConstants.ETC_STATIONALIAS));
+			Assert.Equal(new[] { "1", "1", "'x 2'", "100", "1", "'x 3'", "0" }, Values(slave, ETCConstants.ETC_DC_ENABLE, ETCConstants.ETC_ENABLE_SYNC0, ETCConstants.ETC_DC_SYNC0CYCLEFACTOR,
+				ETCConstants.ETC_DC_SYNC0SHIFTTIME, ETCConstants.ETC_ENABLE_SYNC1, ETCConstants.ETC_DC_SYNC1CYCLEFACTOR, ETCConstants.ETC_DC_SETTING));
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace _3S.CoDeSys.Host
 	{
 		private readonly int _nProjectHandle;
 		private readonly Guid _objectGuid;
-		private bool _bRaising;
+		private bool _bRaising, _bShowing;
 
 		public DeviceEditorView(int nProjectHandle, Guid objectGuid)
 		{
@@ -33,14 +33,9 @@ namespace _3S.CoDeSys.Host
 				editor.ConnectorEditorFrame = this;
 				editors.Add(editor);
 				editor.Reload();
-				foreach (IEditorPage page in editor.Pages)
-				{
-					TabPage tab = new TabPage(page.PageName);
-					tab.Controls.Add(page.Control);
-					TabPages.Add(tab);
-				}
 			}
 			Editors = editors.ToArray();
+			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
 			Disposed += (s, e) => DataElement.ValueChanged -= OnValueChanged;
 		}
@@ -87,7 +82,36 @@ namespace _3S.CoDeSys.Host
 		}
 
 		public Control Control => this;
-		public void UpdatePages(IConnectorEditor changed) { foreach (IConnectorEditor editor in Editors) foreach (IEditorPage page in editor.Pages) page.Reload(); }
+		public void UpdatePages(IConnectorEditor changed) { ShowPages(); }
+
+		/// <summary>A tab for each page the editors show now; the page that was selected stays selected.</summary>
+		private void ShowPages()
+		{
+			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
+			_bShowing = true;
+			TabPages.Clear();
+			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages))
+			{
+				TabPage tab = new TabPage(page.PageName);
+				tab.Controls.Add(page.Control);
+				TabPages.Add(tab);
+				if (page.Control == selected) SelectedTab = tab;
+			}
+			_bShowing = false;
+		}
+
+		/// <summary>Leaving a page or closing the editor commits the editors' changes.</summary>
+		protected override void OnDeselecting(TabControlCancelEventArgs e)
+		{
+			if (!_bShowing) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			base.OnDeselecting(e);
+		}
+
+		protected override void Dispose(bool bDisposing)
+		{
+			if (bDisposing && Editors != null) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			base.Dispose(bDisposing);
+		}
 
 		public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
 		{

@@ -102,6 +102,13 @@ namespace PELTELOR.ElreVia.Ethercat
 			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PRODUCTCODESLAVE, "ProductCode", PREFIX_STD_DWORD, "16#" + device.sProductCode);
 			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_REVNUMBEROFSLAVE, "RevisionNumber", PREFIX_STD_DWORD, "16#" + device.sProductRevisionNo);
 			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_SERIALOFSLAVE, "SerialNumber", PREFIX_STD_DWORD, "16#" + device.sSerialNo);
+			// The addresses and the distributed clock switches the slave page writes; 0 leaves the addresses to the master.
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PHYSADRPARAADR, "PhysicalAddress", PREFIX_STD_UINT, "0");
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_AUTOINCPARAADR, "AutoIncAddress", PREFIX_STD_DWORD, "0");
+			IBuilderParameterSection dcsec = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, "Distributed_Clocks", "Distributed_Clocks"));
+			AddSlaveParameter(builder, dcsec, ETCConstants.ETC_DC_ENABLE, "DCEnable", PREFIX_STD_BOOL, "0");
+			AddSlaveParameter(builder, dcsec, ETCConstants.ETC_ENABLE_SYNC0, "Sync0Enable", PREFIX_STD_BOOL, "0");
+			AddSlaveParameter(builder, dcsec, ETCConstants.ETC_DC_SYNC0CYCLETIME, "Sync0CycleTime", PREFIX_STD_DWORD, "0");
 
 			// The editors add parameters of these local types at run time.
 			AddSlaveStruct(builder, ETCConstants.PREFIX_TSYNCMGR, ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR, PREFIX_STD_UINT, ETCConstants.ETC_PARAMETER_SYNC_LENGTH, PREFIX_STD_UINT,
