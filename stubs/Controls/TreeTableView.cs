@@ -75,7 +75,7 @@ namespace _3S.CoDeSys.Controls.Controls
 		public ITreeTableNode Sentinel => _sentinel;
 
 		public void AddColumn(string stName, HorizontalAlignment alignment, object renderer, object editor, bool bResizable) { Columns.Add(stName); }
-		public void AddRootNode(ITreeTableNode node) { _sentinel.Children.Add(node); }
+		public void AddRootNode(ITreeTableNode node) { _sentinel.Children.Add(node); RaiseRebuilt(); }
 		public void InsertRootNode(int nIndex, ITreeTableNode node) { _sentinel.Children.Insert(nIndex, node); RaiseRebuilt(); }
 		public void RemoveRootNode(int nIndex) { _sentinel.Children.RemoveAt(nIndex); RaiseRebuilt(); }
 		/// <summary>Raised when the root nodes changed: the view shows them anew.</summary>

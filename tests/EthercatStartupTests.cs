@@ -1,0 +1,74 @@
+// Part 006 (EtherCAT configurator): the slave editor's startup parameters page (SDOs of the CoE slave,
+// IDNs of the SoE slave) driven in-process, saved into the slave's parameters and read back.
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.CoDeSys.Controls.Controls;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Views;
+using _3S.CoDeSys.Host;
+using PELTELOR.ElreVia.Ethercat;
+using Xunit;
+
+namespace Tests
+{
+	public class EthercatStartupTests : IDisposable
+	{
+		/// <summary>The startup parameters page of the device's editor, opened as a double click opens it (closing the one open before saves it).</summary>
+		static EtherCATSDOPage Open(Guid device)
+		{
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(device);
+			DeviceEditorView view = Host.Find<DeviceEditorView>(frame);
+			EtherCATSDOPage page = Host.Find<EtherCATSDOPage>(view);
+			view.SelectedTab = (TabPage)page.Parent;
+			return page;
+		}
+
+		public void Dispose() { SystemInstances.Engine.Frame.Form.Hide(); }
+
+		static T Get<T>(Control parent, string stName) where T : Control { return (T)parent.Controls.Find(stName, true).Single(); }
+
+		/// <summary>Selects the row showing the name, as a click on it does.</summary>
+		static void Select(Control parent, string stName)
+		{
+			TreeTableView tree = Get<TreeTableView>(parent, "_parametersTree");
+			tree.SelectedItems.Clear();
+			tree.Nodes.First(n => n.CellValues.Contains(stName)).Selected = true;
+		}
+
+		/// <summary>Clicks the page's button; the dialog it shows gets the value (and the object chosen by name) and OK.</summary>
+		static void Click<T>(EtherCATSDOPage page, string stButton, Action<T> fill) where T : Form
+		{
+			Host.OnDialog<T>(dlg => { fill(dlg); Get<Button>(dlg, "_btOK").PerformClick(); });
+			Get<Button>(page, stButton).PerformClick();
+		}
+
+		static string[] Rows(EtherCATSDOPage page)
+		{
+			return Get<TreeTableView>(page, "_parametersTree").Nodes.Select(n => string.Join("|", n.CellValues.Take(4))).ToArray();
+		}
+
+		[Fact]
+		public void StartupParameters_SdosAndIdnsNewEditMoveDelete_SavedAndReadBack()
+		{
+			Guid io, soe;
+			EthercatTests.NewMasterWithSlaves(out io, out soe);
+			EtherCATSDOPage page = Open(io);
+			foreach (string stObject in new[] { "Filter time", "Mode", "Output" }) // each goes in above the selected one
+				Click<EthercatSDOSelect>(page, "_btNew", dlg => { Select(dlg, stObject); Get<NumericUpDown>(dlg, "_numValue").Value = stObject.Length; });
+			Select(page, "Filter time");
+			Click<EthercatSDOSelect>(page, "_btEdit", dlg => Get<NumericUpDown>(dlg, "_numValue").Value = 30);
+			Get<Button>(page, "_btMoveUp").PerformClick();
+			Select(page, "Output");
+			MessageService.Answer = PromptResult.Yes;
+			try { Get<Button>(page, "_btDelete").PerformClick(); }
+			finally { MessageService.Answer = null; }
+			page = Open(soe);
+			Click<EthercatIDNSelect>(page, "_btNew", dlg => { Get<NumericUpDown>(dlg, "_numOffset").Value = 32; Get<NumericUpDown>(dlg, "_numValue").Value = 2; Get<TextBox>(dlg, "_tbName").Text = "Operation mode"; });
+			Assert.Equal(new[] { "1|16#8000:16#0|Filter time|30", "2|16#8001:16#0|Mode|4" }, Rows(Open(io)));
+			Assert.Equal(new[] { "1|S-0-0032|Operation mode|2" }, Rows(Open(soe)));
+		}
+	}
+}
