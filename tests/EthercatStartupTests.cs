@@ -1,11 +1,13 @@
 // Part 006 (EtherCAT configurator): the slave editor's startup parameters page (SDOs of the CoE slave,
 // IDNs of the SoE slave) driven in-process, saved into the slave's parameters and read back.
 using System;
+using System.Collections;
 using System.Linq;
 using System.Windows.Forms;
 using _3S.CoDeSys.Controls.Controls;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Views;
+using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
 using PELTELOR.ElreVia.Ethercat;
 using Xunit;
@@ -69,6 +71,32 @@ namespace Tests
 			Click<EthercatIDNSelect>(page, "_btNew", dlg => { Get<NumericUpDown>(dlg, "_numOffset").Value = 32; Get<NumericUpDown>(dlg, "_numValue").Value = 2; Get<TextBox>(dlg, "_tbName").Text = "Operation mode"; });
 			Assert.Equal(new[] { "1|16#8000:16#0|Filter time|30", "2|16#8001:16#0|Mode|4" }, Rows(Open(io)));
 			Assert.Equal(new[] { "1|S-0-0032|Operation mode|2" }, Rows(Open(soe)));
+		}
+
+		/// <summary>The slave's PDOs as its process data pages read them: PDO index, entries (index:subindex), name.</summary>
+		static string[] Pdos(Guid slave)
+		{
+			IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, slave).Object;
+			ArrayList pdos = new ArrayList();
+			new LoadSavePDOData().LoadDataFromConfig(pdos, device.Connectors[0]);
+			return pdos.Cast<PDOITEM>().Select(p => string.Format("{0:X}|{1}|{2}", p.uiIndex, string.Join(",", p.Entry.Cast<PDOITEMENTRY>().Select(e => e.uiIndex.ToString("X") + ":" + e.usSubIndex)), p.sName)).ToArray();
+		}
+
+		[Fact]
+		public void ModularSlave_ModulesAddedAndRemoved_PdosAndSdosRegeneratedByItsProfile()
+		{
+			Guid io, soe;
+			Guid master = EthercatTests.NewMasterWithSlaves(out io, out soe);
+			int nProject = SystemInstances.Engine.Projects.PrimaryProject.Handle;
+			Guid slave = DeviceRepository.AddDevice(nProject, master, "999_MDP");
+			Guid first = DeviceRepository.AddDevice(nProject, slave, "999_MDP_1001"); // no editor open: regenerated when one opens
+			Open(slave);
+			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
+			DeviceRepository.AddDevice(nProject, slave, "999_MDP_1001"); // with the editor open: at once
+			Assert.Equal(new[] { "1A00|6000:1|Test MDP module", "1A01|6010:1|Test MDP module" }, Pdos(slave));
+			SystemInstances.ObjectMgr.RemoveObject(nProject, first);
+			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
+			Assert.Equal(new[] { "1|16#F030:16#0|Module count|1", "2|16#F030:16#1|Module ident|4097" }, Rows(Open(slave)));
 		}
 	}
 }

@@ -177,6 +177,8 @@ namespace _3S.CoDeSys.Core.Objects
 		public event EventHandler AfterEndCompoundAction;
 		public event UndoEventHandler ActionUndone;
 		public event UndoEventHandler ActionRedone;
+		/// <summary>Adding or removing an object is an action of its own, which ends here.</summary>
+		internal void EndAction() { AfterEndCompoundAction?.Invoke(this, EventArgs.Empty); }
 	}
 
 	public partial interface IObjectManager
@@ -267,6 +269,7 @@ namespace _3S.CoDeSys.Core.Objects
 			RaiseAdding(nProjectHandle, parentGuid, obj, stName);
 			Insert(nProjectHandle, parentGuid, objectGuid, obj, stName);
 			ObjectAdded?.Invoke(this, new ObjectEventArgs(nProjectHandle, objectGuid));
+			Stores[nProjectHandle].UndoManager.EndAction();
 			return objectGuid;
 		}
 
@@ -294,6 +297,7 @@ namespace _3S.CoDeSys.Core.Objects
 			Stores[nProjectHandle].Objects.Remove(objectGuid);
 			ProjectManager.Find(nProjectHandle).Dirty = true;
 			ObjectRemoved?.Invoke(this, new ObjectRemovedEventArgs(mo.View(false)));
+			Stores[nProjectHandle].UndoManager.EndAction();
 		}
 
 		/// <summary>Renames the object unless a renaming handler refuses, which throws the handler's reason.</summary>

@@ -177,7 +177,10 @@ namespace _3S.CoDeSys.Core
 			Project project = new Project(s_nNextHandle++, stPath);
 			Projects[project.Handle] = project;
 			((ObjectManager)SystemInstances.ObjectMgr).Stores[project.Handle] = new ObjectStore();
-			if (bPrimary) PrimaryProject = project;
+			if (!bPrimary) return project;
+			IProject old = PrimaryProject;
+			PrimaryProject = project;
+			AfterPrimaryProjectSwitched?.Invoke(old, project);
 			return project;
 		}
 

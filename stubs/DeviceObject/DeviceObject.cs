@@ -290,7 +290,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
 			DataElement type = _types.FirstOrDefault(t => t.Identifier == stType.Substring(stType.IndexOf(':') + 1));
-			Parameter parameter = new Parameter(lParameterId, stName, stType, type == null ? new DataElement[0] : type.Copy());
+			Parameter parameter = new Parameter(lParameterId, stName, stType, type == null ? new DataElement[0] : type.Copy()) { OfflineAccess = offlineAccess };
 			_parameters.Add(parameter);
 			return parameter;
 		}

@@ -279,7 +279,10 @@ namespace _3S.CoDeSys.DeviceObject
 		public ChannelType ChannelType { get { return _channelType; } internal set { _channelType = value; } }
 		public ICustomItemList CustomItems => _customItems;
 		public IParameterSection Section { get { return _section; } internal set { _section = (ParameterSection)value; } }
-		public AccessRight GetAccessRight(bool bOnline) { return AccessRight.ReadWrite; }
+		[DefaultSerialization("OfflineAccess")] private AccessRight _offlineAccess = AccessRight.ReadWrite;
+		/// <summary>Offline: the right the parameter was added with (ReadWrite for those of the description).</summary>
+		public AccessRight GetAccessRight(bool bOnline) { return bOnline ? AccessRight.ReadWrite : _offlineAccess; }
+		internal AccessRight OfflineAccess { set { _offlineAccess = value; } }
 		public int IndexInDevDesc { get { return _nIndexInDevDesc; } internal set { _nIndexInDevDesc = value; } }
 		public void SetDownload(bool bDownload) { _bDownload = bDownload; }
 	}

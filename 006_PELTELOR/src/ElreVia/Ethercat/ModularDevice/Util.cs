@@ -525,13 +525,14 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
             //keep all untouched sdos
             foreach (SDOITEM existingSDO in xmlHelper.GetSDOList) {
 
-                // Generated SDOs replace user SDOs that share the same index and subindex. All
-                // other existing SDOs are kept after the generated ones.
+                // Generated SDOs replace user SDOs that share the same index and subindex. The
+                // read-only ones generated before are the profile's and go; the user's other SDOs
+                // are kept after the generated ones.
                 SDOITEM item = generatedSDOList.Find(sdoItem => (sdoItem.uiIndex == existingSDO.uiIndex &&
                                                                     sdoItem.usSubIndex == existingSDO.usSubIndex)
                                                                  );                
 
-                if(item ==null)
+                if(item ==null && !existingSDO.bReadOnly)
                     newUserList.Add(existingSDO);
                 
             }
