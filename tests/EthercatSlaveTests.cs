@@ -62,5 +62,27 @@ namespace Tests
 			Assert.Equal(new[] { "1", "1", "'x 2'", "100", "1", "'x 3'", "0" }, Values(slave, ETCConstants.ETC_DC_ENABLE, ETCConstants.ETC_ENABLE_SYNC0, ETCConstants.ETC_DC_SYNC0CYCLEFACTOR,
 				ETCConstants.ETC_DC_SYNC0SHIFTTIME, ETCConstants.ETC_ENABLE_SYNC1, ETCConstants.ETC_DC_SYNC1CYCLEFACTOR, ETCConstants.ETC_DC_SETTING));
 		}
+
+		[Fact]
+		public void FmmuSyncPage_SyncManagerAndFmmuEditedInDialogs_SavedInSlaveParameters()
+		{
+			IConnector slave;
+			DeviceEditorView view = Open("0", out slave);
+			view.SelectedIndex = 1;
+			Control page = view.SelectedTab.Controls[0];
+			ListView syncs = Get<ListView>(page, "_listSync"), fmmus = Get<ListView>(page, "_listFMMU");
+			Assert.Equal(new[] { 4, 3 }, new[] { syncs.Items.Count, fmmus.Items.Count });
+			syncs.Items[2].Selected = true;
+			Host.OnDialog<FormSyncman>(d => { NumericUpDown[] n = d.Controls.OfType<NumericUpDown>().ToArray(); n[0].Value = 0x1200; n[1].Value = 6; d.AcceptButton.PerformClick(); });
+			Get<Button>(page, "_btnEditSync").PerformClick();
+			fmmus.Items[0].Selected = true;
+			Host.OnDialog<FormFMMU>(d => { Get<NumericUpDown>(d, "_tbLength").Value = 2; Get<CheckBox>(d, "_ckbRead").Checked = true; d.AcceptButton.PerformClick(); });
+			Get<Button>(page, "_btnEditFMMU").PerformClick();
+			IParameter sync = slave.HostParameterSet.GetParameter(ETCConstants.ETC_SYNCMANPARAADR + 3), fmmu = slave.HostParameterSet.GetParameter(ETCConstants.ETC_FMMUPARAADR + 1);
+			Assert.Equal(new[] { "16#1200", "6", "16#64", "1", "1" }, new[] { ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR, ETCConstants.ETC_PARAMETER_SYNC_LENGTH, ETCConstants.ETC_PARAMETER_SYNC_FLAGTYPE,
+				ETCConstants.ETC_PARAMETER_SYNC_FLAGCTRL, ETCConstants.ETC_PARAMETER_SYNC_TYPE }.Select(e => sync.SubElements[e].Value));
+			Assert.Equal(new[] { "2", "16#3", "1" }, new[] { ETCConstants.ETC_PARAMETER_MMU_LENGTH, ETCConstants.ETC_PARAMETER_MMU_ACCESS, ETCConstants.ETC_PARAMETER_MMU_FLAGS }.Select(e => fmmu.SubElements[e].Value));
+			Assert.Equal(new[] { "16#1200", "6" }, syncs.Items[2].SubItems.Cast<ListViewItem.ListViewSubItem>().Take(2).Select(i => i.Text));
+		}
 	}
 }

@@ -37,7 +37,8 @@ namespace _3S.CoDeSys.Host
 			Editors = editors.ToArray();
 			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
-			Disposed += (s, e) => DataElement.ValueChanged -= OnValueChanged;
+			SystemInstances.ObjectMgr.ProjectClosing += OnProjectClosing;
+			Disposed += (s, e) => { DataElement.ValueChanged -= OnValueChanged; SystemInstances.ObjectMgr.ProjectClosing -= OnProjectClosing; };
 		}
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
@@ -60,6 +61,9 @@ namespace _3S.CoDeSys.Host
 		}
 
 		public event ParameterChangedEventHandler ParameterChanged;
+
+		/// <summary>Closing the project closes its editor.</summary>
+		private void OnProjectClosing(object sender, ProjectClosingEventArgs e) { if (e.ProjectHandle == _nProjectHandle) Dispose(); }
 
 		/// <summary>A changed value of the device reloads the pages; a change made while they reload raises nothing more.</summary>
 		private void OnValueChanged(object sender, EventArgs e)

@@ -359,11 +359,17 @@ namespace _3S.CoDeSys.DeviceObject
 		/// <summary>A parent connector has one slot holding the devices below its device.</summary>
 		public IAdapter[] Adapters => _role == ConnectorRole.Child || Owner?.MetaObject == null ? new IAdapter[0] : new IAdapter[] { new Adapter(Owner.MetaObject.SubObjectGuids.Where(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, g).Object is IDeviceObject).ToArray()) };
 
-		/// <summary>The device above the connector's device.</summary>
+		/// <summary>The device hosting the connector's device tree: the topmost device above it (the PLC), the device itself at the top.</summary>
 		public IDeviceObject GetHost()
 		{
 			IMetaObject meta = Owner?.MetaObject;
-			return meta == null || meta.ParentObjectGuid == Guid.Empty ? null : Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid)?.Object as IDeviceObject;
+			IDeviceObject host = meta == null ? null : Owner;
+			while (meta != null && meta.ParentObjectGuid != Guid.Empty)
+			{
+				meta = Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid);
+				host = meta?.Object as IDeviceObject ?? host;
+			}
+			return host;
 		}
 
 		public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(this); }

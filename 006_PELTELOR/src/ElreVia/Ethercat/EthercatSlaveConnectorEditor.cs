@@ -320,12 +320,12 @@ namespace PELTELOR.ElreVia.Ethercat
         }
 
         /// <summary>
-        /// The master connector above this slave, or null when the editor has no host yet.
+        /// The master connector above this slave, or null when the editor has no frame yet.
         /// </summary>
         internal IConnector GetConnectorMaster()
         {
-            IMetaObject host = GetHost();
-            return host == null ? null : ETCHelper.GetConnectorMaster(host.ObjectGuid, host.ProjectHandle);
+            IDeviceObject slave = ConnectorEditorFrame == null ? null : ConnectorEditorFrame.GetAssociatedDeviceObject(false);
+            return slave == null || slave.MetaObject == null ? null : ETCHelper.GetConnectorMaster(slave.MetaObject.ObjectGuid, slave.MetaObject.ProjectHandle);
         }
     }
 }
