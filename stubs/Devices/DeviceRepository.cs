@@ -26,8 +26,6 @@ namespace _3S.CoDeSys.Host
 			int[] categories = ((string)description.Attribute("Categories") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 			DeviceObject.DeviceObject device = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, categories, description.Elements("Connector").Select(CreateConnector).ToArray());
 			Describe(device, description);
-			foreach (XElement file in description.Elements("File")) // the files the description names, kept beside it
-				device.AdditionalFiles[(string)file.Attribute("Key")] = new RepositoryFileReference(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")));
 			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
 			AddFunctionalChildren(nProjectHandle, deviceGuid, description);
 			return deviceGuid;
@@ -57,6 +55,7 @@ namespace _3S.CoDeSys.Host
 			ConnectorRole role = (ConnectorRole)Enum.Parse(typeof(ConnectorRole), (string)description.Attribute("Role"));
 			Connector connector = new Connector((int)description.Attribute("Id"), role, (int)description.Attribute("ModuleType"));
 			connector.Interface = (string)description.Attribute("Interface") ?? string.Empty;
+			((ParameterSet)connector.HostParameterSet).Types.AddRange(description.Parent.Elements("Type").Select(t => new DataElement(null, Elements(t)) { Identifier = (string)t.Attribute("Name") }));
 			foreach (XElement parameter in description.Elements("Parameter"))
 				((ParameterSet)connector.HostParameterSet).Add(Init(new Parameter((long)parameter.Attribute("Id"), (string)parameter.Attribute("Name"), (string)parameter.Attribute("Type"), Elements(parameter)), parameter));
 			return connector;
