@@ -46,12 +46,8 @@ namespace Tests
 			return Open(slave);
 		}
 
-		/// <summary>Closes the editor and hides the main window again for the tests that follow.</summary>
-		public void Dispose()
-		{
-			Host.Find<DeviceEditorView>(SystemInstances.Engine.Frame.Form)?.Dispose();
-			SystemInstances.Engine.Frame.Form.Hide();
-		}
+		/// <summary>Hides the main window again for the tests that follow.</summary>
+		public void Dispose() { SystemInstances.Engine.Frame.Form.Hide(); }
 
 		static T Get<T>(Control view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
 

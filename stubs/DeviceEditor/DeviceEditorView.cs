@@ -16,7 +16,7 @@ namespace _3S.CoDeSys.Host
 	{
 		private readonly int _nProjectHandle;
 		private readonly Guid _objectGuid;
-		private bool _bRaising;
+		private bool _bRaising, _bShowing;
 
 		public DeviceEditorView(int nProjectHandle, Guid objectGuid)
 		{
@@ -31,22 +31,18 @@ namespace _3S.CoDeSys.Host
 				if (editor == null) continue;
 				editor.ConnectorId = connector.ConnectorId;
 				editor.ConnectorEditorFrame = this;
-				if (!(editor is IEditorPage)) (editor as IBaseDeviceEditor)?.Reload(); // an editor apart from its pages makes them here
 				editors.Add(editor);
-				foreach (IEditorPage page in editor.Pages)
-				{
-					TabPage tab = new TabPage(page.PageName);
-					tab.Controls.Add(page.Control);
-					TabPages.Add(tab);
-					page.Reload();
-				}
+				editor.Reload();
 			}
 			Editors = editors.ToArray();
+			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
+			SystemInstances.ObjectMgr.ProjectClosing += OnProjectClosing;
 			Disposed += (s, e) =>
 			{
 				DataElement.ValueChanged -= OnValueChanged;
-				foreach (IConnectorEditor editor in Editors) { editor.ConnectorEditorFrame = null; (editor as IDisposable)?.Dispose(); }
+				SystemInstances.ObjectMgr.ProjectClosing -= OnProjectClosing;
+				foreach (IConnectorEditor editor in Editors) editor.ConnectorEditorFrame = null; // a closed editor hears no more events
 			};
 		}
 
@@ -71,6 +67,9 @@ namespace _3S.CoDeSys.Host
 
 		public event ParameterChangedEventHandler ParameterChanged;
 
+		/// <summary>Closing the project closes its editor.</summary>
+		private void OnProjectClosing(object sender, ProjectClosingEventArgs e) { if (e.ProjectHandle == _nProjectHandle) Dispose(); }
+
 		/// <summary>A changed value of the device reloads the pages; a change made while they reload raises nothing more.</summary>
 		private void OnValueChanged(object sender, EventArgs e)
 		{
@@ -92,7 +91,36 @@ namespace _3S.CoDeSys.Host
 		}
 
 		public Control Control => this;
-		public void UpdatePages(IConnectorEditor changed) { foreach (IConnectorEditor editor in Editors) foreach (IEditorPage page in editor.Pages) page.Reload(); }
+		public void UpdatePages(IConnectorEditor changed) { ShowPages(); }
+
+		/// <summary>A tab for each page the editors show now; the page that was selected stays selected.</summary>
+		private void ShowPages()
+		{
+			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
+			_bShowing = true;
+			TabPages.Clear();
+			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages))
+			{
+				TabPage tab = new TabPage(page.PageName);
+				tab.Controls.Add(page.Control);
+				TabPages.Add(tab);
+				if (page.Control == selected) SelectedTab = tab;
+			}
+			_bShowing = false;
+		}
+
+		/// <summary>Leaving a page or closing the editor commits the editors' changes.</summary>
+		protected override void OnDeselecting(TabControlCancelEventArgs e)
+		{
+			if (!_bShowing) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			base.OnDeselecting(e);
+		}
+
+		protected override void Dispose(bool bDisposing)
+		{
+			if (bDisposing && Editors != null) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			base.Dispose(bDisposing);
+		}
 
 		public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
 		{

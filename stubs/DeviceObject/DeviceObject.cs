@@ -237,6 +237,8 @@ namespace _3S.CoDeSys.DeviceObject
 		public IEnumerationValue EnumerationValue { get; set; }
 		public long GetBitSize() { return Parameter.BitSize(_stBaseType); }
 		bool IDataElementCollection.Contains(string stIdentifier) { return _subElements.Any(e => e.Identifier == stIdentifier); }
+		/// <summary>New elements like the sub-elements, with their defaults as values.</summary>
+		internal DataElement[] Copy() { return _subElements.Select(e => new DataElement(e._stBaseType, e.Copy()) { Identifier = e.Identifier, DefaultValue = e.DefaultValue, Value = e.DefaultValue, Description = e.Description }).ToArray(); }
 	}
 
 	public partial class Parameter : DataElement, IParameter6
@@ -274,7 +276,11 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 		[DefaultSerialization("Parameters")] private List<Parameter> _parameters = new List<Parameter>();
 
+		[DefaultSerialization("Types")] private List<DataElement> _types = new List<DataElement>();
+
 		internal List<Parameter> Parameters => _parameters;
+		/// <summary>The local struct types of the device description: an element each, its components below it.</summary>
+		internal List<DataElement> Types => _types;
 
 		public int Count => _parameters.Count;
 		public bool Contains(long lParameterId) { return GetParameter(lParameterId) != null; }
@@ -283,7 +289,8 @@ namespace _3S.CoDeSys.DeviceObject
 
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
-			Parameter parameter = new Parameter(lParameterId, stName, stType);
+			DataElement type = _types.FirstOrDefault(t => t.Identifier == stType.Substring(stType.IndexOf(':') + 1));
+			Parameter parameter = new Parameter(lParameterId, stName, stType, type == null ? new DataElement[0] : type.Copy()) { OfflineAccess = offlineAccess };
 			_parameters.Add(parameter);
 			return parameter;
 		}
@@ -352,13 +359,16 @@ namespace _3S.CoDeSys.DeviceObject
 		/// <summary>A parent connector has one slot holding the devices below its device.</summary>
 		public IAdapter[] Adapters => _role == ConnectorRole.Child || Owner?.MetaObject == null ? new IAdapter[0] : new IAdapter[] { new Adapter(Owner.MetaObject.SubObjectGuids.Where(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, g).Object is IDeviceObject).ToArray()) };
 
-		/// <summary>The topmost device above the connector's device (the PLC that hosts it); null for a device at the top.</summary>
+		/// <summary>The device hosting the connector's device tree: the topmost device above it (the PLC), the device itself at the top.</summary>
 		public IDeviceObject GetHost()
 		{
 			IMetaObject meta = Owner?.MetaObject;
-			IDeviceObject host = null;
-			while (meta != null && meta.ParentObjectGuid != Guid.Empty && (meta = Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid))?.Object is IDeviceObject)
-				host = (IDeviceObject)meta.Object;
+			IDeviceObject host = meta == null ? null : Owner;
+			while (meta != null && meta.ParentObjectGuid != Guid.Empty)
+			{
+				meta = Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid);
+				host = meta?.Object as IDeviceObject ?? host;
+			}
 			return host;
 		}
 
