@@ -31,6 +31,7 @@ namespace _3S.CoDeSys.Host
 				if (editor == null) continue;
 				editor.ConnectorId = connector.ConnectorId;
 				editor.ConnectorEditorFrame = this;
+				if (!(editor is IEditorPage)) (editor as IBaseDeviceEditor)?.Reload(); // an editor apart from its pages makes them here
 				editors.Add(editor);
 				foreach (IEditorPage page in editor.Pages)
 				{

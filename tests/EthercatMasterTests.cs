@@ -1,0 +1,78 @@
+// Part 006: the EtherCAT master page (connector module type 0x40) in the device editor, and the
+// project notifications about masters, run in-process as the program joins them.
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Views;
+using _3S.CoDeSys.DeviceEditor;
+using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Host;
+using PELTELOR.ElreVia.Ethercat;
+using PELTELOR.ElreVia.Ethercat.Controls;
+using Xunit;
+
+namespace Tests
+{
+	public class EthercatMasterTests : IDisposable
+	{
+		public void Dispose() { SystemInstances.Engine.Frame.Form.Hide(); }
+
+		static IParameterSet Params(Guid device)
+		{
+			IDeviceObject obj = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, device).Object;
+			return obj.Connectors.Cast<IConnector>().First(c => c.HostParameterSet.Count > 0).HostParameterSet;
+		}
+
+		static string Value(Guid device, uint id) { return Params(device).GetParameter(id).Value; }
+
+		static string Fmmu(Guid slave, uint n) { return Params(slave).GetParameter(ETCConstants.ETC_FMMUPARAADR + n).SubElements[ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR].Value; }
+
+		[Fact]
+		public void MasterPage_ShowsAndWritesMasterParameters_SaveUpdatesSlaveTimingAndManualAddresses()
+		{
+			Guid io, soe;
+			Guid master = EthercatTests.NewMasterWithSlaves(out io, out soe);
+			IParameterSet set = Params(master);
+			set.GetParameter(ETCConstants.ETC_MACADR1).Value = "17";
+			set.GetParameter(ETCConstants.ETC_MACADR2).Value = "573785173"; // 00-11-22-33-44-55
+			set.GetParameter(ETCConstants.ETC_MASTER_NETWORKNAME).Value = "'eth0'";
+			set.GetParameter(ETCConstants.ETC_MASTER_SLAVEAUTORESTART).Value = "True";
+			set.GetParameter(ETCConstants.ETC_MASTER_CYCLETIME).Value = "2000";
+			Params(io).AddParameter(ETCConstants.ETC_DC_SYNC0CYCLETIME, "Sync0", AccessRight.Read, AccessRight.Read, ChannelType.None, "std:DWORD");
+			Params(io).AddParameter(ETCConstants.ETC_DC_SYNC0CYCLEFACTOR, "Sync0Factor", AccessRight.Read, AccessRight.Read, ChannelType.None, "std:STRING").Value = "'x 2'";
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(master);
+			DeviceEditorView view = Host.Find<DeviceEditorView>(frame);
+			T Get<T>(string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
+			Assert.Equal("00-11-22-33-44-55", Get<TextBox>("_DeviceSource").Text);
+			Assert.Equal("FF-FF-FF-FF-FF-FF", Get<TextBox>("_DeviceDest").Text);
+			Assert.True(Get<CheckBox>("_checkBroadcast").Checked);
+			Assert.Equal("eth0", Get<TextBox>("_tbNetworkName").Text);
+			Assert.True(Get<CheckBox>("_checkAutoconfig").Checked);
+			Assert.False(Get<CheckBox>("_ckbUseLRW").Checked);
+			Assert.True(Get<CheckBox>("_ckbAutoRestart").Checked);
+			Assert.Equal("2000", Get<NumericUpDown>("numericUpDown1").Text);
+			Assert.Equal("16#10000", Get<Control>("_InAdress").Text);
+			Assert.Equal("16#20000", Get<Control>("_OutAdress").Text);
+
+			Get<TextBox>("_DeviceSource").Text = "000a0b0c0d0e";
+			Get<TextBox>("_tbNetworkName").Text = "eth1";
+			Get<CheckBox>("_ckbAutoRestart").Checked = false;
+			Get<CheckBox>("_ckbUseLRW").Checked = true;
+			Get<CheckBox>("_ckbUseLRW").Checked = false;
+			Get<NumericUpDown>("numericUpDown1").Value = 1000;
+			Get<CheckBox>("_checkAutoconfig").Checked = false;
+			Get<NumericalHexControl>("_InAdress").Value = 0x30000;
+			Assert.Equal("00-0A-0B-0C-0D-0E", Get<TextBox>("_DeviceSource").Text);
+			Assert.Equal(new[] { "10", "185339150", "'eth1'", "False", "False", "1000", "0", "196608" }, new[] { ETCConstants.ETC_MACADR1, ETCConstants.ETC_MACADR2, ETCConstants.ETC_MASTER_NETWORKNAME,
+				ETCConstants.ETC_MASTER_SLAVEAUTORESTART, ETCConstants.ETC_MASTER_USELRW, ETCConstants.ETC_MASTER_CYCLETIME, ETCConstants.ETC_AUTOCONFIG, ETCConstants.ETC_PIMAGEINADR }.Select(id => Value(master, id)));
+			Assert.Equal("16#10000", Fmmu(io, 2)); // manual mode: the slaves' inputs laid out from the input image
+
+			((IBaseDeviceEditor)view.Editors.Single()).Save(true);
+			Assert.Equal("2000", Value(io, ETCConstants.ETC_DC_SYNC0CYCLETIME));
+			Assert.Equal(new[] { "16#20000", "16#30000" }, new[] { Fmmu(io, 1), Fmmu(io, 2) });
+		}
+	}
+}
