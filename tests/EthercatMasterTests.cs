@@ -3,11 +3,14 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using _3S.CoDeSys.ApplicationObject;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceEditor;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
+using _3S.CoDeSys.TaskConfig;
 using PELTELOR.ElreVia.Ethercat;
 using PELTELOR.ElreVia.Ethercat.Controls;
 using Xunit;
@@ -73,6 +76,41 @@ namespace Tests
 			((IBaseDeviceEditor)view.Editors.Single()).Save(true);
 			Assert.Equal("2000", Value(io, ETCConstants.ETC_DC_SYNC0CYCLETIME));
 			Assert.Equal(new[] { "16#20000", "16#30000" }, new[] { Fmmu(io, 1), Fmmu(io, 2) });
+		}
+	
+		class Application : GenericObject, IApplicationObject { }
+
+		[Fact]
+		public void Notifications_MasterWithoutMacOrAdapterName_ManualModeAddsSlaveAddresses_MasterTaskChecked()
+		{
+			Guid io, soe;
+			Guid master = EthercatTests.NewMasterWithSlaves(out io, out soe);
+			int h = SystemInstances.Engine.Projects.PrimaryProject.Handle;
+			IObjectManager objectMgr = SystemInstances.ObjectMgr;
+			Guid logic = objectMgr.AddObject(h, objectMgr.GetObjectToRead(h, master).ParentObjectGuid, Guid.NewGuid(), new GenericObject(), "Plc Logic");
+			Guid app = objectMgr.AddObject(h, logic, Guid.NewGuid(), new Application(), "Application");
+			string[] Messages() { return SystemInstances.MessageStorage.GetMessages(EtherCATMessageCategory.Instance).Select(m => m.Text).ToArray(); }
+			void Modify(uint id, string stValue)
+			{
+				IMetaObject mo = objectMgr.GetObjectToModify(h, master);
+				((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().First(c => c.HostParameterSet.Count > 0).HostParameterSet.GetParameter(id).Value = stValue;
+				objectMgr.SetObject(mo, true);
+			}
+			Modify(ETCConstants.ETC_PIMAGEINADR, "262144");
+			Assert.Equal(new[] { "EtherCAT master : Neither the source MAC address nor the network adapter name is set." }, Messages());
+			Modify(ETCConstants.ETC_MACADR2, "1");
+			Assert.Empty(Messages());
+			Modify(ETCConstants.ETC_MASTER_SELECTNETWORKBYNAME, "True");
+			Assert.Single(Messages()); // selected by name, but no name
+			Modify(ETCConstants.ETC_MASTER_NETWORKNAME, "'eth0'");
+			Assert.Empty(Messages());
+			Assert.Equal("", Fmmu(io, 2));
+			Modify(ETCConstants.ETC_AUTOCONFIG, "0");
+			Guid io2 = DeviceRepository.AddDevice(h, master, EthercatTests.IO_SLAVE);
+			Assert.Equal(new[] { "16#40000", "16#40000", "16#40000" }, new[] { Fmmu(io, 2), Fmmu(soe, 2), Fmmu(io2, 2) }); // all laid out from the input image
+			IMetaObject taskConfig = objectMgr.GetObjectToRead(h, objectMgr.GetObjectToRead(h, app).SubObjectGuids.Single());
+			ITaskObject task = (ITaskObject)objectMgr.GetObjectToRead(h, taskConfig.SubObjectGuids.Single()).Object;
+			Assert.Equal("Task Configuration/EtherCAT master 4000µs EtherCAT master.EtherCAT_Task", taskConfig.Name + "/" + task.Name + " " + task.Interval + task.IntervalUnit + " " + task.POUs.Single().Name);
 		}
 	}
 }
