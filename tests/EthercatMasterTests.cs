@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using _3S.CoDeSys.ApplicationObject;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceEditor;
@@ -53,6 +54,7 @@ namespace Tests
 			Assert.Equal("FF-FF-FF-FF-FF-FF", Get<TextBox>("_DeviceDest").Text);
 			Assert.True(Get<CheckBox>("_checkBroadcast").Checked);
 			Assert.Equal("eth0", Get<TextBox>("_tbNetworkName").Text);
+			Assert.False(Get<TextBox>("_tbNetworkName").Enabled); // selected by MAC
 			Assert.True(Get<CheckBox>("_checkAutoconfig").Checked);
 			Assert.False(Get<CheckBox>("_ckbUseLRW").Checked);
 			Assert.True(Get<CheckBox>("_ckbAutoRestart").Checked);
@@ -73,7 +75,7 @@ namespace Tests
 				ETCConstants.ETC_MASTER_SLAVEAUTORESTART, ETCConstants.ETC_MASTER_USELRW, ETCConstants.ETC_MASTER_CYCLETIME, ETCConstants.ETC_AUTOCONFIG, ETCConstants.ETC_PIMAGEINADR }.Select(id => Value(master, id)));
 			Assert.Equal("16#10000", Fmmu(io, 2)); // manual mode: the slaves' inputs laid out from the input image
 
-			((IBaseDeviceEditor)view.Editors.Single()).Save(true);
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{0E1415D3-E28C-46ec-93B1-10A1D470F9DF}"), new string[0]); // File > Save
 			Assert.Equal("2000", Value(io, ETCConstants.ETC_DC_SYNC0CYCLETIME));
 			Assert.Equal(new[] { "16#20000", "16#30000" }, new[] { Fmmu(io, 1), Fmmu(io, 2) });
 		}

@@ -154,7 +154,12 @@ namespace _3S.CoDeSys.Core.Commands
 	{
 		public override string Name => "Save";
 		public override string[] CreateBatchArguments() { return new string[0]; }
-		public override void ExecuteBatch(string[] arguments) { SystemInstances.Engine.Projects.PrimaryProject.Save(); }
+		public override void ExecuteBatch(string[] arguments)
+		{
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			foreach (IEditor editor in SystemInstances.Engine.EditorManager.GetEditors().Where(e => e.ProjectHandle == project.Handle)) editor.Save(true); // the open editors first
+			project.Save();
+		}
 	}
 
 	/// <summary>Asks for a new path (argument 0) and saves the primary project there.</summary>

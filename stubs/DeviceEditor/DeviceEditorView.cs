@@ -1,5 +1,6 @@
 // Stand-in for the host platform: the device editor. For each connector of a device it shows the
 // pages of the connector editor that the IConnectorEditorFactory plug-in with the best GetMatch makes.
+// It is one of the editor manager's open editors: File > Save saves its connector editors first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +13,7 @@ using _3S.CoDeSys.DeviceObject;
 
 namespace _3S.CoDeSys.Host
 {
-	public class DeviceEditorView : TabControl, IConnectorEditorFrame, IParameterSetEditorFrame2
+	public class DeviceEditorView : TabControl, IConnectorEditorFrame, IParameterSetEditorFrame2, IEditor
 	{
 		private readonly int _nProjectHandle;
 		private readonly Guid _objectGuid;
@@ -43,8 +44,19 @@ namespace _3S.CoDeSys.Host
 			}
 			Editors = editors.ToArray();
 			DataElement.ValueChanged += OnValueChanged;
-			Disposed += (s, e) => DataElement.ValueChanged -= OnValueChanged;
+			EditorManager editorMgr = (EditorManager)SystemInstances.Engine.EditorManager;
+			editorMgr.Editors.Add(this);
+			Disposed += (s, e) => { DataElement.ValueChanged -= OnValueChanged; editorMgr.Editors.Remove(this); };
 		}
+
+		public int ProjectHandle => _nProjectHandle;
+		public Guid ObjectGuid => _objectGuid;
+		public IMetaObject GetObjectToRead() { return SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid); }
+		public IMetaObject GetObjectToModify() { return SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid); }
+		void IEditor.Reload() { UpdatePages(null); }
+
+		/// <summary>Saves the connector editors that save themselves.</summary>
+		public void Save(bool bCommit) { foreach (IBaseDeviceEditor editor in Editors.OfType<IBaseDeviceEditor>()) editor.Save(bCommit); }
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
 		public IConnectorEditor[] Editors { get; }

@@ -624,6 +624,9 @@ namespace PELTELOR.ElreVia.Ethercat
                     // gated by _bReloadActive only after they adjust the enabled states.
                     _rbSelectByMac.Checked = !bRes;
                     _rbSelectByName.Checked = bRes;
+                    // A button already in its state raises no CheckedChanged, so the fields are set here too.
+                    _tbNetworkName.Enabled = bRes;
+                    _DeviceSource.Enabled = !bRes;
                 }
             }
             else
