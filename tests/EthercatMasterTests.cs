@@ -92,22 +92,25 @@ namespace Tests
 			Guid logic = objectMgr.AddObject(h, objectMgr.GetObjectToRead(h, master).ParentObjectGuid, Guid.NewGuid(), new GenericObject(), "Plc Logic");
 			Guid app = objectMgr.AddObject(h, logic, Guid.NewGuid(), new Application(), "Application");
 			string[] Messages() { return SystemInstances.MessageStorage.GetMessages(EtherCATMessageCategory.Instance).Select(m => m.Text).ToArray(); }
-			void Modify(uint id, string stValue)
+			void Modify(Guid device, uint id, string stValue)
 			{
-				IMetaObject mo = objectMgr.GetObjectToModify(h, master);
+				IMetaObject mo = objectMgr.GetObjectToModify(h, device);
 				((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().First(c => c.HostParameterSet.Count > 0).HostParameterSet.GetParameter(id).Value = stValue;
 				objectMgr.SetObject(mo, true);
 			}
-			Modify(ETCConstants.ETC_PIMAGEINADR, "262144");
+			Guid other = DeviceRepository.AddDevice(h, objectMgr.GetObjectToRead(h, master).ParentObjectGuid, EthercatTests.MASTER); // checked after the first
+			Modify(other, ETCConstants.ETC_MACADR2, "2");
+			Assert.Single(Messages());
+			Modify(master, ETCConstants.ETC_PIMAGEINADR, "262144");
 			Assert.Equal(new[] { "EtherCAT master : Neither the source MAC address nor the network adapter name is set." }, Messages());
-			Modify(ETCConstants.ETC_MACADR2, "1");
+			Modify(master, ETCConstants.ETC_MACADR2, "1");
 			Assert.Empty(Messages());
-			Modify(ETCConstants.ETC_MASTER_SELECTNETWORKBYNAME, "True");
+			Modify(master, ETCConstants.ETC_MASTER_SELECTNETWORKBYNAME, "True");
 			Assert.Single(Messages()); // selected by name, but no name
-			Modify(ETCConstants.ETC_MASTER_NETWORKNAME, "'eth0'");
+			Modify(master, ETCConstants.ETC_MASTER_NETWORKNAME, "'eth0'");
 			Assert.Empty(Messages());
 			Assert.Equal("", Fmmu(io, 2));
-			Modify(ETCConstants.ETC_AUTOCONFIG, "0");
+			Modify(master, ETCConstants.ETC_AUTOCONFIG, "0");
 			Guid io2 = DeviceRepository.AddDevice(h, master, EthercatTests.IO_SLAVE);
 			Assert.Equal(new[] { "16#40000", "16#40000", "16#40000" }, new[] { Fmmu(io, 2), Fmmu(soe, 2), Fmmu(io2, 2) }); // all laid out from the input image
 			IMetaObject taskConfig = objectMgr.GetObjectToRead(h, objectMgr.GetObjectToRead(h, app).SubObjectGuids.Single());

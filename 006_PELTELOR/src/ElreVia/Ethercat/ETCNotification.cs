@@ -892,9 +892,6 @@ namespace PELTELOR.ElreVia.Ethercat
 						}
 					}
 				}
-				// Clears all EtherCAT messages before each master check, so with several masters
-				// only the last master's result remains.
-				SystemInstances.MessageStorage.ClearMessages(EtherCATMessageCategory.Instance);
 				// Error when both MAC values are 0 and selection by name is off, or selection by
 				// name is on with no adapter name. Values that fail to parse count as 0 or false.
 				if ((0 == iMacAdr1 && 0 == iMacAdr2 && initSrMac == false)	// 'ConfigureMaster' view is not initialized yet
@@ -921,6 +918,8 @@ namespace PELTELOR.ElreVia.Ethercat
 			// Without a primary project the handle stays -1 and nothing is checked.
 			if (iProjectHandle >= 0)
 			{
+				// Clears the EtherCAT messages once before all masters are checked, so each master's result stays.
+				SystemInstances.MessageStorage.ClearMessages(EtherCATMessageCategory.Instance);
 				// get the central coupler
 				Guid[] allObjects = SystemInstances.ObjectMgr.GetAllObjects(iProjectHandle);
 				foreach (Guid guid in allObjects)
