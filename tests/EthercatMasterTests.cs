@@ -30,6 +30,19 @@ namespace Tests
 
 		static string Value(Guid device, uint id) { return Params(device).GetParameter(id).Value; }
 
+		/// <summary>The device's editor, opened in the main window as a double click opens it.</summary>
+		static DeviceEditorView Open(Guid device)
+		{
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(device);
+			return Host.Find<DeviceEditorView>(frame);
+		}
+
+		static T Get<T>(DeviceEditorView view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
+
+		static void SaveProject() { ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{0E1415D3-E28C-46ec-93B1-10A1D470F9DF}"), new string[0]); }
+
 		static string Fmmu(Guid slave, uint n) { return Params(slave).GetParameter(ETCConstants.ETC_FMMUPARAADR + n).SubElements[ETCConstants.ETC_PARAMETER_MMU_GLOBSTARTADR].Value; }
 
 		[Fact]
@@ -45,41 +58,38 @@ namespace Tests
 			set.GetParameter(ETCConstants.ETC_MASTER_CYCLETIME).Value = "2000";
 			Params(io).AddParameter(ETCConstants.ETC_DC_SYNC0CYCLETIME, "Sync0", AccessRight.Read, AccessRight.Read, ChannelType.None, "std:DWORD");
 			Params(io).AddParameter(ETCConstants.ETC_DC_SYNC0CYCLEFACTOR, "Sync0Factor", AccessRight.Read, AccessRight.Read, ChannelType.None, "std:STRING").Value = "'x 2'";
-			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
-			frame.Show();
-			frame.OpenDevice(master);
-			DeviceEditorView view = Host.Find<DeviceEditorView>(frame);
-			T Get<T>(string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
-			Assert.Equal("00-11-22-33-44-55", Get<TextBox>("_DeviceSource").Text);
-			Assert.Equal("FF-FF-FF-FF-FF-FF", Get<TextBox>("_DeviceDest").Text);
-			Assert.True(Get<CheckBox>("_checkBroadcast").Checked);
-			Assert.Equal("eth0", Get<TextBox>("_tbNetworkName").Text);
-			Assert.False(Get<TextBox>("_tbNetworkName").Enabled); // selected by MAC
-			Assert.True(Get<CheckBox>("_checkAutoconfig").Checked);
-			Assert.False(Get<CheckBox>("_ckbUseLRW").Checked);
-			Assert.True(Get<CheckBox>("_ckbAutoRestart").Checked);
-			Assert.Equal("2000", Get<NumericUpDown>("numericUpDown1").Text);
-			Assert.Equal("16#10000", Get<Control>("_InAdress").Text);
-			Assert.Equal("16#20000", Get<Control>("_OutAdress").Text);
+			DeviceEditorView view = Open(master);
+			Assert.Equal("00-11-22-33-44-55", Get<TextBox>(view, "_DeviceSource").Text);
+			Assert.Equal("FF-FF-FF-FF-FF-FF", Get<TextBox>(view, "_DeviceDest").Text);
+			Assert.True(Get<CheckBox>(view, "_checkBroadcast").Checked);
+			Assert.Equal("eth0", Get<TextBox>(view, "_tbNetworkName").Text);
+			Assert.False(Get<TextBox>(view, "_tbNetworkName").Enabled); // selected by MAC
+			Assert.True(Get<CheckBox>(view, "_checkAutoconfig").Checked);
+			Assert.False(Get<CheckBox>(view, "_ckbUseLRW").Checked);
+			Assert.True(Get<CheckBox>(view, "_ckbAutoRestart").Checked);
+			Assert.Equal("2000", Get<NumericUpDown>(view, "numericUpDown1").Text);
+			Assert.Equal("16#10000", Get<Control>(view, "_InAdress").Text);
+			Assert.Equal("16#20000", Get<Control>(view, "_OutAdress").Text);
 
-			Get<TextBox>("_DeviceSource").Text = "000a0b0c0d0e";
-			Get<TextBox>("_tbNetworkName").Text = "eth1";
-			Get<CheckBox>("_ckbAutoRestart").Checked = false;
-			Get<CheckBox>("_ckbUseLRW").Checked = true;
-			Get<CheckBox>("_ckbUseLRW").Checked = false;
-			Get<NumericUpDown>("numericUpDown1").Value = 1000;
-			Get<CheckBox>("_checkAutoconfig").Checked = false;
-			Get<NumericalHexControl>("_InAdress").Value = 0x30000;
-			Assert.Equal("00-0A-0B-0C-0D-0E", Get<TextBox>("_DeviceSource").Text);
+			Get<TextBox>(view, "_DeviceSource").Text = "000a0b0c0d0e";
+			Get<TextBox>(view, "_tbNetworkName").Text = "eth1";
+			Get<CheckBox>(view, "_ckbAutoRestart").Checked = false;
+			Get<CheckBox>(view, "_ckbUseLRW").Checked = true;
+			Assert.Equal("True", Value(master, ETCConstants.ETC_MASTER_USELRW));
+			Get<CheckBox>(view, "_ckbUseLRW").Checked = false;
+			Get<NumericUpDown>(view, "numericUpDown1").Value = 1000;
+			Get<CheckBox>(view, "_checkAutoconfig").Checked = false;
+			Get<NumericalHexControl>(view, "_InAdress").Value = 0x30000;
+			Assert.Equal("00-0A-0B-0C-0D-0E", Get<TextBox>(view, "_DeviceSource").Text);
 			Assert.Equal(new[] { "10", "185339150", "'eth1'", "False", "False", "1000", "0", "196608" }, new[] { ETCConstants.ETC_MACADR1, ETCConstants.ETC_MACADR2, ETCConstants.ETC_MASTER_NETWORKNAME,
 				ETCConstants.ETC_MASTER_SLAVEAUTORESTART, ETCConstants.ETC_MASTER_USELRW, ETCConstants.ETC_MASTER_CYCLETIME, ETCConstants.ETC_AUTOCONFIG, ETCConstants.ETC_PIMAGEINADR }.Select(id => Value(master, id)));
 			Assert.Equal("16#10000", Fmmu(io, 2)); // manual mode: the slaves' inputs laid out from the input image
 
-			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{0E1415D3-E28C-46ec-93B1-10A1D470F9DF}"), new string[0]); // File > Save
+			SaveProject();
 			Assert.Equal("2000", Value(io, ETCConstants.ETC_DC_SYNC0CYCLETIME));
 			Assert.Equal(new[] { "16#20000", "16#30000" }, new[] { Fmmu(io, 1), Fmmu(io, 2) });
 		}
-	
+
 		class Application : GenericObject, IApplicationObject { }
 
 		[Fact]
@@ -116,6 +126,9 @@ namespace Tests
 			IMetaObject taskConfig = objectMgr.GetObjectToRead(h, objectMgr.GetObjectToRead(h, app).SubObjectGuids.Single());
 			ITaskObject task = (ITaskObject)objectMgr.GetObjectToRead(h, taskConfig.SubObjectGuids.Single()).Object;
 			Assert.Equal("Task Configuration/EtherCAT master 4000µs EtherCAT master.EtherCAT_Task", taskConfig.Name + "/" + task.Name + " " + task.Interval + task.IntervalUnit + " " + task.POUs.Single().Name);
+			Get<NumericUpDown>(Open(master), "numericUpDown1").Value = 1000;
+			SaveProject(); // the master page corrects the task's interval
+			Assert.Equal("1000", task.Interval);
 		}
 	}
 }
