@@ -73,6 +73,8 @@ namespace Tests
 
 			Get<TextBox>(view, "_DeviceSource").Text = "000a0b0c0d0e";
 			Get<TextBox>(view, "_tbNetworkName").Text = "eth1";
+			Get<CheckBox>(view, "_checkBroadcast").Checked = false;
+			Get<TextBox>(view, "_DeviceDest").Text = "01-02-03-04-05-06";
 			Get<CheckBox>(view, "_ckbAutoRestart").Checked = false;
 			Get<CheckBox>(view, "_ckbUseLRW").Checked = true;
 			Assert.Equal("True", Value(master, ETCConstants.ETC_MASTER_USELRW));
@@ -81,7 +83,7 @@ namespace Tests
 			Get<CheckBox>(view, "_checkAutoconfig").Checked = false;
 			Get<NumericalHexControl>(view, "_InAdress").Value = 0x30000;
 			Assert.Equal("00-0A-0B-0C-0D-0E", Get<TextBox>(view, "_DeviceSource").Text);
-			Assert.Equal(new[] { "10", "185339150", "'eth1'", "False", "False", "1000", "0", "196608" }, new[] { ETCConstants.ETC_MACADR1, ETCConstants.ETC_MACADR2, ETCConstants.ETC_MASTER_NETWORKNAME,
+			Assert.Equal(new[] { "10", "185339150", "258", "50595078", "'eth1'", "False", "False", "1000", "0", "196608" }, new[] { ETCConstants.ETC_MACADR1, ETCConstants.ETC_MACADR2, ETCConstants.ETC_MACADRDEST1, ETCConstants.ETC_MACADRDEST2, ETCConstants.ETC_MASTER_NETWORKNAME,
 				ETCConstants.ETC_MASTER_SLAVEAUTORESTART, ETCConstants.ETC_MASTER_USELRW, ETCConstants.ETC_MASTER_CYCLETIME, ETCConstants.ETC_AUTOCONFIG, ETCConstants.ETC_PIMAGEINADR }.Select(id => Value(master, id)));
 			Assert.Equal("16#10000", Fmmu(io, 2)); // manual mode: the slaves' inputs laid out from the input image
 
