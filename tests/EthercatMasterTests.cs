@@ -67,7 +67,7 @@ namespace Tests
 			Assert.True(Get<CheckBox>(view, "_checkAutoconfig").Checked);
 			Assert.False(Get<CheckBox>(view, "_ckbUseLRW").Checked);
 			Assert.True(Get<CheckBox>(view, "_ckbAutoRestart").Checked);
-			Assert.Equal("2000", Get<NumericUpDown>(view, "numericUpDown1").Text);
+			Assert.Equal(2000, Get<NumericUpDown>(view, "numericUpDown1").Value);
 			Assert.Equal("16#10000", Get<Control>(view, "_InAdress").Text);
 			Assert.Equal("16#20000", Get<Control>(view, "_OutAdress").Text);
 

@@ -606,10 +606,11 @@ namespace PELTELOR.ElreVia.Ethercat
             if (con.HostParameterSet.Contains(ETCConstants.ETC_MASTER_CYCLETIME))
             {
                 temp = con.HostParameterSet.GetParameter(ETCConstants.ETC_MASTER_CYCLETIME).Value;
-                // The value is set through Text, not Value. Anything outside 0..10000 is dealt
-                // with by NumericUpDown's own validation.
-                if (temp.Length > 0)
-                    numericUpDown1.Text = temp;
+                // Set as Value, kept within 0..10000: Mono's NumericUpDown takes a Text set before
+                // its handle exists as display only and keeps Value 0 (the up button then gives 100).
+                decimal dCycleTime;
+                if (temp.Length > 0 && decimal.TryParse(temp, out dCycleTime))
+                    numericUpDown1.Value = Math.Min(numericUpDown1.Maximum, Math.Max(numericUpDown1.Minimum, dCycleTime));
             }
 
             if (con.HostParameterSet.Contains(ETCConstants.ETC_MASTER_SELECTNETWORKBYNAME))
