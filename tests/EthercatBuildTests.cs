@@ -51,7 +51,7 @@ namespace Tests
 			Guid ioSlave, soeSlave;
 			Guid master = EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
 			ListBox view = Host.Find<MessageView>(SystemInstances.FrameForm);
-			const string MESSAGE = "Ethercat: EtherCAT master : The source MAC address could not be set.";
+			const string MESSAGE = "Ethercat: EtherCAT master : Neither the source MAC address nor the network adapter name is set.";
 			SetMasterParameter(master, ETCConstants.ETC_MASTER_CYCLETIME, "2000");
 			Assert.Contains(MESSAGE, view.Items.Cast<string>());
 			SetMasterParameter(master, ETCConstants.ETC_MACADR1, "1");
