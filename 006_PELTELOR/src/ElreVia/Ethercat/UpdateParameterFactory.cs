@@ -127,8 +127,10 @@ namespace PELTELOR.ElreVia.Ethercat
                         }
                         else
                         {
-                            // For a different device every parameter is removed. The index stays
-                            // at 0 because each removal moves the next parameter into slot 0.
+                            // For a different device every parameter is removed, and all of the
+                            // new description's parameters are added (its PDOs and sync managers too).
+                            // The index stays at 0 because each removal moves the next parameter into slot 0.
+                            _bKeepSettings = false;
                             for (int iParam = 0; iParam < connector.HostParameterSet.Count; ) // Start at 0 because Element 0 will be removed and the next is at 0
                             {
                                 IParameter param = connector.HostParameterSet[iParam] as IParameter;
@@ -156,7 +158,7 @@ namespace PELTELOR.ElreVia.Ethercat
         #endregion
 
 		/// <summary>
-		/// True until the user answers No, and it keeps its value for the later merge and add calls
+		/// True until the user answers No or the device is another one; it keeps its value for the later merge and add calls
 		/// on this instance.
 		/// </summary>
 		bool _bKeepSettings = true;	//should the config in the device editor be kept? should all rxpdo/txpdo entries and map inputs/outputs infos be removed?

@@ -1,0 +1,67 @@
+// Stand-in for the host platform: "Update device". The device takes the identification and connectors
+// of another description; for each connector the IUpdateDeviceParametersFactory plug-in that matches
+// decides which of the old parameters stay and which of the new ones are merged or added.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Components;
+using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.DeviceObject;
+
+namespace _3S.CoDeSys.Host
+{
+	public static partial class DeviceRepository
+	{
+		/// <summary>"Update device" to the description stId. A merged parameter takes the new definition and keeps the old value.</summary>
+		public static void UpdateDevice(int nProjectHandle, Guid deviceGuid, string stId)
+		{
+			XElement description = Descriptions.First(d => (string)d.Attribute("Id") == stId);
+			IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, deviceGuid);
+			DeviceObject.DeviceObject device = (DeviceObject.DeviceObject)mo.Object;
+			DeviceObject.DeviceObject updated = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, device.Categories, description.Elements("Connector").Select(CreateConnector).ToArray()) { MetaObject = mo };
+			Describe(updated, description);
+			ComponentManager componentMgr = ComponentManager.Singleton;
+			List<Connector> connectors = new List<Connector>();
+			foreach (Connector connector in updated.Connectors)
+			{
+				Connector old = device.Connectors.Cast<Connector>().FirstOrDefault(c => c.ConnectorId == connector.ConnectorId);
+				if (old == null) { connectors.Add(connector); continue; }
+				IUpdateDeviceParametersFactory factory = componentMgr.GetActiveTypes(typeof(IUpdateDeviceParametersFactory)).Select(g => (IUpdateDeviceParametersFactory)componentMgr.CreateInstance(g)).FirstOrDefault(f => f.GetMatch(updated, old));
+				ParameterSet set = (ParameterSet)old.HostParameterSet;
+				factory?.StartUpdateParameters(updated, old);
+				foreach (Parameter parameter in connector.HostParameterSet)
+				{
+					Parameter oldParameter = (Parameter)set.GetParameter(parameter.Id);
+					if (oldParameter == null ? factory == null || factory.AddParameter(set, parameter) : factory == null || factory.MergeParameter(set, oldParameter, parameter))
+					{
+						if (oldParameter != null && parameter.SubElements.Count == 0) parameter.Value = oldParameter.Value;
+						set.RemoveParameter(parameter.Id);
+						set.Add(parameter);
+					}
+				}
+				factory?.EndUpdateParameters(updated, old);
+				connectors.Add(old);
+			}
+			device.Update(updated, connectors);
+			SystemInstances.ObjectMgr.SetObject(mo, true);
+		}
+	}
+}
+
+namespace _3S.CoDeSys.DeviceObject
+{
+	public partial class DeviceObject
+	{
+		/// <summary>The identification, description and connectors of an update.</summary>
+		internal void Update(DeviceObject updated, List<Connector> connectors)
+		{
+			_stId = updated._stId;
+			_nType = updated._nType;
+			Name = updated.Name;
+			Vendor = updated.Vendor;
+			_connectors = connectors;
+		}
+	}
+}
