@@ -2,7 +2,10 @@
 // when the user updates the device.
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
 using PELTELOR.ElreVia.Ethercat;
@@ -10,8 +13,65 @@ using Xunit;
 
 namespace Tests
 {
-	public class EthercatProcessDataTests
+	public class EthercatProcessDataTests : IDisposable
 	{
+		/// <summary>The device's editor, opened in the main window as a double click on the device opens it.</summary>
+		static DeviceEditorView Open(Guid device)
+		{
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(device);
+			Application.DoEvents();
+			return Host.Find<DeviceEditorView>(frame);
+		}
+
+		public void Dispose() { SystemInstances.Engine.Frame.Form.Hide(); }
+
+		static T Get<T>(Control view, string stName) where T : Control { return (T)view.Controls.Find(stName, true).Single(); }
+
+		static T Field<T>(object obj, string stName) { return (T)obj.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj); }
+
+		/// <summary>The page's tab brought to front, so that it shows the device's current values.</summary>
+		static void Show(DeviceEditorView view, string stPage)
+		{
+			view.SelectedTab = view.TabPages.Cast<TabPage>().Single(t => t.Text == stPage);
+			Application.DoEvents();
+		}
+
+		static string[] Rows(DeviceEditorView view, string stList) { return Get<ListView>(view, stList).Items.Cast<ListViewItem>().Select(i => (i.Checked ? "x " : "") + string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))).ToArray(); }
+
+		[Fact]
+		public void ProcessDataPages_AssignmentAndNewPdoWithEntry_SavedAndReadBack()
+		{
+			Guid io, soe;
+			EthercatTests.NewMasterWithSlaves(out io, out soe);
+			Get<CheckBox>(Open(io), "_ckbExpert").Checked = true;
+			DeviceEditorView view = Open(io); // reopened with the expert page
+			Show(view, "Process Data"); // simple page: 16#1600 taken from its sync manager
+			ListView outputs = Get<ListView>(view, "_lvOutputs");
+			outputs.Items[0].Selected = true;
+			outputs.GetType().GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(outputs, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+			Show(view, "Expert Process Data");
+			Host.OnDialog<FormPDOList>(f => // a new RxPDO 16#1601 with one entry
+			{
+				Field<TextBox>(f, "_tbName").Text = "Extra";
+				Field<NumericUpDown>(f, "_numIndex").Value = 0x1601;
+				Field<NumericUpDown>(f, "_numSu").Value = 2;
+				Field<NumericUpDown>(f, "_numEntryIndex").Value = 0x7000;
+				Field<NumericUpDown>(f, "_numEntrySubIndex").Value = 2;
+				Field<NumericUpDown>(f, "_numEntrySize").Value = 8;
+				Field<TextBox>(f, "_tbEntryName").Text = "Extra byte";
+				f.Controls.OfType<Button>().First(b => b.Text == "Add entry").PerformClick();
+				((Button)f.AcceptButton).PerformClick();
+			});
+			Get<ListView>(view, "_lvPDOList").ContextMenu.MenuItems[0].PerformClick();
+			Get<CheckedListBox>(view, "_clbPDO").SetItemChecked(1, true); // 16#1601 assigned to sync manager 2
+			view = Open(io); // read back
+			Assert.Equal(new[] { "16#1600 Outputs", "Output;UINT;16#7000:00", "x 16#1601 Extra", "Extra byte;;16#7000:02" }, Rows(view, "_lvOutputs"));
+			Assert.Contains("1.0;Extra;;2", Rows(view, "_lvPDOList")[1]); // size, name, flags, sync manager
+			Assert.Equal("2;1;Outputs", Rows(view, "_lvSync")[2]); // sync manager 2 now holds one byte
+		}
+
 		static IConnector Slave(Guid device) { return ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, device).Object).Connectors[0]; }
 
 		/// <summary>An element of the slave's first RxPDO (16#1600).</summary>

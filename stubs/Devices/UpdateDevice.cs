@@ -42,6 +42,8 @@ namespace _3S.CoDeSys.Host
 					}
 				}
 				factory?.EndUpdateParameters(updated, old);
+				set.Types.Clear();
+				set.Types.AddRange(((ParameterSet)connector.HostParameterSet).Types);
 				connectors.Add(old);
 			}
 			device.Update(updated, connectors);
