@@ -66,7 +66,11 @@ namespace Tests
 			});
 			Get<ListView>(view, "_lvPDOList").ContextMenu.MenuItems[0].PerformClick();
 			Get<CheckedListBox>(view, "_clbPDO").SetItemChecked(1, true); // 16#1601 assigned to sync manager 2
-			view = Open(io); // read back
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			project.Save();
+			project.Close();
+			SystemInstances.Engine.Projects.OpenProject(project.Path, true);
+			view = Open(io); // read back from the project file
 			Assert.Equal(new[] { "16#1600 Outputs", "Output;UINT;16#7000:00", "x 16#1601 Extra", "Extra byte;;16#7000:02" }, Rows(view, "_lvOutputs"));
 			Assert.Contains("1.0;Extra;;2", Rows(view, "_lvPDOList")[1]); // size, name, flags, sync manager
 			Assert.Equal("2;1;Outputs", Rows(view, "_lvSync")[2]); // sync manager 2 now holds one byte

@@ -58,6 +58,8 @@ namespace V23IdeStandIn
 		private string _stProjectPath;
 
 		internal V23Communication(V23Ide ide) { _ide = ide; }
+		/// <summary>A connection read back from a project file (a legacy node's field) talks to the running IDE.</summary>
+		private V23Communication() : this((V23Ide)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICoDeSysV23CommunicationManager).FullName)) { }
 
 		private V23Project Project => V23Ide.Get(_stProjectPath);
 
