@@ -41,7 +41,7 @@ namespace Tests
 		static string[] Rows(DeviceEditorView view, string stList) { return Get<ListView>(view, stList).Items.Cast<ListViewItem>().Select(i => (i.Checked ? "x " : "") + string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))).ToArray(); }
 
 		[Fact]
-		public void ProcessDataPages_AssignmentAndNewPdoWithEntry_SavedAndReadBack()
+		public void ProcessDataPages_AssignmentAndNewPdoWithEntry_SavedAndReadBack_DeletedPdoLeavesItsSyncManager()
 		{
 			Guid io, soe;
 			EthercatTests.NewMasterWithSlaves(out io, out soe);
@@ -74,6 +74,14 @@ namespace Tests
 			Assert.Equal(new[] { "16#1600 Outputs", "Output;UINT;16#7000:00", "x 16#1601 Extra", "Extra byte;;16#7000:02" }, Rows(view, "_lvOutputs"));
 			Assert.Contains("1.0;Extra;;2", Rows(view, "_lvPDOList")[1]); // size, name, flags, sync manager
 			Assert.Equal("2;1;Outputs", Rows(view, "_lvSync")[2]); // sync manager 2 now holds one byte
+			Show(view, "Expert Process Data");
+			ListView pdos = Get<ListView>(view, "_lvPDOList"); // 16#1601 deleted again: sync manager 2 is empty
+			pdos.Items[0].Selected = false;
+			pdos.Items[1].Selected = true;
+			MessageService.Answer = PromptResult.Yes;
+			pdos.ContextMenu.MenuItems[1].PerformClick();
+			MessageService.Answer = null;
+			Assert.Equal("0", Slave(io).HostParameterSet.GetParameter(ETCConstants.ETC_SYNCMANPARAADR + 3).SubElements["length"].Value);
 		}
 
 		static IConnector Slave(Guid device) { return ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, device).Object).Connectors[0]; }

@@ -943,6 +943,13 @@ namespace PELTELOR.ElreVia.Ethercat
 					}
 				}
 			}
+			// The mapping and sync manager lengths were saved while the deleted PDO still stood in the list:
+			// they are saved again without it (for its direction only; a new item has no slot to write its Sm into).
+			System.Collections.ArrayList rest = new System.Collections.ArrayList(PDOItems);
+			rest.Remove(item);
+			PDOITEM direction = new PDOITEM();
+			direction.Type = item.Type;
+			SaveMappingToConfig(rest, direction, con);
 		}
 		#endregion
 
