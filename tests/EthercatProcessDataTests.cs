@@ -72,7 +72,7 @@ namespace Tests
 			SystemInstances.Engine.Projects.OpenProject(project.Path, true);
 			view = Open(io); // read back from the project file
 			Assert.Equal(new[] { "16#1600 Outputs", "Output;UINT;16#7000:00", "x 16#1601 Extra", "Extra byte;;16#7000:02" }, Rows(view, "_lvOutputs"));
-			Assert.Contains("1.0;Extra;;2", Rows(view, "_lvPDOList")[1]); // size, name, flags, sync manager
+			Assert.Equal("16#1601;1.0;Extra;;2;1", Rows(view, "_lvPDOList")[1]); // index, size, name, flags, sync manager
 			Assert.Equal("2;1;Outputs", Rows(view, "_lvSync")[2]); // sync manager 2 now holds one byte
 			Show(view, "Expert Process Data");
 			ListView pdos = Get<ListView>(view, "_lvPDOList"); // 16#1601 deleted again: sync manager 2 is empty

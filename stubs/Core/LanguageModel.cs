@@ -261,7 +261,7 @@ namespace _3S.CoDeSys.Core.LanguageModel
 
 		public string GetInteger(object value, TypeClass typeClass)
 		{
-			if (_mode != DisplayMode.Hexadecimal) return Convert.ToString(value, CultureInfo.InvariantCulture);
+			if (_mode != DisplayMode.Hexadecimal && _mode != DisplayMode.LegacySyntax) return Convert.ToString(value, CultureInfo.InvariantCulture); // the legacy syntax writes 16#..
 			int nBits = typeClass == TypeClass.Byte || typeClass == TypeClass.SInt || typeClass == TypeClass.USInt ? 8 : typeClass == TypeClass.Word || typeClass == TypeClass.Int || typeClass == TypeClass.UInt ? 16 : 64;
 			ulong ulValue = unchecked((ulong)Convert.ToInt64(value, CultureInfo.InvariantCulture));
 			return "16#" + (nBits == 64 ? ulValue : ulValue & ((1UL << nBits) - 1)).ToString("X");

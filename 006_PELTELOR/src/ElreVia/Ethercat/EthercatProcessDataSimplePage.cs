@@ -752,6 +752,8 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				this.OwnerDraw = false;
 				this.DrawColumnHeader += new DrawListViewColumnHeaderEventHandler(this_DrawColumnHeader);
+				// Where the list draws its owner-drawn rows through DrawItem (and not through OnPaint), they are drawn the same way.
+				this.DrawItem += new DrawListViewItemEventHandler(RedrawItem);
 				this.SetStyle(System.Windows.Forms.ControlStyles.AllPaintingInWmPaint | System.Windows.Forms.ControlStyles.DoubleBuffer | ControlStyles.UserPaint, true);
 			}
 
