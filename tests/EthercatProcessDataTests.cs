@@ -41,7 +41,7 @@ namespace Tests
 		static string[] Rows(DeviceEditorView view, string stList) { return Get<ListView>(view, stList).Items.Cast<ListViewItem>().Select(i => (i.Checked ? "x " : "") + string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))).ToArray(); }
 
 		[Fact]
-		public void ProcessDataPages_AssignmentAndNewPdoWithEntry_SavedAndReadBack_DeletedPdoLeavesItsSyncManager()
+		public void ProcessDataPages_AssignmentAndNewPdoWithEntry_SavedAndReadBack_EditedAndDeletedPdosLeaveTheirSlots()
 		{
 			Guid io, soe;
 			EthercatTests.NewMasterWithSlaves(out io, out soe);
@@ -75,8 +75,11 @@ namespace Tests
 			Assert.Equal("16#1601;1.0;Extra;;2;1", Rows(view, "_lvPDOList")[1]); // index, size, name, flags, sync manager
 			Assert.Equal("2;1;Outputs", Rows(view, "_lvSync")[2]); // sync manager 2 now holds one byte
 			Show(view, "Expert Process Data");
-			ListView pdos = Get<ListView>(view, "_lvPDOList"); // 16#1601 deleted again: sync manager 2 is empty
-			pdos.Items[0].Selected = false;
+			Host.OnDialog<FormPDOList>(f => { Field<ComboBox>(f, "_cbType").SelectedIndex = 1; Field<NumericUpDown>(f, "_numSu").Value = 3; ((Button)f.AcceptButton).PerformClick(); });
+			ListView pdos = Get<ListView>(view, "_lvPDOList");
+			pdos.ContextMenu.MenuItems[3].PerformClick(); // Edit: the selected 16#1600 made a TxPDO
+			Assert.Equal("1", Slave(io).HostParameterSet.GetParameter(ETCConstants.ETC_NORXPDO).Value);
+			pdos.Items[0].Selected = false; // 16#1601 deleted again: sync manager 2 is empty
 			pdos.Items[1].Selected = true;
 			MessageService.Answer = PromptResult.Yes;
 			pdos.ContextMenu.MenuItems[1].PerformClick();

@@ -1008,6 +1008,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                 beforeEditPDO.iConfigIndex = ((PDOITEM)_PDOItems[index]).iConfigIndex;
                 beforeEditPDO.iSu = ((PDOITEM)_PDOItems[index]).iSu;
                 beforeEditPDO.iSm = ((PDOITEM)_PDOItems[index]).iSm;
+                beforeEditPDO.iPdoEntryCount = ((PDOITEM)_PDOItems[index]).iPdoEntryCount; // so that deleting it removes its entries
                 PDOITEM afterEditPDO = new PDOITEM();
                 afterEditPDO = formPDOList.getPDOForm();
                 _PDOItems[index] = afterEditPDO;

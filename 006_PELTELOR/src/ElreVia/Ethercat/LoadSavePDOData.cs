@@ -861,10 +861,11 @@ namespace PELTELOR.ElreVia.Ethercat
 					{
 						con.HostParameterSet.RemoveParameter((int)(ETCConstants.ETC_RXPDO_ENTRIES + i * ETCConstants.ETX_RXPDO_INCREMENT));
 						DeleteExcludes(item.Type, i, con);
+						if (k >= PDOItems.Count) continue;
 						PDOITEM itemRX = (PDOITEM)PDOItems[k];
-						// Scans forward to the next RX item. k may run past the list end here,
-						// since only the TX branch guards the index.
-						while (itemRX.Type != PDOTYPE.RX && k < PDOItems.Count)
+						// Scans forward to the next RX item; k stays within the list (the edited PDO
+						// may already stand in it as a TX item, so there is one RX item less).
+						while (itemRX.Type != PDOTYPE.RX && k < PDOItems.Count - 1)
 						{
 							k++;
 							itemRX = (PDOITEM)PDOItems[k];
