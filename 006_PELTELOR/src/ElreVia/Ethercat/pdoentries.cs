@@ -67,8 +67,8 @@ namespace PELTELOR.ElreVia.Ethercat
             this.Exclude.Clear();
             if (original.Exclude != null)
             {
-                // Throws InvalidCastException if Exclude holds anything that is not a string.
-                foreach (string exc in original.Exclude)
+                // The excluded PDO indices are kept as they are (the loader stores them as uint).
+                foreach (object exc in original.Exclude)
                     this.Exclude.Add(exc);
             }
             this.Entry.Clear();
