@@ -1,5 +1,6 @@
 // Stand-in for the host platform: the device editor. For each connector of a device it shows the
 // pages of the connector editor that the IConnectorEditorFactory plug-in with the best GetMatch makes.
+// It is one of the editor manager's open editors: File > Save saves its connector editors first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +13,11 @@ using _3S.CoDeSys.DeviceObject;
 
 namespace _3S.CoDeSys.Host
 {
-	public class DeviceEditorView : TabControl, IConnectorEditorFrame, IParameterSetEditorFrame2
+	public class DeviceEditorView : TabControl, IConnectorEditorFrame, IParameterSetEditorFrame2, IEditor
 	{
 		private readonly int _nProjectHandle;
 		private readonly Guid _objectGuid;
-		private bool _bRaising;
+		private bool _bRaising, _bShowing;
 
 		public DeviceEditorView(int nProjectHandle, Guid objectGuid)
 		{
@@ -31,19 +32,27 @@ namespace _3S.CoDeSys.Host
 				if (editor == null) continue;
 				editor.ConnectorId = connector.ConnectorId;
 				editor.ConnectorEditorFrame = this;
+				if (!(editor is IEditorPage)) (editor as IBaseDeviceEditor)?.Reload(); // an editor apart from its pages makes them here
 				editors.Add(editor);
 				editor.Reload();
-				foreach (IEditorPage page in editor.Pages)
-				{
-					TabPage tab = new TabPage(page.PageName);
-					tab.Controls.Add(page.Control);
-					TabPages.Add(tab);
-				}
 			}
 			Editors = editors.ToArray();
+			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
-			Disposed += (s, e) => DataElement.ValueChanged -= OnValueChanged;
+			SystemInstances.ObjectMgr.ProjectClosing += OnProjectClosing;
+			EditorManager editorMgr = (EditorManager)SystemInstances.Engine.EditorManager;
+			editorMgr.Editors.Add(this);
+			Disposed += (s, e) => { DataElement.ValueChanged -= OnValueChanged; SystemInstances.ObjectMgr.ProjectClosing -= OnProjectClosing; editorMgr.Editors.Remove(this); };
 		}
+
+		public int ProjectHandle => _nProjectHandle;
+		public Guid ObjectGuid => _objectGuid;
+		public IMetaObject GetObjectToRead() { return SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid); }
+		public IMetaObject GetObjectToModify() { return SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid); }
+		void IEditor.Reload() { UpdatePages(null); }
+
+		/// <summary>Saves the connector editors that save themselves.</summary>
+		public void Save(bool bCommit) { foreach (IBaseDeviceEditor editor in Editors.OfType<IBaseDeviceEditor>()) editor.Save(bCommit); }
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
 		public IConnectorEditor[] Editors { get; }
@@ -66,6 +75,9 @@ namespace _3S.CoDeSys.Host
 
 		public event ParameterChangedEventHandler ParameterChanged;
 
+		/// <summary>Closing the project closes its editor.</summary>
+		private void OnProjectClosing(object sender, ProjectClosingEventArgs e) { if (e.ProjectHandle == _nProjectHandle) Dispose(); }
+
 		/// <summary>A changed value of the device reloads the pages; a change made while they reload raises nothing more.</summary>
 		private void OnValueChanged(object sender, EventArgs e)
 		{
@@ -87,7 +99,36 @@ namespace _3S.CoDeSys.Host
 		}
 
 		public Control Control => this;
-		public void UpdatePages(IConnectorEditor changed) { foreach (IConnectorEditor editor in Editors) foreach (IEditorPage page in editor.Pages) page.Reload(); }
+		public void UpdatePages(IConnectorEditor changed) { ShowPages(); }
+
+		/// <summary>A tab for each page the editors show now; the page that was selected stays selected.</summary>
+		private void ShowPages()
+		{
+			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
+			_bShowing = true;
+			TabPages.Clear();
+			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages))
+			{
+				TabPage tab = new TabPage(page.PageName);
+				tab.Controls.Add(page.Control);
+				TabPages.Add(tab);
+				if (page.Control == selected) SelectedTab = tab;
+			}
+			_bShowing = false;
+		}
+
+		/// <summary>Leaving a page or closing the editor commits the editors' changes.</summary>
+		protected override void OnDeselecting(TabControlCancelEventArgs e)
+		{
+			if (!_bShowing) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			base.OnDeselecting(e);
+		}
+
+		protected override void Dispose(bool bDisposing)
+		{
+			if (bDisposing && Editors != null) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			base.Dispose(bDisposing);
+		}
 
 		public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
 		{

@@ -14,7 +14,7 @@ namespace _3S.CoDeSys.DeviceObject
 
 	public enum ChannelType { None, Input, Output, Default, InputOutput }
 
-	public enum ConnectorRole { Parent, Child, Host }
+	public enum ConnectorRole { Parent, Child }
 
 	/// <summary>Thrown when an object of the module tree is no longer in the project.</summary>
 	public class InvalidObjectGuidException : Exception
@@ -290,7 +290,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
 		{
 			DataElement type = _types.FirstOrDefault(t => t.Identifier == stType.Substring(stType.IndexOf(':') + 1));
-			Parameter parameter = new Parameter(lParameterId, stName, stType, type == null ? new DataElement[0] : type.Copy());
+			Parameter parameter = new Parameter(lParameterId, stName, stType, type == null ? new DataElement[0] : type.Copy()) { OfflineAccess = offlineAccess };
 			_parameters.Add(parameter);
 			return parameter;
 		}
@@ -359,11 +359,17 @@ namespace _3S.CoDeSys.DeviceObject
 		/// <summary>A parent connector has one slot holding the devices below its device.</summary>
 		public IAdapter[] Adapters => _role == ConnectorRole.Child || Owner?.MetaObject == null ? new IAdapter[0] : new IAdapter[] { new Adapter(Owner.MetaObject.SubObjectGuids.Where(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(Owner.MetaObject.ProjectHandle, g).Object is IDeviceObject).ToArray()) };
 
-		/// <summary>The device above the connector's device.</summary>
+		/// <summary>The device hosting the connector's device tree: the topmost device above it (the PLC), the device itself at the top.</summary>
 		public IDeviceObject GetHost()
 		{
 			IMetaObject meta = Owner?.MetaObject;
-			return meta == null || meta.ParentObjectGuid == Guid.Empty ? null : Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid)?.Object as IDeviceObject;
+			IDeviceObject host = meta == null ? null : Owner;
+			while (meta != null && meta.ParentObjectGuid != Guid.Empty)
+			{
+				meta = Core.SystemInstances.ObjectMgr.GetObjectToRead(meta.ProjectHandle, meta.ParentObjectGuid);
+				host = meta?.Object as IDeviceObject ?? host;
+			}
+			return host;
 		}
 
 		public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(this); }

@@ -45,8 +45,8 @@ namespace _3S.CoDeSys.Host
 				XElement device = XElement.Load(description);
 				string stFile = string.Concat(((string)device.Attribute("Id") + "_" + (string)device.Attribute("Version")).Select(c => char.IsLetterOrDigit(c) ? c : '_'));
 				device.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stFile + ".devdesc.xml"));
-				foreach (string stName in device.Elements("File").Select(f => (string)f.Attribute("Path")).Where(f => File.Exists(Path.Combine(Path.GetDirectoryName(stPath), f))))
-					File.Copy(Path.Combine(Path.GetDirectoryName(stPath), stName), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stName), true);
+				foreach (XElement file in device.Elements("File")) // a file the converter names beside the imported one
+					File.Copy(Path.Combine(Path.GetDirectoryName(stPath), (string)file.Attribute("Path")), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")), true);
 			}
 		}
 

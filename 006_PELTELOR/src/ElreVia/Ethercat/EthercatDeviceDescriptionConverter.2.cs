@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 using _3S.CoDeSys.Core;
@@ -102,6 +103,13 @@ namespace PELTELOR.ElreVia.Ethercat
 			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PRODUCTCODESLAVE, "ProductCode", PREFIX_STD_DWORD, "16#" + device.sProductCode);
 			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_REVNUMBEROFSLAVE, "RevisionNumber", PREFIX_STD_DWORD, "16#" + device.sProductRevisionNo);
 			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_SERIALOFSLAVE, "SerialNumber", PREFIX_STD_DWORD, "16#" + device.sSerialNo);
+			// The addresses and the distributed clock switches the slave page writes; 0 leaves the addresses to the master.
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_PHYSADRPARAADR, "PhysicalAddress", PREFIX_STD_UINT, "0");
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_AUTOINCPARAADR, "AutoIncAddress", PREFIX_STD_DWORD, "0");
+			IBuilderParameterSection dcsec = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, "Distributed_Clocks", "Distributed_Clocks"));
+			AddSlaveParameter(builder, dcsec, ETCConstants.ETC_DC_ENABLE, "DCEnable", PREFIX_STD_BOOL, "0");
+			AddSlaveParameter(builder, dcsec, ETCConstants.ETC_ENABLE_SYNC0, "Sync0Enable", PREFIX_STD_BOOL, "0");
+			AddSlaveParameter(builder, dcsec, ETCConstants.ETC_DC_SYNC0CYCLETIME, "Sync0CycleTime", PREFIX_STD_DWORD, "0");
 
 			// The editors add parameters of these local types at run time.
 			AddSlaveStruct(builder, ETCConstants.PREFIX_TSYNCMGR, ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR, PREFIX_STD_UINT, ETCConstants.ETC_PARAMETER_SYNC_LENGTH, PREFIX_STD_UINT,
@@ -138,14 +146,21 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				ETCFMMU fmmu = (ETCFMMU)device.fmmu[i];
 				// Access bit 0x01 reads, 0x02 writes: outputs are written, inputs and mailbox state read.
-				string stAccess = (fmmu.sType ?? string.Empty).ToUpperInvariant() == "OUTPUTS" ? "2" : "1";
+				string stType = (fmmu.sType ?? string.Empty).ToUpperInvariant();
+				string stAccess = stType == "OUTPUTS" ? "2" : "1";
+				// The length is the process data of the PDOs assigned to a sync manager: RxPDOs are the outputs, TxPDOs the inputs.
 				AddSlaveStructParameter(builder, fmmusec, ETCConstants.ETC_FMMUPARAADR + (uint)i + 1, ETCConstants.PREFIX_TFMMU, "FMMU",
-					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1");
+					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1",
+					ETCConstants.ETC_PARAMETER_MMU_LENGTH, PdoBytes(stType == "OUTPUTS" ? device.rxpdo : stType == "INPUTS" ? device.txpdo : null));
 			}
 
 			CreatePdoStructs(builder);
-			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
-			AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_TX, (int)ETCConstants.ETC_NOTXPDO, "Parameter_NumberOfTx", device.txpdo, (int)ETCConstants.ETC_TXPDO_ENTRIES, (int)ETCConstants.ETC_TXPDO_INFOENTRIES);
+			EtherCATModuleClass.PdoType[] rxPdos = AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
+			EtherCATModuleClass.PdoType[] txPdos = AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_TX, (int)ETCConstants.ETC_NOTXPDO, "Parameter_NumberOfTx", device.txpdo, (int)ETCConstants.ETC_TXPDO_ENTRIES, (int)ETCConstants.ETC_TXPDO_INFOENTRIES);
+			// The I/O channels: outputs from the RxPDOs after ETC_OUT, inputs from the TxPDOs after ETC_INP.
+			int iOut = 0, iInp = 0;
+			CreateInOutputs(builder, connector, ETCConstants.ETC_OUT, ChannelType.Output, rxPdos.Where(p => p.Entry != null).ToArray(), ref iOut);
+			CreateInOutputs(builder, connector, ETCConstants.ETC_INP, ChannelType.Input, txPdos.Where(p => p.Entry != null).ToArray(), ref iInp);
 
 			IBuilderFileRef xmlfileref = builder.AddFileRef(null, "local", "XMLFile", Path.GetFileName(device.sFileName));
 			info.AddFileRef(ETCConstants.FILEKEY_COMMON_XML, xmlfileref);
@@ -159,6 +174,21 @@ namespace PELTELOR.ElreVia.Ethercat
 			IBuilderParameter param = section.AddParameter((int)uiId, stType, builder.AddStringRef(ETCConstants.LANG_E, stName, stName), valType);
 			param.SetAttributeOfflineAccess(AccessRight.Read);
 			param.SetAttributeDownload(false);
+		}
+
+		/// <summary>The bytes of the entries of the PDOs assigned to a sync manager.</summary>
+		private static string PdoBytes(System.Collections.ArrayList pdos)
+		{
+			int iBits = 0;
+			foreach (RXTXPDO pdo in pdos ?? new System.Collections.ArrayList())
+				if (pdo.iSm >= 0 && pdo.Entry != null)
+					foreach (XMLPDOENTRY e in pdo.Entry)
+					{
+						int iBitLen;
+						int.TryParse(e.sSize, out iBitLen);
+						iBits += iBitLen;
+					}
+			return ((iBits + 7) / 8).ToString();
 		}
 
 		/// <summary>Adds a local struct type; components holds name and type by turns.</summary>
@@ -182,9 +212,9 @@ namespace PELTELOR.ElreVia.Ethercat
 
 		/// <summary>
 		/// Adds the count parameter and, through FillPdoStructs, the PDOs of one direction; the
-		/// PDOs read from the slave XML are passed on in the module's PDO form.
+		/// PDOs read from the slave XML are passed on in the module's PDO form and returned.
 		/// </summary>
-		private void AddSlavePdoSection(IBuilder3 builder, IBuilderConnector2 connector, string stSection, int iCountId, string stCountName,
+		private EtherCATModuleClass.PdoType[] AddSlavePdoSection(IBuilder3 builder, IBuilderConnector2 connector, string stSection, int iCountId, string stCountName,
 			System.Collections.ArrayList pdos, int iPdoIds, int iInfoPdoIds)
 		{
 			IBuilderParameterSection section = connector.AddParameterSection(builder.AddStringRef(ETCConstants.LANG_E, stSection, stSection));
@@ -227,6 +257,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				pdoTypes[i] = p;
 			}
 			FillPdoStructs(builder, connector, section, pdoTypes, iPdoIds, iInfoPdoIds);
+			return pdoTypes;
 		}
 
 		public void CreateModuleDevice(Stream stream, ETCModule module)
