@@ -96,7 +96,7 @@ namespace _3S.CoDeSys.Host
 			TabPages.Clear();
 			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages))
 			{
-				TabPage tab = new TabPage(page.PageName);
+				TabPage tab = new TabPage(page.PageName) { AutoScroll = true };
 				tab.Controls.Add(page.Control);
 				TabPages.Add(tab);
 				if (page.Control == selected) SelectedTab = tab;
