@@ -78,11 +78,15 @@ namespace Tests
 			fmmus.Items[0].Selected = true;
 			Host.OnDialog<FormFMMU>(d => { Get<NumericUpDown>(d, "_tbLength").Value = 2; Get<CheckBox>(d, "_ckbRead").Checked = true; d.AcceptButton.PerformClick(); });
 			Get<Button>(page, "_btnEditFMMU").PerformClick();
-			IParameter sync = slave.HostParameterSet.GetParameter(ETCConstants.ETC_SYNCMANPARAADR + 3), fmmu = slave.HostParameterSet.GetParameter(ETCConstants.ETC_FMMUPARAADR + 1);
+			Host.OnDialog<FormSyncman>(d => { d.Controls.OfType<NumericUpDown>().First().Value = 0x1400; d.AcceptButton.PerformClick(); });
+			Get<Button>(page, "_btnAddSync").PerformClick(); // a parameter of the description's local sync manager type
+			Assert.Equal(new[] { "16#1200", "6" }, syncs.Items[2].SubItems.Cast<ListViewItem.ListViewSubItem>().Take(2).Select(i => i.Text));
+			IParameterSet parameters = slave.HostParameterSet;
+			IParameter sync = parameters.GetParameter(ETCConstants.ETC_SYNCMANPARAADR + 3), fmmu = parameters.GetParameter(ETCConstants.ETC_FMMUPARAADR + 1);
 			Assert.Equal(new[] { "16#1200", "6", "16#64", "1", "1" }, new[] { ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR, ETCConstants.ETC_PARAMETER_SYNC_LENGTH, ETCConstants.ETC_PARAMETER_SYNC_FLAGTYPE,
 				ETCConstants.ETC_PARAMETER_SYNC_FLAGCTRL, ETCConstants.ETC_PARAMETER_SYNC_TYPE }.Select(e => sync.SubElements[e].Value));
 			Assert.Equal(new[] { "2", "16#3", "1" }, new[] { ETCConstants.ETC_PARAMETER_MMU_LENGTH, ETCConstants.ETC_PARAMETER_MMU_ACCESS, ETCConstants.ETC_PARAMETER_MMU_FLAGS }.Select(e => fmmu.SubElements[e].Value));
-			Assert.Equal(new[] { "16#1200", "6" }, syncs.Items[2].SubItems.Cast<ListViewItem.ListViewSubItem>().Take(2).Select(i => i.Text));
+			Assert.Equal(new[] { "5", "16#1400" }, new[] { parameters.GetParameter(ETCConstants.ETC_SYNCMANPARAADR).Value, parameters.GetParameter(ETCConstants.ETC_SYNCMANPARAADR + 5).SubElements[ETCConstants.ETC_PARAMETER_SYNC_PHYSADDR].Value });
 		}
 	}
 }
