@@ -104,7 +104,7 @@ namespace _3S.CoDeSys.Host
 			_bShowing = false;
 		}
 
-		/// <summary>Leaving a page or closing the editor commits the editors' changes.</summary>
+		/// <summary>Leaving a page or closing the editor commits the editors' changes; closing disposes them.</summary>
 		protected override void OnDeselecting(TabControlCancelEventArgs e)
 		{
 			if (!_bShowing) foreach (IConnectorEditor editor in Editors) editor.Save(true);
@@ -113,7 +113,7 @@ namespace _3S.CoDeSys.Host
 
 		protected override void Dispose(bool bDisposing)
 		{
-			if (bDisposing && Editors != null) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			if (bDisposing && Editors != null) foreach (IConnectorEditor editor in Editors) { editor.Save(true); (editor as IDisposable)?.Dispose(); }
 			base.Dispose(bDisposing);
 		}
 
