@@ -59,8 +59,9 @@ namespace Tests
 			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Expert Process Data", "Process Data", "Startup Parameters" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
 			Assert.Equal(new[] { "1005", "4294967294", "True", "True", "False", "2500", "7" }, Values(slave, ETCConstants.ETC_PHYSADRPARAADR, ETCConstants.ETC_AUTOINCPARAADR,
 				ETCConstants.ETC_EXPERTSETTINGS, ETCConstants.ETC_CHECKVENDORID, ETCConstants.ETC_CHECKPRODUCTID, ETCConstants.ETC_SDOTIMEOUT, ETCConstants.ETC_STATIONALIAS));
-			Assert.Equal(new[] { "1", "1", "'x 2'", "100", "1", "'x 3'", "0" }, Values(slave, ETCConstants.ETC_DC_ENABLE, ETCConstants.ETC_ENABLE_SYNC0, ETCConstants.ETC_DC_SYNC0CYCLEFACTOR,
-				ETCConstants.ETC_DC_SYNC0SHIFTTIME, ETCConstants.ETC_ENABLE_SYNC1, ETCConstants.ETC_DC_SYNC1CYCLEFACTOR, ETCConstants.ETC_DC_SETTING));
+			Assert.Equal(new[] { "1", "1", "'x 2'", "8000", "100", "1", "'x 3'", "24000", "0" }, Values(slave, ETCConstants.ETC_DC_ENABLE, ETCConstants.ETC_ENABLE_SYNC0, ETCConstants.ETC_DC_SYNC0CYCLEFACTOR,
+				ETCConstants.ETC_DC_SYNC0CYCLETIME, ETCConstants.ETC_DC_SYNC0SHIFTTIME, ETCConstants.ETC_ENABLE_SYNC1, ETCConstants.ETC_DC_SYNC1CYCLEFACTOR,
+				ETCConstants.ETC_DC_SYNC1CYCLETIME, ETCConstants.ETC_DC_SETTING));
 		}
 
 		[Fact]

@@ -2178,7 +2178,8 @@ namespace PELTELOR.ElreVia.Ethercat
 
             try
             {
-                uint val = (uint)this._numCycleTimeSync0.Value;
+                // The text just set, not Value: under Mono, Value lags behind a text set by code.
+                uint val = uint.Parse(this._numCycleTimeSync0.Text);
                 IConnector con = _ParentFrame.GetConnector(this.ConnectorId, true);
                 if (con != null)
                 {
@@ -2585,7 +2586,8 @@ namespace PELTELOR.ElreVia.Ethercat
                 // zero is rejected. For example, with Sync0 1000, the value 2001 is accepted and
                 // 2500 is rejected. A Sync0 time that parses as 0 makes the modulo throw, and the
                 // empty catch then skips the write.
-                uint val = (uint)this._numCycleTimeSync1.Value;
+                // The text just set, not Value: under Mono, Value lags behind a text set by code.
+                uint val = uint.Parse(this._numCycleTimeSync1.Text);
                 uint ui;
                 UInt32.TryParse(this.sSync0CylceTime, out ui);
                 if (val % ui > 1 ||
