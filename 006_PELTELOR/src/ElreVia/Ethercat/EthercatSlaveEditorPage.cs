@@ -1516,8 +1516,11 @@ namespace PELTELOR.ElreVia.Ethercat
                 return;
 
             // This is the reverse of the load in Reload: the negative address is stored as its
-            // unsigned bit pattern. For example -3 is written as "4294967293".
-            uint val = (uint)(Int32)_numAutoIncAdr.Value;
+            // unsigned bit pattern. For example -3 is written as "4294967293". The typed text is
+            // read, not Value, which under Mono lags behind it; text that is no number yet is skipped.
+            Int32 iTyped;
+            if (!Int32.TryParse(_numAutoIncAdr.Text, out iTyped)) return;
+            uint val = (uint)iTyped;
 
             IConnector con = _ParentFrame.GetConnector(this.ConnectorId, true);
             if (con != null)
