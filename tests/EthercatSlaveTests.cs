@@ -34,6 +34,9 @@ namespace Tests
 
 		static void Select(ComboBox box, string stItem) { box.SelectedIndex = box.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(stItem); }
 
+		/// <summary>Types the text into the box's edit field, as a user does.</summary>
+		static void Type(NumericUpDown box, string stText) { box.Controls.OfType<TextBox>().First().Text = stText; }
+
 		static string[] Values(IConnector connector, params uint[] ids) { return ids.Select(id => connector.HostParameterSet.GetParameter(id)?.Value).ToArray(); }
 
 		[Fact]
@@ -74,10 +77,10 @@ namespace Tests
 			ListView syncs = Get<ListView>(page, "_listSync"), fmmus = Get<ListView>(page, "_listFMMU");
 			Assert.Equal(new[] { 4, 3 }, new[] { syncs.Items.Count, fmmus.Items.Count });
 			syncs.Items[2].Selected = true;
-			Host.OnDialog<FormSyncman>(d => { NumericUpDown[] n = d.Controls.OfType<NumericUpDown>().ToArray(); n[0].Value = 0x1200; n[1].Value = 6; d.AcceptButton.PerformClick(); });
+			Host.OnDialog<FormSyncman>(d => { NumericUpDown[] n = d.Controls.OfType<NumericUpDown>().ToArray(); n[0].Value = 0x1200; Type(n[1], "6"); d.AcceptButton.PerformClick(); });
 			Get<Button>(page, "_btnEditSync").PerformClick();
 			fmmus.Items[0].Selected = true;
-			Host.OnDialog<FormFMMU>(d => { Get<NumericUpDown>(d, "_tbLength").Value = 2; Get<CheckBox>(d, "_ckbRead").Checked = true; d.AcceptButton.PerformClick(); });
+			Host.OnDialog<FormFMMU>(d => { Type(Get<NumericUpDown>(d, "_tbLength"), "2"); Get<CheckBox>(d, "_ckbRead").Checked = true; d.AcceptButton.PerformClick(); });
 			Get<Button>(page, "_btnEditFMMU").PerformClick();
 			Host.OnDialog<FormSyncman>(d => { d.Controls.OfType<NumericUpDown>().First().Value = 0x1400; d.AcceptButton.PerformClick(); });
 			Get<Button>(page, "_btnAddSync").PerformClick(); // a parameter of the description's local sync manager type

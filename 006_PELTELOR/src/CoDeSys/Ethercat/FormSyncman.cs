@@ -62,12 +62,19 @@ namespace PELTELOR.ElreVia.Ethercat
 			_byFlagEvent = sync.byFlagEvent;
 		}
 
+		/// <summary>The number the box shows: under Mono, Value keeps the old number until the box is left, so typed text is read.</summary>
+		private static decimal Shown(NumericUpDown box)
+		{
+			uint uiValue;
+			return uint.TryParse(box.Text, box.Hexadecimal ? System.Globalization.NumberStyles.HexNumber : System.Globalization.NumberStyles.Integer, null, out uiValue) ? Math.Min(Math.Max(uiValue, box.Minimum), box.Maximum) : box.Value;
+		}
+
 		public ETCStructSyncChannel GetSync()
 		{
 			ETCStructSyncChannel sync = new ETCStructSyncChannel();
-			sync.uiPhysStartAdr = (uint)_tbPhysStartAddr.Value;
-			sync.uiLength = (uint)_tbLength.Value;
-			sync.byFlagTypeDir = (byte)_tbControl.Value;
+			sync.uiPhysStartAdr = (uint)Shown(_tbPhysStartAddr);
+			sync.uiLength = (uint)Shown(_tbLength);
+			sync.byFlagTypeDir = (byte)Shown(_tbControl);
 			sync.byFlagCtrl = (byte)(_ckbEnable.Checked ? 1 : 0);
 			sync.byFlagEvent = _byFlagEvent;
 			sync.byType = (byte)Math.Max(0, _cbType.SelectedIndex);
