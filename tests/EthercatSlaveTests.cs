@@ -55,7 +55,7 @@ namespace Tests
 			Get<NumericUpDown>(page, "_numStationAlias").Value = 7;
 			Select(Get<ComboBox>(page, "_cbSelectDC"), "DC-Synchron");
 			Select(Get<ComboBox>(page, "_cbSync0UnitCycle"), "x 2");
-			Get<NumericUpDown>(page, "_numShiftTime0").Value = 100;
+			Type(Get<NumericUpDown>(page, "_numShiftTime0"), "100");
 			Get<CheckBox>(page, "_ckbSync1").Checked = true;
 			Select(Get<ComboBox>(page, "_cbSync1UnitCycle"), "x 3");
 			view.SelectedIndex = 1; // leaving the page commits it

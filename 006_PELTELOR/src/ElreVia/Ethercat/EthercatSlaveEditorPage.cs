@@ -1390,7 +1390,9 @@ namespace PELTELOR.ElreVia.Ethercat
                     // The signed shift time is written as its unsigned bit pattern to match the
                     // DWORD parameter type. For example -5 is stored as "4294967291", and Reload
                     // turns it back into -5.
-                    Int32 iShiftVal = (Int32)this._numShiftTime0.Value;
+                    // The shown text counts: under Mono, Value lags behind typed text until the box is left.
+                    Int32 iShiftVal;
+                    if (!Int32.TryParse(this._numShiftTime0.Text, out iShiftVal)) iShiftVal = (Int32)this._numShiftTime0.Value;
 
                     if (con.HostParameterSet.Contains((Int32)ETCConstants.ETC_DC_SYNC0SHIFTTIME))
                     {
@@ -1405,7 +1407,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         ((IDataElement)param).Value = uiShiftVal.ToString();
                     }
 
-                    iShiftVal = (Int32)this._numShiftTime1.Value;
+                    if (!Int32.TryParse(this._numShiftTime1.Text, out iShiftVal)) iShiftVal = (Int32)this._numShiftTime1.Value;
 
                     if (con.HostParameterSet.Contains((Int32)ETCConstants.ETC_DC_SYNC1SHIFTTIME))
                     {
