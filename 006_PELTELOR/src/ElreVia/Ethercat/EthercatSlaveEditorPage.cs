@@ -1390,7 +1390,9 @@ namespace PELTELOR.ElreVia.Ethercat
                     // The signed shift time is written as its unsigned bit pattern to match the
                     // DWORD parameter type. For example -5 is stored as "4294967291", and Reload
                     // turns it back into -5.
-                    Int32 iShiftVal = (Int32)this._numShiftTime0.Value;
+                    // The shown text counts: under Mono, Value lags behind typed text until the box is left.
+                    Int32 iShiftVal;
+                    if (!Int32.TryParse(this._numShiftTime0.Text, out iShiftVal)) iShiftVal = (Int32)this._numShiftTime0.Value;
 
                     if (con.HostParameterSet.Contains((Int32)ETCConstants.ETC_DC_SYNC0SHIFTTIME))
                     {
@@ -1405,7 +1407,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         ((IDataElement)param).Value = uiShiftVal.ToString();
                     }
 
-                    iShiftVal = (Int32)this._numShiftTime1.Value;
+                    if (!Int32.TryParse(this._numShiftTime1.Text, out iShiftVal)) iShiftVal = (Int32)this._numShiftTime1.Value;
 
                     if (con.HostParameterSet.Contains((Int32)ETCConstants.ETC_DC_SYNC1SHIFTTIME))
                     {
@@ -1516,8 +1518,11 @@ namespace PELTELOR.ElreVia.Ethercat
                 return;
 
             // This is the reverse of the load in Reload: the negative address is stored as its
-            // unsigned bit pattern. For example -3 is written as "4294967293".
-            uint val = (uint)(Int32)_numAutoIncAdr.Value;
+            // unsigned bit pattern. For example -3 is written as "4294967293". The typed text is
+            // read, not Value, which under Mono lags behind it; text that is no number yet is skipped.
+            Int32 iTyped;
+            if (!Int32.TryParse(_numAutoIncAdr.Text, out iTyped)) return;
+            uint val = (uint)iTyped;
 
             IConnector con = _ParentFrame.GetConnector(this.ConnectorId, true);
             if (con != null)
@@ -2178,7 +2183,8 @@ namespace PELTELOR.ElreVia.Ethercat
 
             try
             {
-                uint val = (uint)this._numCycleTimeSync0.Value;
+                // The text just set, not Value: under Mono, Value lags behind a text set by code.
+                uint val = uint.Parse(this._numCycleTimeSync0.Text);
                 IConnector con = _ParentFrame.GetConnector(this.ConnectorId, true);
                 if (con != null)
                 {
@@ -2585,7 +2591,8 @@ namespace PELTELOR.ElreVia.Ethercat
                 // zero is rejected. For example, with Sync0 1000, the value 2001 is accepted and
                 // 2500 is rejected. A Sync0 time that parses as 0 makes the modulo throw, and the
                 // empty catch then skips the write.
-                uint val = (uint)this._numCycleTimeSync1.Value;
+                // The text just set, not Value: under Mono, Value lags behind a text set by code.
+                uint val = uint.Parse(this._numCycleTimeSync1.Text);
                 uint ui;
                 UInt32.TryParse(this.sSync0CylceTime, out ui);
                 if (val % ui > 1 ||
