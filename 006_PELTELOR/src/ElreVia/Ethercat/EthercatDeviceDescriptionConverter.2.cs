@@ -157,10 +157,12 @@ namespace PELTELOR.ElreVia.Ethercat
 			CreatePdoStructs(builder);
 			EtherCATModuleClass.PdoType[] rxPdos = AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_RX, (int)ETCConstants.ETC_NORXPDO, "Parameter_NumberOfRx", device.rxpdo, (int)ETCConstants.ETC_RXPDO_ENTRIES, (int)ETCConstants.ETC_RXPDO_INFOENTRIES);
 			EtherCATModuleClass.PdoType[] txPdos = AddSlavePdoSection(builder, connector, ETCConstants.ETC_PARAMETERSECTION_TX, (int)ETCConstants.ETC_NOTXPDO, "Parameter_NumberOfTx", device.txpdo, (int)ETCConstants.ETC_TXPDO_ENTRIES, (int)ETCConstants.ETC_TXPDO_INFOENTRIES);
-			// The I/O channels: outputs from the RxPDOs after ETC_OUT, inputs from the TxPDOs after ETC_INP.
+			// The I/O channels and their counts: outputs from the RxPDOs after ETC_OUT, inputs from the TxPDOs after ETC_INP.
 			int iOut = 0, iInp = 0;
 			CreateInOutputs(builder, connector, ETCConstants.ETC_OUT, ChannelType.Output, rxPdos.Where(p => p.Entry != null).ToArray(), ref iOut);
 			CreateInOutputs(builder, connector, ETCConstants.ETC_INP, ChannelType.Input, txPdos.Where(p => p.Entry != null).ToArray(), ref iInp);
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_MAPNUMBEROFOUTPUTS, ETCConstants.ETC_DESCR_MAPNUMBEROFOUTPUTS, PREFIX_STD_DWORD, iOut.ToString());
+			AddSlaveParameter(builder, generalsec, ETCConstants.ETC_MAPNUMBEROFINPUTS, ETCConstants.ETC_DESCR_MAPNUMBEROFINPUTS, PREFIX_STD_DWORD, iInp.ToString());
 
 			IBuilderFileRef xmlfileref = builder.AddFileRef(null, "local", "XMLFile", Path.GetFileName(device.sFileName));
 			info.AddFileRef(ETCConstants.FILEKEY_COMMON_XML, xmlfileref);
