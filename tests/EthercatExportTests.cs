@@ -35,6 +35,7 @@ namespace Tests
 			XElement[] slaves = config.Elements("Slave").ToArray(); // in ring order, auto-addressed, their mailbox protocol from the ESI
 			Assert.Equal(new[] { "Test IO 16:1001:4660:CoE:#x1600", "Test SoE drive:1002:22136:SoE:#x1600" }, slaves.Select(s => string.Join(":", (string)s.Element("Info").Element("Name"), (string)s.Element("Info").Element("PhysAddr"),
 				(string)s.Element("Info").Element("ProductCode"), (string)s.Element("Mailbox").Element("Protocol"), (string)s.Element("ProcessData").Element("RxPdo").Element("Index"))));
+			Assert.Contains(slaves[0].Descendants("Comment"), c => c.Value == "set fmmu 2(mailbox state)"); // its FMMU on the mailbox's status register
 			Assert.Equal("2", (string)config.Element("Cyclic").Element("Frame").Element("Cmd").Element("Cnt")); // the state read counts both slaves
 			Assert.Equal(new[] { "Test IO 16.Input", "Test SoE drive.Status word" }, config.Element("ProcessImage").Element("Inputs").Elements("Variable").Select(v => (string)v.Element("Name")));
 		}

@@ -148,9 +148,12 @@ namespace PELTELOR.ElreVia.Ethercat
 				// Access bit 0x01 reads, 0x02 writes: outputs are written, inputs and mailbox state read.
 				string stType = (fmmu.sType ?? string.Empty).ToUpperInvariant();
 				string stAccess = stType == "OUTPUTS" ? "2" : "1";
+				// The physical start is the first sync manager of the FMMU's kind; the mailbox state is the status register of sync manager 1.
+				ETCSM sm = device.sm.Cast<ETCSM>().FirstOrDefault(s => (s.sType ?? string.Empty).ToUpperInvariant() == stType);
+				string stPhysStart = stType == "MBOXSTATE" ? "16#80D" : "16#" + (sm == null || sm.sStartAddress == null ? "0" : sm.sStartAddress);
 				// The length is the process data of the PDOs assigned to a sync manager: RxPDOs are the outputs, TxPDOs the inputs.
 				AddSlaveStructParameter(builder, fmmusec, ETCConstants.ETC_FMMUPARAADR + (uint)i + 1, ETCConstants.PREFIX_TFMMU, "FMMU",
-					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1",
+					ETCConstants.ETC_PARAMETER_MMU_ACCESS, stAccess, ETCConstants.ETC_PARAMETER_MMU_FLAGS, "1", ETCConstants.ETC_PARAMETER_MMU_PHYSSTARTADR, stPhysStart,
 					ETCConstants.ETC_PARAMETER_MMU_LENGTH, PdoBytes(stType == "OUTPUTS" ? device.rxpdo : stType == "INPUTS" ? device.txpdo : null));
 			}
 
