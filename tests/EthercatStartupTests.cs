@@ -83,7 +83,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ModularSlave_ModulesAddedAndRemoved_PdosAndSdosRegeneratedByItsProfile()
+		public void ModularSlave_ModulesAddedRemovedAndPlugged_PdosAndSdosRegeneratedByItsProfile()
 		{
 			Guid io, soe;
 			Guid master = EthercatTests.NewMasterWithSlaves(out io, out soe);
@@ -97,6 +97,8 @@ namespace Tests
 			SystemInstances.ObjectMgr.RemoveObject(nProject, first);
 			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
 			Assert.Equal(new[] { "1|16#F030:16#0|Module count|1", "2|16#F030:16#1|Module ident|4097" }, Rows(Open(slave)));
+			DeviceRepository.UpdateDevice(nProject, SystemInstances.ObjectMgr.GetObjectToRead(nProject, slave).SubObjectGuids.Single(), "999_MDP_1002"); // another module plugged in its place
+			Assert.Equal(new[] { "1|16#F030:16#0|Module count|1", "2|16#F030:16#1|Module ident|4098" }, Rows(Open(slave)));
 		}
 	}
 }

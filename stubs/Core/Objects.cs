@@ -177,7 +177,7 @@ namespace _3S.CoDeSys.Core.Objects
 		public event EventHandler AfterEndCompoundAction;
 		public event UndoEventHandler ActionUndone;
 		public event UndoEventHandler ActionRedone;
-		/// <summary>Adding or removing an object is an action of its own, which ends here.</summary>
+		/// <summary>Adding or removing an object, or plugging a device, is an action of its own, which ends here.</summary>
 		internal void EndAction() { AfterEndCompoundAction?.Invoke(this, EventArgs.Empty); }
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the host platform: "Update device". The device takes the identification and connectors
+// Stand-in for the host platform: "Update device" (and plugging another device in its place). The device takes the identification and connectors
 // of another description; for each connector the IUpdateDeviceParametersFactory plug-in that matches
 // decides which of the old parameters stay and which of the new ones are merged or added.
 using System;
@@ -48,6 +48,7 @@ namespace _3S.CoDeSys.Host
 			}
 			device.Update(updated, connectors);
 			SystemInstances.ObjectMgr.SetObject(mo, true);
+			((UndoManager)SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle)).EndAction();
 		}
 	}
 }
