@@ -166,8 +166,9 @@ namespace _3S.CoDeSys.Core.Views
 				DeviceObject.IDeviceDescriptionConverterFactory factory = (DeviceObject.IDeviceDescriptionConverterFactory)manager.CreateInstance(converter);
 				import.DropDownItems.Add(factory.Name + "...", null, (s, e) => AskPath(new OpenFileDialog(), factory.FileFilter, p => Host.DeviceRepository.Import(factory, p)));
 			}
-			menu.Items.Add(new ToolStripMenuItem("&Project", null, addDevice, import));
-			((ToolStripMenuItem)menu.Items[1]).DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject?.ActiveApplication ?? Guid.Empty));
+			ToolStripMenuItem project = new ToolStripMenuItem("&Project", null, addDevice, import);
+			project.DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject?.ActiveApplication ?? Guid.Empty));
+			menu.Items.Add(project);
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&About", null, OnAbout);
 			menu.Items.Add(help);

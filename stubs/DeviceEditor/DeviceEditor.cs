@@ -53,11 +53,8 @@ namespace _3S.CoDeSys.DeviceEditor
 		string PageIdentifier { get; }
 	}
 
-	/// <summary>A connector editor the device editor reloads after connecting it and saves with the device.</summary>
 	public interface IBaseDeviceEditor
 	{
-		void Reload();
-		void Save(bool bCommit);
 	}
 
 	public interface IConnectorEditor

@@ -32,7 +32,6 @@ namespace _3S.CoDeSys.Host
 				if (editor == null) continue;
 				editor.ConnectorId = connector.ConnectorId;
 				editor.ConnectorEditorFrame = this;
-				if (!(editor is IEditorPage)) (editor as IBaseDeviceEditor)?.Reload(); // an editor apart from its pages makes them here
 				editors.Add(editor);
 				editor.Reload();
 			}
@@ -57,8 +56,8 @@ namespace _3S.CoDeSys.Host
 		public IMetaObject GetObjectToModify() { return SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid); }
 		void IEditor.Reload() { UpdatePages(null); }
 
-		/// <summary>Saves the connector editors that save themselves.</summary>
-		public void Save(bool bCommit) { foreach (IBaseDeviceEditor editor in Editors.OfType<IBaseDeviceEditor>()) editor.Save(bCommit); }
+		/// <summary>Saves the connector editors.</summary>
+		public void Save(bool bCommit) { foreach (IConnectorEditor editor in Editors) editor.Save(bCommit); }
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
 		public IConnectorEditor[] Editors { get; }

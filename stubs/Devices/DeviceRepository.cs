@@ -12,8 +12,11 @@ namespace _3S.CoDeSys.Host
 {
 	public static partial class DeviceRepository
 	{
+		/// <summary>The repository's folder beside the exe: the descriptions and the files they name.</summary>
+		private static string Folder => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices");
+
 		private static IEnumerable<XElement> Descriptions =>
-			Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices"), "*.devdesc.xml").OrderBy(f => f).Select(f => XElement.Load(f));
+			Directory.GetFiles(Folder, "*.devdesc.xml").OrderBy(f => f).Select(f => XElement.Load(f));
 
 		/// <summary>The devices of the repository: identification id and name.</summary>
 		public static IEnumerable<KeyValuePair<string, string>> Devices =>
@@ -44,9 +47,9 @@ namespace _3S.CoDeSys.Host
 				description.Position = 0;
 				XElement device = XElement.Load(description);
 				string stFile = string.Concat(((string)device.Attribute("Id") + "_" + (string)device.Attribute("Version")).Select(c => char.IsLetterOrDigit(c) ? c : '_'));
-				device.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", stFile + ".devdesc.xml"));
+				device.Save(Path.Combine(Folder, stFile + ".devdesc.xml"));
 				foreach (XElement file in device.Elements("File")) // a file the converter names beside the imported one
-					File.Copy(Path.Combine(Path.GetDirectoryName(stPath), (string)file.Attribute("Path")), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")), true);
+					File.Copy(Path.Combine(Path.GetDirectoryName(stPath), (string)file.Attribute("Path")), Path.Combine(Folder, (string)file.Attribute("Path")), true);
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace _3S.CoDeSys.Host
 			device.Vendor = (string)description.Attribute("Vendor") ?? string.Empty;
 			device.FunctionalChildrenTypeGuids = description.Elements("FunctionalChild").Select(f => new Guid((string)f.Attribute("TypeGuid"))).ToArray();
 			foreach (XElement file in description.Elements("File"))
-				device.DeviceInfo.AdditionalFiles[(string)file.Attribute("Key")] = new RepositoryFileReference(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", (string)file.Attribute("Path")));
+				device.DeviceInfo.AdditionalFiles[(string)file.Attribute("Key")] = new RepositoryFileReference(System.IO.Path.Combine(Folder, (string)file.Attribute("Path")));
 			foreach (XElement connectorDescription in description.Elements("Connector"))
 			{
 				Connector connector = device.Connectors.Cast<Connector>().First(c => c.ConnectorId == (int)connectorDescription.Attribute("Id"));
