@@ -554,11 +554,11 @@ namespace PELTELOR.ElreVia.Ethercat
             try
             {
                 mmu.dwGlobStartAdr = (uint)_tbGlobStartAddr.Value;
-                mmu.uiLength = (uint)Shown(_tbLength);
-                mmu.byStartBit = (byte)Shown(_tbStartBit);
-                mmu.byEndBit = (byte)Shown(_tbEndBit);
+                mmu.uiLength = (uint)FormSyncman.Shown(_tbLength);
+                mmu.byStartBit = (byte)FormSyncman.Shown(_tbStartBit);
+                mmu.byEndBit = (byte)FormSyncman.Shown(_tbEndBit);
                 mmu.uiPhysStartAdr = (uint)_tbPhysStartAddr.Value;
-                mmu.byLogicalStartBit = (byte)Shown(_tbLogStartBit);
+                mmu.byLogicalStartBit = (byte)FormSyncman.Shown(_tbLogStartBit);
                 // Access and flags are rebuilt from the check boxes, so any other bits held in a
                 // loaded entry are not carried over.
                 mmu.byAccess = 0;
@@ -570,13 +570,6 @@ namespace PELTELOR.ElreVia.Ethercat
             catch
             {}
             return mmu;
-        }
-
-        /// <summary>The number the box shows: under Mono, Value keeps the old number until the box is left, so typed text is read.</summary>
-        private static decimal Shown(NumericUpDown box)
-        {
-            uint uiValue;
-            return uint.TryParse(box.Text, out uiValue) ? Math.Min(Math.Max(uiValue, box.Minimum), box.Maximum) : box.Value;
         }
 
         /// <summary>

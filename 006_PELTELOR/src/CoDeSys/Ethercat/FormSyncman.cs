@@ -63,7 +63,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		}
 
 		/// <summary>The number the box shows: under Mono, Value keeps the old number until the box is left, so typed text is read.</summary>
-		private static decimal Shown(NumericUpDown box)
+		internal static decimal Shown(NumericUpDown box)
 		{
 			uint uiValue;
 			return uint.TryParse(box.Text, box.Hexadecimal ? System.Globalization.NumberStyles.HexNumber : System.Globalization.NumberStyles.Integer, null, out uiValue) ? Math.Min(Math.Max(uiValue, box.Minimum), box.Maximum) : box.Value;
