@@ -101,8 +101,13 @@ namespace Tests
 			long about = OpenAbout(frame, out HashSet<string> names);
 			Program.Click(about, 176, 412); // the link
 			long detailed = Program.WaitWindow("^Detailed Version Information$", 10);
-			Program.Click(detailed, 340, 416); // Export...
-			Assert.NotEqual(0, Program.WaitWindow("^Export version information$", 10));
+			long export = 0;
+			for (int i = 0; i < 3 && export == 0; i++) // the window has its name before it is shown: a click may come too early
+			{
+				Program.Click(detailed, 340, 416); // Export...
+				export = Program.WaitWindow("^Export version information$", 10);
+			}
+			Assert.NotEqual(0, export);
 			Program.Run("xdotool", "type \"" + stFile + "\"");
 			Program.Run("xdotool", "key Return");
 			Thread.Sleep(2000);
