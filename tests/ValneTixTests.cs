@@ -95,9 +95,13 @@ namespace Tests
 			File.Delete(stProfile);
 			File.Delete(stDll);
 			Assert.NotEqual(0, dialog);
-			Thread.Sleep(1000); // until the dialog takes clicks
-			Program.Click(dialog, 329, 372); // Send
-			Assert.True(p.WaitForExit(60000));
+			// Send, again until the dialog takes the click and goes (a click before it takes clicks is lost)
+			for (int i = 0; i < 50 && Program.WaitWindow("^Program error$", 0) != 0; i++)
+			{
+				Program.Click(dialog, 329, 372);
+				for (int j = 0; j < 10 && Program.WaitWindow("^Program error$", 0) != 0; j++) Thread.Sleep(200);
+			}
+			Assert.True(p.WaitForExit(180000));
 			Assert.Equal(1, p.ExitCode);
 			string stZip = Directory.GetFiles(stOutbox, "BugReport.zip", SearchOption.AllDirectories).Single();
 			using (ZipArchive zip = ZipFile.OpenRead(stZip))
@@ -107,7 +111,7 @@ namespace Tests
 			long select = Program.WaitWindow("^Select profile$", 60);
 			Assert.NotEqual(0, select);
 			Program.Close(select);
-			Thread.Sleep(2000);
+			for (int i = 0; i < 300 && Program.Run("pgrep", "-f " + Program.Exe) != ""; i++) Thread.Sleep(200);
 			Assert.Equal("", Program.Run("pgrep", "-f " + Program.Exe));
 		}
 	}
