@@ -1,9 +1,11 @@
 // Part 002: the PROFINET scan page on the endpoint adapter below a netX coupler, run in-process
 // through the plug-in's own code against the gateway stand-in (stations from a copy of its data file).
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using _3S.CoDeSys.Core;
@@ -18,7 +20,7 @@ namespace Tests
 	public class ProfinetScanTests : IDisposable
 	{
 		static IProject project;
-		static Guid coupler;
+		static Guid coupler, adapter;
 		static string stStations;
 
 		/// <summary>A new project with a coupler and an endpoint adapter below it; the adapter's editor opened.</summary>
@@ -29,7 +31,7 @@ namespace Tests
 			stStations = Path.Combine(Path.GetDirectoryName(project.Path), "Stations.txt");
 			File.Copy(Path.Combine(Program.Dir, "GHandleStations.txt"), stStations);
 			Environment.SetEnvironmentVariable("GHANDLE_STATIONS", stStations);
-			return Open(DeviceRepository.AddDevice(project.Handle, coupler, "0000 0080"));
+			return Open(adapter = DeviceRepository.AddDevice(project.Handle, coupler, "0000 0080"));
 		}
 
 		/// <summary>The device's editor, opened in the main window as a double click on the device opens it.</summary>
@@ -46,6 +48,7 @@ namespace Tests
 		{
 			Button logout = Host.Find<DeviceEditorView>(SystemInstances.Engine.Frame.Form)?.Controls.Find("Logout", true).OfType<Button>().FirstOrDefault();
 			logout?.PerformClick();
+			Environment.SetEnvironmentVariable("GHANDLE_GATEWAY", null);
 			SystemInstances.Engine.Frame.Form.Hide();
 		}
 
@@ -58,6 +61,18 @@ namespace Tests
 		}
 
 		static string Status(Control view) { return Host.Find<StatusStrip>(view).Items.Cast<ToolStripItem>().Single().Text; }
+
+		/// <summary>The status line as drawn: its background (a transparent one shows black) is not its text's colour.</summary>
+		static void AssertReadable(Control view)
+		{
+			StatusStrip strip = Host.Find<StatusStrip>(view);
+			using (Bitmap bitmap = new Bitmap(strip.Width, strip.Height))
+			{
+				strip.DrawToBitmap(bitmap, new Rectangle(Point.Empty, strip.Size));
+				Color back = bitmap.GetPixel(strip.Width / 2, 1);
+				Assert.NotEqual(strip.Items[0].ForeColor.ToArgb(), Color.FromArgb(back.R * back.A / 255, back.G * back.A / 255, back.B * back.A / 255).ToArgb());
+			}
+		}
 
 		static string Text(string stName) { return new ResourceManager("GarteDor.Properties.Resources", typeof(GarteDor.ProfinetScanControl).Assembly).GetString(stName); }
 
@@ -78,6 +93,9 @@ namespace Tests
 		}
 
 		static ICustomItemList2 RootItems() { return (ICustomItemList2)((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, coupler).Object).CustomItems; }
+
+		/// <summary>The data of the root device's custom item, base64 as stored.</summary>
+		static string RootItem(string stName) { return XElement.Parse(RootItems().Cast<ICustomItem>().Single(i => i.Name == stName).Data).Value; }
 
 		static string LedFile => Application.StartupPath + "\\ProfinetScanLed.xml";
 
@@ -106,23 +124,33 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SelectGateway_StoresTheGatewaySettingsInTheRootDevice_NextLoginReadsThemBack()
+		public void SelectGateway_StoresTheChosenGatewayInTheRootDevice_NextLoginReadsItBack_StatusLineReadable()
 		{
+			Environment.SetEnvironmentVariable("GHANDLE_GATEWAY", "Tcp/Ip;192.168.1.50");
 			DeviceEditorView view = LoggedIn();
 			Assert.True(Get<Button>(view, "ScanSlaves").Enabled);
 			Assert.False(Get<Button>(view, "SelectGateway").Enabled);
-			Assert.Equal(new[] { "GatewayDevDesc", "GatewayParameter" }, RootItems().Cast<ICustomItem>().Select(i => i.Name).OrderBy(n => n));
-			string stStored = Convert.ToBase64String(new byte[] { 7, 0, 0, 0, 5, 0, 0, 0, 1, 2, 3, 4, 5 });
-			IMetaObject root = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, coupler);
-			ICustomItemList2 items = (ICustomItemList2)((IDeviceObject)root.Object).CustomItems;
-			items.RemoveAt(items.FindCustomItems("GatewayParameter").Single());
-			items.Add("<GatewayParameter>" + stStored + "</GatewayParameter>", 0);
-			SystemInstances.ObjectMgr.SetObject(root, true);
+			string stParameter = RootItem("GatewayParameter"), stDevDesc = RootItem("GatewayDevDesc");
+			Assert.Equal("\x01\0\0\0\x0C\0\0\0192.168.1.50", Encoding.ASCII.GetString(Convert.FromBase64String(stParameter)));
+			Assert.Equal("Tcp/Ip\0\0Tcp/Ip\0", Encoding.ASCII.GetString(Convert.FromBase64String(stDevDesc)));
 			Click(view, "Logout");
+			project.Save();
+			project.Close();
+			project = SystemInstances.Engine.Projects.OpenProject(project.Path, true);
+			Environment.SetEnvironmentVariable("GHANDLE_GATEWAY", null); // the dialog confirms what the login read back
+			view = Open(adapter);
 			Click(view, "SelectGateway");
 			Assert.True(Get<Button>(view, "ScanSlaves").Enabled);
-			ICustomItemList2 read = RootItems();
-			Assert.Equal("<GatewayParameter>" + stStored + "</GatewayParameter>", read[read.FindCustomItems("GatewayParameter").Single()].Data);
+			Assert.Equal(stParameter, RootItem("GatewayParameter"));
+			Assert.Equal(stDevDesc, RootItem("GatewayDevDesc"));
+			Scan(view);
+			Assert.Equal(Text("ActualFoundSlaves") + Stations().Length, Status(view));
+			AssertReadable(view);
+			Select(view, 0);
+			Get<ComboBox>(view, "IPAddressCombo").Text = "127.0.0.5";
+			Click(view, "AssignIPAddress");
+			Assert.Equal(Text("IpaddressInvalid"), Status(view));
+			AssertReadable(view);
 		}
 
 		[Fact]

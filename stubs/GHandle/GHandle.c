@@ -334,10 +334,26 @@ intptr_t GHndClientLoadGP(GHGatewayParameters *pgb, const uint8_t *pData)
 	return 1;
 }
 
-/* The gateway dialog of the stand-in shows nothing: it confirms the parameters it was given. */
+static void DevDescSet(DevDesc *d, const char *device, const char *project, const char *instance);
+
+/* The gateway dialog of the stand-in shows nothing. The gateway the user chooses is the setting
+   GHANDLE_GATEWAY, "device;gateway address" (e.g. "Tcp/Ip;192.168.1.50"): the dialog returns the device as
+   the description's device and instance name and the address as the gateway parameters' data (type 1).
+   Without the setting it confirms the parameters it was given. */
 intptr_t GHndClientParameterDialog(void *hWndParent, GHDialogParameters *parms)
 {
+	const char *setting = getenv("GHANDLE_GATEWAY"), *address = setting ? strchrnul(setting, ';') : NULL;
+	DevDesc *current = parms->hddCurrent;
 	GHndClientCopyGP(&parms->gpOut, &parms->gpIn);
+	if (!setting || !*setting || !current) return IDOK;
+	char *device = strndup(setting, address - setting);
+	DevDescSet(current, device, current->project, device);
+	free(device);
+	address += *address == ';';
+	free(parms->gpOut.pData);
+	parms->gpOut.ulType = 1;
+	parms->gpOut.ulDataSize = strlen(address);
+	parms->gpOut.pData = parms->gpOut.ulDataSize ? strdup(address) : NULL;
 	return IDOK;
 }
 

@@ -368,9 +368,8 @@ namespace GarteDor
         private void StoreGatewaySettingsInDeviceObject()
         {
             // save connection parameters and device description
-            byte[] gateway_temp= new byte[13];
-            // The saved gateway parameters are assumed to fit in 13 bytes. The device description
-            // buffer is sized from the handle instead.
+            // The saved gateway parameters are their type and data size (4 bytes each) and the data.
+            byte[] gateway_temp= new byte[8 + m_gd.ulDataSize];
             GatewayAccess.GHndClientSaveGP(ref m_gd, gateway_temp);
             DRAVEVIO.ProfinetScan.Utilities.SaveCustomItem("GatewayParameter", gateway_temp, PlcGuid);
 

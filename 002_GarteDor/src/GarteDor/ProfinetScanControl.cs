@@ -423,7 +423,7 @@ namespace GarteDor
       /// <summary>
       /// Shows one message in the status strip. Calls from other threads are marshalled to the UI
       /// thread with Invoke. Text starting with "error" or "Error" turns the strip red; anything
-      /// else resets it to transparent.
+      /// else resets it to its own colour.
       /// </summary>
       private void set_status(String text)
       {
@@ -443,7 +443,7 @@ namespace GarteDor
                   }
                   else
                   {
-                      statusStrip1.BackColor = Color.Transparent;
+                      statusStrip1.ResetBackColor();
                   }
                   statusStrip1.Items.Clear();
                   statusStrip1.Items.Add(text);
