@@ -1,5 +1,6 @@
 // Part 006 (EtherCAT configurator): Project > Build on a PLC whose application references the EtherCAT
-// driver library, with a master and two imported slaves; the part's messages in the message view.
+// driver library (named by the master's description), with a master and two imported slaves; the part's
+// messages in the message view.
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -21,18 +22,14 @@ namespace Tests
 		[Fact]
 		public void Build_PutsEtcConstantsOfMasterAndSlaves_MasterAddedCreatedItsTaskWithCycleTime()
 		{
-			Guid ioSlave, soeSlave, application = Guid.Empty;
-			EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave, plc =>
-			{
-				int handle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
-				ApplicationObject app = new ApplicationObject { Libraries = { "IoDrvEthercat, 1.0.0.0 (DRAVEVIO)" } };
-				application = ObjectMgr.AddObject(handle, ObjectMgr.GetObjectToRead(handle, plc).SubObjectGuids.Single(), Guid.NewGuid(), app, "Application");
-			});
-			MenuStrip menu = Host.Find<MenuStrip>(SystemInstances.FrameForm);
-			((ToolStripMenuItem)menu.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == "&Project").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "&Build")).PerformClick();
+			Guid ioSlave, soeSlave;
+			EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
+			EthercatTests.ClickMenu("&Project", "&Build");
 			Assert.Equal("1 2 0 4 4", string.Join(" ", new[] { "MASTERS", "SLAVES", "SDO", "INPUT_BYTES", "OUTPUT_BYTES" }.Select(n => Compiler.GlobalConstants["ETC_CONSTANTS"]["_ETC_NUMBER_OF_" + n])));
 			int h = SystemInstances.Engine.Projects.PrimaryProject.Handle;
-			IMetaObject taskConfig = ObjectMgr.GetObjectToRead(h, ObjectMgr.GetObjectToRead(h, application).SubObjectGuids.Single());
+			IMetaObject application = ObjectMgr.GetObjectToRead(h, SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication);
+			Assert.Equal(new[] { "IoDrvEthercat, 1.0.0.0 (DRAVEVIO)" }, ((ApplicationObject)application.Object).Libraries);
+			IMetaObject taskConfig = ObjectMgr.GetObjectToRead(h, application.SubObjectGuids.Single());
 			ITaskObject task = Assert.IsAssignableFrom<ITaskObject>(ObjectMgr.GetObjectToRead(h, taskConfig.SubObjectGuids.Single()).Object);
 			Assert.Equal("EtherCAT master 4000 µs EtherCAT master.EtherCAT_Task", string.Join(" ", task.Name, task.Interval, task.IntervalUnit, task.POUs.Single().Name));
 		}

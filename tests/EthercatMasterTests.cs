@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using _3S.CoDeSys.ApplicationObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Objects;
@@ -99,8 +98,7 @@ namespace Tests
 			Guid master = EthercatTests.NewMasterWithSlaves(out io, out soe);
 			int h = SystemInstances.Engine.Projects.PrimaryProject.Handle;
 			IObjectManager objectMgr = SystemInstances.ObjectMgr;
-			Guid logic = objectMgr.AddObject(h, objectMgr.GetObjectToRead(h, master).ParentObjectGuid, Guid.NewGuid(), new GenericObject(), "Plc Logic");
-			Guid app = objectMgr.AddObject(h, logic, Guid.NewGuid(), new ApplicationObject(), "Application");
+			Guid app = SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication; // the PLC's, below its Plc Logic
 			string[] Messages() { return SystemInstances.MessageStorage.GetMessages(EtherCATMessageCategory.Instance).Select(m => m.Text).ToArray(); }
 			void Modify(Guid device, uint id, string stValue)
 			{

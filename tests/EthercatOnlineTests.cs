@@ -1,11 +1,10 @@
 // Part 006 online, against the stand-in's online PLC device: the master page's Browse dialog and a
-// slave's online page (state, FoE, EEPROM) on a master with the two slaves of the test ESI.
+// slave's online page (state, FoE, EEPROM; gone after Online > Logout) on a master with the two slaves of the test ESI.
 using System;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using _3S.CoDeSys.ApplicationObject;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Online;
 using _3S.CoDeSys.Core.Views;
@@ -19,14 +18,12 @@ namespace Tests
 	{
 		static Guid plc, ioSlave, soeSlave;
 
-		/// <summary>The test ESI's master and slaves below a PLC; an application below the PLC's logic node, logged in.</summary>
+		/// <summary>The test ESI's master and slaves below a PLC, whose application Online > Login logs in.</summary>
 		static Guid NewLoggedInMaster()
 		{
 			Guid master = EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
-			int nProject = SystemInstances.Engine.Projects.PrimaryProject.Handle;
-			plc = SystemInstances.ObjectMgr.GetObjectToRead(nProject, master).ParentObjectGuid;
-			Guid logic = SystemInstances.ObjectMgr.GetObjectToRead(nProject, plc).SubObjectGuids.First();
-			((OnlineManager)SystemInstances.OnlineMgr).Login(SystemInstances.ObjectMgr.AddObject(nProject, logic, Guid.NewGuid(), new ApplicationObject(), "Application"));
+			plc = SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, master).ParentObjectGuid;
+			EthercatTests.ClickMenu("&Online", "&Login");
 			return master;
 		}
 
@@ -98,6 +95,18 @@ namespace Tests
 			Click(OnlinePage(soeSlave), "_btPreOp");
 			OnlineDevice device = (OnlineDevice)SystemInstances.OnlineMgr.GetOnlineDevice(plc);
 			Assert.Equal(new byte[] { 8, 2 }, device.SlaveStates.Values);
+		}
+
+		[Fact]
+		public void Logout_RemovesOnlinePage_LoginShowsItAgain()
+		{
+			NewLoggedInMaster();
+			DeviceEditorView view = OnlinePage(ioSlave);
+			Assert.Single(view.Controls.Find("_btOp", true));
+			EthercatTests.ClickMenu("&Online", "Log&out");
+			Assert.Empty(view.Controls.Find("_btOp", true));
+			EthercatTests.ClickMenu("&Online", "&Login");
+			Assert.Single(view.Controls.Find("_btOp", true));
 		}
 
 		[Fact]

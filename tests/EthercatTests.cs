@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.DeviceObject;
@@ -26,17 +27,23 @@ namespace Tests
 			}
 		}
 
-		/// <summary>A new project: the test ESI imported, a PLC (given to addToPlc), an EtherCAT master below it and the CoE and SoE slaves below that.</summary>
-		public static Guid NewMasterWithSlaves(out Guid ioSlave, out Guid soeSlave, Action<Guid> addToPlc = null)
+		/// <summary>A new project: the test ESI imported, a PLC (with its application), an EtherCAT master below it and the CoE and SoE slaves below that.</summary>
+		public static Guid NewMasterWithSlaves(out Guid ioSlave, out Guid soeSlave)
 		{
 			IProject project = Host.NewProject();
 			DeviceRepository.Import(Converter, Path.Combine(Program.Dir, "Data", "EtherCAT_Test.xml"));
 			Guid plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
-			addToPlc?.Invoke(plc);
 			Guid master = DeviceRepository.AddDevice(project.Handle, plc, MASTER);
 			ioSlave = DeviceRepository.AddDevice(project.Handle, master, IO_SLAVE);
 			soeSlave = DeviceRepository.AddDevice(project.Handle, master, SOE_SLAVE);
 			return master;
+		}
+
+		/// <summary>Clicks the item of the main window's menu, as a user does.</summary>
+		public static void ClickMenu(string stMenu, string stItem)
+		{
+			MenuStrip menu = Host.Find<MenuStrip>(SystemInstances.FrameForm);
+			menu.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == stMenu).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == stItem).PerformClick();
 		}
 
 		[Fact]

@@ -25,12 +25,12 @@ namespace Tests
 	{
 		static IObjectManager ObjectMgr => SystemInstances.ObjectMgr;
 
-		/// <summary>A new project with the PLC of the repository and its legacy PLC logic node.</summary>
+		/// <summary>A new project with the PLC of the repository and its legacy PLC logic node (its first child, before the Plc Logic of its application).</summary>
 		static IMetaObject NewPlc(out Guid plc)
 		{
 			IProject project = Host.NewProject();
 			plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
-			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.GetObjectToRead(project.Handle, plc).SubObjectGuids.Single());
+			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.GetObjectToRead(project.Handle, plc).SubObjectGuids.First());
 		}
 
 		[Fact]
@@ -41,7 +41,7 @@ namespace Tests
 			LegacyPLCLogic logic = Assert.IsType<LegacyPLCLogic>(node.Object);
 			Assert.Equal("AC500 PLC", logic.DeviceName);
 			Assert.Throws<InvalidOperationException>(() => ObjectMgr.AddObject(node.ProjectHandle, plc, Guid.NewGuid(), new LegacyPLCLogic(), "Logic2"));
-			Assert.Single(ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).SubObjectGuids);
+			Assert.Equal(new[] { "Logic", "Plc Logic" }, ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).SubObjectGuids.Select(g => ObjectMgr.GetMetaObjectStub(node.ProjectHandle, g).Name)); // the node and the application's Plc Logic
 			Assert.True(logic.CheckName("Logic_1"));
 			Assert.False(logic.CheckName("Lögik"));
 			Assert.False(logic.CheckName("com1"));

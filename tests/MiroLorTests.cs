@@ -31,13 +31,13 @@ namespace Tests
 			return Program.WaitWindow(Program.MainWindow, 10);
 		}
 
-		/// <summary>Help > About (a click on the Help menu, after File and Project, then on its first item); returns the box once loaded, with the names of all windows.</summary>
+		/// <summary>Help > About (a click on the Help menu, after File, Project and Online, then on its first item); returns the box once loaded, with the names of all windows.</summary>
 		static long OpenAbout(long frame, out HashSet<string> names)
 		{
 			long about = 0;
 			for (int i = 0; i < 3 && about == 0; i++)
 			{
-				Program.Click(frame, 151, 12);
+				Program.Click(frame, 218, 12);
 				Thread.Sleep(500);
 				Program.Run("xdotool", "key Down Return");
 				about = Program.WaitWindow("^About$", 5);

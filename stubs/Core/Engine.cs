@@ -169,6 +169,10 @@ namespace _3S.CoDeSys.Core.Views
 			ToolStripMenuItem project = new ToolStripMenuItem("&Project", null, addDevice, import);
 			project.DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject?.ActiveApplication ?? Guid.Empty));
 			menu.Items.Add(project);
+			ToolStripMenuItem online = new ToolStripMenuItem("&Online");
+			online.DropDownItems.Add("&Login", null, (s, e) => OnActiveApplication(((Online.OnlineManager)SystemInstances.OnlineMgr).Login));
+			online.DropDownItems.Add("Log&out", null, (s, e) => OnActiveApplication(((Online.OnlineManager)SystemInstances.OnlineMgr).Logout));
+			menu.Items.Add(online);
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&About", null, OnAbout);
 			menu.Items.Add(help);
@@ -201,6 +205,13 @@ namespace _3S.CoDeSys.Core.Views
 			addDevice.DropDownItems.Clear();
 			foreach (var device in Host.DeviceRepository.Devices)
 				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, (Guid?)_tree.SelectedNode?.Tag ?? Guid.Empty, device.Key));
+		}
+
+		/// <summary>Online > Login / Logout: the primary project's active application, if it has one.</summary>
+		private static void OnActiveApplication(Action<Guid> action)
+		{
+			Guid application = SystemInstances.Engine.Projects.PrimaryProject?.ActiveApplication ?? Guid.Empty;
+			if (application != Guid.Empty) action(application);
 		}
 
 		private void AskPath(FileDialog dlg, Action<string> open) { AskPath(dlg, "Project (*.project)|*.project", open); }

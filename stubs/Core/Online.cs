@@ -1,8 +1,8 @@
 // Stand-in for the host platform: the online manager and the online PLC device. The stand-in's
 // device keeps no connection to hardware: it connects when asked and answers the services the parts
 // send from state it keeps (EtherCAT: the machine's network adapters, slave states, FoE files and
-// EEPROM bytes); other services get an empty response. Applications are logged out until a job
-// logs them in.
+// EEPROM bytes); other services get an empty response. Applications are logged out until Online >
+// Login logs them in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -340,6 +340,14 @@ namespace _3S.CoDeSys.Core.Online
 		{
 			_loggedIn.Add(applicationGuid);
 			AfterApplicationLogin?.Invoke(this, new OnlineEventArgs(applicationGuid));
+			ApplicationStateChanged?.Invoke(this, new OnlineEventArgs(applicationGuid));
+		}
+
+		/// <summary>Logs the application out, as Online > Logout does, and tells the subscribers.</summary>
+		public void Logout(Guid applicationGuid)
+		{
+			_loggedIn.Remove(applicationGuid);
+			AfterApplicationLogout?.Invoke(this, new OnlineEventArgs(applicationGuid));
 			ApplicationStateChanged?.Invoke(this, new OnlineEventArgs(applicationGuid));
 		}
 

@@ -19,7 +19,7 @@ namespace _3S.CoDeSys.Core
 		string Path { get; }
 		bool Dirty { get; }
 		ISVNode[] SelectedSVNodes { get; }
-		/// <summary>The application that a login goes to: the first application object of the project.</summary>
+		/// <summary>The application that a build and a login go to.</summary>
 		Guid ActiveApplication { get; }
 		void Save();
 		void SaveAs(string stPath);
@@ -58,7 +58,14 @@ namespace _3S.CoDeSys.Core
 
 		public ISVNode[] SelectedSVNodes => Selection.Where(g => Store.Objects.ContainsKey(g)).Select(g => (ISVNode)new SVNode(Handle, g)).ToArray();
 
-		public Guid ActiveApplication => Store.Objects.Values.Where(m => m.Object is ApplicationObject.IApplicationObject).Select(m => m.ObjectGuid).FirstOrDefault();
+		private Guid _activeApplication;
+
+		/// <summary>The application last created with a PLC while it exists, else the project's first application.</summary>
+		public Guid ActiveApplication
+		{
+			get { return Store.Objects.ContainsKey(_activeApplication) ? _activeApplication : Store.Objects.Values.Where(m => m.Object is ApplicationObject.IApplicationObject).Select(m => m.ObjectGuid).FirstOrDefault(); }
+			internal set { _activeApplication = value; }
+		}
 
 		public void Save() { SaveAs(Path); }
 

@@ -31,6 +31,7 @@ namespace _3S.CoDeSys.Host
 			Describe(device, description);
 			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
 			AddFunctionalChildren(nProjectHandle, deviceGuid, description);
+			AddLibraries(nProjectHandle, deviceGuid, description);
 			return deviceGuid;
 		}
 
