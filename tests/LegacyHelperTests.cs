@@ -12,6 +12,7 @@ using IProject = _3S.CoDeSys.Core.IProject;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.DeviceObject;
+using _3S.CoDeSys.Host;
 using PELTELOR.ElreVia.GarnoRen;
 using PELTELOR.ElreVia.LegacyHelper;
 using V23IdeStandIn;
@@ -152,38 +153,40 @@ namespace Tests
 			Assert.True(File.Exists(Node(a).ProjectInfo.V23ProjectPath));
 		}
 
-		/// <summary>A safe device with its SDD file and, in the project, its safety parameter files.</summary>
-		static IMetaObject AddSafeDevice(IProject project, Guid parent, string stName, Connector connector)
-		{
-			string stSdd = Path.Combine(Path.GetDirectoryName(project.Path), stName + ".xml");
-			File.WriteAllText(stSdd, "<sdd><params_facet name='F-Parameter' motorola='true'/><stack_params_info><blob_section bit_offset='16' bit_length='112'/></stack_params_info></sdd>");
-			DeviceObject device = new DeviceObject("2000 0001", connector);
-			device.AdditionalFiles[SafetyFileAndDirHelper.FILEKEY_COMMON_SAFETYSDD] = new RepositoryFileReference(stSdd);
-			Guid guid = Guid.NewGuid();
-			byte[] blob = { 9, 9, 1, 2, 0, 5, 0, 7, 1, 44, 0x12, 0x34, 0x56, 0x78, 0xAB, 0xCD };
-			ObjectMgr.SetAuxiliaryFileEntry(project.Handle, "safeparam_" + guid + ".blop", new MemoryStream(blob));
-			ObjectMgr.SetAuxiliaryFileEntry(project.Handle, "safeparam_" + guid + ".val", new MemoryStream(new byte[] { 1 }));
-			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.AddObject(project.Handle, parent, guid, device, stName));
-		}
-
-		static string Value(IMetaObject device, long lId) { return ((IDeviceObject)device.Object).Connectors[0].HostParameterSet.GetParameter(lId).Value; }
+		static IParameter Param(IProject project, Guid device, long lId) { return ((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, device).Object).Connectors[0].HostParameterSet.GetParameter(lId); }
 
 		[Fact]
-		public void AddSafeDevice_AddsSafetyModuleAndDefaultFParameters_FromSdd_SafetyFilesCopiedAndToolOpened()
+		public void IoBusSafetyModule_AddedBelowSafetyCoupler_GetsSafetyModuleAndFParametersFromSdd_ToolOpened_KeptOverSaveAndOpen()
 		{
 			IProject project = Host.NewProject();
-			Guid coupler = Add(project, Guid.Empty, new DeviceObject("2000 0002", new Connector(33020, new Parameter[0])), "Coupler").ObjectGuid;
-			IMetaObject io = AddSafeDevice(project, coupler, "SafeIO", new Connector(1, new[] { new Parameter(1, "Input", "std:BYTE") }));
-			Assert.Equal(new[] { "1", "1", "2", "5", "7", "300", "305419896", "43981" }, new long[] { 10894, 10900, 10901, 10902, 10903, 10904, 10905, 10906 }.Select(id => Value(io, id)));
-			Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(SafetyFileAndDirHelper.GetValFilePath(io.ObjectGuid)));
-			Assert.Equal(new[] { Path.Combine(Path.GetDirectoryName(project.Path), "SafeIO.xml"), SafetyFileAndDirHelper.GetBlobFilePath(io.ObjectGuid), "F-Parameter" }, _3S.CoDeSys.Safety.SafetyParameterTool.LastView);
+			Guid plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
+			Guid module = DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "0000 80FC"), "0000 9101");
+			long[] ids = { 10894, 10900, 10901, 10902, 10903, 10904, 10905, 10906 };
+			string[] expected = { "1", "8", "64", "1", "100", "150", "3166800171", "40977" }; // Safety_IOBus_Module.sdd.xml
+			Assert.Equal(expected, ids.Select(id => Param(project, module, id).Value));
+			Assert.Equal(new[] { Path.Combine(Program.Dir, "Devices", "Safety_IOBus_Module.sdd.xml"), SafetyFileAndDirHelper.GetBlobFilePath(module), "F-Parameter" }, _3S.CoDeSys.Safety.SafetyParameterTool.LastView);
+			byte[] blob = File.ReadAllBytes(SafetyFileAndDirHelper.GetBlobFilePath(module));
 
-			Guid pn = Add(project, Guid.Empty, new DeviceObject("2000 0003"), "PN").ObjectGuid;
-			Parameter record = new Parameter(1024, "F_Parameter", "localTypes:TF_ParameterRecordData", new DataElement("std:UINT"), new DataElement("std:UINT"), new DataElement("std:UINT"), new DataElement("ARRAY [0..13] OF BYTE"));
-			IMetaObject module = AddSafeDevice(project, pn, "SafePN", new Connector(82, new[] { record }, new CustomItem("Profinet", "<Profinet><RecordDataIndex_FPar>100</RecordDataIndex_FPar></Profinet>")));
-			Assert.Equal("1", Value(module, 10894));
+			string stPath = project.Path;
+			project.Save();
+			project.Close();
+			Directory.Delete(SafetyFileAndDirHelper.WORKFOLDER_PATH, true); // another start of the program has another one
+			project = SystemInstances.Engine.Projects.OpenProject(stPath, true);
+			Assert.Equal(blob, File.ReadAllBytes(SafetyFileAndDirHelper.GetBlobFilePath(module)));
+			Assert.True(File.Exists(SafetyFileAndDirHelper.GetValFilePath(module)));
+			Assert.Equal(expected, ids.Select(id => Param(project, module, id).Value));
+		}
+
+		[Fact]
+		public void ProfinetFModule_Added_GetsSafetyModuleAndFParameterRecordFromSdd()
+		{
+			IProject project = Host.NewProject();
+			Guid master = DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100"), "1020 0080");
+			Guid module = DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, master, "0000 0181"), "0000 0182");
+			Assert.Equal("1", Param(project, module, 10894).Value);
+			IParameter record = Param(project, module, 1024);
 			Assert.Equal("100", record.SubElements[1].Value);
-			Assert.Equal("[1, 2, 0, 5, 0, 7, 1, 44, 18, 52, 86, 120, 171, 205]", record.SubElements[3].Value);
+			Assert.Equal("[8, 64, 7, 208, 0, 7, 0, 125, 0, 0, 0, 0, 83, 63]", record.SubElements[3].Value); // PNIO_F_Module.sdd.xml
 		}
 
 		[Fact]
