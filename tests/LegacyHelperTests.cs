@@ -172,6 +172,7 @@ namespace Tests
 			project.Close();
 			Directory.Delete(SafetyFileAndDirHelper.WORKFOLDER_PATH, true); // another start of the program has another one
 			project = SystemInstances.Engine.Projects.OpenProject(stPath, true);
+			Assert.True(ObjectMgr.ExistsAuxiliaryFileEntry(project.Handle, SafetyFileAndDirHelper.GetBlobFileName(module)) && ObjectMgr.ExistsAuxiliaryFileEntry(project.Handle, SafetyFileAndDirHelper.GetValFileName(module)));
 			Assert.Equal(blob, File.ReadAllBytes(SafetyFileAndDirHelper.GetBlobFilePath(module)));
 			Assert.True(File.Exists(SafetyFileAndDirHelper.GetValFilePath(module)));
 			Assert.Equal(expected, ids.Select(id => Param(project, module, id).Value));
