@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
@@ -168,6 +169,15 @@ namespace Tests
 			Assert.Equal(new[] { "500", "2", "1", "0", "1", "536870911", "18" }, new long[] { 0, 2, 11600, 11601, 11602, 11603, 11604 }.Select(id => Param(bus, id).Value));
 			Param(bus, 11603).Value = 0x12345678.ToString();
 			Assert.Equal(new[] { "78", "56", "34", "12" }, new[] { 0, 1, 2, 3 }.Select(i => Get<TextBox>(view, "txtMaskByte" + i).Text));
+		}
+
+		[Fact]
+		public void CanBus_NumberTypedAndNotLeft_StoredByFileSave()
+		{
+			Guid bus = Add(NewCpu(), CAN_BUS);
+			Get<NumericUpDown>(Open(bus), "upDownNetwork").Controls.OfType<TextBox>().Single().Text = "3"; // typed, the box not left
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{0E1415D3-E28C-46ec-93B1-10A1D470F9DF}"), null); // File > Save
+			Assert.Equal("3", Param(bus, 2).Value);
 		}
 
 		[Fact]

@@ -141,6 +141,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DeviceChangedInItsEditor_FileSaveCommitsIt_NodeMarkedOutOfDate()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			Guid master = DeviceRepository.AddDevice(node.ProjectHandle, plc, "1020 0032");
+			ProjectInformation info = ((LegacyPLCLogic)node.Object).ProjectInfo;
+			info.ConfigUpToDate = true;
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.OpenDevice(master);
+			Host.Find<System.Windows.Forms.NumericUpDown>(Host.Find<DeviceEditorView>(frame)).Value = 50; // the PROFIBUS master's min. slave interval
+			Assert.True(info.ConfigUpToDate);
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{0E1415D3-E28C-46ec-93B1-10A1D470F9DF}"), null); // File > Save
+			Assert.False(info.ConfigUpToDate);
+			Assert.True(info.ShowNotUpToDateDialog);
+		}
+
+		[Fact]
 		public void TestGateway_ScansThroughGatewayLibrary_GivesItsDeviceItem()
 		{
 			Guid plc;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
@@ -17,7 +18,7 @@ namespace _3S.CoDeSys.Host
 	{
 		private readonly int _nProjectHandle;
 		private readonly Guid _objectGuid;
-		private bool _bRaising, _bShowing;
+		private bool _bRaising, _bShowing, _bModifying;
 
 		public DeviceEditorView(int nProjectHandle, Guid objectGuid)
 		{
@@ -56,8 +57,30 @@ namespace _3S.CoDeSys.Host
 		public IMetaObject GetObjectToModify() { return SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid); }
 		void IEditor.Reload() { UpdatePages(null); }
 
-		/// <summary>Saves the connector editors.</summary>
-		public void Save(bool bCommit) { foreach (IConnectorEditor editor in Editors) editor.Save(bCommit); }
+		/// <summary>Saves the connector editors, the numbers typed into their pages included; a commit commits the device
+		/// they took for modification (the object-modified event).</summary>
+		public void Save(bool bCommit)
+		{
+			ValidateNumbers(this);
+			foreach (IConnectorEditor editor in Editors) editor.Save(bCommit);
+			IMetaObject mo = bCommit && _bModifying ? GetObjectToModify() : null;
+			if (mo == null) return;
+			_bModifying = false;
+			SystemInstances.ObjectMgr.SetObject(mo, true, this);
+		}
+
+		private static readonly MethodInfo s_validateEditText = typeof(UpDownBase).GetMethod("ValidateEditText", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		/// <summary>Each number box takes the number typed into it, as leaving it does (under Mono a box keeps its old
+		/// value until it is validated, and a box need not be left before a save).</summary>
+		private static void ValidateNumbers(Control parent)
+		{
+			foreach (Control control in parent.Controls)
+			{
+				if (control is NumericUpDown) s_validateEditText.Invoke(control, null);
+				else ValidateNumbers(control);
+			}
+		}
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
 		public IConnectorEditor[] Editors { get; }
@@ -110,6 +133,7 @@ namespace _3S.CoDeSys.Host
 		private void ShowPages()
 		{
 			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
+			if (ContainsFocus) Focus(); // the focus leaves the pages first: a page taken away with the focused control selects another control, which (under Mono) asks for a tab already gone
 			_bShowing = true;
 			TabPages.Clear();
 			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages))
@@ -125,18 +149,23 @@ namespace _3S.CoDeSys.Host
 		/// <summary>Leaving a page or closing the editor commits the editors' changes; closing disposes them.</summary>
 		protected override void OnDeselecting(TabControlCancelEventArgs e)
 		{
-			if (!_bShowing) foreach (IConnectorEditor editor in Editors) editor.Save(true);
+			if (!_bShowing) Save(true);
 			base.OnDeselecting(e);
 		}
 
 		protected override void Dispose(bool bDisposing)
 		{
-			if (bDisposing && Editors != null) foreach (IConnectorEditor editor in Editors) { editor.Save(true); (editor as IDisposable)?.Dispose(); }
+			if (bDisposing && Editors != null)
+			{
+				Save(true);
+				foreach (IConnectorEditor editor in Editors) (editor as IDisposable)?.Dispose();
+			}
 			base.Dispose(bDisposing);
 		}
 
 		public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
 		{
+			_bModifying |= bToModify;
 			IMetaObject mo = bToModify ? SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid) : SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
 			return mo?.Object as IDeviceObject;
 		}
