@@ -68,6 +68,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ExpertSettings_ClickedWithTheFocus_PagesShownAgain_SyncFactorKeptOverARepaint()
+		{
+			IConnector slave;
+			DeviceEditorView view = Open("0", out slave);
+			Control page = view.TabPages[0].Controls[0];
+			CheckBox expert = Get<CheckBox>(page, "_ckbExpert");
+			expert.Focus();
+			expert.Checked = true; // as a click: the check box keeps the focus while the pages are shown again
+			Assert.Contains("Expert Process Data", view.TabPages.Cast<TabPage>().Select(t => t.Text));
+			page.Refresh(); // shown again: the page reloads the expert settings it wrote
+			Select(Get<ComboBox>(page, "_cbSelectDC"), "DC-Synchron");
+			Select(Get<ComboBox>(page, "_cbSync0UnitCycle"), "x 2"); // the page writes the SYNC0 cycle time at once
+			page.Refresh();
+			view.SelectedIndex = 1;
+			Assert.Equal(new[] { "1", "'x 2'", "8000" }, Values(slave, ETCConstants.ETC_DC_ENABLE, ETCConstants.ETC_DC_SYNC0CYCLEFACTOR, ETCConstants.ETC_DC_SYNC0CYCLETIME));
+		}
+
+		[Fact]
 		public void FmmuSyncPage_SyncManagerAndFmmuEditedInDialogs_SavedInSlaveParameters()
 		{
 			IConnector slave;

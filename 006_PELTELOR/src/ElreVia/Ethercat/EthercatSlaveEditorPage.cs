@@ -1625,8 +1625,9 @@ namespace PELTELOR.ElreVia.Ethercat
         private void _ehParameterChanged(object sender, ParameterChangedEventArgs e)
         {
             // Parameter changes from the frame are only flagged. The reload happens on the next
-            // Paint so several changes cause one Reload.
-            _bReload = true;
+            // Paint so several changes cause one Reload. While the page holds settings not yet saved
+            // (its own writes of the SYNC cycle times raise this too) it does not reload: that would drop them.
+            if (!_bChange) _bReload = true;
         }
 
         /// <summary>
