@@ -58,6 +58,11 @@ namespace Tests
 			DeviceRepository.AddDevice(project.Handle, profibus, "1020 0033");
 			DeviceRepository.AddDevice(project.Handle, profinet, "1020 0081");
 			DeviceRepository.AddDevice(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9013"), "1020 0013");
+			DeviceRepository.AddDevice(project.Handle, plc, "1020 0035"); // the CAN bus
+			IConnector[] masters = new[] { profibus, profinet }.Select(g => ((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, g).Object).Connectors[1]).ToArray();
+			masters[0].HostParameterSet.GetParameter(0x50000).SubElements[3].Value = "55"; // the min. slave interval
+			masters[1].HostParameterSet.GetParameter(130).Value = "'line7pn'";
+			masters[1].HostParameterSet.GetParameter(256).Value = "[16#A,16#0,16#0,16#4D]";
 			IIoProvider safety = (IIoProvider)((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9100")).Object).Connectors[0];
 			((IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"))).UpdateAddresses(safety);
 			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
@@ -68,9 +73,18 @@ namespace Tests
 			Assert.True(info.ConfigUpToDate);
 			Assert.True(File.Exists(info.IniFilePath));
 			Assert.True(V23Ide.Get(info.V23ProjectPath).Objects.ContainsKey("TARGETSETTINGS/Target"));
-			byte[] ccf = File.ReadAllBytes(info.ConfigFilePath); // after the 24-byte header, 20-byte connector records led by their module type
-			Assert.Equal(new[] { 0x1000, 1, 2, 0x9022, 0x21, 2, 0x50, 0x51, 0x9013, 0x9013, 0x13, 0x80DC, 0x9100 }, // PROFIBUS, PROFINET, CAN module, IO-bus safety
-				Enumerable.Range(0, 13).Select(i => ccf[24 + 20 * i + 2] << 8 | ccf[24 + 20 * i + 3]));
+			byte[] ccf = File.ReadAllBytes(info.ConfigFilePath);
+			Func<int, int> at = p => ccf[p] << 24 | ccf[p + 1] << 16 | ccf[p + 2] << 8 | ccf[p + 3];
+			// after the 24-byte header, 20-byte connector records: module type, flags, parameter count, offset of the parameters, offset of the father
+			Func<int, int[]> records = nField => Enumerable.Range(0, 15).Select(i => at(24 + 20 * i + 4 * nField)).ToArray();
+			Assert.Equal(new[] { 0x1000, 1, 2, 0x20, 0x9022, 2, 0x50, 0x51, 0x9013, 0x9013, 0x13, 0x89EC, 0x24, 0x80DC, 0x9100 }, records(0)); // PROFIBUS, PROFINET, CAN module, CAN bus, IO-bus safety
+			Assert.Equal(new[] { 0, 0, 0, 1, 1, 0, 9, 0, 0, 0, 1, 7, 0, 0, 0 }, records(2));
+			Assert.Equal(new[] { -1, 0, 1, 2, 3, 1, 5, 6, 1, 8, 9, 1, 11, 0, 13 }, records(4).Select(n => n == 0 ? -1 : (n - 24) / 20));
+			// 16-byte parameter records: id, offset of the value, type (2 bytes), bit length (2 bytes), flags
+			int nBus = at(records(3)[3] + 4), nName = Enumerable.Range(0, 9).Select(i => records(3)[6] + 16 * i).Single(p => at(p) == 130);
+			Assert.Equal(55, ccf[nBus + 6] << 8 | ccf[nBus + 7]); // the PROFIBUS bus parameters: station, highest station, baud rate, min. slave interval
+			Assert.Equal(81 * 8, ccf[nName + 10] << 8 | ccf[nName + 11]);
+			Assert.Equal("'line7pn'", System.Text.Encoding.ASCII.GetString(ccf, at(nName + 4), 81).TrimEnd('\0'));
 
 			File.SetAttributes(info.V23ProjectPath, FileAttributes.ReadOnly);
 			StringWriter messages = new StringWriter();

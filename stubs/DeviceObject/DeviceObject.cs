@@ -235,7 +235,8 @@ namespace _3S.CoDeSys.DeviceObject
 		public virtual string VisibleName => Identifier;
 		public bool IsEnumeration => false;
 		public IEnumerationValue EnumerationValue { get; set; }
-		public long GetBitSize() { return Parameter.BitSize(_stBaseType); }
+		/// <summary>A struct from its members, any other type from its name.</summary>
+		public long GetBitSize() { return _subElements.Count > 0 ? _subElements.Sum(e => e.GetBitSize()) : Parameter.BitSize(_stBaseType); }
 		bool IDataElementCollection.Contains(string stIdentifier) { return _subElements.Any(e => e.Identifier == stIdentifier); }
 		/// <summary>New elements like the sub-elements, with their defaults as values.</summary>
 		internal DataElement[] Copy() { return _subElements.Select(e => new DataElement(e._stBaseType, e.Copy()) { Identifier = e.Identifier, DefaultValue = e.DefaultValue, Value = e.DefaultValue, Description = e.Description }).ToArray(); }
@@ -252,7 +253,6 @@ namespace _3S.CoDeSys.DeviceObject
 		public long Id => _lId;
 		public string Name => _stName;
 
-		public long GetBitSize() { return BitSize(BaseType); }
 		public override string VisibleName => _stName;
 		public bool Download => _bDownload;
 		public string GetTypeString() { return BaseType; }
@@ -261,12 +261,16 @@ namespace _3S.CoDeSys.DeviceObject
 		{
 			System.Text.RegularExpressions.Match array = System.Text.RegularExpressions.Regex.Match(stType, @"^ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(.+)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 			if (array.Success) return (long.Parse(array.Groups[2].Value) - long.Parse(array.Groups[1].Value) + 1) * BitSize(array.Groups[3].Value);
-			switch (stType.Substring(stType.IndexOf(':') + 1).Trim().ToUpperInvariant())
+			string stName = stType.Substring(stType.IndexOf(':') + 1).Trim().ToUpperInvariant();
+			System.Text.RegularExpressions.Match text = System.Text.RegularExpressions.Regex.Match(stName, @"^STRING\s*[\(\[]\s*(\d+)\s*[\)\]]$");
+			if (text.Success) return (long.Parse(text.Groups[1].Value) + 1) * 8;
+			switch (stName)
 			{
 				case "BOOL": case "BIT": return 1;
 				case "BYTE": case "SINT": case "USINT": return 8;
 				case "WORD": case "INT": case "UINT": return 16;
 				case "DWORD": case "DINT": case "UDINT": case "REAL": return 32;
+				case "STRING": return 81 * 8;
 				default: return 64;
 			}
 		}
@@ -382,7 +386,7 @@ namespace _3S.CoDeSys.DeviceObject
 	}
 
 	/// <summary>The module tree: a connector's device, then the devices below it in the project, each by its first child connector.</summary>
-	internal partial class IoModuleIterator : IIoModuleIterator, IIoModuleReference, IIoModuleEditorHelper
+	internal partial class IoModuleIterator : IIoModuleIterator
 	{
 		private readonly Stack<List<Connector>> _levels = new Stack<List<Connector>>();
 		private readonly Stack<int> _positions = new Stack<int>();
@@ -390,11 +394,7 @@ namespace _3S.CoDeSys.DeviceObject
 		internal IoModuleIterator(Connector start) { _levels.Push(new List<Connector> { start }); _positions.Push(0); }
 
 		private Connector Node => _levels.Peek()[_positions.Peek()];
-		public IIoModuleReference Current => this;
-		public bool IsConnector => true;
-		public IIoModuleEditorHelper CreateEditorHelper() { return this; }
-		public IConnector GetConnector(bool bToModify) { return Node; }
-		public void Dispose() { }
+		public IIoModuleReference Current => new IoModuleReference(Node.Owner, Node);
 
 		public bool MoveToFirstChild()
 		{

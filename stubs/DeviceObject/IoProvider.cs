@@ -264,7 +264,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public IIoMapping IoMapping => _ioMapping;
 		public bool HasBaseType => !string.IsNullOrEmpty(_stBaseType);
 		public bool IsUnion => false;
-		long IDataElement2.GetBitSize() { return Parameter.BitSizeOf(_stBaseType); }
+		long IDataElement2.GetBitSize() { return GetBitSize(); }
 	}
 
 	public partial class Parameter : IParameter5
@@ -382,8 +382,6 @@ namespace _3S.CoDeSys.DeviceObject
 
 	internal partial class IoModuleIterator
 	{
-		public Guid ObjectGuid => Node.Owner.MetaObject.ObjectGuid;
-
 		public bool MoveToPrevSibling()
 		{
 			if (_positions.Peek() == 0) return false;
@@ -408,12 +406,27 @@ namespace _3S.CoDeSys.DeviceObject
 		internal IEnumerable<Connector> ParentConnectors => Owned.Where(c => c.ConnectorRole == ConnectorRole.Parent);
 	}
 
+	/// <summary>A node of the module tree (a device, or a connector of it): it stays on that node while the iterator moves on.</summary>
+	internal class IoModuleReference : IIoModuleReference, IIoModuleEditorHelper
+	{
+		private readonly DeviceObject _device;
+		private readonly Connector _connector;
+
+		internal IoModuleReference(DeviceObject device, Connector connector) { _device = device; _connector = connector; }
+
+		public bool IsConnector => _connector != null;
+		public Guid ObjectGuid => _device.MetaObject.ObjectGuid;
+		public IIoModuleEditorHelper CreateEditorHelper() { return this; }
+		public IConnector GetConnector(bool bToModify) { return _connector; }
+		public void Dispose() { }
+	}
+
 	/// <summary>
 	/// The module tree from a device: the device (not a connector), below it its parent connectors,
 	/// below each of them the devices plugged to it (each as its child connector, of the same
 	/// interface), below those their parent connectors, and so on.
 	/// </summary>
-	internal class DeviceModuleIterator : IIoModuleIterator, IIoModuleReference, IIoModuleEditorHelper
+	internal class DeviceModuleIterator : IIoModuleIterator
 	{
 		private readonly Stack<List<KeyValuePair<DeviceObject, Connector>>> _levels = new Stack<List<KeyValuePair<DeviceObject, Connector>>>();
 		private readonly Stack<int> _positions = new Stack<int>();
@@ -421,12 +434,7 @@ namespace _3S.CoDeSys.DeviceObject
 		internal DeviceModuleIterator(DeviceObject device) { _levels.Push(new List<KeyValuePair<DeviceObject, Connector>> { new KeyValuePair<DeviceObject, Connector>(device, null) }); _positions.Push(0); }
 
 		private KeyValuePair<DeviceObject, Connector> Node => _levels.Peek()[_positions.Peek()];
-		public IIoModuleReference Current => this;
-		public bool IsConnector => Node.Value != null;
-		public Guid ObjectGuid => Node.Key.MetaObject.ObjectGuid;
-		public IIoModuleEditorHelper CreateEditorHelper() { return this; }
-		public IConnector GetConnector(bool bToModify) { return Node.Value; }
-		public void Dispose() { }
+		public IIoModuleReference Current => new IoModuleReference(Node.Key, Node.Value);
 
 		private List<KeyValuePair<DeviceObject, Connector>> Children()
 		{
