@@ -92,10 +92,17 @@ namespace Tests
 		/// <summary>An element of the slave's first RxPDO (16#1600).</summary>
 		static IDataElement RxPdo(Guid device, string stElement) { return Slave(device).HostParameterSet.GetParameter(ETCConstants.ETC_RXPDO_ENTRIES).SubElements[stElement]; }
 
+		/// <summary>Project > Update device... on the device selected in the tree, the description stId picked in its dialog.</summary>
 		static void Update(Guid device, string stId, PromptResult answer)
 		{
+			MainWindowTests.Select(device);
+			Host.OnDialog<ListDialog>(d =>
+			{
+				d.List.SelectedIndex = DeviceRepository.Devices.Select(x => x.Key).ToList().IndexOf(stId);
+				((Button)d.AcceptButton).PerformClick();
+			});
 			MessageService.Answer = answer;
-			try { DeviceRepository.UpdateDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, device, stId); }
+			try { MainWindowTests.Menu("&Project", "&Update device..."); }
 			finally { MessageService.Answer = null; }
 		}
 

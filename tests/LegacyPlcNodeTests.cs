@@ -11,7 +11,6 @@ using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.DeviceEditorCANbus;
-using _3S.CoDeSys.DeviceScan;
 using _3S.CoDeSys.Host;
 using DRAVEVIO.LegacyPLCNode;
 using PELTELOR.ElreVia.GarnoRen;
@@ -141,16 +140,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TestGateway_ScansThroughGatewayLibrary_GivesItsDeviceItem()
+		public void ScanForDevices_TestGatewayScansThroughGatewayLibrary_ItsDeviceItemListed()
 		{
 			Guid plc;
-			IMetaObject node = NewPlc(out plc);
-			IDeviceObject device = (IDeviceObject)ObjectMgr.GetObjectToRead(node.ProjectHandle, plc).Object;
-			IScannerGateway gateway = (IScannerGateway)ComponentManager.Singleton.CreateInstance(new Guid("{EC3CFCC6-B54E-4f2e-95C2-FD5CEB6579F8}"));
-			ScannerDeviceItem item = gateway.ScanForDevices(device).Single();
-			Assert.Equal(1020, item.iVendorId);
-			Assert.Equal("1020 0001", item.DeviceType);
-			Assert.Equal(new long[] { 10600, 10601 }, item.AdditionalParams.Select(p => p.lParameterID));
+			NewPlc(out plc);
+			MainWindowTests.Select(plc);
+			string[] found = null;
+			Host.OnDialog<ListDialog>(d => { found = d.List.Items.Cast<string>().ToArray(); ((System.Windows.Forms.Button)d.AcceptButton).PerformClick(); });
+			try { MainWindowTests.Menu("&Project", "S&can for devices"); }
+			finally { SystemInstances.Engine.Frame.Form.Hide(); }
+			Assert.Equal(new[] { "1020 0001 (vendor 1020, type 33500), 10600 = 0, 10601 = 1" }, found);
 		}
 	}
 }

@@ -168,6 +168,8 @@ namespace _3S.CoDeSys.Core.Views
 			}
 			ToolStripMenuItem project = new ToolStripMenuItem("&Project", null, addDevice, import);
 			project.DropDownItems.Add("&Build", null, (s, e) => Host.Compiler.Build(SystemInstances.Engine.Projects.PrimaryProject?.ActiveApplication ?? Guid.Empty));
+			project.DropDownItems.Add("&Update device...", null, OnUpdateDevice);
+			project.DropDownItems.Add("S&can for devices", null, OnScan);
 			menu.Items.Add(project);
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&About", null, OnAbout);
@@ -182,6 +184,7 @@ namespace _3S.CoDeSys.Core.Views
 			MainMenuStrip = menu;
 			_tree.AfterSelect += OnAfterSelect;
 			_tree.NodeMouseDoubleClick += (s, e) => OpenDevice((Guid)e.Node.Tag);
+			InitTree();
 			Application.Idle += (s, e) => FillTree();
 		}
 
@@ -200,7 +203,7 @@ namespace _3S.CoDeSys.Core.Views
 		{
 			addDevice.DropDownItems.Clear();
 			foreach (var device in Host.DeviceRepository.Devices)
-				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, (Guid?)_tree.SelectedNode?.Tag ?? Guid.Empty, device.Key));
+				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, Selected, device.Key));
 		}
 
 		private void AskPath(FileDialog dlg, Action<string> open) { AskPath(dlg, "Project (*.project)|*.project", open); }
@@ -238,6 +241,7 @@ namespace _3S.CoDeSys.Core.Views
 			}
 			_tree.ExpandAll();
 			_tree.EndUpdate();
+			_tree.SelectedNode = _tree.Nodes.Find(Selected.ToString(), true).FirstOrDefault(); // the project's selection; a new or opened project has none
 		}
 
 		/// <summary>Shows the device editor of a device object in the editor area.</summary>

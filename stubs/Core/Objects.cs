@@ -300,9 +300,10 @@ namespace _3S.CoDeSys.Core.Objects
 			Stores[nProjectHandle].UndoManager.EndAction();
 		}
 
-		/// <summary>Renames the object unless a renaming handler refuses, which throws the handler's reason.</summary>
+		/// <summary>Renames the object unless its CheckName or a renaming handler refuses, which throws the reason.</summary>
 		public void RenameObject(int nProjectHandle, Guid objectGuid, string stNewName)
 		{
+			if (!Ask(Find(nProjectHandle, objectGuid).Object, "CheckName", typeof(string), stNewName)) throw new ArgumentException("Invalid name: " + stNewName);
 			ObjectRenamingEventArgs renaming = new ObjectRenamingEventArgs(nProjectHandle, objectGuid, stNewName);
 			ObjectRenaming?.Invoke(this, renaming);
 			if (renaming.CancelException != null) throw renaming.CancelException;
