@@ -24,7 +24,7 @@ namespace Tests
 		{
 			Guid ioSlave, soeSlave;
 			EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
-			EthercatTests.ClickMenu("&Project", "&Build");
+			MainWindowTests.Menu("&Project", "&Build");
 			Assert.Equal("1 2 0 4 4", string.Join(" ", new[] { "MASTERS", "SLAVES", "SDO", "INPUT_BYTES", "OUTPUT_BYTES" }.Select(n => Compiler.GlobalConstants["ETC_CONSTANTS"]["_ETC_NUMBER_OF_" + n])));
 			int h = SystemInstances.Engine.Projects.PrimaryProject.Handle;
 			IMetaObject application = ObjectMgr.GetObjectToRead(h, SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication);

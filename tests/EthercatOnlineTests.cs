@@ -23,7 +23,7 @@ namespace Tests
 		{
 			Guid master = EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
 			plc = SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, master).ParentObjectGuid;
-			EthercatTests.ClickMenu("&Online", "&Login");
+			MainWindowTests.Menu("&Online", "&Login");
 			return master;
 		}
 
@@ -103,9 +103,9 @@ namespace Tests
 			NewLoggedInMaster();
 			DeviceEditorView view = OnlinePage(ioSlave);
 			Assert.Single(view.Controls.Find("_btOp", true));
-			EthercatTests.ClickMenu("&Online", "Log&out");
+			MainWindowTests.Menu("&Online", "Log&out");
 			Assert.Empty(view.Controls.Find("_btOp", true));
-			EthercatTests.ClickMenu("&Online", "&Login");
+			MainWindowTests.Menu("&Online", "&Login");
 			Assert.Single(view.Controls.Find("_btOp", true));
 		}
 

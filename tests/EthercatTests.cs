@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Components;
 using _3S.CoDeSys.DeviceObject;
@@ -37,13 +36,6 @@ namespace Tests
 			ioSlave = DeviceRepository.AddDevice(project.Handle, master, IO_SLAVE);
 			soeSlave = DeviceRepository.AddDevice(project.Handle, master, SOE_SLAVE);
 			return master;
-		}
-
-		/// <summary>Clicks the item of the main window's menu, as a user does.</summary>
-		public static void ClickMenu(string stMenu, string stItem)
-		{
-			MenuStrip menu = Host.Find<MenuStrip>(SystemInstances.FrameForm);
-			menu.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == stMenu).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == stItem).PerformClick();
 		}
 
 		[Fact]
