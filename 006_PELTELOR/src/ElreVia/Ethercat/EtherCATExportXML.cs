@@ -977,7 +977,8 @@ namespace PELTELOR.ElreVia.Ethercat
                                         }
                                         if (mmuChannel.byAccess == 1 && syncOut.uiPhysStartAdr == mmuChannel.uiPhysStartAdr)
                                         {
-                                            _iInputOffset = ((int)mmuChannel.dwGlobStartAdr - (int)_uiImageInStartAddress) * 8 + (int)mmuChannel.byStartBit;
+                                            // With LRW the inputs are laid out in the output image.
+                                            _iInputOffset = ((int)mmuChannel.dwGlobStartAdr - (int)(_bMasterUseLRW ? _uiImageOutStartAddress : _uiImageInStartAddress)) * 8 + (int)mmuChannel.byStartBit;
                                         }
                                     }
                                 }
@@ -1019,12 +1020,13 @@ namespace PELTELOR.ElreVia.Ethercat
                                         iInputBitOffs = (iInputBitOffs + 7) / 8 * 8;
                                         _iInputOffset = (_iInputOffset + 7) / 8 * 8;
 
-                                        // With LRW, inputs and outputs share one address range. At
-                                        // every byte-aligned channel both running offsets are
-                                        // therefore moved up to whichever is further, which keeps
-                                        // a slave's inputs and outputs at the same logical
-                                        // position.
-                                        if (_bMasterUseLRW)
+                                        // With LRW under automatic configuration, inputs and
+                                        // outputs share one address range. At every byte-aligned
+                                        // channel both running offsets are therefore moved up to
+                                        // whichever is further, which keeps a slave's inputs and
+                                        // outputs at the same logical position. Manual addresses
+                                        // keep the offsets their FMMUs gave.
+                                        if (_bAutoConfig && _bMasterUseLRW)
                                         {
                                             if (_iInputOffset > _iOutputOffset)
                                             {
@@ -1086,7 +1088,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                         iOutputBitOffs = (iOutputBitOffs + 7) / 8 * 8;
                                         _iOutputOffset = (_iOutputOffset + 7) / 8 * 8;
 
-                                        if (_bMasterUseLRW)
+                                        if (_bAutoConfig && _bMasterUseLRW)
                                         {
                                             if (_iInputOffset > _iOutputOffset)
                                             {
@@ -2790,7 +2792,8 @@ namespace PELTELOR.ElreVia.Ethercat
                         int iMaxOffset = _iOutputOffset > _iInputOffset ? _iOutputOffset : _iInputOffset;
                         int iAllBitsSize = (iMaxOffset + 7) / 8;
                         int iCurStartAddress = _iOutputStartOffset < _iInputStartOffset ? (_iOutputStartOffset + 7) / 8 : (_iInputStartOffset + 7) / 8;
-                        iCurByteSize = 0;
+                        // Manual addresses start at the larger image address, which may lie past the output image.
+                        iCurByteSize = iCurStartAddress;
                         bFrameSplit = false;
                         int iCurrentInputs = iSlavesWithInputVars;
                         int iCurrentOutputs = iSlavesWithOutputVars;

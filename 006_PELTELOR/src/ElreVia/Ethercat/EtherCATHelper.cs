@@ -669,10 +669,11 @@ namespace PELTELOR.ElreVia.Ethercat
 											{
 												// With LRW, inputs start at the shared output
 												// counter, which by now lies past this slave's
-												// outputs.
+												// outputs, and move it past themselves.
 												if (bUseLRW)
 												{
 													dwStart_Adr = uiOutBitAddress;
+													uiOutBitAddress += uiLengthIn;
 												}
 												else
 												{
