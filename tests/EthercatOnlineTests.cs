@@ -78,15 +78,17 @@ namespace Tests
 		{
 			DeviceEditorView view = Open(NewLoggedInMaster());
 			string[] macs = NetworkInterface.GetAllNetworkInterfaces().Select(n => n.GetPhysicalAddress().GetAddressBytes()).Where(m => m.Length == 6).Select(m => BitConverter.ToString(m)).ToArray();
-			string[] listed = null;
+			string[] listed = null, texts = null;
 			Host.OnDialog<NetworkAdaptersForm>(form =>
 			{
 				listed = Host.Find<ListBox>(form).Items.Cast<object>().Select(a => a.ToString()).ToArray();
+				texts = new[] { "_okButton", "button1", "label2", "label1" }.Select(n => Get<Control>(form, n).Text).ToArray();
 				Get<Button>(form, "_okButton").PerformClick();
 			});
 			Click(view, "_btnBrowse");
 			Assert.NotEmpty(macs);
 			Assert.Equal(macs.Select(m => m.Replace("-", "")), listed);
+			Assert.Equal(new[] { "OK", "Cancel", "Network adapters of the PLC", "MAC address" }, texts);
 			Assert.Equal(macs[0], Get<TextBox>(view, "_DeviceSource").Text);
 		}
 
