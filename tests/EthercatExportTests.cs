@@ -18,7 +18,7 @@ namespace Tests
 	public class EthercatExportTests
 	{
 		/// <summary>Runs Create configuration data on the master's PLC and reads the master's configuration XML back from Config.ccf.</summary>
-		static XElement CreateConfiguration(Guid master)
+		internal static XElement CreateConfiguration(Guid master)
 		{
 			IObjectManager objectMgr = SystemInstances.ObjectMgr;
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;

@@ -45,20 +45,6 @@ namespace PELTELOR.ElreVia.Ethercat
                     if (con.HostParameterSet.Contains(ETCConstants.ETC_MAPNUMBEROFOUTPUTS))
                         Int32.TryParse(con.HostParameterSet.GetParameter(ETCConstants.ETC_MAPNUMBEROFOUTPUTS).Value, out iMax);
 
-                    // iBitcount is only ever counted up and is never read afterwards in this
-                    // method.
-                    int iBitcount = 0;
-                    foreach (PDOITEM pdoitem in PDOItems)
-                        if (pdoitem.iSm >= 0 && pdoitem.Type == item.Type)
-                        {
-                            foreach (PDOITEMENTRY entry in pdoitem.Entry)
-                            {
-                                string sDataType = GetDataTypeString(entry);
-                                int iMaxBitCount = GetMaxBitCount(entry, sDataType);
-                                for (int i = 0; i < iMaxBitCount; i++)
-                                    iBitcount++;
-                            }
-                        }
                     int j = 0;
                     // The loop runs to iMax inclusive and removes keys ETC_OUT + 1 through ETC_OUT
                     // + iMax + 1; keys that are absent are skipped.
@@ -67,10 +53,23 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (con.HostParameterSet.Contains(ETCConstants.ETC_OUT + j + 1))
                             con.HostParameterSet.RemoveParameter(ETCConstants.ETC_OUT + j + 1);
                     }
-                    // Both output counters are set back to 0 after the old output parameters have
-                    // been removed, and each counter is created as a DWORD if it does not exist
-                    // yet.
-                    iMax = 0;
+                    // Then an output channel is added for each entry of the assigned PDOs (a bit
+                    // channel for each bit of a wider BIT entry), after ETC_OUT.
+                    int iBitcount = 0;
+                    foreach (PDOITEM pdoitem in PDOItems)
+                        if (pdoitem.iSm >= 0 && pdoitem.Type == item.Type)
+                        {
+                            foreach (PDOITEMENTRY entry in pdoitem.Entry)
+                            {
+                                string sDataType = GetDataTypeString(entry);
+                                int iMaxBitCount = GetMaxBitCount(entry, ref sDataType);
+                                for (int i = 0; i < iMaxBitCount; i++)
+                                    con.HostParameterSet.AddParameter(ETCConstants.ETC_OUT + ++iBitcount, entry.sName, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.Output, "std:" + sDataType);
+                            }
+                        }
+                    // Both output counters are set to the number of channels, and each counter is
+                    // created as a DWORD if it does not exist yet.
+                    iMax = iBitcount;
                     {
                         string sTemp = iMax.ToString();
                         if (con.HostParameterSet.Contains(ETCConstants.ETC_MAPNUMBEROFOUTPUTS))
@@ -90,24 +89,6 @@ namespace PELTELOR.ElreVia.Ethercat
                     iMax = 0;
                     if (con.HostParameterSet.Contains(ETCConstants.ETC_MAPNUMBEROFINPUTS))
                         Int32.TryParse(con.HostParameterSet.GetParameter(ETCConstants.ETC_MAPNUMBEROFINPUTS).Value, out iMax);
-                    int iBitcount = 0;
-                    foreach (PDOITEM pdoitem in PDOItems)
-                        if (pdoitem.iSm >= 0 && pdoitem.Type == item.Type)
-                        {
-                            foreach (PDOITEMENTRY entry in pdoitem.Entry)
-                            {
-                                // Unlike the RX branch, TX entries without a data type are left
-                                // out of the bit count.
-                                if (entry.sDataType != null)
-                                {
-                                    string sDataType = GetDataTypeString(entry);
-                                    int iMaxBitCount = GetMaxBitCount(entry, sDataType);
-                                    for (int i = 0; i < iMaxBitCount; i++)
-                                        iBitcount++;
-                                }
-                            }
-                        }
-                    
                     int j = 0;
                     // Same inclusive removal as for outputs, with key offsets 1 through iMax + 1
                     // from ETC_INP.
@@ -116,8 +97,26 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (con.HostParameterSet.Contains(ETCConstants.ETC_INP + j + 1))
                             con.HostParameterSet.RemoveParameter(ETCConstants.ETC_INP + j + 1);
                     }
-                    // Both input counters are reset to 0, in the same way as for outputs.
-                    iMax = 0;
+                    int iBitcount = 0;
+                    foreach (PDOITEM pdoitem in PDOItems)
+                        if (pdoitem.iSm >= 0 && pdoitem.Type == item.Type)
+                        {
+                            foreach (PDOITEMENTRY entry in pdoitem.Entry)
+                            {
+                                // Unlike the RX branch, TX entries without a data type get no
+                                // channel.
+                                if (entry.sDataType != null)
+                                {
+                                    string sDataType = GetDataTypeString(entry);
+                                    int iMaxBitCount = GetMaxBitCount(entry, ref sDataType);
+                                    for (int i = 0; i < iMaxBitCount; i++)
+                                        con.HostParameterSet.AddParameter(ETCConstants.ETC_INP + ++iBitcount, entry.sName, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.Input, "std:" + sDataType);
+                                }
+                            }
+                        }
+                    // Both input counters are set to the number of channels, in the same way as
+                    // for outputs.
+                    iMax = iBitcount;
                     {
                         string sTemp = iMax.ToString();
                         if (con.HostParameterSet.Contains(ETCConstants.ETC_MAPNUMBEROFINPUTS))
@@ -315,7 +314,7 @@ namespace PELTELOR.ElreVia.Ethercat
         /// <param name="entry">PDOITEMENTRY: entry information</param>
         /// <param name="sDataType">string: datatype</param>
         /// <returns>int: count of the bit</returns>
-        private static int GetMaxBitCount(PDOITEMENTRY entry, string sDataType)
+        private static int GetMaxBitCount(PDOITEMENTRY entry, ref string sDataType)
         {
             // Every type gives 1 except a BIT entry wider than one bit, or an entry with no type
             // whose size is not 1, 8, 16 or 32, which gives its size in bits.
@@ -324,8 +323,7 @@ namespace PELTELOR.ElreVia.Ethercat
             {
                 iBitCount = (int)entry.uiSize;
             }
-            // The type names chosen in this switch are never used; only iBitCount is affected,
-            // through the default case.
+            // An entry with no type gets the channel type of its size.
             if (sDataType == "")
             {
                 switch (entry.uiSize)
