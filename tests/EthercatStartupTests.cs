@@ -48,6 +48,14 @@ namespace Tests
 			Get<Button>(page, stButton).PerformClick();
 		}
 
+		/// <summary>Types the text into the number box and leaves it with Tab.</summary>
+		static void TypeAndTab(Form dlg, NumericUpDown box, string stText)
+		{
+			box.Focus();
+			box.Controls.OfType<TextBox>().First().Text = stText;
+			dlg.SelectNextControl(box, true, true, true, true);
+		}
+
 		static string[] Rows(EtherCATSDOPage page)
 		{
 			return Get<TreeTableView>(page, "_parametersTree").Nodes.Select(n => string.Join("|", n.CellValues.Take(4))).ToArray();
@@ -69,7 +77,7 @@ namespace Tests
 			try { Get<Button>(page, "_btDelete").PerformClick(); }
 			finally { MessageService.Answer = null; }
 			page = Open(soe);
-			Click<EthercatIDNSelect>(page, "_btNew", dlg => { Get<NumericUpDown>(dlg, "_numOffset").Value = 32; Get<NumericUpDown>(dlg, "_numValue").Value = 2; Get<TextBox>(dlg, "_tbName").Text = "Operation mode"; });
+			Click<EthercatIDNSelect>(page, "_btNew", dlg => { Get<NumericUpDown>(dlg, "_numOffset").Value = 32; Get<TextBox>(dlg, "_tbName").Text = "Operation mode"; TypeAndTab(dlg, Get<NumericUpDown>(dlg, "_numValue"), "2"); });
 			Assert.Equal(new[] { "1|16#8000:16#0|Filter time|30", "2|16#8001:16#0|Mode|4" }, Rows(Open(io)));
 			Assert.Equal(new[] { "1|S-0-0032|Operation mode|2" }, Rows(Open(soe)));
 		}

@@ -247,8 +247,8 @@ namespace PELTELOR.ElreVia.Ethercat
             {
                 // In list mode the raw text is stored, and otherwise the decimal value is stored
                 // as a string. Enum texts and the data type are updated only in the non-list
-                // branch.
-                sdoitem.sValue = _numValue.Value.ToString();
+                // branch. The value is read as the box shows it (FormSyncman.Shown).
+                sdoitem.sValue = FormSyncman.Shown(_numValue).ToString();
                 sdoitem.uiSize = (uint)_numLength.Value;
                 sdoitem.htEnumTexts = _htEnum;
                 sdoitem.sDataType = _stDatatype;
