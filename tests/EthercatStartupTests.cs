@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using _3S.CoDeSys.Controls.Controls;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Views;
@@ -47,6 +48,14 @@ namespace Tests
 			Get<Button>(page, stButton).PerformClick();
 		}
 
+		/// <summary>Types the text into the number box and leaves it with Tab.</summary>
+		static void TypeAndTab(Form dlg, NumericUpDown box, string stText)
+		{
+			box.Focus();
+			box.Controls.OfType<TextBox>().First().Text = stText;
+			dlg.SelectNextControl(box, true, true, true, true);
+		}
+
 		static string[] Rows(EtherCATSDOPage page)
 		{
 			return Get<TreeTableView>(page, "_parametersTree").Nodes.Select(n => string.Join("|", n.CellValues.Take(4))).ToArray();
@@ -68,7 +77,7 @@ namespace Tests
 			try { Get<Button>(page, "_btDelete").PerformClick(); }
 			finally { MessageService.Answer = null; }
 			page = Open(soe);
-			Click<EthercatIDNSelect>(page, "_btNew", dlg => { Get<NumericUpDown>(dlg, "_numOffset").Value = 32; Get<NumericUpDown>(dlg, "_numValue").Value = 2; Get<TextBox>(dlg, "_tbName").Text = "Operation mode"; });
+			Click<EthercatIDNSelect>(page, "_btNew", dlg => { Get<NumericUpDown>(dlg, "_numOffset").Value = 32; Get<TextBox>(dlg, "_tbName").Text = "Operation mode"; TypeAndTab(dlg, Get<NumericUpDown>(dlg, "_numValue"), "2"); });
 			Assert.Equal(new[] { "1|16#8000:16#0|Filter time|30", "2|16#8001:16#0|Mode|4" }, Rows(Open(io)));
 			Assert.Equal(new[] { "1|S-0-0032|Operation mode|2" }, Rows(Open(soe)));
 		}
@@ -94,6 +103,16 @@ namespace Tests
 			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
 			DeviceRepository.AddDevice(nProject, slave, "999_MDP_1001"); // with the editor open: at once
 			Assert.Equal(new[] { "1A00|6000:1|Test MDP module", "1A01|6010:1|Test MDP module" }, Pdos(slave));
+			Open(slave);
+			ListView inputs = Get<ListView>(Host.Find<EthercatProcessDataSimplePage>(SystemInstances.Engine.Frame.Form), "_lvInputs");
+			Assert.Equal(new[] { "16#1A00 Test MDP module", "16#1A01 Test MDP module" }, inputs.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.Text)); // taken by the slave's input sync manager
+			((MainFrame)SystemInstances.Engine.Frame).OpenDevice(master);
+			Get<CheckBox>(SystemInstances.Engine.Frame.Form, "_checkAutoconfig").Checked = false; // manual addresses
+			XElement config = EthercatExportTests.CreateConfiguration(master), exported = config.Elements("Slave").Last();
+			Assert.Equal("1003", (string)exported.Element("Info").Element("PhysAddr"));
+			Assert.Equal(new[] { "set sm 2 (inputs):0011040020000100", "set fmmu 1(inputs):04000100040000070011000101000000" }, exported.Descendants("InitCmd").Where(c => ((string)c.Element("Comment")).StartsWith("set") && ((string)c.Element("Comment")).EndsWith("(inputs)")).Select(c => c.Element("Comment").Value + ":" + c.Element("Data").Value)); // its two words
+			Assert.Equal(new[] { "Test modular slave.Test MDP module", "Test modular slave.Test MDP module" }, config.Element("ProcessImage").Element("Inputs").Elements("Variable").Select(v => (string)v.Element("Name")).Skip(2));
+			Open(slave); // its editor again
 			SystemInstances.ObjectMgr.RemoveObject(nProject, first);
 			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
 			Assert.Equal(new[] { "1|16#F030:16#0|Module count|1", "2|16#F030:16#1|Module ident|4097" }, Rows(Open(slave)));
