@@ -3,6 +3,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using _3S.CoDeSys.Controls.Controls;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Components;
@@ -15,6 +18,7 @@ using _3S.CoDeSys.DeviceScan;
 using _3S.CoDeSys.Host;
 using DRAVEVIO.LegacyPLCNode;
 using PELTELOR.ElreVia.GarnoRen;
+using PELTELOR.ElreVia.LegacyHelper;
 using V23IdeStandIn;
 using IProject = _3S.CoDeSys.Core.IProject;
 using Xunit;
@@ -151,6 +155,73 @@ namespace Tests
 			Assert.Equal(1020, item.iVendorId);
 			Assert.Equal("1020 0001", item.DeviceType);
 			Assert.Equal(new long[] { 10600, 10601 }, item.AdditionalParams.Select(p => p.lParameterID));
+		}
+
+		/// <summary>A channel's variable, as the host's I/O mapping page gives it (the stand-in has none).</summary>
+		class ChannelVariable : IVariableMapping { public string Variable { get; set; } }
+
+		/// <summary>Opens the node from the main window (the stale configuration is created): the V2.3 window shows.</summary>
+		static V23Project OpenNode(IMetaObject node)
+		{
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			MessageService.Answer = PromptResult.Yes;
+			try { ((MainFrame)SystemInstances.Engine.Frame).OpenDevice(node.ObjectGuid); }
+			finally { MessageService.Answer = null; }
+			return V23Ide.Get(((LegacyPLCLogic)ObjectMgr.GetObjectToRead(node.ProjectHandle, node.ObjectGuid).Object).ProjectInfo.V23ProjectPath);
+		}
+
+		/// <summary>The objects of a legacy project file, each parsed as XML.</summary>
+		static XElement V23Object(string stPath, string stName)
+		{
+			return XElement.Parse(XElement.Load(stPath).Elements("object").Single(o => (string)o.Attribute("name") == stName).Value);
+		}
+
+		[Fact]
+		public void V23Window_ChangedPouLeavesProjectDirty_FileSaveListsItAndSavesIt_ClosingEndsRunning()
+		{
+			Guid plc;
+			V23Project v23 = OpenNode(NewPlc(out plc));
+			Form window = v23.Window;
+			window.Controls.Find("PouName", true)[0].Text = "Counter";
+			Host.Find<FlowLayoutPanel>(window).Controls.OfType<Button>().Single(b => b.Text == "Add POU").PerformClick();
+			TextBox text = (TextBox)window.Controls.Find("Text", true)[0];
+			text.Text = text.Text.Replace("[;]", "[n := n + 1;]");
+			Host.Find<FlowLayoutPanel>(window).Controls.OfType<Button>().Single(b => b.Text == "Apply").PerformClick();
+			Assert.True(v23.Dirty);
+			string[] listed = null;
+			Host.OnDialog<SaveV23ProjectsDialog>(dlg =>
+			{
+				listed = Host.Find<TreeTableView>(dlg).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+				Host.Find<Button>(dlg).PerformClick();
+			});
+			ToolStripMenuItem file = (ToolStripMenuItem)SystemInstances.FrameForm.MainMenuStrip.Items[0];
+			file.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "&Save").PerformClick();
+			Assert.Equal(new[] { "Logic" }, listed);
+			Assert.False(v23.Dirty);
+			string stPath = V23Ide.Projects.Single(p => p.Value == v23).Key;
+			Assert.Equal("n := n + 1;", (string)V23Object(stPath, "POU_OBJECT/Counter").Element("st").Element("body"));
+			window.Close();
+			Assert.False(v23.Running);
+		}
+
+		[Fact]
+		public void CreateConfiguration_V23ProjectFileHoldsTargetTaskConfigurationAndMappedChannelsGvlAsXml()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			IDeviceObject module = (IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 0200")).Object;
+			((VariableMappingCollection)((IDataElement)module.Connectors[0].HostParameterSet.GetParameter(1)).IoMapping.VariableMappings).Add(new ChannelVariable { Variable = "bStart" });
+			((IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"))).UpdateAddresses((IIoProvider)module.Connectors[0]);
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}"), new[] { node.ObjectGuid.ToString() });
+			string stPath = ((LegacyPLCLogic)ObjectMgr.GetObjectToRead(node.ProjectHandle, node.ObjectGuid).Object).ProjectInfo.V23ProjectPath;
+			Assert.Equal("4352", (string)V23Object(stPath, "TARGETSETTINGS/Target").Element("configuration-id")); // 16#1100 of the PLC "1020 1100"
+			Assert.Equal(new[] { "debug-task" }, V23Object(stPath, "TASKCONFIG/Task configuration").Elements().Select(e => e.Name.LocalName));
+			XElement gvl = V23Object(stPath, "GVL_OBJECT/DX module_Module_Mapping");
+			Assert.Equal("DX module_Module_Mapping", (string)gvl.Element("name"));
+			Assert.Contains("bStart AT %IB2.0 : BYTE;", (string)gvl.Element("interface"));
 		}
 	}
 }
