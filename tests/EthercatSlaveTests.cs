@@ -44,7 +44,7 @@ namespace Tests
 		{
 			IConnector slave;
 			DeviceEditorView view = Open("0", out slave);
-			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Process Data", "Startup Parameters" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
+			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Process Data", "Startup Parameters", "I/O Mapping" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
 			Control page = view.TabPages[0].Controls[0];
 			Get<NumericUpDown>(page, "_numETCAdr").Value = 1005;
 			Get<NumericUpDown>(page, "_numAutoIncAdr").Value = -2;
@@ -59,7 +59,7 @@ namespace Tests
 			Get<CheckBox>(page, "_ckbSync1").Checked = true;
 			Select(Get<ComboBox>(page, "_cbSync1UnitCycle"), "x 3");
 			view.SelectedIndex = 1; // leaving the page commits it
-			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Expert Process Data", "Process Data", "Startup Parameters" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
+			Assert.Equal(new[] { "Slave", "FMMU/Sync", "Expert Process Data", "Process Data", "Startup Parameters", "I/O Mapping" }, view.TabPages.Cast<TabPage>().Select(t => t.Text));
 			Assert.Equal(new[] { "1005", "4294967294", "True", "True", "False", "2500", "7" }, Values(slave, ETCConstants.ETC_PHYSADRPARAADR, ETCConstants.ETC_AUTOINCPARAADR,
 				ETCConstants.ETC_EXPERTSETTINGS, ETCConstants.ETC_CHECKVENDORID, ETCConstants.ETC_CHECKPRODUCTID, ETCConstants.ETC_SDOTIMEOUT, ETCConstants.ETC_STATIONALIAS));
 			Assert.Equal(new[] { "1", "1", "'x 2'", "8000", "100", "1", "'x 3'", "24000", "0" }, Values(slave, ETCConstants.ETC_DC_ENABLE, ETCConstants.ETC_ENABLE_SYNC0, ETCConstants.ETC_DC_SYNC0CYCLEFACTOR,

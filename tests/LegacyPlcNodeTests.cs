@@ -5,12 +5,9 @@ using System.IO;
 using System.Linq;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.Core.Commands;
-using _3S.CoDeSys.Core.Components;
-using _3S.CoDeSys.Core.LanguageModel;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
-using _3S.CoDeSys.DeviceEditorCANbus;
 using _3S.CoDeSys.Host;
 using DRAVEVIO.LegacyPLCNode;
 using PELTELOR.ElreVia.GarnoRen;
@@ -62,8 +59,7 @@ namespace Tests
 			masters[0].HostParameterSet.GetParameter(0x50000).SubElements[3].Value = "55"; // the min. slave interval
 			masters[1].HostParameterSet.GetParameter(130).Value = "'line7pn'";
 			masters[1].HostParameterSet.GetParameter(256).Value = "[16#A,16#0,16#0,16#4D]";
-			IIoProvider safety = (IIoProvider)((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, DeviceRepository.AddDevice(project.Handle, plc, "1020 9100")).Object).Connectors[0];
-			((IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"))).UpdateAddresses(safety);
+			DeviceRepository.AddDevice(project.Handle, plc, "1020 9100"); // its channels' addresses assigned as it is added (without them its records threw)
 			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
 			ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
 			Guid create = new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}");
@@ -77,7 +73,7 @@ namespace Tests
 			// after the 24-byte header, 20-byte connector records: module type, flags, parameter count, offset of the parameters, offset of the father
 			Func<int, int[]> records = nField => Enumerable.Range(0, 15).Select(i => at(24 + 20 * i + 4 * nField)).ToArray();
 			Assert.Equal(new[] { 0x1000, 1, 2, 0x20, 0x9022, 2, 0x50, 0x51, 0x9013, 0x9013, 0x13, 0x89EC, 0x24, 0x80DC, 0x9100 }, records(0)); // PROFIBUS, PROFINET, CAN module, CAN bus, IO-bus safety
-			Assert.Equal(new[] { 0, 0, 0, 1, 1, 0, 9, 0, 0, 0, 1, 7, 0, 0, 0 }, records(2));
+			Assert.Equal(new[] { 0, 0, 0, 1, 1, 0, 9, 0, 0, 0, 1, 7, 0, 0, 2 }, records(2));
 			Assert.Equal(new[] { -1, 0, 1, 2, 3, 1, 5, 6, 1, 8, 9, 1, 11, 0, 13 }, records(4).Select(n => n == 0 ? -1 : (n - 24) / 20));
 			// 16-byte parameter records: id, offset of the value, type (2 bytes), bit length (2 bytes), flags
 			int nBus = at(records(3)[3] + 4), nName = Enumerable.Range(0, 9).Select(i => records(3)[6] + 16 * i).Single(p => at(p) == 130);
@@ -95,43 +91,112 @@ namespace Tests
 			Assert.Contains("The selected Path isn't writable", messages.ToString());
 		}
 
-		[Fact]
-		public void AddressAssignment_FromConnectorCustomItems_ThreeLevelAndFlat()
+		/// <summary>The I/O Mapping page of the device's editor, opened in the main window as a double click opens it, and shown.</summary>
+		static IoMappingPage MappingPage(Guid device)
 		{
-			Guid plc;
-			IMetaObject node = NewPlc(out plc);
-			IAddressAssignmentStrategy strategy = (IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(new Guid("{0A570C4D-CBDB-490e-A743-9AD9B303552B}"));
-			foreach (string stId in new[] { "1020 0200", "1020 0201" })
-			{
-				IDeviceObject module = (IDeviceObject)ObjectMgr.GetObjectToRead(node.ProjectHandle, DeviceRepository.AddDevice(node.ProjectHandle, plc, stId)).Object;
-				IIoProvider connector = (IIoProvider)module.Connectors[0];
-				strategy.UpdateAddresses(connector);
-				Assert.Equal(stId == "1020 0200" ? "%IB2.0" : "%IX0.0", strategy.ResolveBaseAddress(DirectVariableLocation.DVLOC_INPUT, connector).ToString());
-				Assert.Equal(stId == "1020 0200" ? new[] { "%IB2.0", "%IB2.1", "%QW2.0" } : new[] { "%IB0", "%IB1", "%QW0" },
-					connector.ParameterSet.Cast<IParameter>().Select(p => p.IoMapping.IecAddress));
-			}
+			MainFrame frame = (MainFrame)SystemInstances.Engine.Frame;
+			frame.Show();
+			frame.OpenDevice(device);
+			DeviceEditorView view = Host.Find<DeviceEditorView>(frame);
+			view.SelectedTab = view.TabPages.Cast<System.Windows.Forms.TabPage>().Single(t => t.Text == "I/O Mapping");
+			return Host.Find<IoMappingPage>(view);
+		}
+
+		static string[] Column(IoMappingPage page, int nColumn) { return page.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => (string)r.Cells[nColumn].Value).ToArray(); }
+
+		/// <summary>The device added from the main window's Project > Add device, the parent selected in the tree; Guid.Empty when it is refused.</summary>
+		static Guid AddFromMenu(Guid parent, string stName)
+		{
+			int nProject = SystemInstances.Engine.Projects.PrimaryProject.Handle;
+			Guid[] before = ObjectMgr.GetAllObjects(nProject);
+			MainWindowTests.Select(parent);
+			System.Windows.Forms.ToolStripMenuItem project = SystemInstances.Engine.Frame.Form.MainMenuStrip.Items.Cast<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == "&Project");
+			System.Windows.Forms.ToolStripMenuItem addDevice = project.DropDownItems.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == "&Add device");
+			project.ShowDropDown();
+			addDevice.ShowDropDown();
+			addDevice.DropDownItems.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == stName).PerformClick();
+			project.HideDropDown();
+			return ObjectMgr.GetAllObjects(nProject).Except(before).SingleOrDefault();
 		}
 
 		[Fact]
-		public void CanRemoteDevice_PdosFromModules_ModuleNotFittingRefused_AddAndRemoveRewriteMapping()
+		public void IoMappingPage_AddressesAssignedWhenAdded_ThreeLevelOnIoBusFlatOnCouplerBus()
 		{
 			Guid plc;
-			int project = NewPlc(out plc).ProjectHandle;
-			Guid coupler = DeviceRepository.AddDevice(project, plc, "1020 0012");
-			Func<IParameterSet> parameters = () => ((IDeviceObject)ObjectMgr.GetObjectToRead(project, coupler).Object).Connectors[0].HostParameterSet;
-			ICANEdsFactory factory = (ICANEdsFactory)ComponentManager.Singleton.CreateInstance(new Guid("{6E203B27-4097-4b95-A561-5A48AE8B45C3}"));
-			IDeviceObject device = (IDeviceObject)ObjectMgr.GetObjectToRead(project, coupler).Object;
-			Assert.True(factory.GetMatch(device));
-			factory.GetEdsFile(device);
-			Guid module = DeviceRepository.AddDevice(project, coupler, "1020 0013");
-			Assert.Equal("DRAVEVIO_CAN_INPUT_PARAMETER", parameters().GetParameter(0x11A00011).Value); // TxPDO 16#1800 maps the module's input
-			Assert.Equal("DRAVEVIO_CAN_OUTPUT_PARAMETER", parameters().GetParameter(0x11600011).Value);
-			Assert.Equal("9", parameters().GetParameter(0x20000000).Value); // mapping SDOs and the module's parameter
-			Assert.Equal("Filter", parameters().GetParameter(0x20001008).Name);
-			Assert.Equal("CanModuleAddedException", Assert.ThrowsAny<Exception>(() => DeviceRepository.AddDevice(project, coupler, "1020 0014")).GetType().Name);
-			ObjectMgr.RemoveObject(project, module);
-			Assert.Equal("0", parameters().GetParameter(0x20000000).Value);
-			Assert.False(parameters().Contains(0x11A00011));
+			IMetaObject node = NewPlc(out plc);
+			Guid ioBus = DeviceRepository.AddDevice(node.ProjectHandle, plc, "1020 0200"), couplerBus = DeviceRepository.AddDevice(node.ProjectHandle, plc, "1020 0201");
+			IoMappingPage page = MappingPage(ioBus);
+			Assert.Equal(new[] { "DI0", "DI1", "DO0" }, Column(page, 0));
+			Assert.Equal(new[] { "%IB2.0", "%IB2.1", "%QW2.0" }, Column(page, 2)); // slot 2 (its Hierachy item) of the PLC's three-level IO bus
+			Assert.Equal(new[] { "%IB0", "%IB1", "%QW0", "%IB2" }, Column(MappingPage(couplerBus), 2)); // the flat coupler bus; the structured input (Diag) after the input bytes
+			SystemInstances.Engine.Frame.Form.Hide();
+		}
+
+		[Fact]
+		public void CanRemoteCoupler_ModulesAddedFromMenu_PdosAndSdosRewritten_DeleteRemovesOne_ModuleNotFittingRefused()
+		{
+			Guid plc;
+			int nProject = NewPlc(out plc).ProjectHandle;
+			Guid coupler = DeviceRepository.AddDevice(nProject, DeviceRepository.AddDevice(nProject, plc, "1020 0035"), "1020 0012");
+			Func<IParameterSet> parameters = () => ((IDeviceObject)ObjectMgr.GetObjectToRead(nProject, coupler).Object).Connectors[0].HostParameterSet;
+			Func<long, string> value = lId => parameters().GetParameter(lId)?.Value;
+			Guid first = AddFromMenu(coupler, "CAN DC module");
+			AddFromMenu(coupler, "CAN DC module");
+			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", "DRAVEVIO_CAN_INPUT_PARAMETER" }, new[] { value(0x11A00011), value(0x11A00021) }); // TxPDO 16#1800 maps both modules' inputs
+			Assert.Equal(new[] { "DRAVEVIO_CAN_OUTPUT_PARAMETER", "DRAVEVIO_CAN_OUTPUT_PARAMETER" }, new[] { value(0x11600011), value(0x11600021) });
+			Assert.Equal("10", value(0x20000000)); // the mapping SDOs and each module's parameter
+			Assert.Equal(new[] { "Filter", "Filter" }, new[] { 0x20001008, 0x20001009 }.Select(l => parameters().GetParameter(l).Name));
+			MainWindowTests.Select(first);
+			MainWindowTests.Key(System.Windows.Forms.Keys.Delete);
+			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", null, "DRAVEVIO_CAN_OUTPUT_PARAMETER", null }, new[] { value(0x11A00011), value(0x11A00021), value(0x11600011), value(0x11600021) });
+			Assert.Equal("9", value(0x20000000));
+			Assert.False(parameters().Contains(0x20001009));
+			StringWriter messages = new StringWriter();
+			TextWriter error = Console.Error;
+			Console.SetError(messages);
+			Host.OnDialog<System.Windows.Forms.Form>(box => box.Close());
+			try { Assert.Equal(Guid.Empty, AddFromMenu(coupler, "CAN AI module")); } // its word channel fits no PDO
+			finally { Console.SetError(error); SystemInstances.Engine.Frame.Form.Hide(); }
+			Assert.Contains("Error: Module could not be added.", messages.ToString()); // CanModuleAddedException's message
+		}
+
+		/// <summary>The variable typed into the channel's row of the device's I/O Mapping page, as a user types it (the cell left in edit).</summary>
+		static void TypeVariable(Guid device, int nRow, string stVariable)
+		{
+			IoMappingPage page = MappingPage(device);
+			page.CurrentCell = page.Rows[nRow].Cells[3];
+			page.BeginEdit(true);
+			page.EditingControl.Text = stVariable;
+		}
+
+		[Fact]
+		public void VariablesTypedOnIoMappingPages_CreateConfigurationData_GvlDutLibrariesAndChannelRecords()
+		{
+			Guid plc;
+			IMetaObject node = NewPlc(out plc);
+			int nProject = node.ProjectHandle;
+			Guid ioBus = DeviceRepository.AddDevice(nProject, plc, "1020 0200"), couplerBus = DeviceRepository.AddDevice(nProject, plc, "1020 0201");
+			DeviceRepository.AddDevice(nProject, plc, "1020 0032");
+			DeviceRepository.AddDevice(nProject, plc, "1020 9100");
+			TypeVariable(ioBus, 0, "bStart");
+			TypeVariable(couplerBus, 3, "stDiag");
+			MainWindowTests.Select(node.ObjectGuid);
+			MainWindowTests.ContextMenu()[0].PerformClick(); // Create configuration data
+			SystemInstances.Engine.Frame.Form.Hide();
+			ProjectInformation info = ((LegacyPLCLogic)ObjectMgr.GetObjectToRead(nProject, node.ObjectGuid).Object).ProjectInfo;
+			V23Project v23 = V23Ide.Get(info.V23ProjectPath);
+			Assert.Contains("bStart AT %IB2.0 : BYTE;", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]);
+			Assert.DoesNotContain("stDiag", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]); // each connector's list holds its own variables only
+			Assert.DoesNotContain("bStart", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
+			Assert.Contains("stDiag AT %IB2 : DXcouplermodule_Diag_Mapping_Structure;", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
+			Assert.Contains("STRUCT\n\tcmp0 : BYTE;\n\tcmp1 : BYTE;\nEND_STRUCT", v23.Objects["DUT_OBJECT/DXcouplermodule_Diag_Mapping_Structure"]); // the structured channel's type
+			Assert.Equal(new[] { "DRAVEVIO_Coupler.lib", "DRAVEVIO_IOBus.lib", "DRAVEVIO_PROFIBUS_DP.lib" }, v23.Libraries.OrderBy(l => l)); // the PLC's connectors and the PROFIBUS master's
+			// the safety module's channel records (16 bytes: id, value, type and bit length, flags) carry the bit offsets of its addresses %IB3.0 and %QB3.0 (slot 3)
+			byte[] ccf = File.ReadAllBytes(info.ConfigFilePath);
+			Func<int, int> at = p => ccf[p] << 24 | ccf[p + 1] << 16 | ccf[p + 2] << 8 | ccf[p + 3];
+			int nSafety = Enumerable.Range(0, 30).Select(i => 24 + 20 * i).First(p => at(p) == 0x9100);
+			Assert.Equal(new[] { 1, 2 }, Enumerable.Range(0, at(nSafety + 8)).Select(i => at(at(nSafety + 12) + 16 * i)));
+			Assert.Equal(new[] { 4 * 4096 * 8, 4 * 4096 * 8 }, Enumerable.Range(0, at(nSafety + 8)).Select(i => at(at(nSafety + 12) + 16 * i + 4)));
 		}
 
 		[Fact]

@@ -52,7 +52,7 @@ namespace Tests
 		}
 
 		/// <summary>The tree's context menu, opened; its item texts and enabled states.</summary>
-		static ToolStripItem[] ContextMenu()
+		internal static ToolStripItem[] ContextMenu()
 		{
 			Tree.ContextMenuStrip.Show(Tree, Point.Empty);
 			ToolStripItem[] items = Tree.ContextMenuStrip.Items.Cast<ToolStripItem>().ToArray();
@@ -60,7 +60,7 @@ namespace Tests
 			return items;
 		}
 
-		static void Key(Keys key) { typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Tree, new object[] { new KeyEventArgs(key) }); }
+		internal static void Key(Keys key) { typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Tree, new object[] { new KeyEventArgs(key) }); }
 
 		/// <summary>A new project with the PLC of the repository; its legacy PLC logic node.</summary>
 		static LegacyPLCLogic NewPlc(out Guid plc, out Guid node)

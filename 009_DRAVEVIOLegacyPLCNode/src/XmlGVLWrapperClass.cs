@@ -51,7 +51,7 @@ namespace DRAVEVIO.LegacyPLCNode
             _interfaceElement = _doc.GetElementsByTagName("interface")[0] as XmlElement;
             _pathElement = _doc.GetElementsByTagName("path")[0] as XmlElement;
             _interfacedataSection = _interfaceElement.FirstChild as XmlCDataSection;
-            _interfacedataSection.RemoveAll();
+            _interfacedataSection.Data = string.Empty;
             _interfacedataSection.AppendData("VAR_GLOBAL");
 
             // This assert runs after the elements have already been dereferenced, so a missing

@@ -1,6 +1,6 @@
 // Stand-in for the host platform: the CAN EDS files (a plain reader of the EDS text: objects,
-// sub-indexes, data types, access, PDO mapping, defaults, modules) and the CANbus device
-// editor's interfaces for EDS factories.
+// sub-indexes, data types, access, PDO mapping, defaults, modules), the CANbus device
+// editor's interfaces for EDS factories and its call of them for the devices added or loaded.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,5 +84,19 @@ namespace _3S.CoDeSys.DeviceEditorCANbus
 	{
 		bool GetMatch(IDeviceObject device);
 		ICanEdsFile GetEdsFile(IDeviceObject device);
+	}
+
+	/// <summary>The CANbus part of the host: a device added to a project or loaded with it gets its object dictionary from
+	/// the first of the active profile's EDS factories that matches it.</summary>
+	internal static class CanEdsFactories
+	{
+		internal static void Ask(int nProjectHandle, Guid objectGuid)
+		{
+			IDeviceObject device = Core.SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid)?.Object as IDeviceObject;
+			Core.Components.ComponentManager componentMgr = Core.Components.ComponentManager.Singleton;
+			ICANEdsFactory factory = device == null ? null : componentMgr.GetActiveTypes(typeof(ICANEdsFactory))
+				.Select(g => (ICANEdsFactory)componentMgr.CreateInstance(g)).FirstOrDefault(f => f.GetMatch(device));
+			factory?.GetEdsFile(device);
+		}
 	}
 }

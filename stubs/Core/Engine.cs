@@ -202,12 +202,12 @@ namespace _3S.CoDeSys.Core.Views
 			using (dialog) dialog.ShowDialog(this);
 		}
 
-		/// <summary>The devices of the repository, imported ones included.</summary>
+		/// <summary>The devices of the repository, imported ones included; a device refused below the selection is told with the reason.</summary>
 		private void FillAddDevice(ToolStripMenuItem addDevice)
 		{
 			addDevice.DropDownItems.Clear();
 			foreach (var device in Host.DeviceRepository.Devices)
-				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, Selected, device.Key));
+				addDevice.DropDownItems.Add(device.Value, null, (s, e) => Run(() => Host.DeviceRepository.AddDevice(SystemInstances.Engine.Projects.PrimaryProject.Handle, Selected, device.Key)));
 		}
 
 		/// <summary>Online > Login / Logout: the primary project's active application, if it has one.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the host platform: the object manager, an in-memory store of meta objects
-// (guid, parent, name, object) per project, with the events the parts subscribe to.
+// (guid, parent, name, object) per project, with the events the parts subscribe to; a device
+// added, changed or removed gets the host's I/O addresses (and an added one the CAN EDS factories).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -257,6 +258,7 @@ namespace _3S.CoDeSys.Core.Objects
 			if (bEndModification) ((MetaObject)metaObject).IsToModify = false;
 			ProjectManager.Find(metaObject.ProjectHandle).Dirty = true;
 			ObjectModified?.Invoke(this, new ObjectModifiedEventArgs(metaObject.ProjectHandle, metaObject.ObjectGuid, editor));
+			DeviceObject.IoAddresses.Update(metaObject.ProjectHandle, metaObject.ObjectGuid);
 		}
 
 		public IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid) { return Find(nProjectHandle, objectGuid)?.View(false); }
@@ -264,11 +266,15 @@ namespace _3S.CoDeSys.Core.Objects
 		public Guid[] GetAllObjects(int nProjectHandle) { return Stores[nProjectHandle].Objects.Keys.ToArray(); }
 		public Guid[] GetAllObjects(int nProjectHandle, string stName) { return Stores[nProjectHandle].Objects.Values.Where(m => m.Name == stName).Select(m => m.ObjectGuid).ToArray(); }
 
+		/// <summary>Adds the object unless the adding checks refuse it; after the added event the host asks the CAN EDS factories about
+		/// a device, and assigns the I/O addresses of its PLC's tree anew (as after a device is changed or removed).</summary>
 		public Guid AddObject(int nProjectHandle, Guid parentGuid, Guid objectGuid, IObject obj, string stName)
 		{
 			RaiseAdding(nProjectHandle, parentGuid, obj, stName);
 			Insert(nProjectHandle, parentGuid, objectGuid, obj, stName);
 			ObjectAdded?.Invoke(this, new ObjectEventArgs(nProjectHandle, objectGuid));
+			DeviceEditorCANbus.CanEdsFactories.Ask(nProjectHandle, objectGuid);
+			DeviceObject.IoAddresses.Update(nProjectHandle, objectGuid);
 			Stores[nProjectHandle].UndoManager.EndAction();
 			return objectGuid;
 		}
@@ -297,6 +303,7 @@ namespace _3S.CoDeSys.Core.Objects
 			Stores[nProjectHandle].Objects.Remove(objectGuid);
 			ProjectManager.Find(nProjectHandle).Dirty = true;
 			ObjectRemoved?.Invoke(this, new ObjectRemovedEventArgs(mo.View(false)));
+			DeviceObject.IoAddresses.Update(nProjectHandle, mo.ParentObjectGuid);
 			Stores[nProjectHandle].UndoManager.EndAction();
 		}
 

@@ -96,6 +96,7 @@ namespace _3S.CoDeSys.Core
 			}
 			Dirty = false;
 			foreach (Guid guid in loaded) ObjectMgr.RaiseLoaded(Handle, guid);
+			foreach (Guid guid in loaded) DeviceEditorCANbus.CanEdsFactories.Ask(Handle, guid);
 		}
 
 		/// <summary>Raises the closing event, drops the objects and raises the closed event.</summary>

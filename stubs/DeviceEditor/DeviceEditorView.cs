@@ -1,5 +1,6 @@
 // Stand-in for the host platform: the device editor. For each connector of a device it shows the
-// pages of the connector editor that the IConnectorEditorFactory plug-in with the best GetMatch makes.
+// pages of the connector editor that the IConnectorEditorFactory plug-in with the best GetMatch makes,
+// and for a connector with channels its I/O Mapping page.
 // It is one of the editor manager's open editors: File > Save saves its connector editors first.
 using System;
 using System.Collections.Generic;
@@ -37,6 +38,7 @@ namespace _3S.CoDeSys.Host
 				editor.Reload();
 			}
 			Editors = editors.ToArray();
+			_mappingPages = device.Connectors.Cast<IConnector>().Where(c => IoMappingPage.Channels(c).Any()).Select(c => new IoMappingPage(this, c.ConnectorId)).ToArray();
 			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
 			SystemInstances.ObjectMgr.ProjectClosing += OnProjectClosing;
@@ -62,6 +64,7 @@ namespace _3S.CoDeSys.Host
 		public void Save(bool bCommit)
 		{
 			ValidateNumbers(this);
+			foreach (IoMappingPage page in _mappingPages) page.EndEdit();
 			foreach (IConnectorEditor editor in Editors) editor.Save(bCommit);
 			IMetaObject mo = bCommit && _bModifying ? GetObjectToModify() : null;
 			if (mo == null) return;
@@ -84,6 +87,8 @@ namespace _3S.CoDeSys.Host
 
 		/// <summary>The editors of the device's connectors, in the connectors' order.</summary>
 		public IConnectorEditor[] Editors { get; }
+
+		private readonly IoMappingPage[] _mappingPages;
 
 		/// <summary>The editor of the active profile's factory with the best match; null when every factory declines (-1).</summary>
 		public static IConnectorEditor CreateConnectorEditor(IDeviceObject device, IConnector connector)
@@ -129,21 +134,30 @@ namespace _3S.CoDeSys.Host
 		public Control Control => this;
 		public void UpdatePages(IConnectorEditor changed) { ShowPages(); }
 
-		/// <summary>A tab for each page the editors show now; the page that was selected stays selected.</summary>
+		/// <summary>A tab for each page the editors show now, then the I/O Mapping pages; the page that was selected stays selected.</summary>
 		private void ShowPages()
 		{
 			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
 			if (ContainsFocus) Focus(); // the focus leaves the pages first: a page taken away with the focused control selects another control, which (under Mono) asks for a tab already gone
 			_bShowing = true;
 			TabPages.Clear();
-			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages))
+			foreach (IoMappingPage page in _mappingPages) page.Fill();
+			foreach (KeyValuePair<string, Control> page in Editors.SelectMany(e => e.Pages).Select(p => new KeyValuePair<string, Control>(p.PageName, p.Control))
+				.Concat(_mappingPages.Select(p => new KeyValuePair<string, Control>("I/O Mapping", p))))
 			{
-				TabPage tab = new TabPage(page.PageName) { AutoScroll = true };
-				tab.Controls.Add(page.Control);
+				TabPage tab = new TabPage(page.Key) { AutoScroll = true };
+				tab.Controls.Add(page.Value);
 				TabPages.Add(tab);
-				if (page.Control == selected) SelectedTab = tab;
+				if (page.Value == selected) SelectedTab = tab;
 			}
 			_bShowing = false;
+		}
+
+		/// <summary>An I/O Mapping page shows the addresses as they are now.</summary>
+		protected override void OnSelected(TabControlEventArgs e)
+		{
+			(e.TabPage?.Controls.Cast<Control>().FirstOrDefault() as IoMappingPage)?.Fill();
+			base.OnSelected(e);
 		}
 
 		/// <summary>Leaving a page or closing the editor commits the editors' changes; closing disposes them.</summary>
@@ -168,6 +182,46 @@ namespace _3S.CoDeSys.Host
 			_bModifying |= bToModify;
 			IMetaObject mo = bToModify ? SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid) : SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
 			return mo?.Object as IDeviceObject;
+		}
+	}
+
+	/// <summary>
+	/// The I/O Mapping page of a connector with channels: each channel's name, type and IEC address as assigned, and the
+	/// variable the user types there, which becomes the channel's variable mapping.
+	/// </summary>
+	public class IoMappingPage : DataGridView
+	{
+		private readonly DeviceEditorView _view;
+		private readonly int _nConnectorId;
+		private bool _bFilling;
+
+		internal IoMappingPage(DeviceEditorView view, int nConnectorId)
+		{
+			_view = view;
+			_nConnectorId = nConnectorId;
+			Dock = DockStyle.Fill;
+			AllowUserToAddRows = AllowUserToDeleteRows = RowHeadersVisible = false;
+			AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+			foreach (string stColumn in new[] { "Channel", "Type", "Address", "Variable" })
+				Columns[Columns.Add(stColumn, stColumn)].ReadOnly = stColumn != "Variable";
+			CellValueChanged += (s, e) =>
+			{
+				if (!_bFilling && e.RowIndex >= 0) ((IoMapping)Channels(_view.GetConnector(_nConnectorId, true)).ElementAt(e.RowIndex).IoMapping).Variable = ((string)Rows[e.RowIndex].Cells[3].Value ?? string.Empty).Trim();
+			};
+		}
+
+		/// <summary>The connector's channels: its parameters of a channel type.</summary>
+		internal static IEnumerable<IParameter> Channels(IConnector connector) { return connector.HostParameterSet.Cast<IParameter>().Where(p => p.ChannelType != ChannelType.None); }
+
+		/// <summary>A row for each channel as the device holds it now (a variable being typed is taken first).</summary>
+		internal void Fill()
+		{
+			EndEdit();
+			_bFilling = true;
+			Rows.Clear();
+			foreach (IParameter channel in Channels(_view.GetConnector(_nConnectorId, false)))
+				Rows.Add(channel.VisibleName, ((IDataElement2)channel).HasBaseType ? channel.BaseType : "STRUCT", channel.IoMapping.IecAddress, ((IoMapping)channel.IoMapping).Variable);
+			_bFilling = false;
 		}
 	}
 }

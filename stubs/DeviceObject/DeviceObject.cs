@@ -227,7 +227,8 @@ namespace _3S.CoDeSys.DeviceObject
 		}
 		public string DefaultValue { get { return _stDefaultValue; } internal set { _stDefaultValue = value; } }
 		public string Description { get { return _stDescription; } internal set { _stDescription = value; } }
-		public string BaseType => _stBaseType;
+		/// <summary>A structured element given no type (its components below it) has no base type: asking for it throws.</summary>
+		public string BaseType => _stBaseType ?? throw new InvalidOperationException(VisibleName + " is structured: it has no base type.");
 		public IDataElementCollection SubElements => this;
 		int IDataElementCollection.Count => _subElements.Count;
 		IDataElement IDataElementCollection.this[int nIndex] => _subElements[nIndex];

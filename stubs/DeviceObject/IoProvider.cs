@@ -230,12 +230,33 @@ namespace _3S.CoDeSys.DeviceObject
 	{
 	}
 
+	/// <summary>A variable mapped to a channel (typed on the device editor's I/O Mapping page).</summary>
+	public class VariableMapping : IVariableMapping
+	{
+		[DefaultSerialization("Variable")] private string _stVariable;
+		private VariableMapping() { }
+		public VariableMapping(string stVariable) { _stVariable = stVariable; }
+		public string Variable => _stVariable;
+	}
+
 	public class IoMapping : IIoMapping
 	{
 		[DefaultSerialization("IecAddress")] private string _stIecAddress = string.Empty;
+		[DefaultSerialization("VariableMappings")] private VariableMappingCollection _variableMappings = new VariableMappingCollection();
 		public bool AutomaticIecAddress => true;
 		public string IecAddress { get { return _stIecAddress; } set { _stIecAddress = value; } }
-		public IVariableMappingCollection VariableMappings { get; } = new VariableMappingCollection();
+		public IVariableMappingCollection VariableMappings => _variableMappings;
+
+		/// <summary>The variable of the channel's one mapping; an empty name maps none.</summary>
+		internal string Variable
+		{
+			get { return _variableMappings.Count > 0 ? _variableMappings[0].Variable : string.Empty; }
+			set
+			{
+				_variableMappings.Clear();
+				if (!string.IsNullOrEmpty(value)) _variableMappings.Add(new VariableMapping(value));
+			}
+		}
 	}
 
 	public class ParameterSection : IParameterSection2
@@ -404,6 +425,34 @@ namespace _3S.CoDeSys.DeviceObject
 		/// <summary>The module tree from the device: see DeviceModuleIterator.</summary>
 		public IIoModuleIterator CreateModuleIterator() { return new DeviceModuleIterator(this); }
 		internal IEnumerable<Connector> ParentConnectors => Owned.Where(c => c.ConnectorRole == ConnectorRole.Parent);
+	}
+
+	/// <summary>
+	/// The addresses of the I/O channels below a PLC: when a device in its tree is added, removed or changed, each connector
+	/// with channels of the tree's devices gets its channels' addresses from the address assignment strategy, the active
+	/// profile's plug-in (three-level or flat as the connectors' custom items say); they are stored with the channels.
+	/// </summary>
+	internal static class IoAddresses
+	{
+		internal static void Update(int nProjectHandle, Guid deviceGuid)
+		{
+			IObjectManager objectMgr = Core.SystemInstances.ObjectMgr;
+			IMetaObject top = null;
+			for (IMetaObject mo = objectMgr.GetObjectToRead(nProjectHandle, deviceGuid); mo?.Object is DeviceObject; mo = objectMgr.GetObjectToRead(nProjectHandle, mo.ParentObjectGuid))
+				top = mo;
+			Guid strategy = top == null ? Guid.Empty : ComponentManager.Singleton.GetActiveTypes(typeof(IAddressAssignmentStrategy)).FirstOrDefault();
+			if (strategy == Guid.Empty) return;
+			IAddressAssignmentStrategy assignment = (IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(strategy);
+			foreach (Connector connector in Tree(top).SelectMany(d => d.Connectors.Cast<Connector>()))
+				if (connector.HostParameterSet.Cast<IParameter>().Any(p => p.ChannelType != ChannelType.None)) assignment.UpdateAddresses(connector);
+		}
+
+		/// <summary>The device and the devices below it.</summary>
+		private static IEnumerable<DeviceObject> Tree(IMetaObject device)
+		{
+			return new[] { (DeviceObject)device.Object }.Concat(device.SubObjectGuids.Select(g => Core.SystemInstances.ObjectMgr.GetObjectToRead(device.ProjectHandle, g))
+				.Where(m => m.Object is DeviceObject).SelectMany(Tree));
+		}
 	}
 
 	/// <summary>A node of the module tree (a device, or a connector of it): it stays on that node while the iterator moves on.</summary>
