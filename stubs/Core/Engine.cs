@@ -190,6 +190,7 @@ namespace _3S.CoDeSys.Core.Views
 			_tree.NodeMouseDoubleClick += (s, e) => OpenDevice((Guid)e.Node.Tag);
 			InitTree();
 			Application.Idle += (s, e) => FillTree();
+			FormClosing += (s, e) => SystemInstances.Engine.Projects.PrimaryProject?.Close(); // exiting closes the project, as the host does
 		}
 
 		public Form Form => this;
