@@ -21,15 +21,7 @@ namespace Tests
 			s_bStarted = true;
 			ComponentManager5 componentMgr = new ComponentManager5();
 			bool bActivationNeeded;
-			// a profile naming the test assembly, so that the command manager finds its commands
-			// (the program's plug-in cache file is kept as it was)
-			string stProfile = Path.Combine(Program.Dir, "Tests.profile"), stCache = Path.Combine(Program.Dir, "PlugInCache.txt");
-			string stCacheContent = File.Exists(stCache) ? File.ReadAllText(stCache) : null;
-			File.WriteAllText(stProfile, "Tests");
 			componentMgr.InitializePlugInCache(null, out bActivationNeeded);
-			File.Delete(stProfile);
-			if (stCacheContent == null) File.Delete(stCache);
-			else File.WriteAllText(stCache, stCacheContent);
 			componentMgr.ActiveProfileName = Program.PROFILE;
 			componentMgr.CreateSystemInstances(null);
 			SystemInstances.Engine.Initialize();

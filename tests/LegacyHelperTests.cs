@@ -1,6 +1,8 @@
 // Parts 005, 007 and 008: the legacy helper keeps the V2.3 projects of legacy nodes in step with
-// the project, run in-process through the plug-ins' own code as the program loads them.
+// the project, run in-process through the plug-ins' own code as the program loads them, on part 009's
+// legacy PLC logic node below the repository's PLC.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -11,8 +13,10 @@ using _3S.CoDeSys.Core;
 using IProject = _3S.CoDeSys.Core.IProject;
 using _3S.CoDeSys.Core.Commands;
 using _3S.CoDeSys.Core.Objects;
+using _3S.CoDeSys.Core.Views;
 using _3S.CoDeSys.DeviceObject;
 using _3S.CoDeSys.Host;
+using DRAVEVIO.LegacyPLCNode;
 using PELTELOR.ElreVia.GarnoRen;
 using PELTELOR.ElreVia.LegacyHelper;
 using V23IdeStandIn;
@@ -23,38 +27,51 @@ namespace Tests
 	public class LegacyHelperTests
 	{
 		static IObjectManager ObjectMgr => SystemInstances.ObjectMgr;
+		static readonly Guid SAVEAS = new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), CREATE = new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}");
 
-		static IMetaObject Add(IProject project, Guid parent, IObject obj, string stName)
+		/// <summary>Add device of the repository's PLC at the top; its legacy PLC logic node.</summary>
+		static IMetaObject AddPlc(IProject project)
 		{
-			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.AddObject(project.Handle, parent, Guid.NewGuid(), obj, stName));
+			Guid plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
+			return ObjectMgr.GetObjectToRead(project.Handle, ObjectMgr.GetObjectToRead(project.Handle, plc).SubObjectGuids.First());
 		}
 
-		static LegacyNode Node(IMetaObject mo) { return (LegacyNode)mo.Object; }
+		static LegacyPLCLogic Node(int nProject, IMetaObject mo) { return (LegacyPLCLogic)ObjectMgr.GetObjectToRead(nProject, mo.ObjectGuid).Object; }
+		static LegacyPLCLogic Node(IMetaObject mo) { return Node(SystemInstances.Engine.Projects.PrimaryProject.Handle, mo); }
 		static string Folder(IMetaObject mo) { return Path.GetDirectoryName(Node(mo).ProjectInfo.V23ProjectPath); }
 
-		/// <summary>Opens the node's project in the V2.3 IDE and writes a program into it.</summary>
-		static void RunDirty(IMetaObject mo)
+		/// <summary>Opens the node from the main window and adds a program in the V2.3 window.</summary>
+		static V23Project RunDirty(IMetaObject mo)
 		{
-			Node(mo).Communication.OpenCodesysV23WithProject(mo, null);
-			Node(mo).Communication.WriteObjectXml(CoDeSysObjectType.POU_OBJECT, "PLC_PRG", CoDeSysV23ObjectXmlHelper.GenerateEmptyPRGXML("PLC_PRG"));
+			V23Project v23 = LegacyPlcNodeTests.OpenNode(mo);
+			v23.Window.Controls.Find("PouName", true)[0].Text = "PLC_PRG";
+			Host.Find<FlowLayoutPanel>(v23.Window).Controls.OfType<Button>().Single(b => b.Text == "Add POU").PerformClick();
+			return v23;
 		}
 
 		static string[] ZipEntries(IMetaObject mo)
 		{
 			using (ZipArchive zip = new ZipArchive(new MemoryStream(Node(mo).V23Project)))
-				return zip.Entries.Select(e => e.FullName).ToArray();
+				return zip.Entries.Select(e => e.FullName).OrderBy(n => n).ToArray();
+		}
+
+		static string[] Files(string stFolder) { return Directory.GetFiles(stFolder).Select(Path.GetFileName).OrderBy(n => n).ToArray(); }
+
+		/// <summary>File > Save, the legacy projects' dialog answered by the action.</summary>
+		static void FileSave(Action<SaveV23ProjectsDialog> answer)
+		{
+			Host.OnDialog(answer);
+			MainWindowTests.Menu("&File", "&Save");
 		}
 
 		[Fact]
-		public void FileSave_DialogListsRunningDirtyProjects_SavesTickedZipsEachFolderSavesProject()
+		public void FileSave_DialogListsRunningDirtyProjects_SavesTickedZipsEachFolder_CloseDeletesFolders_OpenUnzipsThem()
 		{
 			IProject project = Host.NewProject();
-			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
-			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic"), b = Add(project, plc, new LegacyNode(), "Logic"), c = Add(project, plc, new LegacyNode(), "Logic");
-			RunDirty(a);
-			RunDirty(b);
+			IMetaObject a = AddPlc(project), b = AddPlc(project), c = AddPlc(project);
+			V23Project v23a = RunDirty(a), v23b = RunDirty(b);
 			string[] listed = null;
-			Host.OnDialog<SaveV23ProjectsDialog>(dlg =>
+			FileSave(dlg =>
 			{
 				TreeTableView view = Host.Find<TreeTableView>(dlg);
 				listed = view.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
@@ -62,95 +79,76 @@ namespace Tests
 				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X + 5, row.Y + row.Height / 2, 0) });
 				Host.Find<Button>(dlg).PerformClick();
 			});
-			ToolStripMenuItem file = (ToolStripMenuItem)SystemInstances.FrameForm.MainMenuStrip.Items[0];
-			file.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "&Save").PerformClick();
 
 			Assert.Equal(new[] { "Logic", "Logic_1" }, listed);
-			Assert.False(V23Ide.Get(Node(a).ProjectInfo.V23ProjectPath).Dirty);
-			Assert.True(V23Ide.Get(Node(b).ProjectInfo.V23ProjectPath).Dirty);
+			Assert.False(v23a.Dirty);
+			Assert.True(v23b.Dirty);
 			Assert.Contains("PLC_PRG", File.ReadAllText(Node(a).ProjectInfo.V23ProjectPath));
 			Assert.DoesNotContain("PLC_PRG", File.ReadAllText(Node(b).ProjectInfo.V23ProjectPath));
-			Assert.Equal(new[] { "Logic.pro" }, ZipEntries(a));
-			Assert.Equal(new[] { "Logic_1.pro" }, ZipEntries(b));
+			Assert.Contains("Logic.pro", ZipEntries(a));
+			Assert.Contains("Logic_1.pro", ZipEntries(b));
+			Assert.Equal(Files(Folder(a)), ZipEntries(a));
+			Assert.Equal(Files(Folder(b)), ZipEntries(b));
 			Assert.Empty(ZipEntries(c));
 			Assert.True(File.Exists(project.Path));
 			Assert.False(project.Dirty);
+
+			v23b.Window.Close(); // its change left unsaved
+			string[] folders = new[] { a, b, c }.Select(Folder).ToArray();
+			string stPath = project.Path;
+			MainWindowTests.Menu("&File", "&Close");
+			Assert.False(v23a.Running);
+			Assert.DoesNotContain(folders, Directory.Exists);
+			int nProject = SystemInstances.Engine.Projects.OpenProject(stPath, true).Handle;
+			Assert.Contains("PLC_PRG", File.ReadAllText(Node(nProject, a).ProjectInfo.V23ProjectPath));
+			Assert.DoesNotContain("PLC_PRG", File.ReadAllText(Node(nProject, b).ProjectInfo.V23ProjectPath));
+			Assert.True(Directory.Exists(folders[2]));
 		}
 
 		[Fact]
 		public void SaveAs_RefusedWhileV23Runs_ElseCopiesEachFolderBesideNewPathZipsAndSavesThere()
 		{
 			IProject project = Host.NewProject();
-			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
-			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic");
-			RunDirty(a);
+			IMetaObject a = AddPlc(project);
+			V23Project v23 = RunDirty(a);
 			string stOldFolder = Folder(a), stOldPath = project.Path;
 			StringWriter messages = new StringWriter();
 			TextWriter error = Console.Error;
 			Console.SetError(messages);
 			Host.OnDialog<Form>(box => box.Close());
-			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), null);
-			Console.SetError(error);
+			try { MainWindowTests.Menu("&File", "Save &As..."); }
+			finally { Console.SetError(error); }
 			Assert.Contains("Please close the V2.3 program", messages.ToString());
 			Assert.Equal(stOldPath, project.Path);
 
-			Node(a).Communication.SaveProject();
-			Node(a).Communication.CloseCoDeSysV23();
+			FileSave(dlg => Host.Find<Button>(dlg).PerformClick());
+			v23.Window.Close();
 			string stNewPath = Path.Combine(Path.GetDirectoryName(stOldPath), "New.project");
-			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), new[] { stNewPath });
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(SAVEAS, new[] { stNewPath });
 			Assert.Equal(stNewPath, project.Path);
 			Assert.True(File.Exists(stNewPath));
 			Assert.False(Directory.Exists(stOldFolder));
-			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(Path.GetDirectoryName(stNewPath), "New__PLC__Logic", "Logic.pro")));
-			Assert.Equal(new[] { "Logic.pro" }, ZipEntries(a));
+			string stNewFolder = Path.Combine(Path.GetDirectoryName(stNewPath), "New__AC500 PLC__Logic");
+			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(stNewFolder, "Logic.pro")));
+			Assert.Equal(Files(stNewFolder), ZipEntries(a));
 		}
 
 		[Fact]
-		public void LegacyNode_UniqueNameAndFolder_RenameCheckedMovesFolder_DeviceChangeMarksOutOfDate_LoadUnzips_RemoveDeletes()
+		public void CreateConfigurationData_HelperCountsItsStepsInStatusLine_ThenEndsTheProgress()
 		{
 			IProject project = Host.NewProject();
-			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
-			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic"), b = Add(project, plc, new LegacyNode(), "Logic");
-			Assert.Equal("Logic_1", b.Name);
-			Assert.True(Directory.Exists(Folder(a)) && Directory.Exists(Folder(b)));
-			Assert.Equal("Name is empty.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, " ")).Message);
-			Assert.Equal("Name is not unique.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, "Logic")).Message);
-
-			RunDirty(b);
-			Node(b).Communication.SaveProject();
-			Node(b).Communication.CloseCoDeSysV23();
-			string stOldFolder = Folder(b);
-			ObjectMgr.RenameObject(project.Handle, b.ObjectGuid, "Motor");
-			string stMotorProject = Node(b).ProjectInfo.V23ProjectPath;
-			Assert.False(Directory.Exists(stOldFolder));
-			Assert.Equal("Motor.pro", Path.GetFileName(Directory.GetFiles(Folder(b)).Single()));
-
-			Node(a).ProjectInfo.ConfigUpToDate = true;
-			IMetaObject io = Add(project, plc, new DeviceObject("1020 0001"), "IO");
-			ObjectMgr.SetObject(ObjectMgr.GetObjectToModify(project.Handle, io.ObjectGuid), true);
-			Assert.False(Node(a).ProjectInfo.ConfigUpToDate);
-			Assert.True(Node(a).ProjectInfo.ShowNotUpToDateDialog);
-
-			string stPath = project.Path;
-			project.Save();
-			project.Close();
-			Assert.False(File.Exists(stMotorProject));
-			project = SystemInstances.Engine.Projects.OpenProject(stPath, true);
-			Assert.Contains("PLC_PRG", File.ReadAllText(stMotorProject));
-			ObjectMgr.RemoveObject(project.Handle, b.ObjectGuid);
-			Assert.False(Directory.Exists(Path.GetDirectoryName(stMotorProject)));
-		}
-
-		[Fact]
-		public void LegacyCommand_HelperPerformAndStopProgress_DriveHostProgress_ThenV23ProjectWritten()
-		{
-			IProject project = Host.NewProject();
-			Guid plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC").ObjectGuid;
-			IMetaObject a = Add(project, plc, new LegacyNode(), "Logic");
-			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{7E4A1C55-2B1D-4B8E-9C61-0F3A2D5B7E01}"), new[] { a.ObjectGuid.ToString() });
-			Assert.Equal(new[] { "Create configuration: 2/3", "" }, LegacyCommand.StatusSeen);
-			Assert.True(((LegacyCommand)SystemInstances.Engine.CommandManager.GetCommand(new Guid("{7E4A1C55-2B1D-4B8E-9C61-0F3A2D5B7E01}"))).Succeeded);
-			Assert.True(File.Exists(Node(a).ProjectInfo.V23ProjectPath));
+			IMetaObject node = AddPlc(project);
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			ToolStripStatusLabel status = ((MainFrame)SystemInstances.FrameForm).Status;
+			List<string> seen = new List<string>();
+			EventHandler record = (s, e) => seen.Add(status.Text);
+			ICommand command = SystemInstances.Engine.CommandManager.GetCommand(CREATE);
+			status.TextChanged += record;
+			try { ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(CREATE, new[] { node.ObjectGuid.ToString() }); }
+			finally { status.TextChanged -= record; }
+			Assert.Equal(Enumerable.Range(0, 5).Select(i => command.Name + ": " + i + "/4"), seen.Take(5)); // the command's four steps
+			Assert.Equal("", seen.Last());
+			Assert.True(((ICoDeSysV23CommunicationCommand)command).Succeeded);
 		}
 
 		static IParameter Param(IProject project, Guid device, long lId) { return ((IDeviceObject)ObjectMgr.GetObjectToRead(project.Handle, device).Object).Connectors[0].HostParameterSet.GetParameter(lId); }
@@ -208,23 +206,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void UniqueIdentifiers_LegacyNodesUniqueInProject_DevicesUniqueWithinTopLevelDevice()
+		public void UniqueNames_LegacyNodesUniqueInProjectEachWithItsFolder_DeviceRenameUniqueWithinTopLevelDevice()
 		{
 			IProject project = Host.NewProject();
-			int h = project.Handle;
-			IMetaObject plc = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC"), plc2 = Add(project, Guid.Empty, new DeviceObject("1020 0815"), "PLC2");
-			Add(project, plc.ObjectGuid, new DeviceObject("1020 0001"), "IO");
-			IMetaObject logic = Add(project, plc.ObjectGuid, new LegacyNode(), "Logic");
-			Assert.False(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, "Logic"));
-			Assert.False(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, ""));
-			Assert.True(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, "IO"));
-			Assert.True(CoDeSysV23CommunicationObjectsHelper.CheckUniqueIdentifier(h, "Logic", logic));
-			Assert.Equal("Logic_1", CoDeSysV23CommunicationObjectsHelper.CreateUniqueIdentifier(h, "Logic"));
-			Assert.Equal("Logic", CoDeSysV23CommunicationObjectsHelper.CreateUniqueIdentifier(h, logic));
-			Assert.Equal("IO_1", ObjectHelper.CreateUniqueIdentifier(h, "IO", plc.ObjectGuid));
-			Assert.Equal("IO", ObjectHelper.CreateUniqueIdentifier(h, "IO", plc2.ObjectGuid));
-			Assert.True(ObjectHelper.CheckUniqueIdentifier(h, "Logic", plc.ObjectGuid));
-			Assert.False(ObjectHelper.CheckUniqueIdentifier(h, "PLC", plc.ObjectGuid));
+			IMetaObject a = AddPlc(project), b = AddPlc(project);
+			Assert.Equal(new[] { "Logic", "Logic_1" }, new[] { a, b }.Select(n => ObjectMgr.GetMetaObjectStub(project.Handle, n.ObjectGuid).Name));
+			Assert.NotEqual(Folder(a), Folder(b));
+			Assert.True(Directory.Exists(Folder(a)) && Directory.Exists(Folder(b)));
+			DeviceRepository.AddDevice(project.Handle, a.ParentObjectGuid, "1020 0032");
+			Guid profinet = DeviceRepository.AddDevice(project.Handle, b.ParentObjectGuid, "1020 0080");
+			Assert.Equal("Name is not unique.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, profinet, "AC500 PLC")).Message); // its own PLC's name
+			ObjectMgr.RenameObject(project.Handle, profinet, "AC500 PROFIBUS master"); // the name of a device below the other PLC
+			Assert.Equal("AC500 PROFIBUS master", ObjectMgr.GetMetaObjectStub(project.Handle, profinet).Name);
 		}
 	}
 }

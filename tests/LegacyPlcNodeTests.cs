@@ -191,7 +191,7 @@ namespace Tests
 		class ChannelVariable : IVariableMapping { public string Variable { get; set; } }
 
 		/// <summary>Opens the node from the main window (the stale configuration is created): the V2.3 window shows.</summary>
-		static V23Project OpenNode(IMetaObject node)
+		internal static V23Project OpenNode(IMetaObject node)
 		{
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
 			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
