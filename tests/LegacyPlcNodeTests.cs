@@ -26,7 +26,7 @@ namespace Tests
 		static IObjectManager ObjectMgr => SystemInstances.ObjectMgr;
 
 		/// <summary>A new project with the PLC of the repository and its legacy PLC logic node (its first child, before the Plc Logic of its application).</summary>
-		static IMetaObject NewPlc(out Guid plc)
+		internal static IMetaObject NewPlc(out Guid plc)
 		{
 			IProject project = Host.NewProject();
 			plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");

@@ -62,35 +62,26 @@ namespace Tests
 
 		internal static void Key(Keys key) { typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Tree, new object[] { new KeyEventArgs(key) }); }
 
-		/// <summary>A new project with the PLC of the repository; its legacy PLC logic node.</summary>
-		static LegacyPLCLogic NewPlc(out Guid plc, out Guid node)
-		{
-			IProject project = Host.NewProject();
-			plc = DeviceRepository.AddDevice(project.Handle, Guid.Empty, "1020 1100");
-			node = ObjectMgr.GetObjectToRead(project.Handle, plc).SubObjectGuids.First();
-			return (LegacyPLCLogic)ObjectMgr.GetObjectToRead(project.Handle, node).Object;
-		}
-
 		[Fact]
 		public void ContextMenu_ListsCommandsVisibleForSelection_CreateConfigurationDataRunsOnLegacyNode()
 		{
-			Guid plc, node;
-			LegacyPLCLogic logic = NewPlc(out plc, out node);
+			Guid plc;
+			IMetaObject node = LegacyPlcNodeTests.NewPlc(out plc);
 			Select(plc);
 			Assert.Equal(new[] { "&Rename", "&Delete" }, ContextMenu().Select(i => i.Text));
-			Select(node);
+			Select(node.ObjectGuid);
 			ToolStripItem[] items = ContextMenu();
 			Assert.Equal(new[] { SystemInstances.Engine.CommandManager.GetCommand(new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}")).Name, "", "&Rename", "&Delete" }, items.Select(i => i.Text));
 			Assert.False(items[2].Enabled); // a legacy PLC logic node can't be renamed
 			items[0].PerformClick();
-			Assert.True(File.Exists(logic.ProjectInfo.ConfigFilePath));
+			Assert.True(File.Exists(((LegacyPLCLogic)node.Object).ProjectInfo.ConfigFilePath));
 		}
 
 		[Fact]
 		public void Rename_F2_EmptyNameRefusedWithMessage_NewNameOfPlcMovesItsLegacyFolder()
 		{
-			Guid plc, node;
-			string stFolder = Path.GetDirectoryName(NewPlc(out plc, out node).ProjectInfo.V23ProjectPath);
+			Guid plc;
+			string stFolder = Path.GetDirectoryName(((LegacyPLCLogic)LegacyPlcNodeTests.NewPlc(out plc).Object).ProjectInfo.V23ProjectPath);
 			TreeNode tree = Select(plc);
 			StringWriter messages = new StringWriter();
 			TextWriter error = Console.Error;
@@ -116,8 +107,8 @@ namespace Tests
 		[Fact]
 		public void Delete_DelKey_RemovesDeviceWithItsChildren_LegacyFolderDeleted()
 		{
-			Guid plc, node;
-			string stFolder = Path.GetDirectoryName(NewPlc(out plc, out node).ProjectInfo.V23ProjectPath);
+			Guid plc;
+			string stFolder = Path.GetDirectoryName(((LegacyPLCLogic)LegacyPlcNodeTests.NewPlc(out plc).Object).ProjectInfo.V23ProjectPath);
 			Assert.True(Directory.Exists(stFolder));
 			Select(plc);
 			Key(Keys.Delete);
@@ -128,9 +119,8 @@ namespace Tests
 		[Fact]
 		public void AddDevice_AfterCloseAndNew_GoesToTopOfNewProject()
 		{
-			Guid plc, node;
-			NewPlc(out plc, out node);
-			Select(node);
+			Guid plc;
+			Select(LegacyPlcNodeTests.NewPlc(out plc).ObjectGuid);
 			Menu("&File", "&Close");
 			int nProject = Host.NewProject().Handle;
 			ToolStripMenuItem project = Frame.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == "&Project");

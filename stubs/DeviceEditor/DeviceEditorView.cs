@@ -38,7 +38,7 @@ namespace _3S.CoDeSys.Host
 				editor.Reload();
 			}
 			Editors = editors.ToArray();
-			_mappingPages = device.Connectors.Cast<IConnector>().Where(c => IoMappingPage.Channels(c).Any()).Select(c => new IoMappingPage(this, c.ConnectorId)).ToArray();
+			_mappingPages = device.Connectors.Cast<IConnector>().Where(c => IoAddresses.Channels(c).Any()).Select(c => new IoMappingPage(this, c.ConnectorId)).ToArray();
 			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
 			SystemInstances.ObjectMgr.ProjectClosing += OnProjectClosing;
@@ -206,12 +206,9 @@ namespace _3S.CoDeSys.Host
 				Columns[Columns.Add(stColumn, stColumn)].ReadOnly = stColumn != "Variable";
 			CellValueChanged += (s, e) =>
 			{
-				if (!_bFilling && e.RowIndex >= 0) ((IoMapping)Channels(_view.GetConnector(_nConnectorId, true)).ElementAt(e.RowIndex).IoMapping).Variable = ((string)Rows[e.RowIndex].Cells[3].Value ?? string.Empty).Trim();
+				if (!_bFilling && e.RowIndex >= 0) ((IoMapping)IoAddresses.Channels(_view.GetConnector(_nConnectorId, true)).ElementAt(e.RowIndex).IoMapping).Variable = ((string)Rows[e.RowIndex].Cells[3].Value ?? string.Empty).Trim();
 			};
 		}
-
-		/// <summary>The connector's channels: its parameters of a channel type.</summary>
-		internal static IEnumerable<IParameter> Channels(IConnector connector) { return connector.HostParameterSet.Cast<IParameter>().Where(p => p.ChannelType != ChannelType.None); }
 
 		/// <summary>A row for each channel as the device holds it now (a variable being typed is taken first).</summary>
 		internal void Fill()
@@ -219,7 +216,7 @@ namespace _3S.CoDeSys.Host
 			EndEdit();
 			_bFilling = true;
 			Rows.Clear();
-			foreach (IParameter channel in Channels(_view.GetConnector(_nConnectorId, false)))
+			foreach (IParameter channel in IoAddresses.Channels(_view.GetConnector(_nConnectorId, false)))
 				Rows.Add(channel.VisibleName, ((IDataElement2)channel).HasBaseType ? channel.BaseType : "STRUCT", channel.IoMapping.IecAddress, ((IoMapping)channel.IoMapping).Variable);
 			_bFilling = false;
 		}

@@ -444,8 +444,11 @@ namespace _3S.CoDeSys.DeviceObject
 			if (strategy == Guid.Empty) return;
 			IAddressAssignmentStrategy assignment = (IAddressAssignmentStrategy)ComponentManager.Singleton.CreateInstance(strategy);
 			foreach (Connector connector in Tree(top).SelectMany(d => d.Connectors.Cast<Connector>()))
-				if (connector.HostParameterSet.Cast<IParameter>().Any(p => p.ChannelType != ChannelType.None)) assignment.UpdateAddresses(connector);
+				if (Channels(connector).Any()) assignment.UpdateAddresses(connector);
 		}
+
+		/// <summary>The connector's channels: its parameters of a channel type.</summary>
+		internal static IEnumerable<IParameter> Channels(IConnector connector) { return connector.HostParameterSet.Cast<IParameter>().Where(p => p.ChannelType != ChannelType.None); }
 
 		/// <summary>The device and the devices below it.</summary>
 		private static IEnumerable<DeviceObject> Tree(IMetaObject device)

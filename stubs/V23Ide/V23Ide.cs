@@ -18,7 +18,7 @@ namespace V23IdeStandIn
 	public class V23Project
 	{
 		/// <summary>The key of the task configuration; a new project's holds the debug task only.</summary>
-		internal const string TASKCONFIG = "TASKCONFIG/Task configuration";
+		internal const string TASKCONFIG_NAME = "Task configuration", TASKCONFIG = "TASKCONFIG/" + TASKCONFIG_NAME;
 		private bool _bDirty;
 
 		public V23Project() { Objects[TASKCONFIG] = "<task-list><debug-task /></task-list>"; }
@@ -155,9 +155,7 @@ namespace V23IdeStandIn
 
 		public bool WriteTaskConfig(CoDeSysTaskEntry[] entriesToModify)
 		{
-			Project.Objects[V23Project.TASKCONFIG] = CoDeSysV23ObjectXmlHelper.GenerateTaskConfigXML(Project.Objects[V23Project.TASKCONFIG], entriesToModify);
-			Project.Dirty = true;
-			return true;
+			return Write(CoDeSysObjectType.TASKCONFIG, V23Project.TASKCONFIG_NAME, CoDeSysV23ObjectXmlHelper.GenerateTaskConfigXML(Project.Objects[V23Project.TASKCONFIG], entriesToModify));
 		}
 
 		/// <summary>Imports a GVL, DUT or POU file (path, name, access levels, declaration and body) as the V2.3 side does.</summary>
