@@ -274,10 +274,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void V23Window_ChangedPouLeavesProjectDirty_FileSaveListsItAndSavesIt_ClosingEndsRunning()
+		public void V23Window_ChangedPouLeavesProjectDirty_FileSaveListsItAndSavesIt_ClosingEndsRunning_PouKeptOverSaveAsOpenAndCreateConfigurationData()
 		{
 			Guid plc;
-			V23Project v23 = OpenNode(NewPlc(out plc));
+			IMetaObject node = NewPlc(out plc);
+			V23Project v23 = OpenNode(node);
 			Form window = v23.Window;
 			window.Controls.Find("PouName", true)[0].Text = "Counter";
 			Host.Find<FlowLayoutPanel>(window).Controls.OfType<Button>().Single(b => b.Text == "Add POU").PerformClick();
@@ -298,6 +299,14 @@ namespace Tests
 			Assert.Equal("n := n + 1;", (string)V23Object(stPath, "POU_OBJECT/Counter").Element("st").Element("body"));
 			window.Close();
 			Assert.False(v23.Running);
+			// written under a new path and opened again, the project's POU stays through Create configuration data
+			string stNewPath = Path.Combine(Path.GetDirectoryName(SystemInstances.Engine.Projects.PrimaryProject.Path), "New.project");
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("6D0D9CC5-67A2-46fd-9D29-FDFA326321E5"), new[] { stNewPath }); // File > Save As
+			MainWindowTests.Menu("&File", "&Close");
+			IProject project = SystemInstances.Engine.Projects.OpenProject(stNewPath, true);
+			project.SelectSVNode(ObjectMgr.GetStructuredView(project.Handle, Guid.Empty).GetNode(node.ObjectGuid), false);
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{A765CF96-ABC1-45b7-BEAC-0C18DFD224AB}"), null); // Create configuration data
+			Assert.Equal("n := n + 1;", (string)V23Object(((LegacyPLCLogic)ObjectMgr.GetObjectToRead(project.Handle, node.ObjectGuid).Object).ProjectInfo.V23ProjectPath, "POU_OBJECT/Counter").Element("st").Element("body"));
 		}
 	}
 }

@@ -62,7 +62,9 @@ namespace V23IdeStandIn
 		public static V23Project Get(string stProjectPath)
 		{
 			V23Project project;
-			if (!Projects.TryGetValue(stProjectPath, out project)) Projects[stProjectPath] = project = new V23Project();
+			if (Projects.TryGetValue(stProjectPath, out project)) return project;
+			Projects[stProjectPath] = project = new V23Project();
+			if (File.Exists(stProjectPath)) project.Load(stProjectPath); // the IDE works on the project as its file holds it
 			return project;
 		}
 
