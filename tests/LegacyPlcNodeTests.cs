@@ -150,6 +150,7 @@ namespace Tests
 			Assert.Equal(new[] { "DRAVEVIO_CAN_OUTPUT_PARAMETER", "DRAVEVIO_CAN_OUTPUT_PARAMETER" }, new[] { value(0x11600011), value(0x11600021) });
 			Assert.Equal("10", value(0x20000000)); // the mapping SDOs and each module's parameter
 			Assert.Equal(new[] { "Filter", "Filter" }, new[] { 0x20001008, 0x20001009 }.Select(l => parameters().GetParameter(l).Name));
+			Assert.Equal(new[] { "16#3000", "16#1", "3" }, new[] { "Index", "Subindex", "Value" }.Select(s => parameters().GetParameter(0x20001008).SubElements[s].Value)); // module 1's SDO index (its cust:Module item), the module's filter value
 			MainWindowTests.Select(first);
 			MainWindowTests.Key(System.Windows.Forms.Keys.Delete);
 			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", null, "DRAVEVIO_CAN_OUTPUT_PARAMETER", null }, new[] { value(0x11A00011), value(0x11A00021), value(0x11600011), value(0x11600021) });

@@ -39,6 +39,7 @@ namespace DRAVEVIO.LegacyPLCNode
             {
                 switch (_dataType)
                 {
+                    case TypeClass.Bool:
                     case TypeClass.Bit:
                         _flags = Flags.Value;
                         _nValueOrPointer = (_stValue.ToUpperInvariant() == "TRUE" || _stValue == "1") ? 1 : 0;

@@ -160,6 +160,7 @@ namespace DRAVEVIO.LegacyPLCNode
                     }
                     break;
 
+                case TypeClass.Bool:
                 case TypeClass.Bit:
                     string stValueBit = stValue.ToLower();
                     WriteBoolValue(stValueBit, configurationStream);

@@ -267,8 +267,8 @@ namespace _3S.CoDeSys.DeviceObject
 			if (text.Success) return (long.Parse(text.Groups[1].Value) + 1) * 8;
 			switch (stName)
 			{
-				case "BOOL": case "BIT": return 1;
-				case "BYTE": case "SINT": case "USINT": return 8;
+				case "BIT": return 1;
+				case "BOOL": case "BYTE": case "SINT": case "USINT": return 8;
 				case "WORD": case "INT": case "UINT": return 16;
 				case "DWORD": case "DINT": case "UDINT": case "REAL": return 32;
 				case "STRING": return 81 * 8;
