@@ -122,7 +122,7 @@ namespace Tests
 			Guid io2 = DeviceRepository.AddDevice(h, master, EthercatTests.IO_SLAVE);
 			Assert.Equal(new[] { "16#40000", "16#40002", "16#40004" }, new[] { Fmmu(io, 2), Fmmu(soe, 2), Fmmu(io2, 2) }); // laid out one after the other from the input image
 			IMetaObject taskConfig = objectMgr.GetObjectToRead(h, objectMgr.GetObjectToRead(h, app).SubObjectGuids.Single());
-			ITaskObject task = (ITaskObject)objectMgr.GetObjectToRead(h, taskConfig.SubObjectGuids.Single()).Object;
+			ITaskObject task = taskConfig.SubObjectGuids.Select(g => (ITaskObject)objectMgr.GetObjectToRead(h, g).Object).Single(t => t.Name == "EtherCAT master"); // the other master's is "EtherCAT master_1"
 			Assert.Equal("Task Configuration/EtherCAT master 4000µs EtherCAT master.EtherCAT_Task", taskConfig.Name + "/" + task.Name + " " + task.Interval + task.IntervalUnit + " " + task.POUs.Single().Name);
 			Get<NumericUpDown>(Open(master), "numericUpDown1").Value = 1000;
 			SaveProject(); // the master page corrects the task's interval

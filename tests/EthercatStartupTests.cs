@@ -102,19 +102,19 @@ namespace Tests
 			Open(slave);
 			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
 			DeviceRepository.AddDevice(nProject, slave, "999_MDP_1001"); // with the editor open: at once
-			Assert.Equal(new[] { "1A00|6000:1|Test MDP module", "1A01|6010:1|Test MDP module" }, Pdos(slave));
+			Assert.Equal(new[] { "1A00|6000:1|Test MDP module", "1A01|6010:1|Test MDP module_1" }, Pdos(slave)); // named after each module
 			Open(slave);
 			ListView inputs = Get<ListView>(Host.Find<EthercatProcessDataSimplePage>(SystemInstances.Engine.Frame.Form), "_lvInputs");
-			Assert.Equal(new[] { "16#1A00 Test MDP module", "16#1A01 Test MDP module" }, inputs.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.Text)); // taken by the slave's input sync manager
+			Assert.Equal(new[] { "16#1A00 Test MDP module", "16#1A01 Test MDP module_1" }, inputs.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.Text)); // taken by the slave's input sync manager
 			((MainFrame)SystemInstances.Engine.Frame).OpenDevice(master);
 			Get<CheckBox>(SystemInstances.Engine.Frame.Form, "_checkAutoconfig").Checked = false; // manual addresses
 			XElement config = EthercatExportTests.CreateConfiguration(master), exported = config.Elements("Slave").Last();
 			Assert.Equal("1003", (string)exported.Element("Info").Element("PhysAddr"));
 			Assert.Equal(new[] { "set sm 2 (inputs):0011040020000100", "set fmmu 1(inputs):04000100040000070011000101000000" }, exported.Descendants("InitCmd").Where(c => ((string)c.Element("Comment")).StartsWith("set") && ((string)c.Element("Comment")).EndsWith("(inputs)")).Select(c => c.Element("Comment").Value + ":" + c.Element("Data").Value)); // its two words
-			Assert.Equal(new[] { "Test modular slave.Test MDP module", "Test modular slave.Test MDP module" }, config.Element("ProcessImage").Element("Inputs").Elements("Variable").Select(v => (string)v.Element("Name")).Skip(2));
+			Assert.Equal(new[] { "Test modular slave.Test MDP module", "Test modular slave.Test MDP module_1" }, config.Element("ProcessImage").Element("Inputs").Elements("Variable").Select(v => (string)v.Element("Name")).Skip(2));
 			Open(slave); // its editor again
 			SystemInstances.ObjectMgr.RemoveObject(nProject, first);
-			Assert.Equal(new[] { "1A00|6000:1|Test MDP module" }, Pdos(slave));
+			Assert.Equal(new[] { "1A00|6000:1|Test MDP module_1" }, Pdos(slave));
 			Assert.Equal(new[] { "1|16#F030:16#0|Module count|1", "2|16#F030:16#1|Module ident|4097" }, Rows(Open(slave)));
 			DeviceRepository.UpdateDevice(nProject, SystemInstances.ObjectMgr.GetObjectToRead(nProject, slave).SubObjectGuids.Single(), "999_MDP_1002"); // another module plugged in its place
 			Assert.Equal(new[] { "1|16#F030:16#0|Module count|1", "2|16#F030:16#1|Module ident|4098" }, Rows(Open(slave)));

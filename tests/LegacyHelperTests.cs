@@ -215,7 +215,7 @@ namespace Tests
 			Assert.True(Directory.Exists(Folder(a)) && Directory.Exists(Folder(b)));
 			DeviceRepository.AddDevice(project.Handle, a.ParentObjectGuid, "1020 0032");
 			Guid profinet = DeviceRepository.AddDevice(project.Handle, b.ParentObjectGuid, "1020 0080");
-			Assert.Equal("Name is not unique.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, profinet, "AC500 PLC")).Message); // its own PLC's name
+			Assert.Equal("Name is not unique.", Assert.Throws<Exception>(() => ObjectMgr.RenameObject(project.Handle, profinet, "AC500 PLC_1")).Message); // its own PLC's name
 			ObjectMgr.RenameObject(project.Handle, profinet, "AC500 PROFIBUS master"); // the name of a device below the other PLC
 			Assert.Equal("AC500 PROFIBUS master", ObjectMgr.GetMetaObjectStub(project.Handle, profinet).Name);
 		}

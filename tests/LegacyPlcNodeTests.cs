@@ -182,8 +182,10 @@ namespace Tests
 			Guid ioBus = DeviceRepository.AddDevice(nProject, plc, "1020 0200"), couplerBus = DeviceRepository.AddDevice(nProject, plc, "1020 0201");
 			DeviceRepository.AddDevice(nProject, plc, "1020 0032");
 			DeviceRepository.AddDevice(nProject, plc, "1020 9100");
+			Guid ioBus2 = DeviceRepository.AddDevice(nProject, plc, "1020 0200"); // a second DX module, named "DX module_1"
 			TypeVariable(ioBus, 0, "bStart");
 			TypeVariable(couplerBus, 3, "stDiag");
+			TypeVariable(ioBus2, 1, "bSecond");
 			MainWindowTests.Select(node.ObjectGuid);
 			MainWindowTests.ContextMenu()[0].PerformClick(); // Create configuration data
 			SystemInstances.Engine.Frame.Form.Hide();
@@ -195,6 +197,7 @@ namespace Tests
 			Assert.Contains("bStart AT %IB2.0 : BYTE;", (string)V23Object(info.V23ProjectPath, "GVL_OBJECT/DX module_Module_Mapping").Element("interface"));
 			Assert.Contains("bStart AT %IB2.0 : BYTE;", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]);
 			Assert.DoesNotContain("stDiag", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]); // each connector's list holds its own variables only
+			Assert.Contains("bSecond AT %IB2.1 : BYTE;", v23.Objects["GVL_OBJECT/DX module_1_Module_Mapping"]);
 			Assert.DoesNotContain("bStart", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
 			Assert.Contains("stDiag AT %IB2 : DXcouplermodule_Diag_Mapping_Structure;", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
 			Assert.Contains("STRUCT\n\tcmp0 : BYTE;\n\tcmp1 : BYTE;\nEND_STRUCT", v23.Objects["DUT_OBJECT/DXcouplermodule_Diag_Mapping_Structure"]); // the structured channel's type

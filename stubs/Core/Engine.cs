@@ -246,14 +246,21 @@ namespace _3S.CoDeSys.Core.Views
 			_stShown = stShown;
 			_tree.BeginUpdate();
 			_tree.Nodes.Clear();
-			foreach (IMetaObjectStub stub in stubs)
-			{
-				TreeNode parent = _tree.Nodes.Find(stub.ParentObjectGuid.ToString(), true).FirstOrDefault();
-				(parent == null ? _tree.Nodes : parent.Nodes).Add(stub.ObjectGuid.ToString(), stub.Name).Tag = stub.ObjectGuid;
-			}
+			AddNodes(_tree.Nodes, stubs, Guid.Empty);
 			_tree.ExpandAll();
 			_tree.EndUpdate();
 			_tree.SelectedNode = _tree.Nodes.Find(Selected.ToString(), true).FirstOrDefault(); // the project's selection; a new or opened project has none
+		}
+
+		/// <summary>A node for each object below the parent, each with the nodes of its children (in the object manager's order a child can come before its parent).</summary>
+		private static void AddNodes(TreeNodeCollection nodes, IMetaObjectStub[] stubs, Guid parentGuid)
+		{
+			foreach (IMetaObjectStub stub in stubs.Where(m => m.ParentObjectGuid == parentGuid))
+			{
+				TreeNode node = nodes.Add(stub.ObjectGuid.ToString(), stub.Name);
+				node.Tag = stub.ObjectGuid;
+				AddNodes(node.Nodes, stubs, stub.ObjectGuid);
+			}
 		}
 
 		/// <summary>Shows the device editor of a device object in the editor area.</summary>

@@ -52,6 +52,7 @@ namespace _3S.CoDeSys.Core.Views
 			{
 				_tree.LabelEdit = false;
 				e.CancelEdit = e.Label != null && !Run(() => SystemInstances.ObjectMgr.RenameObject(PrimaryProject.Handle, (Guid)e.Node.Tag, e.Label));
+				_tree.Focus(); // the tree keeps the focus after a refusal's message (under Mono it lost it, the message shown while the edit ended)
 			};
 			_tree.KeyDown += (s, e) =>
 			{
@@ -122,7 +123,8 @@ namespace _3S.CoDeSys.Core.Views
 			return device;
 		}
 
-		/// <summary>Project > Update device...: the selected device takes the description the user picks from the repository.</summary>
+		/// <summary>Project > Update device...: the selected device takes the description the user picks from the repository; its editor,
+		/// if open, saves its pages first and then shows the updated device.</summary>
 		private void OnUpdateDevice(object sender, EventArgs e)
 		{
 			IDeviceObject device = SelectedDevice();
@@ -131,8 +133,13 @@ namespace _3S.CoDeSys.Core.Views
 			using (ListDialog dialog = new ListDialog("Update device", devices.Select(d => d.Value + " (" + d.Key + ")"), true))
 			{
 				dialog.List.SelectedIndex = Array.FindIndex(devices, d => d.Key == device.DeviceIdentification.Id);
-				if (dialog.ShowDialog(this) == DialogResult.OK && dialog.List.SelectedIndex >= 0)
-					Run(() => Host.DeviceRepository.UpdateDevice(PrimaryProject.Handle, Selected, devices[dialog.List.SelectedIndex].Key));
+				if (dialog.ShowDialog(this) != DialogResult.OK || dialog.List.SelectedIndex < 0) return;
+				Guid selected = Selected;
+				Host.DeviceEditorView editor = _editor.Controls.OfType<Host.DeviceEditorView>().FirstOrDefault(v => v.ObjectGuid == selected);
+				_tree.Focus(); // the focus leaves the editor's pages first (under Mono a disposed focused page left the tree taking no keys)
+				editor?.Dispose();
+				Run(() => Host.DeviceRepository.UpdateDevice(PrimaryProject.Handle, selected, devices[dialog.List.SelectedIndex].Key));
+				if (editor != null) OpenDevice(selected);
 			}
 		}
 

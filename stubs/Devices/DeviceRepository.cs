@@ -22,14 +22,17 @@ namespace _3S.CoDeSys.Host
 		public static IEnumerable<KeyValuePair<string, string>> Devices =>
 			Descriptions.Select(d => new KeyValuePair<string, string>((string)d.Attribute("Id"), (string)d.Attribute("Name")));
 
-		/// <summary>"Add device": a device object made from the description, added below the parent.</summary>
+		/// <summary>"Add device": a device object made from the description, added below the parent; it is named after the description,
+		/// with the first suffix "_1", "_2", ... that makes the name unique in the project.</summary>
 		public static Guid AddDevice(int nProjectHandle, Guid parentGuid, string stId)
 		{
 			XElement description = Descriptions.First(d => (string)d.Attribute("Id") == stId);
+			string stName = (string)description.Attribute("Name");
+			for (int i = 1; SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle, stName).Length > 0; i++) stName = (string)description.Attribute("Name") + "_" + i;
 			int[] categories = ((string)description.Attribute("Categories") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 			DeviceObject.DeviceObject device = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, categories, description.Elements("Connector").Select(CreateConnector).ToArray());
 			Describe(device, description);
-			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, (string)description.Attribute("Name"));
+			Guid deviceGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, stName);
 			AddFunctionalChildren(nProjectHandle, deviceGuid, description);
 			AddLibraries(nProjectHandle, deviceGuid, description);
 			return deviceGuid;

@@ -2,7 +2,6 @@
 // of another description; for each connector the IUpdateDeviceParametersFactory plug-in that matches
 // decides which of the old parameters stay and which of the new ones are merged or added.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using _3S.CoDeSys.Core;
@@ -14,7 +13,8 @@ namespace _3S.CoDeSys.Host
 {
 	public static partial class DeviceRepository
 	{
-		/// <summary>"Update device" to the description stId. A merged parameter takes the new definition and keeps the old value.</summary>
+		/// <summary>"Update device" to the description stId: the device takes its connectors, with the parameters the factory keeps, adds or merges.
+		/// A merged parameter takes the new definition and keeps the old values.</summary>
 		public static void UpdateDevice(int nProjectHandle, Guid deviceGuid, string stId)
 		{
 			XElement description = Descriptions.First(d => (string)d.Attribute("Id") == stId);
@@ -23,32 +23,39 @@ namespace _3S.CoDeSys.Host
 			DeviceObject.DeviceObject updated = new DeviceObject.DeviceObject((int)description.Attribute("Type"), stId, device.Categories, description.Elements("Connector").Select(CreateConnector).ToArray()) { MetaObject = mo };
 			Describe(updated, description);
 			ComponentManager componentMgr = ComponentManager.Singleton;
-			List<Connector> connectors = new List<Connector>();
 			foreach (Connector connector in updated.Connectors)
 			{
 				Connector old = device.Connectors.Cast<Connector>().FirstOrDefault(c => c.ConnectorId == connector.ConnectorId);
-				if (old == null) { connectors.Add(connector); continue; }
+				if (old == null) continue;
 				IUpdateDeviceParametersFactory factory = componentMgr.GetActiveTypes(typeof(IUpdateDeviceParametersFactory)).Select(g => (IUpdateDeviceParametersFactory)componentMgr.CreateInstance(g)).FirstOrDefault(f => f.GetMatch(updated, old));
 				ParameterSet set = (ParameterSet)old.HostParameterSet;
 				factory?.StartUpdateParameters(updated, old);
+				if (factory == null) set.Parameters.RemoveAll(p => !connector.HostParameterSet.Contains(p.Id)); // without a factory none of the old parameters is kept
 				foreach (Parameter parameter in connector.HostParameterSet)
 				{
 					Parameter oldParameter = (Parameter)set.GetParameter(parameter.Id);
 					if (oldParameter == null ? factory == null || factory.AddParameter(set, parameter) : factory == null || factory.MergeParameter(set, oldParameter, parameter))
 					{
-						if (oldParameter != null && parameter.SubElements.Count == 0) parameter.Value = oldParameter.Value;
+						if (oldParameter != null) KeepValues(oldParameter, parameter);
 						set.RemoveParameter(parameter.Id);
 						set.Add(parameter);
 					}
 				}
 				factory?.EndUpdateParameters(updated, old);
-				set.Types.Clear();
-				set.Types.AddRange(((ParameterSet)connector.HostParameterSet).Types);
-				connectors.Add(old);
+				((ParameterSet)connector.HostParameterSet).Parameters.Clear();
+				((ParameterSet)connector.HostParameterSet).Parameters.AddRange(set.Parameters);
 			}
-			device.Update(updated, connectors);
+			device.Update(updated);
 			SystemInstances.ObjectMgr.SetObject(mo, true);
 			((UndoManager)SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle)).EndAction();
+		}
+
+		/// <summary>The merged element takes the old one's value, a structured one its sub-elements' values (by identifier).</summary>
+		private static void KeepValues(IDataElement oldElement, DataElement merged)
+		{
+			if (merged.SubElements.Count == 0) merged.Value = oldElement.Value;
+			foreach (DataElement element in merged.SubElements)
+				if (oldElement.SubElements.Contains(element.Identifier)) KeepValues(oldElement.SubElements[element.Identifier], element);
 		}
 	}
 }
@@ -58,13 +65,13 @@ namespace _3S.CoDeSys.DeviceObject
 	public partial class DeviceObject
 	{
 		/// <summary>The identification, description and connectors of an update.</summary>
-		internal void Update(DeviceObject updated, List<Connector> connectors)
+		internal void Update(DeviceObject updated)
 		{
 			_stId = updated._stId;
 			_nType = updated._nType;
 			Name = updated.Name;
 			Vendor = updated.Vendor;
-			_connectors = connectors;
+			_connectors = updated._connectors;
 		}
 	}
 }
