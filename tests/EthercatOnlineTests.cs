@@ -100,15 +100,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Logout_RemovesOnlinePage_LoginShowsItAgain()
+		public void Login_ShowsOnlinePageOfEditorOpenedBefore_Enabled_LogoutRemovesIt()
 		{
-			NewLoggedInMaster();
+			EthercatTests.NewMasterWithSlaves(out ioSlave, out soeSlave);
 			DeviceEditorView view = OnlinePage(ioSlave);
-			Assert.Single(view.Controls.Find("_btOp", true));
-			MainWindowTests.Menu("&Online", "Log&out");
 			Assert.Empty(view.Controls.Find("_btOp", true));
 			MainWindowTests.Menu("&Online", "&Login");
-			Assert.Single(view.Controls.Find("_btOp", true));
+			Assert.True(Get<GroupBox>(view, "_grpStateMachine").Enabled && Get<GroupBox>(view, "_grpEeprom").Enabled);
+			MainWindowTests.Menu("&Online", "Log&out");
+			Assert.Empty(view.Controls.Find("_btOp", true));
 		}
 
 		[Fact]

@@ -52,14 +52,14 @@ namespace Tests
 			outputs.Items[0].Selected = true;
 			outputs.GetType().GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(outputs, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
 			Show(view, "Expert Process Data");
-			Host.OnDialog<FormPDOList>(f => // a new RxPDO 16#1601 with one entry
+			Host.OnDialog<FormPDOList>(f => // a new RxPDO 16#1601 with one entry, its numbers typed
 			{
 				Field<TextBox>(f, "_tbName").Text = "Extra";
-				Field<NumericUpDown>(f, "_numIndex").Value = 0x1601;
-				Field<NumericUpDown>(f, "_numSu").Value = 2;
-				Field<NumericUpDown>(f, "_numEntryIndex").Value = 0x7000;
-				Field<NumericUpDown>(f, "_numEntrySubIndex").Value = 2;
-				Field<NumericUpDown>(f, "_numEntrySize").Value = 8;
+				EthercatSlaveTests.Type(Field<NumericUpDown>(f, "_numIndex"), "1601");
+				EthercatSlaveTests.Type(Field<NumericUpDown>(f, "_numSu"), "2");
+				EthercatSlaveTests.Type(Field<NumericUpDown>(f, "_numEntryIndex"), "7000");
+				EthercatSlaveTests.Type(Field<NumericUpDown>(f, "_numEntrySubIndex"), "2");
+				EthercatSlaveTests.Type(Field<NumericUpDown>(f, "_numEntrySize"), "8");
 				Field<TextBox>(f, "_tbEntryName").Text = "Extra byte";
 				f.Controls.OfType<Button>().First(b => b.Text == "Add entry").PerformClick();
 				((Button)f.AcceptButton).PerformClick();
@@ -75,7 +75,7 @@ namespace Tests
 			Assert.Equal("16#1601;1.0;Extra;;2;1", Rows(view, "_lvPDOList")[1]); // index, size, name, flags, sync manager
 			Assert.Equal("2;1;Outputs", Rows(view, "_lvSync")[2]); // sync manager 2 now holds one byte
 			Show(view, "Expert Process Data");
-			Host.OnDialog<FormPDOList>(f => { Field<ComboBox>(f, "_cbType").SelectedIndex = 1; Field<NumericUpDown>(f, "_numSu").Value = 3; ((Button)f.AcceptButton).PerformClick(); });
+			Host.OnDialog<FormPDOList>(f => { Field<ComboBox>(f, "_cbType").SelectedIndex = 1; EthercatSlaveTests.Type(Field<NumericUpDown>(f, "_numSu"), "3"); ((Button)f.AcceptButton).PerformClick(); });
 			ListView pdos = Get<ListView>(view, "_lvPDOList");
 			pdos.ContextMenu.MenuItems[3].PerformClick(); // Edit: the selected 16#1600 made a TxPDO
 			Assert.Equal("1", Slave(io).HostParameterSet.GetParameter(ETCConstants.ETC_NORXPDO).Value);

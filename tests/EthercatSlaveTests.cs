@@ -35,7 +35,7 @@ namespace Tests
 		static void Select(ComboBox box, string stItem) { box.SelectedIndex = box.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(stItem); }
 
 		/// <summary>Types the text into the box's edit field, as a user does.</summary>
-		static void Type(NumericUpDown box, string stText) { box.Controls.OfType<TextBox>().First().Text = stText; }
+		internal static void Type(NumericUpDown box, string stText) { box.Controls.OfType<TextBox>().First().Text = stText; }
 
 		static string[] Values(IConnector connector, params uint[] ids) { return ids.Select(id => connector.HostParameterSet.GetParameter(id)?.Value).ToArray(); }
 

@@ -132,7 +132,15 @@ namespace _3S.CoDeSys.Host
 		}
 
 		public Control Control => this;
-		public void UpdatePages(IConnectorEditor changed) { ShowPages(); }
+
+		/// <summary>Shows the pages the editors show now; a page not shown before is reloaded first, as opening the editor
+		/// reloads its pages (the online page shown after a login then reads the login).</summary>
+		public void UpdatePages(IConnectorEditor changed)
+		{
+			Control[] shown = TabPages.Cast<TabPage>().SelectMany(t => t.Controls.Cast<Control>()).ToArray();
+			foreach (IEditorPage page in Editors.SelectMany(e => e.Pages).Where(p => !shown.Contains(p.Control))) page.Reload();
+			ShowPages();
+		}
 
 		/// <summary>A tab for each page the editors show now, then the I/O Mapping pages; the page that was selected stays selected.</summary>
 		private void ShowPages()

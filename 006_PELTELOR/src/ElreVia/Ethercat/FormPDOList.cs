@@ -96,9 +96,9 @@ namespace PELTELOR.ElreVia.Ethercat
 		private void AddEntry_Click(object sender, EventArgs e)
 		{
 			PDOITEMENTRY entry = new PDOITEMENTRY();
-			entry.uiIndex = (uint)_numEntryIndex.Value;
-			entry.usSubIndex = (ushort)_numEntrySubIndex.Value;
-			entry.uiSize = (uint)_numEntrySize.Value;
+			entry.uiIndex = (uint)FormSyncman.Shown(_numEntryIndex);
+			entry.usSubIndex = (ushort)FormSyncman.Shown(_numEntrySubIndex);
+			entry.uiSize = (uint)FormSyncman.Shown(_numEntrySize);
 			entry.sName = _tbEntryName.Text;
 			_entries.Add(entry);
 			ShowEntries();
@@ -119,9 +119,9 @@ namespace PELTELOR.ElreVia.Ethercat
 		public PDOITEM getPDOForm()
 		{
 			_pdo.sName = _tbName.Text;
-			_pdo.uiIndex = (uint)_numIndex.Value;
+			_pdo.uiIndex = (uint)FormSyncman.Shown(_numIndex);
 			_pdo.Type = _cbType.SelectedIndex == 1 ? PDOTYPE.TX : PDOTYPE.RX;
-			_pdo.iSu = (int)_numSu.Value;
+			_pdo.iSu = (int)FormSyncman.Shown(_numSu);
 			_pdo.bMandatory = _ckbMandatory.Checked;
 			_pdo.bFixed = _ckbFixed.Checked;
 			_pdo.Entry.Clear();
