@@ -93,7 +93,7 @@ namespace Tests
 		static IDataElement RxPdo(Guid device, string stElement) { return Slave(device).HostParameterSet.GetParameter(ETCConstants.ETC_RXPDO_ENTRIES).SubElements[stElement]; }
 
 		/// <summary>Project > Update device... on the device selected in the tree, the description stId picked in its dialog.</summary>
-		static void Update(Guid device, string stId, PromptResult answer)
+		internal static void Update(Guid device, string stId, PromptResult answer)
 		{
 			MainWindowTests.Select(device);
 			Host.OnDialog<ListDialog>(d =>

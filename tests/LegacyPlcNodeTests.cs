@@ -124,7 +124,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void IoMappingPage_AddressesAssignedWhenAdded_ThreeLevelOnIoBusFlatOnCouplerBus()
+		public void IoMappingPage_AddressesAssignedWhenAdded_ThreeLevelOnIoBusFlatOnCouplerBus_VariableKeptOverUpdateDevice()
 		{
 			Guid plc;
 			IMetaObject node = NewPlc(out plc);
@@ -133,6 +133,9 @@ namespace Tests
 			Assert.Equal(new[] { "DI0", "DI1", "DO0" }, Column(page, 0));
 			Assert.Equal(new[] { "%IB2.0", "%IB2.1", "%QW2.0" }, Column(page, 2)); // slot 2 (its Hierachy item) of the PLC's three-level IO bus
 			Assert.Equal(new[] { "%IB0", "%IB1", "%QW0", "%IB2" }, Column(MappingPage(couplerBus), 2)); // the flat coupler bus; the structured input (Diag) after the input bytes
+			TypeVariable(ioBus, 0, "xLightCurtain");
+			EthercatProcessDataTests.Update(ioBus, "1020 0200", PromptResult.Yes); // Project > Update device... to its own description
+			Assert.Equal(new[] { "xLightCurtain", "", "" }, Column(MappingPage(ioBus), 3));
 			SystemInstances.Engine.Frame.Form.Hide();
 		}
 

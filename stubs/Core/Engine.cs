@@ -225,6 +225,7 @@ namespace _3S.CoDeSys.Core.Views
 			dlg.Filter = stFilter;
 			using (dlg)
 				if (dlg.ShowDialog(this) == DialogResult.OK) open(dlg.FileName);
+			_tree.Focus(); // the tree takes the keys after a file dialog (under Mono a clicked row stayed grey and took none)
 		}
 
 		private static void Execute(Type command)

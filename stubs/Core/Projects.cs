@@ -180,13 +180,15 @@ namespace _3S.CoDeSys.Core
 		public IProject PrimaryProject { get; private set; }
 		public event PrimaryProjectSwitchedEventHandler AfterPrimaryProjectSwitched;
 
+		/// <summary>A new primary project: the one open is closed first, as File > Close closes it.</summary>
 		private Project Create(string stPath, bool bPrimary)
 		{
+			IProject old = PrimaryProject;
+			if (bPrimary) old?.Close();
 			Project project = new Project(s_nNextHandle++, stPath);
 			Projects[project.Handle] = project;
 			((ObjectManager)SystemInstances.ObjectMgr).Stores[project.Handle] = new ObjectStore();
 			if (!bPrimary) return project;
-			IProject old = PrimaryProject;
 			PrimaryProject = project;
 			AfterPrimaryProjectSwitched?.Invoke(old, project);
 			return project;

@@ -42,12 +42,14 @@ namespace _3S.CoDeSys.Host
 			ShowPages();
 			DataElement.ValueChanged += OnValueChanged;
 			SystemInstances.ObjectMgr.ProjectClosing += OnProjectClosing;
+			((IObjectManager5)SystemInstances.ObjectMgr).ObjectRemoving2 += OnObjectRemoving;
 			EditorManager editorMgr = (EditorManager)SystemInstances.Engine.EditorManager;
 			editorMgr.Editors.Add(this);
 			Disposed += (s, e) =>
 			{
 				DataElement.ValueChanged -= OnValueChanged;
 				SystemInstances.ObjectMgr.ProjectClosing -= OnProjectClosing;
+				((IObjectManager5)SystemInstances.ObjectMgr).ObjectRemoving2 -= OnObjectRemoving;
 				editorMgr.Editors.Remove(this);
 				foreach (IConnectorEditor editor in Editors) editor.ConnectorEditorFrame = null; // a closed editor hears no more events
 			};
@@ -111,6 +113,9 @@ namespace _3S.CoDeSys.Host
 		/// <summary>Closing the project closes its editor.</summary>
 		private void OnProjectClosing(object sender, ProjectClosingEventArgs e) { if (e.ProjectHandle == _nProjectHandle) Dispose(); }
 
+		/// <summary>Removing its device (or a device above it) closes the editor.</summary>
+		private void OnObjectRemoving(object sender, ObjectRemovingEventArgs e) { if (e.ProjectHandle == _nProjectHandle && e.ObjectGuid == _objectGuid) Dispose(); }
+
 		/// <summary>A changed value of the device reloads the pages; a change made while they reload raises nothing more.</summary>
 		private void OnValueChanged(object sender, EventArgs e)
 		{
@@ -146,7 +151,7 @@ namespace _3S.CoDeSys.Host
 		private void ShowPages()
 		{
 			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
-			if (ContainsFocus) Focus(); // the focus leaves the pages first: a page taken away with the focused control selects another control, which (under Mono) asks for a tab already gone
+			if (ContainsFocus || Contains(FindForm()?.ActiveControl)) Focus(); // the focus leaves the pages first, also where the window's active control is on a page without the focus (after a dialog): a page taken away with the active control selects another control, which (under Mono) asks for a tab already gone
 			_bShowing = true;
 			TabPages.Clear();
 			foreach (IoMappingPage page in _mappingPages) page.Fill();

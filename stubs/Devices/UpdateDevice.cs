@@ -50,10 +50,11 @@ namespace _3S.CoDeSys.Host
 			((UndoManager)SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle)).EndAction();
 		}
 
-		/// <summary>The merged element takes the old one's value, a structured one its sub-elements' values (by identifier).</summary>
+		/// <summary>The merged element takes the old one's value and I/O mapping (its variable), a structured one its sub-elements' too (by identifier).</summary>
 		private static void KeepValues(IDataElement oldElement, DataElement merged)
 		{
 			if (merged.SubElements.Count == 0) merged.Value = oldElement.Value;
+			((IoMapping)merged.IoMapping).Variable = ((IoMapping)((DataElement)oldElement).IoMapping).Variable;
 			foreach (DataElement element in merged.SubElements)
 				if (oldElement.SubElements.Contains(element.Identifier)) KeepValues(oldElement.SubElements[element.Identifier], element);
 		}
