@@ -936,7 +936,7 @@ namespace GarteDor
           }
           if (CheckIpAdrrString(GatewayAddr.Text) == false)
           {
-              set_status(GarteDor.Properties.Resources.InvalidIPAddrSyntax);
+              set_status(GarteDor.Properties.Resources.InvalidGWYAddrSyntax);
               MessageBox.Show(GarteDor.Properties.Resources.InvalidGWYAddrSyntax);
               return;
           }
