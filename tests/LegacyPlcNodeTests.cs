@@ -124,14 +124,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void IoMappingPage_AddressesAssignedWhenAdded_ThreeLevelOnIoBusFlatOnCouplerBus_VariableKeptOverUpdateDevice()
+		public void IoMappingPage_AddressesAssignedWhenAdded_ThreeLevelOnIoBusOneModuleAfterAnother_FlatOnCouplerBus_VariableKeptOverUpdateDevice()
 		{
 			Guid plc;
 			IMetaObject node = NewPlc(out plc);
 			Guid ioBus = DeviceRepository.AddDevice(node.ProjectHandle, plc, "1020 0200"), couplerBus = DeviceRepository.AddDevice(node.ProjectHandle, plc, "1020 0201");
+			Guid ioBus2 = DeviceRepository.AddDevice(node.ProjectHandle, plc, "1020 0200");
 			IoMappingPage page = MappingPage(ioBus);
 			Assert.Equal(new[] { "DI0", "DI1", "DO0" }, Column(page, 0));
-			Assert.Equal(new[] { "%IB2.0", "%IB2.1", "%QW2.0" }, Column(page, 2)); // slot 2 (its Hierachy item) of the PLC's three-level IO bus
+			Assert.Equal(new[] { "%IB0.0", "%IB0.1", "%QW0.0" }, Column(page, 2)); // the PLC's three-level IO bus; a DX module names no fixed slot (Hierachy item)
+			Assert.Equal(new[] { "%IB0.2", "%IB0.3", "%QW0.1" }, Column(MappingPage(ioBus2), 2)); // the second one's channels follow the first one's
 			Assert.Equal(new[] { "%IB0", "%IB1", "%QW0", "%IB2" }, Column(MappingPage(couplerBus), 2)); // the flat coupler bus; the structured input (Diag) after the input bytes
 			TypeVariable(ioBus, 0, "xLightCurtain");
 			EthercatProcessDataTests.Update(ioBus, "1020 0200", PromptResult.Yes); // Project > Update device... to its own description
@@ -198,10 +200,10 @@ namespace Tests
 			// the legacy project file holds what the V2.3 side imported, as XML
 			Assert.Equal("4352", (string)V23Object(info.V23ProjectPath, "TARGETSETTINGS/Target").Element("configuration-id")); // 16#1100 of the PLC "1020 1100"
 			Assert.Equal(new[] { "debug-task" }, V23Object(info.V23ProjectPath, "TASKCONFIG/Task configuration").Elements().Select(e => e.Name.LocalName));
-			Assert.Contains("bStart AT %IB2.0 : BYTE;", (string)V23Object(info.V23ProjectPath, "GVL_OBJECT/DX module_Module_Mapping").Element("interface"));
-			Assert.Contains("bStart AT %IB2.0 : BYTE;", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]);
+			Assert.Contains("bStart AT %IB0.0 : BYTE;", (string)V23Object(info.V23ProjectPath, "GVL_OBJECT/DX module_Module_Mapping").Element("interface"));
+			Assert.Contains("bStart AT %IB0.0 : BYTE;", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]);
 			Assert.DoesNotContain("stDiag", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]); // each connector's list holds its own variables only
-			Assert.Contains("bSecond AT %IB2.1 : BYTE;", v23.Objects["GVL_OBJECT/DX module_1_Module_Mapping"]);
+			Assert.Contains("bSecond AT %IB3.2 : BYTE;", v23.Objects["GVL_OBJECT/DX module_1_Module_Mapping"]); // after the module before it, the safety module at slot 3 (%IB3.0)
 			Assert.DoesNotContain("bStart", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
 			Assert.Contains("stDiag AT %IB2 : DXcouplermodule_Diag_Mapping_Structure;", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
 			Assert.Contains("STRUCT\n\tcmp0 : BYTE;\n\tcmp1 : BYTE;\nEND_STRUCT", v23.Objects["DUT_OBJECT/DXcouplermodule_Diag_Mapping_Structure"]); // the structured channel's type
