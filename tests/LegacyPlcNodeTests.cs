@@ -142,7 +142,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CanRemoteCoupler_ModulesAddedFromMenu_PdosAndSdosRewritten_DeleteRemovesOne_ModuleNotFittingRefused()
+		public void CanRemoteCoupler_ModulesAddedFromMenu_PdosAndSdosRewritten_KeptOverUpdateDevice_DeleteRemovesOne_ModuleNotFittingRefused()
 		{
 			Guid plc;
 			int nProject = NewPlc(out plc).ProjectHandle;
@@ -156,6 +156,8 @@ namespace Tests
 			Assert.Equal("10", value(0x20000000)); // the mapping SDOs and each module's parameter
 			Assert.Equal(new[] { "Filter", "Filter" }, new[] { 0x20001008, 0x20001009 }.Select(l => parameters().GetParameter(l).Name));
 			Assert.Equal(new[] { "16#3000", "16#1", "3" }, new[] { "Index", "Subindex", "Value" }.Select(s => parameters().GetParameter(0x20001008).SubElements[s].Value)); // module 1's SDO index (its cust:Module item), the module's filter value
+			EthercatProcessDataTests.Update(coupler, "1020 0012", PromptResult.Yes); // Project > Update device... to its own description: the EDS factory is asked again
+			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", "DRAVEVIO_CAN_INPUT_PARAMETER", "1" }, new[] { value(0x11A00011), value(0x11A00021), value(32) }); // its PreventIoMappingCreation
 			MainWindowTests.Select(first);
 			MainWindowTests.Key(System.Windows.Forms.Keys.Delete);
 			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", null, "DRAVEVIO_CAN_OUTPUT_PARAMETER", null }, new[] { value(0x11A00011), value(0x11A00021), value(0x11600011), value(0x11600021) });

@@ -47,6 +47,7 @@ namespace _3S.CoDeSys.Host
 			}
 			device.Update(updated);
 			SystemInstances.ObjectMgr.SetObject(mo, true);
+			DeviceEditorCANbus.CanEdsFactories.Ask(nProjectHandle, deviceGuid); // an updated device is asked about as an added one is
 			((UndoManager)SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle)).EndAction();
 		}
 
