@@ -156,8 +156,11 @@ namespace Tests
 			Assert.Equal("10", value(0x20000000)); // the mapping SDOs and each module's parameter
 			Assert.Equal(new[] { "Filter", "Filter" }, new[] { 0x20001008, 0x20001009 }.Select(l => parameters().GetParameter(l).Name));
 			Assert.Equal(new[] { "16#3000", "16#1", "3" }, new[] { "Index", "Subindex", "Value" }.Select(s => parameters().GetParameter(0x20001008).SubElements[s].Value)); // module 1's SDO index (its cust:Module item), the module's filter value
+			string bootUp = value(11610), active = value(11611);
+			Assert.NotNull(bootUp);
 			EthercatProcessDataTests.Update(coupler, "1020 0012", PromptResult.Yes); // Project > Update device... to its own description: the EDS factory is asked again
 			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", "DRAVEVIO_CAN_INPUT_PARAMETER", "1" }, new[] { value(0x11A00011), value(0x11A00021), value(32) }); // its PreventIoMappingCreation
+			Assert.Equal(new[] { bootUp, active }, new[] { value(11610), value(11611) }); // the boot-up settings part 001 added, kept by an update to the same description
 			MainWindowTests.Select(first);
 			MainWindowTests.Key(System.Windows.Forms.Keys.Delete);
 			Assert.Equal(new[] { "DRAVEVIO_CAN_INPUT_PARAMETER", null, "DRAVEVIO_CAN_OUTPUT_PARAMETER", null }, new[] { value(0x11A00011), value(0x11A00021), value(0x11600011), value(0x11600021) });
@@ -194,6 +197,7 @@ namespace Tests
 			TypeVariable(ioBus, 0, "bStart");
 			TypeVariable(couplerBus, 3, "stDiag");
 			TypeVariable(ioBus2, 1, "bSecond");
+			TypeVariable(ioBus2, 2, "wSecondOut");
 			MainWindowTests.Select(node.ObjectGuid);
 			MainWindowTests.ContextMenu()[0].PerformClick(); // Create configuration data
 			SystemInstances.Engine.Frame.Form.Hide();
@@ -206,6 +210,7 @@ namespace Tests
 			Assert.Contains("bStart AT %IB0.0 : BYTE;", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]);
 			Assert.DoesNotContain("stDiag", v23.Objects["GVL_OBJECT/DX module_Module_Mapping"]); // each connector's list holds its own variables only
 			Assert.Contains("bSecond AT %IB3.2 : BYTE;", v23.Objects["GVL_OBJECT/DX module_1_Module_Mapping"]); // after the module before it, the safety module at slot 3 (%IB3.0)
+			Assert.Contains("wSecondOut AT %QW3.1 : WORD;", v23.Objects["GVL_OBJECT/DX module_1_Module_Mapping"]); // its word output after the safety module's %QB3.0, on a word boundary
 			Assert.DoesNotContain("bStart", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
 			Assert.Contains("stDiag AT %IB2 : DXcouplermodule_Diag_Mapping_Structure;", v23.Objects["GVL_OBJECT/DX coupler module_Module_Mapping"]);
 			Assert.Contains("STRUCT\n\tcmp0 : BYTE;\n\tcmp1 : BYTE;\nEND_STRUCT", v23.Objects["DUT_OBJECT/DXcouplermodule_Diag_Mapping_Structure"]); // the structured channel's type

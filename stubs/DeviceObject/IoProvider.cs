@@ -368,7 +368,8 @@ namespace _3S.CoDeSys.DeviceObject
 		public IParameterSet ParameterSet => _hostParameterSet;
 		public int TypeId => _nModuleType;
 		public string GetUserBaseAddress(DirectVariableLocation location) { return string.Empty; }
-		public int GetGranularity(DirectVariableLocation location) { return 1; }
+		/// <summary>The byte size of the connector's widest channel of the location, at least 1.</summary>
+		public int GetGranularity(DirectVariableLocation location) { return Channels(location).Select(p => (int)p.GetBitSize() / 8).DefaultIfEmpty(1).Max(); }
 		public IMetaObject GetMetaObject() { return Owner.MetaObject; }
 		public bool IoProviderEquals(IIoProvider other) { return ReferenceEquals(this, other); }
 
@@ -385,10 +386,15 @@ namespace _3S.CoDeSys.DeviceObject
 		/// <summary>The address after the connector's own channels of the location, relative to it, in bits.</summary>
 		public IDirectVariable GetNextUnusedAddress(DirectVariableLocation location)
 		{
-			ChannelType channel = location == DirectVariableLocation.DVLOC_INPUT ? ChannelType.Input : ChannelType.Output;
 			int[] components = new int[Dimension];
-			components[components.Length - 1] = (int)_hostParameterSet.Parameters.Where(p => p.ChannelType == channel).Sum(p => p.GetBitSize());
+			components[components.Length - 1] = (int)Channels(location).Sum(p => p.GetBitSize());
 			return new DirectVariable { Location = location, Size = DirectVariableSize.DVSIZE_BIT, Components = components };
+		}
+
+		private IEnumerable<Parameter> Channels(DirectVariableLocation location)
+		{
+			ChannelType channel = location == DirectVariableLocation.DVLOC_INPUT ? ChannelType.Input : ChannelType.Output;
+			return _hostParameterSet.Parameters.Where(p => p.ChannelType == channel);
 		}
 
 		internal void AddCustomItem(string stName, string stData) { _customItems.Add(new CustomItem(stName, stData)); }

@@ -30,7 +30,7 @@ namespace _3S.CoDeSys.Host
 				IUpdateDeviceParametersFactory factory = componentMgr.GetActiveTypes(typeof(IUpdateDeviceParametersFactory)).Select(g => (IUpdateDeviceParametersFactory)componentMgr.CreateInstance(g)).FirstOrDefault(f => f.GetMatch(updated, old));
 				ParameterSet set = (ParameterSet)old.HostParameterSet;
 				factory?.StartUpdateParameters(updated, old);
-				if (factory == null) set.Parameters.RemoveAll(p => !connector.HostParameterSet.Contains(p.Id)); // without a factory none of the old parameters is kept
+				if (factory == null && device.Id != stId) set.Parameters.RemoveAll(p => !connector.HostParameterSet.Contains(p.Id)); // without a factory another device keeps none of the old parameters, the same device keeps its settings
 				foreach (Parameter parameter in connector.HostParameterSet)
 				{
 					Parameter oldParameter = (Parameter)set.GetParameter(parameter.Id);
