@@ -76,14 +76,15 @@ namespace _3S.CoDeSys.Host
 
 		private static readonly MethodInfo s_validateEditText = typeof(UpDownBase).GetMethod("ValidateEditText", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		/// <summary>Each number box takes the number typed into it, as leaving it does (under Mono a box keeps its old
-		/// value until it is validated, and a box need not be left before a save).</summary>
+		/// <summary>Each enabled number box takes the number typed into it, as leaving it does (under Mono a box keeps its old
+		/// value until it is validated, and a box need not be left before a save). A disabled box, which takes no typing, is
+		/// left as its page set it (under Mono validating it puts 0 into its empty text, which the page's next reload keeps).</summary>
 		private static void ValidateNumbers(Control parent)
 		{
 			foreach (Control control in parent.Controls)
 			{
-				if (control is NumericUpDown) s_validateEditText.Invoke(control, null);
-				else ValidateNumbers(control);
+				if (!(control is NumericUpDown)) ValidateNumbers(control);
+				else if (control.Enabled) s_validateEditText.Invoke(control, null);
 			}
 		}
 
@@ -147,21 +148,30 @@ namespace _3S.CoDeSys.Host
 			ShowPages();
 		}
 
-		/// <summary>A tab for each page the editors show now, then the I/O Mapping pages; the page that was selected stays selected.</summary>
+		/// <summary>A tab for each page the editors show now, then the I/O Mapping pages: the pages that stay keep their tabs, in their
+		/// order, a page that comes gets a tab and a page that goes loses its own; the page that was selected stays selected.</summary>
 		private void ShowPages()
 		{
 			Control selected = SelectedTab?.Controls.Cast<Control>().FirstOrDefault();
 			if (ContainsFocus || Contains(FindForm()?.ActiveControl)) Focus(); // the focus leaves the pages first, also where the window's active control is on a page without the focus (after a dialog): a page taken away with the active control selects another control, which (under Mono) asks for a tab already gone
 			_bShowing = true;
-			TabPages.Clear();
 			foreach (IoMappingPage page in _mappingPages) page.Fill();
-			foreach (KeyValuePair<string, Control> page in Editors.SelectMany(e => e.Pages).Select(p => new KeyValuePair<string, Control>(p.PageName, p.Control))
-				.Concat(_mappingPages.Select(p => new KeyValuePair<string, Control>("I/O Mapping", p))))
+			KeyValuePair<string, Control>[] pages = Editors.SelectMany(e => e.Pages).Select(p => new KeyValuePair<string, Control>(p.PageName, p.Control))
+				.Concat(_mappingPages.Select(p => new KeyValuePair<string, Control>("I/O Mapping", p))).ToArray();
+			TabPage[] gone = TabPages.Cast<TabPage>().Where(t => !pages.Any(p => t.Controls.Contains(p.Value))).ToArray();
+			TabPage first = TabPages.Cast<TabPage>().Except(gone).FirstOrDefault();
+			if (gone.Contains(SelectedTab) && first != null) SelectedTab = first; // in place of a selected page that goes, the first one that stays
+			foreach (TabPage tab in gone) TabPages.Remove(tab);
+			for (int i = 0; i < pages.Length; i++)
 			{
-				TabPage tab = new TabPage(page.Key) { AutoScroll = true };
-				tab.Controls.Add(page.Value);
-				TabPages.Add(tab);
-				if (page.Value == selected) SelectedTab = tab;
+				TabPage tab = TabPages.Cast<TabPage>().FirstOrDefault(t => t.Controls.Contains(pages[i].Value));
+				if (tab == null)
+				{
+					tab = new TabPage(pages[i].Key) { AutoScroll = true };
+					tab.Controls.Add(pages[i].Value);
+					TabPages.Insert(i, tab);
+				}
+				if (pages[i].Value == selected && SelectedTab != tab) SelectedTab = tab;
 			}
 			_bShowing = false;
 		}
