@@ -369,7 +369,7 @@ namespace _3S.CoDeSys.DeviceObject
 		public int TypeId => _nModuleType;
 		public string GetUserBaseAddress(DirectVariableLocation location) { return string.Empty; }
 		/// <summary>The byte size of the connector's widest channel of the location, at least 1.</summary>
-		public int GetGranularity(DirectVariableLocation location) { return Channels(location).Select(p => (int)p.GetBitSize() / 8).DefaultIfEmpty(1).Max(); }
+		public int GetGranularity(DirectVariableLocation location) { return Math.Max(1, Channels(location).Select(p => (int)p.GetBitSize() / 8).DefaultIfEmpty().Max()); }
 		public IMetaObject GetMetaObject() { return Owner.MetaObject; }
 		public bool IoProviderEquals(IIoProvider other) { return ReferenceEquals(this, other); }
 
