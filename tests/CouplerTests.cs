@@ -169,6 +169,9 @@ namespace Tests
 			Assert.Equal(new[] { "500", "2", "1", "0", "1", "536870911", "18" }, new long[] { 0, 2, 11600, 11601, 11602, 11603, 11604 }.Select(id => Param(bus, id).Value));
 			Param(bus, 11603).Value = 0x12345678.ToString();
 			Assert.Equal(new[] { "78", "56", "34", "12" }, new[] { 0, 1, 2, 3 }.Select(i => Get<TextBox>(view, "txtMaskByte" + i).Text));
+			Get<TextBox>(view, "txtMaskByte0").Text = "5";
+			Call(Get<TextBox>(view, "txtMaskByte0"), "OnLeave", EventArgs.Empty);
+			Assert.Equal(0x12345605.ToString(), Param(bus, 11603).Value); // a one-digit box is a byte of its own
 		}
 
 		[Fact]

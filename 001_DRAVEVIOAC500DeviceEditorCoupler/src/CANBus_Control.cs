@@ -366,6 +366,11 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
             txtMaskByte2.Enabled = bEnable;
             txtMaskByte3.Enabled = bEnable;
         }
+
+        private static string PadHexByte(string strByte)
+        {
+            return strByte.Length == 1 ? "0" + strByte : strByte;
+        }
         #endregion
         #region Eigenschaften/Funktionen des IConnectorEditor-Interfaces
 
@@ -760,9 +765,9 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 {
                     // The boxes are joined high byte first so the hex string reads as a normal
                     // number, e.g. "1F"+"FF"+"FF"+"FF" parses to 0x1FFFFFFF and is stored as the
-                    // decimal "536870911". This only works when every box holds two digits, which
-                    // is why Reload pads them. A one-digit box shifts the other bytes.
-                    string strMask = txtMaskByte3.Text + txtMaskByte2.Text + txtMaskByte1.Text + txtMaskByte0.Text;
+                    // decimal "536870911". This only works when every box holds two digits, so a
+                    // one-digit box is padded before joining.
+                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
 
                     // An empty or non-hex box, or more than eight digits in total, makes Parse
                     // throw. The empty catch then skips the write, so the parameter keeps its old
@@ -787,7 +792,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11603);
                 try
                 {
-                    string strMask = txtMaskByte3.Text + txtMaskByte2.Text + txtMaskByte1.Text + txtMaskByte0.Text;
+                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -809,7 +814,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11603);
                 try
                 {
-                    string strMask = txtMaskByte3.Text + txtMaskByte2.Text + txtMaskByte1.Text + txtMaskByte0.Text;
+                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -831,7 +836,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11603);
                 try
                 {
-                    string strMask = txtMaskByte3.Text + txtMaskByte2.Text + txtMaskByte1.Text + txtMaskByte0.Text;
+                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -855,7 +860,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 {
                     // This joins the code bytes high byte first, the same way as the mask above.
                     // It must stay the reverse of the order Reload splits them in.
-                    string strMask = txtCodeByte3.Text + txtCodeByte2.Text + txtCodeByte1.Text + txtCodeByte0.Text;
+                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -877,7 +882,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11604);
                 try
                 {
-                    string strMask = txtCodeByte3.Text + txtCodeByte2.Text + txtCodeByte1.Text + txtCodeByte0.Text;
+                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -899,7 +904,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11604);
                 try
                 {
-                    string strMask = txtCodeByte3.Text + txtCodeByte2.Text + txtCodeByte1.Text + txtCodeByte0.Text;
+                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -921,7 +926,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11604);
                 try
                 {
-                    string strMask = txtCodeByte3.Text + txtCodeByte2.Text + txtCodeByte1.Text + txtCodeByte0.Text;
+                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
