@@ -473,7 +473,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 			// The static slave counter is filled only while it is zero and the connector is type
 			// 32. Each type 33 slave visited below decrements it, so later slaves are weighted by
 			// fewer remaining slaves.
-			if (iCountSlaves == 0 && conn.ModuleType == 32)
+			if (iCountSlaves == 0 && conn != null && conn.ModuleType == 32)
 				iCountSlaves = GetCountSlaves(conn, iterator);
 			if (iterator == null)
 			{
