@@ -489,11 +489,13 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 				string [] endValueStrings = sValue.Split(new char[]{'[',',',']'}, StringSplitOptions.RemoveEmptyEntries);
 				object value = null;
 				TypeClass type = default(TypeClass);
-				foreach(string st in endValueStrings)
+				for(int i = 0; i < endValueStrings.Length; i++)
 				{
-					if(st.Contains("16#"))
+					if(endValueStrings[i].Contains("16#"))
 					{
-						converter.GetInteger(st,ref value,ref type);
+						value = null;
+						converter.GetInteger(endValueStrings[i],ref value,ref type);
+						endValueStrings[i] = Convert.ToString(value);
 					}
 				}
 				int iInteger = 1;
@@ -556,12 +558,12 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 			{
 				int iValue = Convert.ToInt32(param.SubElements[0].Value);
 
-				// This selects index 1 when bit 0 of the first sub-element is clear and index 0
-				// when it is set.
-				if((iValue & 0xfe) == iValue)
-					cboDPV1.SelectedIndex = 1;
-				else
+				// This selects index 0 when bits 1 to 3 of the first sub-element are clear and
+				// index 1 otherwise.
+				if((iValue & 0xf1) == iValue)
 					cboDPV1.SelectedIndex = 0;
+				else
+					cboDPV1.SelectedIndex = 1;
 				
 				param.SubElements[0].Value = iValue.ToString();
 			}
@@ -944,11 +946,13 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 				string [] endValueStrings = sValue.Split(new char[]{'[',',',']'}, StringSplitOptions.RemoveEmptyEntries);
 				object value = null;
 				TypeClass type = default(TypeClass);
-				foreach(string st in endValueStrings)
+				for(int i = 0; i < endValueStrings.Length; i++)
 				{
-					if(st.Contains("16#"))
+					if(endValueStrings[i].Contains("16#"))
 					{
-						converter.GetInteger(st,ref value,ref type);
+						value = null;
+						converter.GetInteger(endValueStrings[i],ref value,ref type);
+						endValueStrings[i] = Convert.ToString(value);
 					}
 				}
 				int iInteger = 1;
