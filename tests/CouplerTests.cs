@@ -92,6 +92,7 @@ namespace Tests
 			name.Text = "io_1";
 			Call(name, "OnKeyPress", new KeyPressEventArgs('\r'));
 			Assert.Contains("Stationname already exists: io_1 for Device Guid: " + b, Messages());
+			Assert.Equal("io_1", Get<TextBox>(Open(a), "txtStationName").Text); // its stored name shown again, not the default
 		}
 
 		[Fact]

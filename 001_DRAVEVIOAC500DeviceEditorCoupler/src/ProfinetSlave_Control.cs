@@ -421,11 +421,8 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
 				if (paramGroup != null)
 				{
 					string result="";
-					// Only the first four characters of the stored and default name are compared,
-					// so a stored name whose prefix differs from the default is replaced by the
-					// default on display; Substring throws if either value is shorter than four
-					// characters.
-					if(paramGroup.SubElements[2].SubElements[4].Value.Substring(0,4)==paramGroup.SubElements[2].SubElements[4].DefaultValue.Substring(0,4))
+					// The stored name is shown; the default is used only when no value is stored.
+					if(paramGroup.SubElements[2].SubElements[4].Value != null)
 						result=paramGroup.SubElements[2].SubElements[4].Value;
 					else
 						result=paramGroup.SubElements[2].SubElements[4].DefaultValue;
