@@ -84,9 +84,9 @@ namespace GarteDor
             string locStr = "";
             foreach(byte value in tempGet)
             {
-                // Uses "X" without padding, so bytes below 0x10 give one digit: {0x0A, 0xFF}
-                // becomes "AFF", not "0AFF".
-                locStr += value.ToString("X");
+                // Uses "X2", so every byte gives two digits: {0x0A, 0xFF}
+                // becomes "0AFF".
+                locStr += value.ToString("X2");
             }
             return locStr;
         }
