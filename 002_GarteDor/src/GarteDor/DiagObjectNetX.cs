@@ -127,7 +127,7 @@ namespace GarteDor
         {
             UInt32 confirmedStatus = 0;
             Byte[] msg = PlcMessageMinimumConfiguration;
-            Byte[] resp = SendAndReceiveMessage(msg, 500, msg.Length + 16);
+            Byte[] resp = SendAndReceiveMessage(msg, 500, msg.Length);
             System.Threading.Thread.Sleep(1000);
             if (!CheckMsgForErrors(resp, ref confirmedStatus))
             {
@@ -326,7 +326,7 @@ namespace GarteDor
             UInt32 confirmedStatus = 0;
             Byte[] msg = PlcMessageSetDcpName;
 
-            Byte[] resp = SendAndReceiveMessage(msg, msg.Length + 254, msg.Length + 254);
+            Byte[] resp = SendAndReceiveMessage(msg, msg.Length + 254, msg.Length);
             System.Threading.Thread.Sleep(1000);
             if (!CheckMsgForErrors(resp, ref confirmedStatus))
             {
@@ -871,7 +871,8 @@ namespace GarteDor
                 Byte[] finalMsg3 = OnlineDataStructures.AppendArrays(finalMsg2, BlockInfoTmp);
                 Byte[] finalMsg4 = OnlineDataStructures.AppendArrays(finalMsg3, MacAddress);
                 Byte[] namestation = new Byte[240];
-                namestation = StringToByteArray(DcpName);
+                byte[] nameBytes = StringToByteArray(DcpName);
+                Array.Copy(nameBytes, namestation, Math.Min(nameBytes.Length, namestation.Length));
                 Byte[] finalnamestation = OnlineDataStructures.AppendArrays(finalMsg4, namestation);
                 return finalnamestation;
             }
