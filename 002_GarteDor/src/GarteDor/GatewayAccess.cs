@@ -82,13 +82,13 @@ namespace GarteDor
         public static extern IntPtr GHndDevDescDuplicate(IntPtr hdd);
 
         /// <summary>
-        /// Strings are marshalled as LPTStr, which with CharSet.Ansi become ANSI strings.
+        /// Strings are marshalled as LPStr, that is as ANSI strings.
         /// </summary>
         [DllImport("GHandle.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern IntPtr GHndDevDescCreate(
-            [MarshalAs(UnmanagedType.LPTStr)] string pszDevice,
-            [MarshalAs(UnmanagedType.LPTStr)] string pszProject,
-            [MarshalAs(UnmanagedType.LPTStr)] string pszInstance);
+            [MarshalAs(UnmanagedType.LPStr)] string pszDevice,
+            [MarshalAs(UnmanagedType.LPStr)] string pszProject,
+            [MarshalAs(UnmanagedType.LPStr)] string pszInstance);
 
         /// <summary>
         /// Declared to return a string, so the marshaller frees the returned native buffer itself.
@@ -114,7 +114,7 @@ namespace GarteDor
         public static extern IntPtr GHndDevTabCreate();
 
         [DllImport("GHandle.dll", CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern IntPtr GHndClientConnectGatewayPassword(IntPtr hWndParent, [MarshalAs(UnmanagedType.LPTStr)] string pszProject, ref GHGatewayParameters pgp);
+        public static extern IntPtr GHndClientConnectGatewayPassword(IntPtr hWndParent, [MarshalAs(UnmanagedType.LPStr)] string pszProject, ref GHGatewayParameters pgp);
 
         [DllImport("GHandle.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern IntPtr GHndClientInitGP(ref GHGatewayParameters pgb);

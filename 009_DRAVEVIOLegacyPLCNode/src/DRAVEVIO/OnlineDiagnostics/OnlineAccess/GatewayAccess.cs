@@ -60,12 +60,12 @@ namespace DRAVEVIO.OnlineDiagnostics.OnlineAccess
         [DllImport("GHandle.dll", SetLastError = true)]
         public static extern IntPtr GHndDevDescDuplicate(IntPtr hdd);
         /// <summary>
-        /// Strings are passed as LPTStr, whose width follows the platform's default character set.
+        /// Strings are passed as LPStr, that is as ANSI strings.
         /// </summary>
         [DllImport("GHandle.dll", SetLastError = true)]
-        public static extern IntPtr GHndDevDescCreate(     [MarshalAs( UnmanagedType.LPTStr) ] String    pszDevice,
-                                                                [MarshalAs( UnmanagedType.LPTStr) ]   String pszProject,
-                                                                [MarshalAs( UnmanagedType.LPTStr) ]  String    pszInstance);
+        public static extern IntPtr GHndDevDescCreate(     [MarshalAs( UnmanagedType.LPStr) ] String    pszDevice,
+                                                                [MarshalAs( UnmanagedType.LPStr) ]   String pszProject,
+                                                                [MarshalAs( UnmanagedType.LPStr) ]  String    pszInstance);
         [DllImport("GHandle.dll", SetLastError = true)]
         public static extern String GHndDevDescGetInstanceName(IntPtr hdd);
         [DllImport("GHandle.dll", SetLastError = true)]
@@ -84,7 +84,7 @@ namespace DRAVEVIO.OnlineDiagnostics.OnlineAccess
         /// </summary>
         [DllImport("GHandle.dll", EntryPoint = "GHndClientConnectGatewayPassword", SetLastError = true)]
         public static extern IntPtr GHndClientConnectGatewayPassword(IntPtr hWndParent,
-                                                                                              [MarshalAs(UnmanagedType.LPTStr)] String pszProject,
+                                                                                              [MarshalAs(UnmanagedType.LPStr)] String pszProject,
                                                                                               ref GHGatewayParameters pgp); 
         [DllImport("GHandle.dll", SetLastError = true)]
         public static extern IntPtr GHndClientInitGP(ref GHGatewayParameters pgb);
