@@ -41,8 +41,8 @@ namespace GarteDor
 
             IntPtr ptr = Marshal.AllocHGlobal(len);
             
-            // Passing true frees content in the fresh, uninitialized buffer before copying.
-            Marshal.StructureToPtr(obj, ptr, true);
+            // Passing false, as the fresh buffer holds no earlier content to free before copying.
+            Marshal.StructureToPtr(obj, ptr, false);
 
             Marshal.Copy(ptr, arr, 0, len);
 
