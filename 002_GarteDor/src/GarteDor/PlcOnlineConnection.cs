@@ -27,7 +27,7 @@ namespace GarteDor
         private nint m_dd;
 		private nint m_dt;
 		private GHGatewayParameters m_gd;
-		private uint m_ulChannel;
+		private uint m_ulChannel = COMM_BAD_CHANNEL;
         private uint m_ulBufferSize = 0;
         private bool isOnline = false;
         private System.Collections.Generic.List<Guid> slaveDevices = new System.Collections.Generic.List<Guid>();
