@@ -150,7 +150,7 @@ namespace GarteDor
               // current all-empty array is written, so the next start finds a file.
               if (File.Exists(LEDSavefilename))
               {
-                  LedStates = DeSerializeObject();
+                  LedStates = DeSerializeObject() ?? LedStates;
               }
               else
               {
