@@ -131,6 +131,11 @@ namespace Tests
 			string stNewFolder = Path.Combine(Path.GetDirectoryName(stNewPath), "New__AC500 PLC__Logic");
 			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(stNewFolder, "Logic.pro")));
 			Assert.Equal(Files(stNewFolder), ZipEntries(a));
+			string stLeftFolder = Path.Combine(Path.GetDirectoryName(stNewPath), "Other__AC500 PLC__Logic");
+			Directory.CreateDirectory(stLeftFolder);
+			File.WriteAllText(Path.Combine(stLeftFolder, "Logic.pro"), ""); // a file left at the next new name
+			((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(SAVEAS, new[] { Path.Combine(Path.GetDirectoryName(stNewPath), "Other.project") });
+			Assert.Contains("PLC_PRG", File.ReadAllText(Path.Combine(stNewFolder, "Logic.pro"))); // not copied over it, so the folder stays
 		}
 
 		[Fact]

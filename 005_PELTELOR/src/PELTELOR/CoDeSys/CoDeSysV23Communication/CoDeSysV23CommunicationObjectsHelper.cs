@@ -428,15 +428,17 @@ namespace PELTELOR.ElreVia.GarnoRen
 				DirectoryInfo	dirNewInfo = new DirectoryInfo(stNewDirName);
 				dirNewInfo.Create();
 
+				bool bAllCopied = true;
 				foreach( FileInfo fileInfo in dirOldInfo.GetFiles())
 				{
 					try{ fileInfo.CopyTo(System.IO.Path.Combine(stNewDirName, fileInfo.Name), false); }
-					catch{}
+					catch{ bAllCopied = false; }
 				}
-				// The old folder is deleted as a whole after copying, including any file whose
-				// copy failed. Copies never overwrite, so a file that already exists in the new
+				// The old folder is deleted as a whole after copying, but only when every file
+				// was copied. Copies never overwrite, so a file that already exists in the new
 				// folder keeps its content.
-				dirOldInfo.Delete(true);
+				if(bAllCopied)
+					dirOldInfo.Delete(true);
 
 				return stNewDirName;
 			}
