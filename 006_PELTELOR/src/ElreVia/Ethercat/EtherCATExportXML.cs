@@ -2353,9 +2353,9 @@ namespace PELTELOR.ElreVia.Ethercat
                     IParser2 objParser = SystemInstances.LanguageModelMgr.CreateParser(objScanner) as IParser2;
                     ICompiledType typeCoded = objParser.ParseTypeDeclaration();
 
-                    // A typed value is converted with the ByteOrder.Motorola setting from the
+                    // A typed value is converted with the ByteOrder.Intel setting from the
                     // language model. Untyped values are written low byte first.
-                    abyData = SystemInstances.LanguageModelMgr.ConvertToRaw(objValue, typeCoded, Guid.Empty, ByteOrder.Motorola);
+                    abyData = SystemInstances.LanguageModelMgr.ConvertToRaw(objValue, typeCoded, Guid.Empty, ByteOrder.Intel);
                 }
                 else 
                 {
@@ -3192,6 +3192,8 @@ namespace PELTELOR.ElreVia.Ethercat
                 catch
                 {
                     SystemInstances.Engine.MessageService.Error(Strings.ErrorExportingXML);
+                    streamToWrite.Close();
+                    return false;
                 }
 
                 streamToWrite.Close();
