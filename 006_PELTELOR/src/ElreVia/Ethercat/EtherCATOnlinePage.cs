@@ -335,8 +335,12 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				reader = _onlineDevice.EndExecuteService(result);
 			}
-			catch
-			{}
+			catch(Exception ex)
+			{
+				SystemInstances.Engine.MessageService.Error(ex.Message);
+				if (etcservice != null && etcservice.ServiceEndCallback != null)
+					OnOffButtons(true);
+			}
 
 			bool bServiceRequestCompleate = false;
 			if (reader != null)
@@ -422,8 +426,8 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				timer.Stop();
 				ETCOnlineService service = timer.Tag as ETCOnlineService;
-				if (service != null) 
-					SendAsyncService(_onlineDevice, service);
+				if (service != null && !SendAsyncService(_onlineDevice, service) && service.ServiceEndCallback != null)
+					OnOffButtons(true);
 			}
 		}
 
@@ -548,8 +552,11 @@ namespace PELTELOR.ElreVia.Ethercat
 
 				// open Communication
 				GetOnlineService();
-				SendAsyncService(_onlineDevice, etcservice);
+				if (!SendAsyncService(_onlineDevice, etcservice) && ServiceEndCallback != null)
+					OnOffButtons(true);
 			}
+			else if (ServiceEndCallback != null)
+				OnOffButtons(true);
 		}
 
 		private void OpModeWriter(IDataNodeWriter writer, ETCOnlineService etcService)
@@ -668,8 +675,10 @@ namespace PELTELOR.ElreVia.Ethercat
 							f.Write(updownbloadservice.byData, 0, (int)updownbloadservice.uiCompleteDataSize);
 							f.Close();
 						}
-						catch
-						{}
+						catch(Exception ex)
+						{
+							SystemInstances.Engine.MessageService.Error(ex.Message);
+						}
 					}
 					if(updownbloadservice.byResponse == ETCUpDownload.Response.ErrorResponse)
 						ShowUpDownloadError(updownbloadservice);
@@ -755,7 +764,8 @@ namespace PELTELOR.ElreVia.Ethercat
 						{
 							fileService.uiPacketOffset += uiPacketSize;
 							// async resciving
-							SendAsyncService(_onlineDevice, etcService);
+							if (!SendAsyncService(_onlineDevice, etcService) && etcService.ServiceEndCallback != null)
+								OnOffButtons(true);
 							// in resciving, progress bar, no completed 
 							return false;
 						}
@@ -772,7 +782,8 @@ namespace PELTELOR.ElreVia.Ethercat
 								uiRest = 1000;
 								
 							fileService.uiPacketSize = (ushort)uiRest;
-							SendAsyncService(_onlineDevice, etcService);
+							if (!SendAsyncService(_onlineDevice, etcService) && etcService.ServiceEndCallback != null)
+								OnOffButtons(true);
 							// in sending, progress bar, no completed 
 							return false;
 						}
@@ -828,7 +839,7 @@ namespace PELTELOR.ElreVia.Ethercat
 					Stream stream = null;
 					if(File.Exists(openFileDialog1.FileName))
 					{
-						stream = File.Open(openFileDialog1.FileName, FileMode.Open);
+						stream = File.OpenRead(openFileDialog1.FileName);
 						if(stream != null)
 						{
 							ETCUpDownload fileService = new ETCUpDownload();
@@ -841,8 +852,14 @@ namespace PELTELOR.ElreVia.Ethercat
 							// The first packet is capped at 255 bytes; an empty file gives a
 							// packet size of 0.
 							fileService.uiPacketSize = (ushort)Math.Min(255u, fileService.uiCompleteDataSize);
-							stream.Read(fileService.byData, 0, (int)fileService.uiCompleteDataSize);
-							stream.Close();
+							try
+							{
+								stream.Read(fileService.byData, 0, (int)fileService.uiCompleteDataSize);
+							}
+							finally
+							{
+								stream.Close();
+							}
 
 							OnOffButtons(false);
 							// Maximum is set after OnOffButtons because that call resets the value
@@ -897,7 +914,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				Stream stream = null;
 				if(File.Exists(openFileDialog1.FileName))
 				{
-					stream = File.Open(openFileDialog1.FileName, FileMode.Open);
+					stream = File.OpenRead(openFileDialog1.FileName);
 					if(stream != null)
 					{
 						ETCUpDownload fileService = new ETCUpDownload();
@@ -962,6 +979,14 @@ namespace PELTELOR.ElreVia.Ethercat
 			string stFBName = string.Empty;
 
 			_numVars = _varname.Length;	
+			if (_ovr != null)
+				for (int i=0; i<_ovr.Length; i++)
+					if (_ovr[i] != null)
+					{
+						_ovr[i].Changed -= new OnlineVarRefEventHandler(OnOvrChanged);
+						_ovr[i].Release();
+						_ovr[i] = null;
+					}
 			_ovr = new IOnlineVarRef[_numVars];
 
 			IDeviceObject ioMyDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);

@@ -1145,7 +1145,7 @@ namespace PELTELOR.ElreVia.Ethercat
 												{
 													// The file is opened without a matching close in
 													// this method.
-													FileStream refFileStream = File.Open (refFileName, FileMode.Open);
+													FileStream refFileStream = File.OpenRead (refFileName);
 													if (refFileStream != null)
 													{
 														EtherCATModule refModLib = ReadModuleFile (refFileStream);
