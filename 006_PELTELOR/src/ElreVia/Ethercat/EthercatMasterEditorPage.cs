@@ -735,7 +735,8 @@ namespace PELTELOR.ElreVia.Ethercat
             string stFBName = string.Empty;
 
             _numVars = _varname.Length;
-            _ovr = new IOnlineVarRef[_numVars];
+            if (_ovr == null || _ovr.Length != _numVars)
+                _ovr = new IOnlineVarRef[_numVars];
 
             _3S.CoDeSys.DeviceObject.IDeviceObject iDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
 
