@@ -1098,20 +1098,24 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                     IConnector connector = ConnectorEditorFrame.GetConnector(ConnectorId, true);
                     int rowCounter = 0;
                     int index;
+                    List<PDOITEM> selectedPDOs = new List<PDOITEM>();
                     foreach (ListViewItem l in _lvPDOList.SelectedItems)
                     {
-                        // The loop removes PDOs from _PDOItems while it walks the selection.
-                        // rowCounter is subtracted from the row index for each one already
-                        // removed.
-                        int.TryParse(_lvPDOList.Items[l.Index - rowCounter].SubItems[5].Text, out index);
+                        // The selected PDOs are collected first, because positions in _PDOItems
+                        // shift once PDOs are removed.
+                        int.TryParse(_lvPDOList.Items[l.Index].SubItems[5].Text, out index);
+                        selectedPDOs.Add((PDOITEM)_PDOItems[index]);
+                    }
+                    foreach (PDOITEM selectedPDO in selectedPDOs)
+                    {
                         if (connector != null)
                         {
-                            _loadsave.DeletePDOItem(_PDOItems, (PDOITEM)_PDOItems[index], connector);
+                            _loadsave.DeletePDOItem(_PDOItems, selectedPDO, connector);
                         }
                         _bReload = false;
-                        // The connector is updated before the item is removed, while the PDO can
-                        // still be passed by index.
-                        _PDOItems.RemoveAt(index);
+                        // The connector is updated before the item is removed, while the PDO is
+                        // still in the list.
+                        _PDOItems.Remove(selectedPDO);
                         rowCounter++;
                     }
                 }
@@ -1461,7 +1465,7 @@ public class EthercatProcessDataPage : UserControl, IEditorPage, IEditorPageAppe
                 // original row index into the current position in Entry.
                 index1 = selectedItem.Index - j;
                 // The total row is never removed.
-                if (index1 != _lvPDOContent.Items.Count - 1)
+                if (selectedItem.Index != _lvPDOContent.Items.Count - 1)
                 {
                     pdo.Entry.RemoveAt(index1);
                     pdo.iPdoEntryCount--;
