@@ -238,12 +238,11 @@ namespace PELTELOR.ElreVia.Ethercat
 
 
 		/// <summary>
-		/// This always returns null, even for child nodes, so callers cannot walk up the tree from
-		/// here.
+		/// Returns the parent node, or null for a root node.
 		/// </summary>
 		public ITreeTableNode Parent
 		{
-			get { return null; }
+			get { return _parent; }
 		}
 
 		#endregion

@@ -253,9 +253,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		{
 			get
 			{
-				// Parent is always reported as null, even though _parent is stored, so the view
-				// treats every node as having no parent.
-				return null;
+				return _parent;
 			}
 		}
 		
