@@ -712,10 +712,11 @@ namespace PELTELOR.ElreVia.Ethercat
         {
             String stFBName = String.Empty;
 
-            // The watch array is recreated on every call, so references held in the previous array
-            // are no longer reachable for release here.
+            // The watch array is kept between calls, so CreateWatchParameter can release the
+            // watch already held in each slot.
             _numVars = _varname.Length;
-            _ovr = new IOnlineVarRef[_numVars];
+            if (_ovr == null || _ovr.Length != _numVars)
+                _ovr = new IOnlineVarRef[_numVars];
 
             IDeviceObject deviceObj = this.ConnectorEditorFrame.GetAssociatedDeviceObject(false);
             if (deviceObj != null)
