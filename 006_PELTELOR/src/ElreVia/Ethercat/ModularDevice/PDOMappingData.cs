@@ -34,8 +34,8 @@ namespace PELTELOR.ElreVia.Ethercat
             // and the channels are resized.
             SaveSMToConfig(item, con);
 
-            // The result is thrown away, so this call has no effect on what gets saved.
-            CheckAlwaysMapping(con);
+            // Counters and channels are only rewritten when no sub-device of the always-mapping type is present.
+            if (!CheckAlwaysMapping(con))
             {
                 int iMax = 0;
                 if (item.Type == PDOTYPE.RX)
