@@ -415,6 +415,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
 					return true;
 				}
 				//no problem nothing pending
+				currentUpdateGuid = Guid.Empty;
 				return false;
 			}
 			// Reached when an update for this same device is already running, which is how
@@ -454,10 +455,12 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice {
                         currentUpdateGuid = Guid.Empty;
                         dirtyDevices.Remove(guid);
                     }
+                    currentUpdateGuid = Guid.Empty;
 
 
 					return true;
 				}
+				currentUpdateGuid = Guid.Empty;
 				return false;
 			}
 			return false;
