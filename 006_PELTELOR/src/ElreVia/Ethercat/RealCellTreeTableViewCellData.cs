@@ -107,7 +107,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 value = _dMax;
             // The clamped number is formatted with double.ToString, not in the IEC literal form
             // the user typed.
-            return value.ToString();
+            return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string Value
