@@ -17,7 +17,7 @@ namespace PELTELOR.ElreVia.Ethercat
 	{
 		#region Fields
 
-		private static bool _bEDSFileMissing;
+		private bool _bEDSFileMissing;
 		private bool _bHasAssignToPdi;
 		private bool _bHasCanOpen;
 		private bool _bHasDistributedClock;
@@ -1167,6 +1167,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 		public bool HasFoE()
 		{
+			ReadDescription();
 			return _bHasFileOverEtherCAT;
 		}
 
@@ -1357,9 +1358,9 @@ namespace PELTELOR.ElreVia.Ethercat
 						}
 						if (((IDataElement)p).SubElements.Contains(ETCConstants.SERCOS_PARAMETER_SOE_TRANSITION))
 						{
-							// The presence test uses the SoE transition key, but the element is
-							// read through the CAN SDO transition key.
-							IDataElement de = ((IDataElement)p).SubElements[ETCConstants.CAN_PARAMETER_SDO_TRANSITION];
+							// The element is read through the same SoE transition key as the
+							// presence test.
+							IDataElement de = ((IDataElement)p).SubElements[ETCConstants.SERCOS_PARAMETER_SOE_TRANSITION];
 							if (de.IsEnumeration)
 							{
 								item.sTransition = de.EnumerationValue.VisibleName;
@@ -1799,6 +1800,7 @@ namespace PELTELOR.ElreVia.Ethercat
 							sType = "std:REAL";
 							break;
 						case "real64":
+						case "lreal":
 							sType = "std:LREAL";
 							break;
 					}
