@@ -450,10 +450,10 @@ namespace PELTELOR.ElreVia.Ethercat
 											stTempMBX.CoeInitcomand[cntCoe] = new XMLCOEINITCMDS();
 											if (ecInitCmd.Attributes["CompleteAccess"] != null)
 											{
-												// Boolean.TryParse accepts only "true" or "false"
-												// text, so an ESI value of "1" leaves
-												// bCompleteAccess false.
-												Boolean.TryParse(ecInitCmd.Attributes["CompleteAccess"].InnerText, out stTempMBX.CoeInitcomand[cntCoe].bCompleteAccess);
+												// The XML boolean forms "1" and "true" (any case)
+												// set bCompleteAccess.
+												String sCompleteAccess = ecInitCmd.Attributes["CompleteAccess"].InnerText.Trim();
+												stTempMBX.CoeInitcomand[cntCoe].bCompleteAccess = sCompleteAccess == "1" || String.Equals(sCompleteAccess, "true", StringComparison.OrdinalIgnoreCase);
 											}
 											if (ecInitCmd["Transition"].InnerText != null)
 											{
