@@ -907,9 +907,10 @@ namespace PELTELOR.ElreVia.Ethercat
 				_cbEnum.Visible = false;
 			}
 			_numSubIndex.Enabled = !_ckbCompleteAccess.Checked;
-			// The subindex is reset to 0 on every toggle, since complete access addresses the
-			// whole object.
-			_numSubIndex.Value = 0;
+			// The subindex is reset to 0 when complete access is switched on, since complete
+			// access addresses the whole object.
+			if (_ckbCompleteAccess.Checked)
+				_numSubIndex.Value = 0;
 			_lblSubIndex.Enabled = !_ckbCompleteAccess.Checked;
 		}
 		#endregion
