@@ -655,7 +655,8 @@ namespace PELTELOR.ElreVia.LegacyHelper
 			} 
 			catch
 			{
-				// do nothing
+				// a value that cannot be scanned or converted is not valid
+				return false;
 			}
 			return true;
 		}
