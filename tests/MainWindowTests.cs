@@ -83,6 +83,7 @@ namespace Tests
 			Guid plc;
 			string stFolder = Path.GetDirectoryName(((LegacyPLCLogic)LegacyPlcNodeTests.NewPlc(out plc).Object).ProjectInfo.V23ProjectPath);
 			TreeNode tree = Select(plc);
+			Directory.CreateDirectory(stFolder.Replace("AC500 PLC", "Line1")); // an empty folder left at the new name
 			StringWriter messages = new StringWriter();
 			TextWriter error = Console.Error;
 			Console.SetError(messages);

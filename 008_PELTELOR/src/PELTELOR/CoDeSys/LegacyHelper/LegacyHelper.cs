@@ -551,13 +551,11 @@ namespace PELTELOR.ElreVia.LegacyHelper
 
                             // If a folder already exists at the new path, it is deleted without
                             // the recursive flag, so this succeeds only when that folder is empty.
-                            // In that case no move happens, and the old files are not brought to
-                            // the new path.
+                            // The old folder is then moved to the new path.
                             if (Directory.Exists(Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath)))
                             {
                                 Directory.Delete(Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                             }
-                            else
                             {
                                 Directory.Move(Path.GetDirectoryName(stOldPath), Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                             }
@@ -616,7 +614,6 @@ namespace PELTELOR.ElreVia.LegacyHelper
                         {
                             Directory.Delete(Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                         }
-                        else
                         {
                             Directory.Move(Path.GetDirectoryName(stOldPath), Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                         }
@@ -1151,8 +1148,8 @@ namespace PELTELOR.ElreVia.LegacyHelper
 
         /// <summary>
         /// Asks which running, dirty legacy projects should be saved, saves the chosen ones, and
-        /// then repacks every legacy folder into its object. Returns false only when the user
-        /// cancels the dialog; in that case nothing is repacked.
+        /// then repacks every legacy folder into its object. Returns false when the user cancels
+        /// the dialog, in which case nothing is repacked, or when a folder could not be repacked.
         /// </summary>
         public static bool SaveV23Projects()
         {
@@ -1242,6 +1239,7 @@ namespace PELTELOR.ElreVia.LegacyHelper
             // The short pause gives the legacy editor time to finish writing its files before the
             // folders are zipped.
             System.Threading.Thread.Sleep(500);
+            bool bRepacked = true;
 
             foreach (Guid guid in oGuids)
             {
@@ -1255,8 +1253,10 @@ namespace PELTELOR.ElreVia.LegacyHelper
                         object23 = oMetaObj.Object as ICoDeSysV23CommunicationObject;
                         ZipV23ProjectDirectory(object23, Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                     }
-                    catch
+                    catch (Exception exc)
                     {
+                        ErrorLogging.ReportExcept.ReportException(exc, "Error in SaveV23Projects", false);
+                        bRepacked = false;
                     }
                     finally
                     {
@@ -1268,7 +1268,7 @@ namespace PELTELOR.ElreVia.LegacyHelper
                 }
             }
         
-            return true;
+            return bRepacked;
         }
         
         /// <summary>
