@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.LegacyHelper
                 {
                     ZipEntry oEntry = new ZipEntry(MakeValidEntryName(Path.GetFileName(filePath)));
                     oZipStream.PutNextEntry(oEntry);
-                    FileStream fileStream = new FileStream(filePath, FileMode.Open);
+                    FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     BinaryReader fileReader = new BinaryReader(fileStream);
                     // Each file is read whole into memory, and the int cast limits files to under
                     // 2 GiB.
