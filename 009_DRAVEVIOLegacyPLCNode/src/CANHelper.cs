@@ -1294,10 +1294,8 @@ namespace DRAVEVIO.LegacyPLCNode
                         param = paramset.GetParameter(CANConstants.CAN_NUMBER_OF_SDO_ADDRESS);
                     }
 
-                    // The stored count covers all three lists together and matches the addresses
-                    // filled below, one per entry.
-                    param.Value = (_generalList.Count + _pdoList.Count + _sdoList.Count).ToString();
-
+                    // The stored count is set after writing and matches the addresses filled
+                    // below, one per entry.
                     uint uiJumpLine = 0;
                     int iCount = 0;
 
@@ -1328,12 +1326,12 @@ namespace DRAVEVIO.LegacyPLCNode
                         }
                     }
 
-                    // Only writable user SDOs are written here, but the count at the number-of-SDO
-                    // address includes every user SDO, so read-only entries still take a slot in
-                    // that count.
+                    // Only writable user SDOs are written here, and the count at the number-of-SDO
+                    // address covers only the entries written.
                     for (int i = 0; i < _sdoList.Count; i++)
                     {
                         SDOITEM item = (SDOITEM)_sdoList[i];
+                        uint uiStoredJumpLine = item.uiJumpLine;
                         //calculate new jump line-number
                         if (item.bJumpLineWhenError)
                         {
@@ -1347,6 +1345,16 @@ namespace DRAVEVIO.LegacyPLCNode
                         {
                             SaveSDOItem(item, iCount, paramset, section, false);
                             ++iCount;
+                        }
+                        item.uiJumpLine = uiStoredJumpLine;
+                    }
+                    param.Value = iCount.ToString();
+                    for (int i = iCount; i < _generalList.Count + _pdoList.Count + _sdoList.Count; i++)
+                    {
+                        long parameter = CANConstants.CAN_SDO_START_ADDRESS + i;
+                        if (pCan.HostParameterSet.Contains(parameter))
+                        {
+                            pCan.HostParameterSet.RemoveParameter(parameter);
                         }
                     }
                 }
