@@ -69,9 +69,9 @@ namespace DRAVEVIO.LegacyPLCNode
 			}
 			else if (HasByteOffset(ioProvider))
 			{
-				// Component 1 is the byte component of a three-part address; this assumes
-				// GetNextUnusedAddress returned at least two components.
-				addr.Components[1] = (GetByteOffset(ioProvider));
+				// The byte component is component 1 of a three-part address and component 0 of a
+				// flat byte/bit address.
+				addr.Components[sh is FlatStrategyHelper ? 0 : 1] = (GetByteOffset(ioProvider));
 			}
 			else
 			{
@@ -387,10 +387,10 @@ namespace DRAVEVIO.LegacyPLCNode
 				a = new int[nComponents];
 				a[0] = offset[0];
 
-				// A nonzero AdditionalBytes value replaces the byte sum, so every channel in the
-				// slot starts from that fixed byte before bit carry.
+				// A nonzero AdditionalBytes value replaces the start byte, so every channel in the
+				// slot is placed at that fixed byte plus its own byte offset before bit carry.
 				if (nByteOffset != 0)
-					a[1]= nByteOffset;
+					a[1]= nByteOffset + e[1];
 				else
 					a[1] = offset[1] + e[1];
 
