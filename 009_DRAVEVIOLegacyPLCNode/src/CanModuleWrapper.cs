@@ -22,11 +22,12 @@ namespace DRAVEVIO.LegacyPLCNode
 
         /// <summary>
         /// Only when MetaObject is present are the name and SDO list filled here. The SDO list
-        /// reads _copWrapper, which has not been assigned yet at that point.
+        /// reads _copWrapper, so it is assigned before that point.
         /// </summary>
         public CanModuleWrapper(IDeviceObject module, CopPdoWrapper copWrapper)
         {
             _devObject = module;
+            _copWrapper = copWrapper;
 
             if (_devObject.MetaObject != null)
             {
