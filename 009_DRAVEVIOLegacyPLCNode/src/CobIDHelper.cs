@@ -434,14 +434,14 @@ namespace DRAVEVIO.LegacyPLCNode
                     catch
                     {
                     }
-                    // After these two steps bit 31 always equals the bit in the current value.
-                    // This means the Tristate setting applied above never survives, and only the
-                    // ID part is compared or written.
-                    if ((uiCobIdActual & 0x80000000) != 0)
+                    // With Tristate.tristate, these two steps make bit 31 equal the bit in the current value.
+                    // An explicit on or off setting applied above is kept, and only the
+                    // ID part is compared.
+                    if (state == Tristate.tristate && (uiCobIdActual & 0x80000000) != 0)
                     {
                         uiCobId |= 0x80000000;
                     }
-                    if ((uiCobId & 0x80000000) != 0 &&
+                    if (state == Tristate.tristate && (uiCobId & 0x80000000) != 0 &&
                         (uiCobIdActual & 0x80000000) == 0)
                     {
                         uiCobId &= (0x7FFFFFFF);
