@@ -683,7 +683,7 @@ namespace DRAVEVIO.LegacyPLCNode
                         _copModuleSDOSettingsList.Add(nModuleId, nIndex, nBitLength);
                     }
                     //Read given can channels
-                    else if (icustItem.Name.Equals("cust:Input") || icustItem.Name.Equals("cust:Input"))
+                    else if (icustItem.Name.Equals("cust:Input") || icustItem.Name.Equals("cust:Output"))
                     {
                         string stIdentifier = icustItem.Name.Split(':')[1];
 
