@@ -324,9 +324,10 @@ namespace DRAVEVIO.LegacyPLCNode
         /// <param name="iIndex">index in the object directory</param>
         /// <param name="iSubIndex">subindex to the index in the object directory</param>
         /// <param name="stName">name of the element</param>
+        /// <param name="iStartBit">first bit of the element within its subindex</param>
         /// <param name="iNumberOfBits">number of bits of the element</param>
         /// <param name="module">the module object</param>
-        void AddModuleItem(int iIndex,int iSubIndex,string stName, int iNumberOfBits, RemoteModules module)
+        void AddModuleItem(int iIndex,int iSubIndex,string stName, int iStartBit, int iNumberOfBits, RemoteModules module)
         {
             ArrayList fields = FindItemsInArray((uint)iIndex);
             if (fields == null)
@@ -336,8 +337,7 @@ namespace DRAVEVIO.LegacyPLCNode
             else
             {
                 SDOITEM item = GetItemData(iIndex, iSubIndex, 0);
-                //Achtung hier - uiSize muss gesetzt sein
-                item.uiStartBit = (uint)(GetActBitCountFromModules(iIndex) % item.uiSize);
+                item.uiStartBit = (uint)iStartBit;
                 AddActBitCountToModule(iIndex, iNumberOfBits);
                 item.uiEndBit = item.uiStartBit + (uint)iNumberOfBits;
                 item.sName = stName;
@@ -464,7 +464,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                                         stConfigName += " Bits: " + startBit.ToString() + ":" + endbit.ToString();
                                                     }
                                                 }
-                                                AddModuleItem(iIndex, subindex, stConfigName, iReadBits, module);
+                                                AddModuleItem(iIndex, subindex, stConfigName, startBit, iReadBits, module);
                                                 iBitCount -= iReadBits;
                                             }
                                         }
