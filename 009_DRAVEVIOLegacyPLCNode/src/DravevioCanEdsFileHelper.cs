@@ -233,7 +233,14 @@ namespace DRAVEVIO.LegacyPLCNode
 
             copDevice = GetCopDevice(currentObjectGuid, nProjectHandle);
             if (copDevice == null || copDevice.MetaObject == null)
+            {
+                _bIsInCompoundAction = false;
+                IUndoManager2 undoManager = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle) as IUndoManager2;
+                undoManager.AfterEndCompoundAction -= new EventHandler(OnUndoMgrAfterEndCompoundAction);
+                undoManager.ActionRedone -= new UndoEventHandler(OnUndoMgrActionRedone);
+                undoManager.ActionUndone -= new UndoEventHandler(OnUndoMgrActionUndone);
                 return;
+            }
             if (copDevice != null && copDevice.MetaObject != null)
             {
                 try
