@@ -21,10 +21,10 @@ namespace DRAVEVIO.LegacyPLCNode
         private IDeviceObject _device = null;
         private CanEdsFile _edsFile = null;
         /// <summary>
-        /// The flag is static, so after one failed open no helper instance tries to read the EDS
-        /// file again for the rest of the process, and the error message is shown only once.
+        /// After one failed open this helper instance does not try to read the EDS file again,
+        /// and the error message is shown only once per helper.
         /// </summary>
-        private static bool _bFileMissing = false;
+        private bool _bFileMissing = false;
 
         /// <summary>
         /// Maps a key built as the object index shifted left by 16 bits to the number of module
@@ -273,8 +273,7 @@ namespace DRAVEVIO.LegacyPLCNode
                     item.uiSize = 48;
                     item.sDataType = "TIME_DIFFERENCE";
                     break;
-                // Unknown types get size 0 and an empty type name; AddModuleItem divides by
-                // uiSize, so such an item must never reach it.
+                // Unknown types get size 0 and an empty type name.
                 default:
                     item.uiSize = 0;
                     item.sDataType = "";
@@ -446,9 +445,9 @@ namespace DRAVEVIO.LegacyPLCNode
             }
             SDOITEM item = GetItemData(iIndex, iSubIndex, 0);
             // The start bit is relative to the current element: with a 16 bit type and 20 bits
-            // already used, the slice starts at bit 4. Throws DivideByZeroException if the type is
-            // unknown and uiSize is 0.
-            item.uiStartBit = (uint)GetActBitCountFromModules(iIndex) % item.uiSize;
+            // already used, the slice starts at bit 4. The element width matches the slicing in
+            // CreateObjectDirectory.
+            item.uiStartBit = (uint)(GetActBitCountFromModules(iIndex) % GetModuleSliceSize(iIndex));
             // The counter is raised after the start bit is read, so the next slice of the same
             // index starts where this one ends.
             AddActBitCountToModule(iIndex, iNumberOfBits);
@@ -458,6 +457,29 @@ namespace DRAVEVIO.LegacyPLCNode
             item.sName = stName;
             item.module = module;
             sub.Add(item);
+        }
+
+        /// <summary>
+        /// get the element width in bits used to slice module objects 
+        /// </summary>
+        /// <param name="iIndex"></param>
+        /// <returns></returns>
+        private int GetModuleSliceSize(int iIndex)
+        {
+            switch (_edsFile.GetDataTypeIndex(iIndex, -1))
+            {
+                case 0x1:
+                    return 1;
+                case 0x3:
+                case 0x6:
+                    return 16;
+                case 0x4:
+                case 0x7:
+                case 0x8:
+                    return 32;
+                default:
+                    return 8;
+            }
         }
 
         #endregion
