@@ -259,7 +259,7 @@ namespace DRAVEVIO.LegacyPLCNode
         public void LoginToDevice()
         {
             // The channel is opened only if the gateway connect returns a non-zero handle;
-            // otherwise m_ulChannel keeps its old value.
+            // otherwise m_ulChannel is set to COMM_BAD_CHANNEL.
             if (GatewayAccess.GHndClientConnectGatewayPassword(this.Handle, "", ref m_gd) !=
                  System.IntPtr.Zero)
             {
@@ -268,8 +268,11 @@ namespace DRAVEVIO.LegacyPLCNode
                 SetChannel(GatewayAccess.GHndSymOpenChannelEx(m_dd, 0, this.Handle,
                        (uint)WM_GATEWAYMESSAGE, m_ulBufferSize));
             }
-            // If the connect failed, m_ulChannel still holds whatever it held before, which is 0
-            // on a new instance rather than COMM_BAD_CHANNEL.
+            else
+            {
+                SetChannel(COMM_BAD_CHANNEL);
+            }
+            // If the connect failed, m_ulChannel now holds COMM_BAD_CHANNEL.
             if (GetChannel() == COMM_BAD_CHANNEL)
             {
                 SystemInstances.Engine.MessageService.Error(Properties.Resources.ERRBADCHANNEL);
