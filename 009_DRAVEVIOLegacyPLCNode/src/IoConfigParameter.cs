@@ -33,6 +33,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                  string stValue, PELTELOR.ElreVia.LegacyHelper.Flags flags, ChannelType channel)
         {
             _nParameterId = nID;
+            _connector = connnector;
             _dataType = dataType;
             _sLengthInBits = nLengthInBits;
             _flags = flags;
