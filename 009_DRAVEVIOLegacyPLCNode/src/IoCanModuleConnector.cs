@@ -494,9 +494,7 @@ namespace DRAVEVIO.LegacyPLCNode
                 {
                     case 8:
                         arrValue = new byte[1];
-                        // byte.Parse takes the raw text, not the scanned value, so a literal like
-                        // 16#FF throws; the empty catch swallows it and nothing is appended.
-                        arrValue[0] = byte.Parse(parameter.Value);
+                        arrValue[0] = unchecked((byte)ulValue);
 
                         break;
                     case 16:

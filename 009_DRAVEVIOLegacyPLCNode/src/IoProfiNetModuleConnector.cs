@@ -89,7 +89,7 @@ namespace DRAVEVIO.LegacyPLCNode
                     }//using(IIoModuleEditorHelper ...
                     if(connector!=null)
                         parameter = connector.HostParameterSet.GetParameter(10600/*IgnoreFlag*/);
-                    if (parameter!=null)
+                    if (connector!=null && parameter!=null)
                     {
                         // Uses the same index + 1 numbering as the constructor, so the comparison
                         // is between like slot numbers.
@@ -765,10 +765,9 @@ namespace DRAVEVIO.LegacyPLCNode
                 {
                     case 8:
                         byteArr = new byte[1];
-                        // Unlike the wider sizes, this parses the text directly. A value outside
-                        // 0..255, or a non-decimal one, throws, and the caught exception leaves
-                        // the single byte 0 to be appended.
-                        byteArr[0] = Byte.Parse(parameter.Value);
+                        // Like the wider sizes, this uses the scanned value. Negative values are
+                        // stored as their low byte.
+                        byteArr[0] = unchecked((byte)nValue);
                         break;
                     case 16:
                         byteArr = new byte[2];
