@@ -388,9 +388,11 @@ namespace DRAVEVIO.LegacyPLCNode
             Configuration cfg = new Configuration();
 
             if (idoParent != null)
+            {
 			    cfg.AddConnector(idoParent);
-            IIoModuleIterator iterator = idoParent.CreateModuleIterator();
-            GetConfiguration(iterator, cfg, string.Empty, guidThis, null, false);
+                IIoModuleIterator iterator = idoParent.CreateModuleIterator();
+                GetConfiguration(iterator, cfg, string.Empty, guidThis, null, false);
+            }
             // Offsets are set only after every connector has been added, because they depend on
             // the whole collected tree.
             cfg.SetConnectorOffsets();
