@@ -233,7 +233,7 @@ namespace DRAVEVIO.LegacyPLCNode
                             }
                         }
                         // At this point, the required libaries are loaded, so we can set the target
-                        manager.SetTarget(GetDeviceID());
+                        manager.SetTarget(ProjectInformation.GetDeviceID(mo));
 
                         plc.Helper.PerformProgress();
                     }
