@@ -82,8 +82,8 @@ namespace DRAVEVIO.LegacyPLCNode
 		/// <summary>
 		/// Fills _pdoParameter from the first connector's host parameters. The maximum number of
 		/// PDOs comes from the connector's "number supported" parameter, or from the wrapper if
-		/// that value is missing, zero or not a number. The list is not cleared first, so loading
-		/// twice adds each PDO twice.
+		/// that value is missing, zero or not a number. The list is not cleared first, so an entry
+		/// with the same PDO index is updated instead of added again.
 		/// </summary>
 		public void LoadPDOFromConfig()
 		{
@@ -348,7 +348,8 @@ namespace DRAVEVIO.LegacyPLCNode
 									break;
 								}
 							}
-							_pdoParameter.Add(pdoentry);
+							if (!bFound)
+								_pdoParameter.Add(pdoentry);
 							
 							
 						}
