@@ -58,6 +58,23 @@ namespace DRAVEVIO.LegacyPLCNode
             return _subModules[iIndex] as RemoteModules;
         }
 
+        private bool IsCacheCurrent(IMetaObject metaObject)
+        {
+            if (_subModules == null || _subModules.Count != metaObject.SubObjectGuids.Length)
+                return false;
+            foreach (RemoteModules module in _subModules)
+            {
+                if (module.iProjectHandle != metaObject.ProjectHandle || Array.IndexOf(metaObject.SubObjectGuids, module.guidObject) < 0)
+                    return false;
+                IMetaObject m = ObjectMgr.GetObjectToRead(metaObject.ProjectHandle, module.guidObject);
+                IDeviceObject dev = m.Object as IDeviceObject;
+                if (dev == null || m.Name != module.stConfigName || (UInt32)m.Index != module.uiModuleNumber
+                    || dev.DeviceInfo.Name != module.stModuleName || dev.DeviceInfo.Vendor != module.stModuleVendor)
+                    return false;
+            }
+            return true;
+        }
+
 
         /// <summary>
         /// load submodules from the device container for the resource container
@@ -71,9 +88,8 @@ namespace DRAVEVIO.LegacyPLCNode
             if (metaObject == null)
                 return;
 
-            // Reloading is skipped when the count of children is unchanged, so a child that was
-            // replaced but kept the same count leaves the cached data stale.
-            if (_subModules != null && _subModules.Count == metaObject.SubObjectGuids.Length)
+            // Reloading is skipped only when every cached child still matches the container.
+            if (IsCacheCurrent(metaObject))
                 return;
             
             _subModules = new ArrayList();
