@@ -556,9 +556,7 @@ namespace PELTELOR.ElreVia.LegacyHelper
                             {
                                 Directory.Delete(Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                             }
-                            {
-                                Directory.Move(Path.GetDirectoryName(stOldPath), Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
-                            }
+                            Directory.Move(Path.GetDirectoryName(stOldPath), Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
 
                             string stFolderPath = Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath);
                             RenameFiles(stFolderPath, Path.GetFileName(stOldPath), object23.ProjectInfo.V23ProjectName);
@@ -614,9 +612,7 @@ namespace PELTELOR.ElreVia.LegacyHelper
                         {
                             Directory.Delete(Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
                         }
-                        {
-                            Directory.Move(Path.GetDirectoryName(stOldPath), Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
-                        }
+                        Directory.Move(Path.GetDirectoryName(stOldPath), Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath));
 
                         string stFolderPath = Path.GetDirectoryName(object23.ProjectInfo.V23ProjectPath);
                         RenameFiles(stFolderPath, Path.GetFileName(stOldPath), object23.ProjectInfo.V23ProjectName);
