@@ -433,9 +433,10 @@ namespace DRAVEVIO.LegacyPLCNode
         /// <param name="iIndex"></param>
         /// <param name="iSubIndex"></param>
         /// <param name="stName"></param>
+        /// <param name="iStartBit">first bit of the slice within its element</param>
         /// <param name="iNumberOfBits"></param>
         /// <param name="module"></param>
-        private void AddModuleItem(int iIndex, int iSubIndex, string stName, int iNumberOfBits, RemoteModules module)
+        private void AddModuleItem(int iIndex, int iSubIndex, string stName, int iStartBit, int iNumberOfBits, RemoteModules module)
         {
             ArrayList sub = FindItemsInArray((uint)iIndex);
             // Without a header created by AddModule the slice is dropped silently.
@@ -445,10 +446,9 @@ namespace DRAVEVIO.LegacyPLCNode
             }
             SDOITEM item = GetItemData(iIndex, iSubIndex, 0);
             // The start bit is relative to the current element: with a 16 bit type and 20 bits
-            // already used, the slice starts at bit 4. The element width matches the slicing in
-            // CreateObjectDirectory.
-            item.uiStartBit = (uint)(GetActBitCountFromModules(iIndex) % GetModuleSliceSize(iIndex));
-            // The counter is raised after the start bit is read, so the next slice of the same
+            // already used, the slice starts at bit 4.
+            item.uiStartBit = (uint)iStartBit;
+            // The counter is raised by the slice's width, so the next slice of the same
             // index starts where this one ends.
             AddActBitCountToModule(iIndex, iNumberOfBits);
             // The end bit is exclusive here, which is start plus width, unlike the inclusive end
@@ -457,29 +457,6 @@ namespace DRAVEVIO.LegacyPLCNode
             item.sName = stName;
             item.module = module;
             sub.Add(item);
-        }
-
-        /// <summary>
-        /// get the element width in bits used to slice module objects 
-        /// </summary>
-        /// <param name="iIndex"></param>
-        /// <returns></returns>
-        private int GetModuleSliceSize(int iIndex)
-        {
-            switch (_edsFile.GetDataTypeIndex(iIndex, -1))
-            {
-                case 0x1:
-                    return 1;
-                case 0x3:
-                case 0x6:
-                    return 16;
-                case 0x4:
-                case 0x7:
-                case 0x8:
-                    return 32;
-                default:
-                    return 8;
-            }
         }
 
         #endregion
@@ -644,7 +621,7 @@ namespace DRAVEVIO.LegacyPLCNode
                                         }
                                         // The ++ turns the zero-based element number into a
                                         // 1-based subindex.
-                                        AddModuleItem(iCurIndex, ++iByteMod, stName, iFitBits, rm);
+                                        AddModuleItem(iCurIndex, ++iByteMod, stName, iByteStartBits, iFitBits, rm);
                                         iNumberOfBits -= iFitBits;
                                     }
                                 }
