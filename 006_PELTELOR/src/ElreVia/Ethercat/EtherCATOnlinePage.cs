@@ -979,14 +979,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			string stFBName = string.Empty;
 
 			_numVars = _varname.Length;	
-			if (_ovr != null)
-				for (int i=0; i<_ovr.Length; i++)
-					if (_ovr[i] != null)
-					{
-						_ovr[i].Changed -= new OnlineVarRefEventHandler(OnOvrChanged);
-						_ovr[i].Release();
-						_ovr[i] = null;
-					}
+			ReleaseWatchParameter();
 			_ovr = new IOnlineVarRef[_numVars];
 
 			IDeviceObject ioMyDevice = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
@@ -1134,7 +1127,14 @@ namespace PELTELOR.ElreVia.Ethercat
 			SystemInstances.OnlineMgr.AfterApplicationLogin -= new AfterApplicationLoginEventHandler(OnlineMgr_AfterApplicationLogin);
 			SystemInstances.OnlineMgr.AfterApplicationLogout -= new AfterApplicationLogoutEventHandler(OnlineMgr_AfterApplicationLogout);
 
-			// release watch parameter
+			ReleaseWatchParameter();
+		}
+
+		/// <summary>
+		/// Releases the watches and unhooks their Changed handlers.
+		/// </summary>
+		private void ReleaseWatchParameter()
+		{
 			if (_ovr != null)
 				for (int i=0; i<_ovr.Length; i++)
 					if (_ovr[i] != null)
