@@ -234,11 +234,7 @@ namespace DRAVEVIO.LegacyPLCNode
             copDevice = GetCopDevice(currentObjectGuid, nProjectHandle);
             if (copDevice == null || copDevice.MetaObject == null)
             {
-                _bIsInCompoundAction = false;
-                IUndoManager2 undoManager = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle) as IUndoManager2;
-                undoManager.AfterEndCompoundAction -= new EventHandler(OnUndoMgrAfterEndCompoundAction);
-                undoManager.ActionRedone -= new UndoEventHandler(OnUndoMgrActionRedone);
-                undoManager.ActionUndone -= new UndoEventHandler(OnUndoMgrActionUndone);
+                EndCompoundAction(nProjectHandle);
                 return;
             }
             if (copDevice != null && copDevice.MetaObject != null)
@@ -261,15 +257,23 @@ namespace DRAVEVIO.LegacyPLCNode
                 {
                     // Always clears the pending state and unsubscribes, so a later undo action
                     // attaches the handlers afresh instead of stacking them.
-                    _bIsInCompoundAction = false;
                     _bChangeActivated = false;
-                    IUndoManager2 undoManager = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle) as IUndoManager2;
-                    undoManager.AfterEndCompoundAction -= new EventHandler(OnUndoMgrAfterEndCompoundAction);
-                    undoManager.ActionRedone -= new UndoEventHandler(OnUndoMgrActionRedone);
-                    undoManager.ActionUndone -= new UndoEventHandler(OnUndoMgrActionUndone);
+                    EndCompoundAction(nProjectHandle);
                 }
             }
 
+        }
+
+        /// <summary>
+        /// Clears the pending compound action and unsubscribes the undo handlers.
+        /// </summary>
+        private void EndCompoundAction(int nProjectHandle)
+        {
+            _bIsInCompoundAction = false;
+            IUndoManager2 undoManager = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle) as IUndoManager2;
+            undoManager.AfterEndCompoundAction -= new EventHandler(OnUndoMgrAfterEndCompoundAction);
+            undoManager.ActionRedone -= new UndoEventHandler(OnUndoMgrActionRedone);
+            undoManager.ActionUndone -= new UndoEventHandler(OnUndoMgrActionUndone);
         }
 
         #endregion
