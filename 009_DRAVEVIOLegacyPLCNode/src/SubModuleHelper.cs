@@ -58,23 +58,6 @@ namespace DRAVEVIO.LegacyPLCNode
             return _subModules[iIndex] as RemoteModules;
         }
 
-        private bool IsCacheCurrent(IMetaObject metaObject)
-        {
-            if (_subModules == null || _subModules.Count != metaObject.SubObjectGuids.Length)
-                return false;
-            foreach (RemoteModules module in _subModules)
-            {
-                if (module.iProjectHandle != metaObject.ProjectHandle || Array.IndexOf(metaObject.SubObjectGuids, module.guidObject) < 0)
-                    return false;
-                IMetaObject m = ObjectMgr.GetObjectToRead(metaObject.ProjectHandle, module.guidObject);
-                IDeviceObject dev = m.Object as IDeviceObject;
-                if (dev == null || m.Name != module.stConfigName || (UInt32)m.Index != module.uiModuleNumber
-                    || dev.DeviceInfo.Name != module.stModuleName || dev.DeviceInfo.Vendor != module.stModuleVendor)
-                    return false;
-            }
-            return true;
-        }
-
 
         /// <summary>
         /// load submodules from the device container for the resource container
@@ -88,10 +71,8 @@ namespace DRAVEVIO.LegacyPLCNode
             if (metaObject == null)
                 return;
 
-            // Reloading is skipped only when every cached child still matches the container.
-            if (IsCacheCurrent(metaObject))
-                return;
-            
+            // The children are read again on every call, so renamed, replaced or moved children
+            // are never served from an old list.
             _subModules = new ArrayList();
 
                 for (int i = 0; i < metaObject.SubObjectGuids.Length; i++)
