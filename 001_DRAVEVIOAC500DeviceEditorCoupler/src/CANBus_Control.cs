@@ -367,9 +367,15 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
             txtMaskByte3.Enabled = bEnable;
         }
 
-        private static string PadHexByte(string strByte)
+        /// <summary>
+        /// Joins the byte boxes high byte first, a one-digit box padded to two digits.
+        /// </summary>
+        private static string JoinHexBytes(params TextBox[] boxes)
         {
-            return strByte.Length == 1 ? "0" + strByte : strByte;
+            string strJoined = "";
+            foreach (TextBox box in boxes)
+                strJoined += box.Text.Length == 1 ? "0" + box.Text : box.Text;
+            return strJoined;
         }
         #endregion
         #region Eigenschaften/Funktionen des IConnectorEditor-Interfaces
@@ -767,7 +773,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                     // number, e.g. "1F"+"FF"+"FF"+"FF" parses to 0x1FFFFFFF and is stored as the
                     // decimal "536870911". This only works when every box holds two digits, so a
                     // one-digit box is padded before joining.
-                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
+                    string strMask = JoinHexBytes(txtMaskByte3, txtMaskByte2, txtMaskByte1, txtMaskByte0);
 
                     // An empty or non-hex box, or more than eight digits in total, makes Parse
                     // throw. The empty catch then skips the write, so the parameter keeps its old
@@ -792,7 +798,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11603);
                 try
                 {
-                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
+                    string strMask = JoinHexBytes(txtMaskByte3, txtMaskByte2, txtMaskByte1, txtMaskByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -814,7 +820,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11603);
                 try
                 {
-                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
+                    string strMask = JoinHexBytes(txtMaskByte3, txtMaskByte2, txtMaskByte1, txtMaskByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -836,7 +842,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11603);
                 try
                 {
-                    string strMask = PadHexByte(txtMaskByte3.Text) + PadHexByte(txtMaskByte2.Text) + PadHexByte(txtMaskByte1.Text) + PadHexByte(txtMaskByte0.Text);
+                    string strMask = JoinHexBytes(txtMaskByte3, txtMaskByte2, txtMaskByte1, txtMaskByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -860,7 +866,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 {
                     // This joins the code bytes high byte first, the same way as the mask above.
                     // It must stay the reverse of the order Reload splits them in.
-                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
+                    string strMask = JoinHexBytes(txtCodeByte3, txtCodeByte2, txtCodeByte1, txtCodeByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -882,7 +888,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11604);
                 try
                 {
-                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
+                    string strMask = JoinHexBytes(txtCodeByte3, txtCodeByte2, txtCodeByte1, txtCodeByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -904,7 +910,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11604);
                 try
                 {
-                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
+                    string strMask = JoinHexBytes(txtCodeByte3, txtCodeByte2, txtCodeByte1, txtCodeByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
@@ -926,7 +932,7 @@ namespace DRAVEVIO.AC500.DeviceEditor_Couplers
                 IParameter deviceParam = connector.HostParameterSet.GetParameter(11604);
                 try
                 {
-                    string strMask = PadHexByte(txtCodeByte3.Text) + PadHexByte(txtCodeByte2.Text) + PadHexByte(txtCodeByte1.Text) + PadHexByte(txtCodeByte0.Text);
+                    string strMask = JoinHexBytes(txtCodeByte3, txtCodeByte2, txtCodeByte1, txtCodeByte0);
 
                     uint iMask = uint.Parse(strMask, NumberStyles.HexNumber);
                     deviceParam.Value = iMask.ToString();
