@@ -305,6 +305,9 @@ namespace PELTELOR.ElreVia.Ethercat
 					return true;
 				}
 			}
+			// A transfer whose service could not be sent gets its buttons back.
+			if (etcservice.ServiceEndCallback != null)
+				OnOffButtons(true);
 			return false;
 		}
 
@@ -426,8 +429,8 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				timer.Stop();
 				ETCOnlineService service = timer.Tag as ETCOnlineService;
-				if (service != null && !SendAsyncService(_onlineDevice, service) && service.ServiceEndCallback != null)
-					OnOffButtons(true);
+				if (service != null) 
+					SendAsyncService(_onlineDevice, service);
 			}
 		}
 
@@ -552,8 +555,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 				// open Communication
 				GetOnlineService();
-				if (!SendAsyncService(_onlineDevice, etcservice) && ServiceEndCallback != null)
-					OnOffButtons(true);
+				SendAsyncService(_onlineDevice, etcservice);
 			}
 			else if (ServiceEndCallback != null)
 				OnOffButtons(true);
@@ -764,8 +766,7 @@ namespace PELTELOR.ElreVia.Ethercat
 						{
 							fileService.uiPacketOffset += uiPacketSize;
 							// async resciving
-							if (!SendAsyncService(_onlineDevice, etcService) && etcService.ServiceEndCallback != null)
-								OnOffButtons(true);
+							SendAsyncService(_onlineDevice, etcService);
 							// in resciving, progress bar, no completed 
 							return false;
 						}
@@ -782,8 +783,7 @@ namespace PELTELOR.ElreVia.Ethercat
 								uiRest = 1000;
 								
 							fileService.uiPacketSize = (ushort)uiRest;
-							if (!SendAsyncService(_onlineDevice, etcService) && etcService.ServiceEndCallback != null)
-								OnOffButtons(true);
+							SendAsyncService(_onlineDevice, etcService);
 							// in sending, progress bar, no completed 
 							return false;
 						}
