@@ -35,7 +35,6 @@ namespace DRAVEVIO.LegacyPLCNode
                 InitializeAdditionalSDOList();
             }
 
-            _copWrapper = copWrapper;
             Initialize();
         }
 
