@@ -378,12 +378,6 @@ namespace PELTELOR.ElreVia.Ethercat
 			UInt32 uiLastOutAddress = 0x80000;
 			UInt32 uiMailboxBitAddress = 0x400000;
 
-			// These two carry the start of the last cyclic area for LRW buffer switching, so they
-			// begin at the image starts. The "last out" slot starts at the output base, set
-			// again below once the master's addresses have been read.
-			UInt32 uiLastInOutAddress = uiLastInAddress;
-			UInt32 uiLastMailboxBitAddress = uiLastOutAddress;
-
 			bool bUseLRW = false;
 
 			if (master != null
@@ -413,10 +407,13 @@ namespace PELTELOR.ElreVia.Ethercat
 					}
 				}
 			}
+			// These two carry the start of the last cyclic area for LRW buffer switching, so they
+			// begin at the image starts the master gives. The "last out" slot starts at the
+			// output base.
+			UInt32 uiLastInOutAddress = uiLastInAddress;
+			UInt32 uiLastMailboxBitAddress = uiLastOutAddress;
 			// The same counters are passed by ref through the whole recursion, so slaves are laid
 			// out one after another in tree order.
-			uiLastInOutAddress = uiLastInAddress;
-			uiLastMailboxBitAddress = uiLastOutAddress;
 			CalcManualConfig(master, bForceRecalc, ref uiLastInAddress, ref uiLastOutAddress, ref uiMailboxBitAddress, bUseLRW, ref uiLastInOutAddress, ref uiLastMailboxBitAddress);
 		}
 
