@@ -57,7 +57,7 @@ namespace Tests
 			Assert.EndsWith("|*.xml", Converter.FileFilter);
 			Guid ioSlave, soeSlave;
 			Guid master = NewMasterWithSlaves(out ioSlave, out soeSlave);
-			Assert.Contains(DeviceRepository.Devices, d => d.Value == "Test SoE drive");
+			Assert.Contains(DeviceRepository.Devices, d => d.Value == "Test SoE drive"); // its description has no Physics attribute
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
 			IDeviceObject slave = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, ioSlave).Object;
 			Assert.Equal(ETCConstants.SLAVE_TYPE, slave.DeviceIdentification.Type);

@@ -62,8 +62,7 @@ namespace PELTELOR.ElreVia.Ethercat
         public bool bHide;
 
         /// <summary>
-        /// EEPROM size and data are not taken over by the copy constructor, so a clone has them at
-        /// their defaults.
+        /// EEPROM size and data, taken over by the copy constructor like the start-up timeouts.
         /// </summary>
         public uint uiEepromByteSize;
         public byte[] uiEepromConfigData;
@@ -89,10 +88,6 @@ namespace PELTELOR.ElreVia.Ethercat
         public List<ETCSlot> liSlotInfo = new List<ETCSlot>();
         public List<ETCModulePdoGroup> liModulePdoGroup = new List<ETCModulePdoGroup>();
 
-        /// <summary>
-        /// The copy constructor also does not take over the start-up timeouts, so a clone keeps the
-        /// defaults set at their declarations.
-        /// </summary>
         public string stDictionaryFile = string.Empty;
         
         // Distributed Clocks
@@ -137,14 +132,15 @@ namespace PELTELOR.ElreVia.Ethercat
 
 		/// <summary>
 		/// Removes the characters at positions 2 and 3 of the revision number, e.g. "0x00010002"
-		/// becomes "0x010002"; strings shorter than 4 characters throw.
+		/// becomes "0x010002"; strings shorter than 4 characters are returned as they are.
 		/// </summary>
 		public string GetDeviceVersionString()
 		{
 			StringBuilder sVersion = new StringBuilder();
 			sVersion.Append(this.sProductRevisionNo);
 			
-			sVersion.Remove( 2, 2 );
+			if (sVersion.Length >= 4)
+				sVersion.Remove( 2, 2 );
 			
 			return sVersion.ToString();
 		}
@@ -211,6 +207,15 @@ namespace PELTELOR.ElreVia.Ethercat
 				liModulePdoGroup = original.liModulePdoGroup;
 			
 			this.stDictionaryFile = original.stDictionaryFile;
+
+			uiEepromByteSize = original.uiEepromByteSize;
+			uiEepromConfigData = original.uiEepromConfigData;
+			uiEepromBootstrap = original.uiEepromBootstrap;
+			uiPreOpTimeout = original.uiPreOpTimeout;
+			uiSafeOpTimeout = original.uiSafeOpTimeout;
+			uiMailboxTimeout = original.uiMailboxTimeout;
+			uiBackToInitTimeout = original.uiBackToInitTimeout;
+			uiBackToSafeopTimeout = original.uiBackToSafeopTimeout;
 		}
 		
 		/// <summary>

@@ -316,10 +316,13 @@ namespace PELTELOR.ElreVia.Ethercat
 			}
 
 			// Handlers are detached after every run, so a deferred registration serves only one
-			// ending action. _undoMgr must be non-null here, since it is set by SetEndCompound.
-			_undoMgr.AfterEndCompoundAction -= new EventHandler(_undoMgr_AfterEndCompoundAction);
-			_undoMgr.ActionUndone -= new UndoEventHandler(_undoMgr_ActionUndone);
-			_undoMgr.ActionRedone -= new UndoEventHandler(_undoMgr_ActionRedone);
+			// ending action. Without an undo manager the work ran at once and none was attached.
+			if (_undoMgr != null)
+			{
+				_undoMgr.AfterEndCompoundAction -= new EventHandler(_undoMgr_AfterEndCompoundAction);
+				_undoMgr.ActionUndone -= new UndoEventHandler(_undoMgr_ActionUndone);
+				_undoMgr.ActionRedone -= new UndoEventHandler(_undoMgr_ActionRedone);
+			}
 		}
 
 		/// <summary>
@@ -610,11 +613,14 @@ namespace PELTELOR.ElreVia.Ethercat
 									// Sort key puts the group index in the upper 16 bits and the
 									// running module counter in the low bits, so modules order by
 									// group first and then by position. Example: group 2, module 3
-									// gives 0x20003. A duplicate key makes SortedList.Add throw,
-									// which can happen when a module has more than one connector,
-									// since all of them get the same j.
+									// gives 0x20003. The connectors of one module all get the same
+									// j, so a second one in the same group adds its items to the
+									// first one's.
 									int sortvalue = (mapping << 16) + (int)j;
-									sortedModules.Add(sortvalue, aktModuleArr);
+									if (sortedModules.ContainsKey(sortvalue))
+										sortedModules[sortvalue].AddRange(aktModuleArr);
+									else
+										sortedModules.Add(sortvalue, aktModuleArr);
 								}
 							}
 						}

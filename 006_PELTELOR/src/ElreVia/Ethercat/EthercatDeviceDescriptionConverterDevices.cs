@@ -75,8 +75,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			builder.SetTypesNamespace(PREFIX_LOCAL_TYPES);
 			builder.SetFilesNamespace(PREFIX_LOCAL);
 
-			// GetDeviceVersionString needs at least 4 characters.
-			string stVersion = device.sProductRevisionNo.Length >= 4 ? device.GetDeviceVersionString() : device.sProductRevisionNo;
+			string stVersion = device.GetDeviceVersionString();
 			IBuilderDeviceIdentification devidref = builder.CreateDeviceIdentification(ETCConstants.SLAVE_TYPE, device.GetDeviceIdString(), stVersion);
 
 			IBuilderStringRef devicename = builder.AddStringRef(ETCConstants.LANG_E, "devicename", device.sName);

@@ -795,15 +795,15 @@ namespace PELTELOR.ElreVia.Ethercat
 					int iCount;
 					Int32.TryParse(con.HostParameterSet.GetParameter(ETCConstants.ETC_NORXPDO).Value, out iCount);
 					// All stored slots are cleared once for each item of that direction, and the
-					// counter is then reset to 0.
+					// counter is then reset to 0; each item's entries are removed at its own slot.
 					for (int i = 0; i < iCount; i++)
 					{
 						con.HostParameterSet.RemoveParameter((int)(ETCConstants.ETC_RXPDO_ENTRIES + i*ETCConstants.ETX_RXPDO_INCREMENT));
 						DeleteExcludes(item.Type, i, con);
-						if (item.iPdoEntryCount > 0)
-						{
-							DeleteAllEntries(PDOItems, item, con);
-						}
+					}
+					if (item.iPdoEntryCount > 0)
+					{
+						DeleteAllEntries(PDOItems, item, con);
 					}
 					con.HostParameterSet.GetParameter(ETCConstants.ETC_NORXPDO).Value = "0";
 				}
@@ -815,10 +815,10 @@ namespace PELTELOR.ElreVia.Ethercat
 					{
 						con.HostParameterSet.RemoveParameter((int)(ETCConstants.ETC_TXPDO_ENTRIES + i*ETCConstants.ETX_RXPDO_INCREMENT));
 						DeleteExcludes(item.Type, i, con);
-						if (item.iPdoEntryCount > 0)
-						{
-							DeleteAllEntries(PDOItems, item, con);
-						}
+					}
+					if (item.iPdoEntryCount > 0)
+					{
+						DeleteAllEntries(PDOItems, item, con);
 					}
 					con.HostParameterSet.GetParameter(ETCConstants.ETC_NOTXPDO).Value = "0";
 				}

@@ -1257,9 +1257,9 @@ namespace PELTELOR.ElreVia.Ethercat
 									}
 								}
 							}							
-							// Devices with an empty or missing Physics attribute, or one that
-							// starts with a letter other than Y or K, are never added to
-							// _devdescbuilders at all.
+							// Only devices with a Physics attribute that starts with Y or K get
+							// the hidden entries of their HideType revisions; every device is
+							// added itself.
 							if (devdescbuilder.sdevicePhys != null && devdescbuilder.sdevicePhys != String.Empty)	// For Kompfaxis a HideType node has to be created
 							{
 								if (devdescbuilder.sdevicePhys.StartsWith ("Y") || devdescbuilder.sdevicePhys.StartsWith ("K"))
@@ -1279,9 +1279,9 @@ namespace PELTELOR.ElreVia.Ethercat
 											_devdescbuilders.Add (devKompf);												// additional HideType Node
 										}
 									}
-									_devdescbuilders.Add (devdescbuilder);													// Original
 								}
 							}
+							_devdescbuilders.Add (devdescbuilder);													// Original
 						}
 					}
 				}
