@@ -106,6 +106,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Close_LegacyProjectsDialogClosedUnanswered_KeepsV23ProjectOpenAndItsFolder()
+		{
+			IProject project = Host.NewProject();
+			IMetaObject a = AddPlc(project);
+			V23Project v23 = RunDirty(a);
+			project.Save();
+			string stFolder = Folder(a);
+			Host.OnDialog<SaveV23ProjectsDialog>(dlg => dlg.Close());
+			MainWindowTests.Menu("&File", "&Close");
+			Assert.True(v23.Running && v23.Dirty);
+			Assert.True(File.Exists(Path.Combine(stFolder, "Logic.pro")));
+		}
+
+		[Fact]
 		public void SaveAs_RefusedWhileV23Runs_ElseCopiesEachFolderBesideNewPathZipsAndSavesThere()
 		{
 			IProject project = Host.NewProject();

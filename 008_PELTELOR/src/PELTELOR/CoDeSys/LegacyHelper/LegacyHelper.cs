@@ -1335,10 +1335,12 @@ namespace PELTELOR.ElreVia.LegacyHelper
             // save CoDeSys V2.3 projects first, before they are forced to close
             bool projectHasSaveCount = SystemInstances.Engine.Projects.PrimaryProject.Dirty;
             // SaveV23Projects runs only when the main project is not dirty at close. The same flag
-            // decides whether the project is saved at the end.
+            // decides whether the project is saved at the end. When it fails (its dialog cancelled
+            // or a folder not repacked), the legacy projects stay open and their folders on disk.
             if (!projectHasSaveCount)
             {
-                SaveV23Projects();
+                if (!SaveV23Projects())
+                    return;
             }
 
             IMetaObjectStub oMetaObjStub = null;
