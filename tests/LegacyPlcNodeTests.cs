@@ -84,6 +84,11 @@ namespace Tests
 			Assert.Equal(55, ccf[nBus + 6] << 8 | ccf[nBus + 7]); // the PROFIBUS bus parameters: station, highest station, baud rate, min. slave interval
 			Assert.Equal(81 * 8, ccf[nName + 10] << 8 | ccf[nName + 11]);
 			Assert.Equal("'line7pn'", System.Text.Encoding.ASCII.GetString(ccf, at(nName + 4), 81).TrimEnd('\0'));
+			string stLongName = "'" + new string('n', 79) + "'"; // fills all 81 bytes of the string
+			masters[1].HostParameterSet.GetParameter(130).Value = stLongName;
+			commands.ExecuteCommand(create, new[] { node.ObjectGuid.ToString() });
+			ccf = File.ReadAllBytes(info.ConfigFilePath);
+			Assert.Equal(stLongName, System.Text.Encoding.ASCII.GetString(ccf, at(nName + 4), 81));
 
 			File.SetAttributes(info.V23ProjectPath, FileAttributes.ReadOnly);
 			StringWriter messages = new StringWriter();

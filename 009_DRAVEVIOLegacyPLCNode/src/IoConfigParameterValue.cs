@@ -57,6 +57,8 @@ namespace DRAVEVIO.LegacyPLCNode
                 bData = BitConverter.GetBytes((Int32)value);
             else if (value is Int64)
                 bData = BitConverter.GetBytes((Int64)value);
+            else if (value is Single)
+                bData = BitConverter.GetBytes((float)value);
             else if (value is Double)
                 bData = BitConverter.GetBytes((double)value);
             
@@ -108,6 +110,9 @@ namespace DRAVEVIO.LegacyPLCNode
                     {
                         Debug.Assert(!(token == null));
                         scanner.GetInteger(token, out td, out isSigend, out op, out isNegativ);
+                        // The scanner gives the magnitude; a negative value is written in two's complement.
+                        if (isNegativ)
+                            td = (ulong)(-(long)td);
                     }
                     
 
@@ -174,7 +179,8 @@ namespace DRAVEVIO.LegacyPLCNode
                         Debug.Assert(!(token == null));
                         scanner.GetReal(token, out dNumber, out op, out isNegativ);
                     }
-                    WriteValue(configurationStream, dNumber, nBitLength);
+                    // REAL is written as a 4-byte float, LREAL as an 8-byte double.
+                    WriteValue(configurationStream, typeClass == TypeClass.Real ? (object)(float)dNumber : dNumber, nBitLength);
                     break;
 
                 
@@ -220,9 +226,8 @@ namespace DRAVEVIO.LegacyPLCNode
                 if (values != null && i < values.Length)
                     stElemValue = values[i];
 
-                // Every element is written with a bit length of 8, so integer elements are written
-                // as one byte whatever the base type.
-                WriteDataTypeToStream(8, stBaseType, stElemValue, configurationStream);
+                // Each element is written with the size of the base type, e.g. 2 bytes for WORD.
+                WriteDataTypeToStream(GetDatatype(stBaseType).Size(null) * 8, stBaseType, stElemValue, configurationStream);
             }
         }
 
@@ -237,21 +242,13 @@ namespace DRAVEVIO.LegacyPLCNode
             int nIndexEnd = stType.IndexOf(']') - nIndexStart;
 
             string stDim = stType.Substring(nIndexStart, nIndexEnd);
-            int nCount = 0;
             
-            // Only leading '0' and '.' characters are skipped, so "0..3" gives 3; a range like
-            // "1..4" keeps "1..4", fails to parse and falls back to 0.
-            foreach (char c in stDim)
-            {
-                if (c == '0' || c == '.')
-                    nCount++;
-                else
-                    break;
-            }
-
+            // The upper bound less the lower one, so "0..3" and "1..4" both give 3; a range that
+            // does not parse falls back to 0.
             try
             {
-                nDimension = int.Parse(stDim.Substring(nCount));
+                string[] stBounds = stDim.Split(new string[] { ".." }, StringSplitOptions.None);
+                nDimension = int.Parse(stBounds[1]) - int.Parse(stBounds[0]);
             }
             catch (System.Exception)
             {
@@ -323,16 +320,12 @@ namespace DRAVEVIO.LegacyPLCNode
             for (int i = 0; i < nLength; i++)
             {
                 byte[] read;
-                // Each char is written by GetBytes as two bytes but the write position advances by
-                // one, so only the low byte survives, except the last char's high byte spills over
-                // the following cell.
+                // Each char takes one byte, the low byte of the two that GetBytes gives.
                 if (i < chars.Length)
                     read = BitConverter.GetBytes(chars[i]);
                 else
                     read = new byte[1];
-                // A char in the last slot copies two bytes into a one-byte remainder and throws;
-                // this happens when the string fills the whole length.
-                read.CopyTo(arrayChars, i);
+                arrayChars[i] = read[0];
             }
 
             configurationStream.Write(arrayChars, 0, nLength);
@@ -355,7 +348,7 @@ namespace DRAVEVIO.LegacyPLCNode
 
         protected class BitfieldCalculator
         {
-            internal static long CalculateValue( IParameter6 parameter)
+            internal static long CalculateValue( IDataElement parameter)
             {
                 // Bit i of the result is set when sub-element i is "true" or "1"; e.g.
                 // sub-elements true,false,1 give 1 + 4 = 5.
@@ -428,13 +421,13 @@ namespace DRAVEVIO.LegacyPLCNode
                 {
                     
                     // parse bitfield into a byte value
-                    stValue = BitfieldCalculator.CalculateValue(_para).ToString();
+                    stValue = BitfieldCalculator.CalculateValue(element).ToString();
                     
                     
-                    // Length and base type come from the top-level parameter _para, not from
-                    // element, so a nested bitfield is written with the root's size.
-                    nLength = (int)_para.GetBitSize();
-                    stDataType = _para.BaseType;
+                    // Length and base type come from the bitfield element itself, which may be
+                    // nested in a structured parameter.
+                    nLength = (int)element.GetBitSize();
+                    stDataType = element.BaseType;
                     
                     // write to file
                     this.WriteDataTypeToStream(nLength, stDataType, stValue, configurationStream);
@@ -493,6 +486,9 @@ namespace DRAVEVIO.LegacyPLCNode
 
             catch (Exception)
             {
+                // A value without sub-elements that cannot be written is reported, not skipped.
+                if (!element.HasSubElements)
+                    throw;
                 // reiterate throug poiner parameter
                 foreach (IDataElement2 c in element.SubElements)
                 {

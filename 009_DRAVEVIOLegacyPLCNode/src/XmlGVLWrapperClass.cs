@@ -50,6 +50,7 @@ namespace DRAVEVIO.LegacyPLCNode
             }
             _interfaceElement = _doc.GetElementsByTagName("interface")[0] as XmlElement;
             _pathElement = _doc.GetElementsByTagName("path")[0] as XmlElement;
+            _nameElement = _doc.GetElementsByTagName("name")[0] as XmlElement;
             _interfacedataSection = _interfaceElement.FirstChild as XmlCDataSection;
             _interfacedataSection.Data = string.Empty;
             _interfacedataSection.AppendData("VAR_GLOBAL");
