@@ -9,7 +9,8 @@ namespace DRAVEVIO.LegacyPLCNode
     {        
         /// <summary>
         /// Returns the value of the first integer literal in the text, e.g. 16#10 gives 16, or 0
-        /// when the text does not start with one.
+        /// when the text does not start with one; a negative value in two's complement, e.g. -1
+        /// gives 16#FFFFFFFFFFFFFFFF.
         /// </summary>
         static internal UInt64 ReadFromScanner(string stValue)
         {
@@ -23,9 +24,9 @@ namespace DRAVEVIO.LegacyPLCNode
             if (scanner.Match(tkType, true, out tk) > 0)
             {
                 Debug.Assert(tk != null);
-                // Sign and width information is dropped; callers only get the raw unsigned value.
+                // Width information is dropped; the last flag tells a negative value.
                 scanner.GetInteger(tk, out uValue, out bBit32, out op, out bParenthesized);
-                return uValue;
+                return bParenthesized ? (UInt64)(-(Int64)uValue) : uValue;
             }
             return 0;
         }
